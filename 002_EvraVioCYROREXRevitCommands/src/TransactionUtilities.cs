@@ -1,0 +1,25 @@
+using Autodesk.Revit.DB;
+
+namespace EvraVio.CYROREX.Revit.Commands;
+public static class TransactionUtilities
+{
+    public static Transaction SetFailureHandling(this Transaction transaction)
+    {
+        FailureHandlingOptions failureHandlingOptions = transaction.GetFailureHandlingOptions();
+
+        // Each call creates a new handler, which clears the shared ErrorMessage.
+        FailureHandler failureHandler = new FailureHandler();
+
+        
+        failureHandlingOptions.SetFailuresPreprocessor(failureHandler);
+        failureHandlingOptions.SetClearAfterRollback(true);
+        // False keeps failures from forcing a modal dialog, so the preprocessor can deal with
+        // them.
+        failureHandlingOptions.SetForcedModalHandling(false);
+        failureHandlingOptions.SetDelayedMiniWarnings(true);
+        transaction.SetFailureHandlingOptions(failureHandlingOptions);
+        
+
+        return transaction;
+    }
+}

@@ -1,0 +1,71 @@
+using EvraVio.CYROREX.Model.CommandSettings.Tags;
+using EvraVio.CYROREX.Model.Converters;
+using EvraVio.CYROREX.Model.Enums;
+using EvraVio.CYROREX.Model.LanguageConverter;
+using EvraVio.CYROREX.Model.Models;
+using EvraVio.CYROREX.Model.Resources;
+using EvraVio.CYROREX.Model.Selection;
+using EvraVio.CYROREX.Model.Task;
+
+namespace EvraVio.CYROREX.Model.PremadeItems;
+
+/// <summary>
+/// Ready-made job that tags lighting fixtures in the chosen views. It is grouped under the MEP tab.
+/// </summary>
+public class TagLightingFixturesTask : CYROREXTask
+{
+    public TagLightingFixturesTask() : base(ItemAction.Tag, TaskObject.View, TaskObject.Category)
+    {
+        Name = LanguageConverterTaskBundleNames.TagLightingFixtures();
+        Description =
+            "Tag all the elements in the views selected based on the tag categories selected." + System.Environment.NewLine + System.Environment.NewLine + "Use the task settings to adjust the placement of the tag and the tag settings.";
+        IconPathBase64 = IconHelper.GetBase64IconBasedOnTask(ItemAction.Tag, TaskObject.View);
+        ElementSelectionLists =
+        [
+            new ElementSelectionList
+            {
+                // The category id must match the one in the tag setting below. If only one is
+                // changed, the selection and the tag settings point at different categories.
+                AllowCategoryChange = true,
+                CategoryId = -2001120,
+                CategoryName = "Lighting Fixtures",
+                FilterSet = new CYROREXFilterSet
+                {
+                    Filters = [],
+                    TrueForAll = false,
+                    Category = -2001120
+                },
+                IndexOrderList = "1",
+                ElementSelectionOptionSelected = ElementSelectionOption.ExistingElements
+            }
+        ];
+
+        // Both flags after the null are true, unlike the floors job. The distances 2, 5, 2 and 15
+        // are converted with the project units that are current when the constructor runs.
+        Settings = new TagCreationSettings
+        {
+            TagCategorySettings =
+            [
+                new TagCreationSetting(
+                    -2001120,
+                    null,
+                    true,
+                    true,
+                    UnitUtil.ConvertBackToDisplayUnitsBasedOnProjectUnits(CYROREXState.Instance.RevitCYROREXUnit, 2),
+                    UnitUtil.ConvertBackToDisplayUnitsBasedOnProjectUnits(CYROREXState.Instance.RevitCYROREXUnit, 5),
+                    TagLeaderCondition.AttachedEnd,
+                    TagOrientation.Horizontal,
+                    false,
+                    TagElbowOrientationEnum.Horizontal,
+                    UnitUtil.ConvertBackToDisplayUnitsBasedOnProjectUnits(CYROREXState.Instance.RevitCYROREXUnit, 2),
+                    TagGroupingStrategy.SingleIndividual,
+                    UnitUtil.ConvertBackToDisplayUnitsBasedOnProjectUnits(CYROREXState.Instance.RevitCYROREXUnit, 15),
+                    0, 0
+                )
+            ]
+        };
+
+        // The tab label is a fixed string here rather than one from the language converter.
+        TabHost = "MEP";
+    }
+}

@@ -1,0 +1,11 @@
+namespace EvraVio.CYROREX.Model.Settings.SheetSchema.Helper
+{
+    /// <summary>
+    /// Layout direction for sheet schemas; Horizontal is the default value zero.
+    /// </summary>
+    public enum Orientation
+    {
+        Horizontal,
+        Vertical
+    }
+}
