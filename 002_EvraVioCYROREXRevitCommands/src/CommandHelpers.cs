@@ -15,12 +15,10 @@ using EvraVio.CYROREX.Core.Parameters;
 using EvraVio.CYROREX.Core.Helpers.Extensions;
 using EvraVio.CYROREX.Model.Exceptions;
 using View = Autodesk.Revit.DB.View;
-using EvraVio.CYROREX.Core.Utils;
 using System.Numerics;
 using EvraVio.CYROREX.Revit.Commands.Dimensions.Helpers;
 using EvraVio.CYROREX.Revit.Commands.Tags.Helpers;
 using EvraVio.CYROREX.Core.Elements;
-using EvraVio.CYROREX.Core.Core.Geometry;
 
 namespace EvraVio.CYROREX.Revit.Commands
 {

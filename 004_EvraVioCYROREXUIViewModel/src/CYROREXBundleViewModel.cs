@@ -600,7 +600,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
             catch (Exception ex)
             {
                 CYROREXLogger.Log(new AppLog() { Status = Status.Fail, AppAction = AppAction.TaskDuplicatedInBundle, Name = cyrorexTaskViewModel.Name });
-                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(nameof(EventName.CYROREXError), AnalyticsEventStatus.Error, new List<AnalyticsEventParam>() { new AnalyticsEventParam(nameof(EventProperty.exception), AnalyticsHelper.TrimErrorAndGetLine("df24:" + ex.Message + ex.StackTrace)) }, true, false);
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(nameof(EventName.ErrorCYROREX), AnalyticsEventStatus.Failed, new List<AnalyticsEventParam>() { new AnalyticsEventParam(nameof(EventProperty.ErrorMessage), AnalyticsHelper.TrimErrorAndGetLine("df24:" + ex.Message + ex.StackTrace)) }, true, false);
             }
         }
 

@@ -250,8 +250,8 @@ namespace EvraVio.CYROREX.UI.ViewModel
                 // desktop, replacing any earlier content, in addition to the app log and
                 // analytics.
                 File.WriteAllText(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop), "error_log.txt"), ex.ToString());
-                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Analytics.Enum.EventName.Error.ToString(), Analytics.AnalyticsEventStatus.FAILED,
-                    new List<Analytics.AnalyticsEventParam>() { new Analytics.AnalyticsEventParam(Analytics.Enum.EventProperty.Error.ToString(), Analytics.Helper.AnalyticsHelper.TrimErrorAndGetLine("ec3f:" + ex.Message + ex.StackTrace)) }, true);
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Analytics.Enum.EventName.ErrorCYROREX.ToString(), Analytics.AnalyticsEventStatus.Failed,
+                    new List<Analytics.AnalyticsEventParam>() { new Analytics.AnalyticsEventParam(Analytics.Enum.EventProperty.ErrorMessage.ToString(), Analytics.Helper.AnalyticsHelper.TrimErrorAndGetLine("ec3f:" + ex.Message + ex.StackTrace)) }, true);
             }
         }
 
@@ -292,8 +292,8 @@ namespace EvraVio.CYROREX.UI.ViewModel
                 };
                 CYROREXLogger.Log(log);
                 File.WriteAllText(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop), "error_log.txt"), ex.ToString());
-                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Analytics.Enum.EventName.Error.ToString(), Analytics.AnalyticsEventStatus.FAILED,
-                    new List<Analytics.AnalyticsEventParam>() { new Analytics.AnalyticsEventParam(Analytics.Enum.EventProperty.Error.ToString(), Analytics.Helper.AnalyticsHelper.TrimErrorAndGetLine("ec3f:" + ex.Message + ex.StackTrace)) }, true);
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Analytics.Enum.EventName.ErrorCYROREX.ToString(), Analytics.AnalyticsEventStatus.Failed,
+                    new List<Analytics.AnalyticsEventParam>() { new Analytics.AnalyticsEventParam(Analytics.Enum.EventProperty.ErrorMessage.ToString(), Analytics.Helper.AnalyticsHelper.TrimErrorAndGetLine("ec3f:" + ex.Message + ex.StackTrace)) }, true);
             }
         }
 
@@ -572,10 +572,10 @@ namespace EvraVio.CYROREX.UI.ViewModel
                 if (FindElementSelectionList(selectionList.Category.ElementId, selectionList.ViewModelGuid.ToString()) == null)
                 {
                     
-                    CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Analytics.Enum.EventName.Start.ToString(),Analytics.AnalyticsEventStatus.FAILED, new List<Analytics.AnalyticsEventParam>
+                    CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Analytics.Enum.EventName.task_created.ToString(),Analytics.AnalyticsEventStatus.Failed, new List<Analytics.AnalyticsEventParam>
                     {
                         new Analytics.AnalyticsEventParam(Analytics.Enum.EventProperty.Task_Name.ToString() ,Analytics.Helper.AnalyticsHelper.TrimErrorAndGetLine("9085:" + Task.GetCYROREXTaskProperty())),
-                        new Analytics.AnalyticsEventParam(Analytics.Enum.EventProperty.Error.ToString(), Analytics.Helper.AnalyticsHelper.TrimErrorAndGetLine("9085:"+"IndexOrderList is -1."+"Category " + categoryToUpdateTo.Name))
+                        new Analytics.AnalyticsEventParam(Analytics.Enum.EventProperty.ErrorMessage.ToString(), Analytics.Helper.AnalyticsHelper.TrimErrorAndGetLine("9085:"+"IndexOrderList is -1."+"Category " + categoryToUpdateTo.Name))
                     }, true);
                     DebugLogger.Log($"UpdateElementsForSelection Doesn't contain list - CATEGORY - {selectionList.Category.ElementId}");
                     DebugLogger.Log($"UpdateElementsForSelection Doesn't contain list");
@@ -688,8 +688,8 @@ namespace EvraVio.CYROREX.UI.ViewModel
             {
                 DebugLogger.Log($"UpdateElementsForSelection " + ex.StackTrace);
 
-                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Analytics.Enum.EventName.Error.ToString(), Analytics.AnalyticsEventStatus.FAILED, new List<Analytics.AnalyticsEventParam>()
-                {new Analytics.AnalyticsEventParam(Analytics.Enum.EventProperty.Error.ToString(), Analytics.Helper.AnalyticsHelper.TrimErrorAndGetLine("9085:"+ex.Message+ex.StackTrace))
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Analytics.Enum.EventName.ErrorCYROREX.ToString(), Analytics.AnalyticsEventStatus.Failed, new List<Analytics.AnalyticsEventParam>()
+                {new Analytics.AnalyticsEventParam(Analytics.Enum.EventProperty.ErrorMessage.ToString(), Analytics.Helper.AnalyticsHelper.TrimErrorAndGetLine("9085:"+ex.Message+ex.StackTrace))
                 }, true);
             }
         }

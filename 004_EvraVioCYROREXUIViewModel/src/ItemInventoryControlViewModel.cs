@@ -11,7 +11,6 @@ using EvraVio.CYROREX.Analytics.Enum;
 using EvraVio.CYROREX.Analytics.Helper;
 using EvraVio.CYROREX.Model;
 using EvraVio.CYROREX.Model.CommandSettings;
-using EvraVio.CYROREX.Model.CommandSettings.Dimension;
 using EvraVio.CYROREX.Model.CommandSettings.Sheets;
 using EvraVio.CYROREX.Model.CommandSettings.Views;
 using EvraVio.CYROREX.Model.Converters;
@@ -390,8 +389,8 @@ namespace EvraVio.CYROREX.UI.ViewModel
                     Notes = ex.ToString()
                 });
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                   EventName.Error.ToString(),
-                   AnalyticsEventStatus.Fail,
+                   EventName.ErrorCYROREX.ToString(),
+                   AnalyticsEventStatus.Failed,
                    new List<AnalyticsEventParam> {
                                 new AnalyticsEventParam(
                                    EventProperty.ErrorMessage.ToString(),
@@ -545,8 +544,8 @@ namespace EvraVio.CYROREX.UI.ViewModel
                     Notes = ex.ToString()
                 });
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                   EventName.Error.ToString(),
-                   AnalyticsEventStatus.Fail,
+                   EventName.ErrorCYROREX.ToString(),
+                   AnalyticsEventStatus.Failed,
                    new List<AnalyticsEventParam> {
                                 new AnalyticsEventParam(
                                    EventProperty.ErrorMessage.ToString(),
@@ -618,8 +617,8 @@ namespace EvraVio.CYROREX.UI.ViewModel
             catch (Exception ex)
             {
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                      EventName.Error.ToString(),
-                      AnalyticsEventStatus.Fail,
+                      EventName.ErrorCYROREX.ToString(),
+                      AnalyticsEventStatus.Failed,
                       new List<AnalyticsEventParam> {
                                 new AnalyticsEventParam(
                                       EventProperty.ErrorMessage.ToString(),
@@ -1050,8 +1049,8 @@ namespace EvraVio.CYROREX.UI.ViewModel
                     Notes = ex.ToString()
                 });
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                  EventName.Error.ToString(),
-                  AnalyticsEventStatus.Fail,
+                  EventName.ErrorCYROREX.ToString(),
+                  AnalyticsEventStatus.Failed,
                   new List<AnalyticsEventParam> {
                                 new AnalyticsEventParam(
                                   EventProperty.ErrorMessage.ToString(),
@@ -1234,8 +1233,8 @@ namespace EvraVio.CYROREX.UI.ViewModel
             catch (Exception ex)
             {
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                     EventName.Error.ToString(),
-                     AnalyticsEventStatus.Fail,
+                     EventName.ErrorCYROREX.ToString(),
+                     AnalyticsEventStatus.Failed,
                      new List<AnalyticsEventParam> {
                                 new AnalyticsEventParam(
                                      EventProperty.ErrorMessage.ToString(),

@@ -339,7 +339,7 @@ namespace EvraVio.CYROREX.Model
             {
                 // Posting the error assumes AppAnalytics has been assigned. If it is null, this
                 // call throws from inside the catch.
-                Instance.AppAnalytics.PostRevitAnalyticsEvent(nameof(EventName.ErrorMessage),
+                Instance.AppAnalytics.PostRevitAnalyticsEvent(nameof(EventName.ErrorCYROREX),
                     AnalyticsEventStatus.Failed,
                     new List<AnalyticsEventParam> { new AnalyticsEventParam(nameof(EventProperty.FailureCode), AnalyticsHelper.TrimErrorAndGetLine(FailureCode.GeneralError + ":" + EX.Message + EX.StackTrace)) });
             }
@@ -363,7 +363,7 @@ namespace EvraVio.CYROREX.Model
             }
             catch (Exception EX)
             {
-                Instance.AppAnalytics.PostRevitAnalyticsEvent(nameof(EventName.ErrorMessage),
+                Instance.AppAnalytics.PostRevitAnalyticsEvent(nameof(EventName.ErrorCYROREX),
                     AnalyticsEventStatus.Failed,
                     new List<AnalyticsEventParam> { new AnalyticsEventParam(nameof(EventProperty.FailureCode), AnalyticsHelper.TrimErrorAndGetLine(FailureCode.GeneralError + ":" + EX.Message + EX.StackTrace)) });
             }
@@ -489,7 +489,7 @@ namespace EvraVio.CYROREX.Model
             }
             catch (Exception EX)
             {
-                Instance.AppAnalytics.PostRevitAnalyticsEvent(nameof(EventName.ErrorMessage),
+                Instance.AppAnalytics.PostRevitAnalyticsEvent(nameof(EventName.ErrorCYROREX),
                     AnalyticsEventStatus.Failed,
                     new List<AnalyticsEventParam> { new AnalyticsEventParam(nameof(EventProperty.FailureCode), AnalyticsHelper.TrimErrorAndGetLine(FailureCode.GeneralError + ":" + EX.Message + EX.StackTrace)) });
             }
@@ -528,7 +528,7 @@ namespace EvraVio.CYROREX.Model
             // 30 is both the trial limit compared against and the value returned when no other
             // branch applies.
             int anatlyticUsage = 30;
-            if (CYROREXState.Instance.LicenseStatus == LicenseCYROREXStatus.TrialActive)
+            if (CYROREXState.Instance.LicenseStatus == LicenseCYROREXStatus.Trialing)
             {
                 DebugLogger.Log("CopilotExecute called - trialing");
                 if (CYROREXState.Instance.TrialCYROREXAssistantUse < anatlyticUsage)

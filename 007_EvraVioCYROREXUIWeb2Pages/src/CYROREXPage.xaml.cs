@@ -384,8 +384,8 @@ namespace EvraVio.CYROREX.UI.Web2.Pages
                 Console.WriteLine(ex);
 
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                    nameof(EventName.ButtonClick),
-                    AnalyticsEventStatus.Failure,
+                    nameof(EventName.analytics),
+                    AnalyticsEventStatus.Failed,
                     new List<AnalyticsEventParam>()
                     {
                         new AnalyticsEventParam(nameof(EventProperty.Message), AnalyticsHelper.TrimErrorAndGetLine("32da3:" + ex.Message + ":" + ex.StackTrace))

@@ -37,6 +37,7 @@ namespace EvraVio.CYROREX.Analytics.Enum
     	tag_views_category,
     	tag_sheets_category,
         place_views_sheet,
-        smart_annotate_views
+        smart_annotate_views,
+        UIClose
     }
 }

@@ -33,6 +33,22 @@ namespace EvraVio.CYROREX.Analytics.Enum
         dimension_mode,
         dimension_wall_option,
         layout_added,
-        layout_edited
+        layout_edited,
+        CreatedByUser,
+        FileUsed,
+        TaskProperties,
+        SelectedPage,
+        UIStatus,
+        UserCommand,
+        Name,
+        Value,
+        IsBundle,
+        SelectionMode,
+        SelectedCategories,
+        Message,
+        ErrorMessage,
+        stack_trace,
+        FailureCode,
+        DraftingView
     }
 }

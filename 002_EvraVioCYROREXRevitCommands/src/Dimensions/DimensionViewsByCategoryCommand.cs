@@ -705,7 +705,7 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
 
                         var state = CYROREXState.Instance;
                         state?.AppAnalytics?.PostRevitAnalyticsEvent(
-                                command: EventName.ERROR.ToString(),
+                                command: EventName.ErrorCYROREX.ToString(),
                                 status: AnalyticsEventStatus.Failed,
                                 customParameters: new()
                                 {

@@ -11,7 +11,6 @@ using EvraVio.CYROREX.Model.Logger;
 using EvraVio.CYROREX.Model.Models;
 using EvraVio.CYROREX.Revit.Commands.General.ParameterSetter;
 using EvraVio.CYROREX.Revit.Core.Commands;
-using EvraVio.CYROREX.Revit.Core.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -10,7 +10,6 @@ using EvraVio.CYROREX.Model.Logger;
 using EvraVio.CYROREX.Model.Models;
 using EvraVio.CYROREX.Model.Settings.NamingScheme;
 using EvraVio.CYROREX.Revit.Core.Commands;
-using EvraVio.CYROREX.Revit.Core.Settings;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,6 @@
 using Autodesk.Revit.Attributes;
 using EvraVio.CYROREX.Core.Elements;
 using EvraVio.CYROREX.Core.Extensions;
-using EvraVio.CYROREX.Core.Extensions.Internal;
 using EvraVio.CYROREX.Core.Helpers;
 using EvraVio.CYROREX.Core.State;
 using EvraVio.CYROREX.Model;

@@ -1,6 +1,5 @@
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
-using EvraVio.CYROREX.Analytics.Misc;
 using EvraVio.CYROREX.Core.Elements;
 using EvraVio.CYROREX.Core.Helpers;
 using EvraVio.CYROREX.Core.State;

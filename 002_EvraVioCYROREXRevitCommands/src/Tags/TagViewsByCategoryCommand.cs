@@ -2,7 +2,6 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using EvraVio.CYROREX.Core.CommandQueue;
 using EvraVio.CYROREX.Core.Elements;
-using EvraVio.CYROREX.Core.Materials;
 using EvraVio.CYROREX.Core.State;
 using EvraVio.CYROREX.Revit.Commands.AnnotationCollision;
 using EvraVio.CYROREX.Model.CommandSettings;

@@ -1,7 +1,6 @@
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using EvraVio.CYROREX.Core.Elements;
-using EvraVio.CYROREX.Core.Logger;
 using EvraVio.CYROREX.Core.State;
 using EvraVio.CYROREX.Model.CommandSettings;
 using EvraVio.CYROREX.Model.CommandSettings.Views;

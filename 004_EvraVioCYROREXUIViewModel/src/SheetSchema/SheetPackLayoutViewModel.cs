@@ -5,19 +5,14 @@ using EvraVio.CYROREX.Analytics.Enum;
 using EvraVio.CYROREX.Analytics.Helper;
 using EvraVio.CYROREX.Analytics;
 using EvraVio.CYROREX.Model.Enums;
-using EvraVio.CYROREX.Model.Helpers;
 using EvraVio.CYROREX.Model.Models;
-using EvraVio.CYROREX.Model.Settings.SheetPack;
 using EvraVio.CYROREX.Model.Settings.SheetSchema.Helper;
 using EvraVio.CYROREX.Model.Utilities;
 using EvraVio.CYROREX.Model;
-using EvraVio.CYROREX.UI.ViewModel.Enums;
 using EvraVio.CYROREX.UI.ViewModel.Filters;
 using EvraVio.CYROREX.UI.ViewModel.Revit.Elements;
-using EvraVio.CYROREX.UI.ViewModel.SheetEdit.SheetPlaceholders;
 using EvraVio.CYROREX.UI.ViewModel.SheetSchema.Zones;
 using EvraVio.CYROREX.UI.ViewModel.State;
-using EvraVio.CYROREX.UI.ViewModel.UiSettings.SheetEdit;
 using ZoneViewModel = EvraVio.CYROREX.UI.ViewModel.SheetSchema.Zones.ZoneViewModel;
 using static EvraVio.CYROREX.Model.Settings.SheetSchema.SheetPackGridData;
 using EvraVio.CYROREX.Model.Settings.SheetSchema;
@@ -793,7 +788,7 @@ namespace EvraVio.CYROREX.UI.ViewModel.SheetSchema
                 // The short prefix in the message tells which handler reported the error; each
                 // handler uses a different one.
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                    EventName.CYROREXError.ToString(),
+                    EventName.ErrorCYROREX.ToString(),
                     AnalyticsEventStatus.Failed,
                     new List<AnalyticsEventParam>()
                     {
@@ -815,7 +810,7 @@ namespace EvraVio.CYROREX.UI.ViewModel.SheetSchema
             catch (Exception ex)
             {
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                    EventName.CYROREXError.ToString(),
+                    EventName.ErrorCYROREX.ToString(),
                     AnalyticsEventStatus.Failed,
                     new List<AnalyticsEventParam>()
                     {
@@ -837,7 +832,7 @@ namespace EvraVio.CYROREX.UI.ViewModel.SheetSchema
             catch (Exception ex)
             {
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                    EventName.CYROREXError.ToString(),
+                    EventName.ErrorCYROREX.ToString(),
                     AnalyticsEventStatus.Failed,
                     new List<AnalyticsEventParam>()
                     {

@@ -1,19 +1,9 @@
 using System.Collections.Generic;
 using EvraVio.CYROREX.Model;
-using EvraVio.CYROREX.Model.ConnectionManager;
 using EvraVio.CYROREX.Model.Dimensions;
-using EvraVio.CYROREX.Model.PropertyMapping;
 using EvraVio.CYROREX.Model.Task;
 using EvraVio.CYROREX.UI.ViewModel.Revit.Elements;
-using EvraVio.CYROREX.UI.ViewModel.Revit.Parameters;
-using EvraVio.CYROREX.UI.ViewModel.Revit.Tags;
-using EvraVio.CYROREX.UI.ViewModel.Revit.ViewPort;
-using EvraVio.CYROREX.Model.Task.ConfigurationTask.Configuration;
-using EvraVio.CYROREX.Model.UserSettings;
-using EvraVio.CYROREX.UI.ViewModel.Revit.Elements.FabricationParts;
-using EvraVio.CYROREX.UI.ViewModel.Revit.Elements.PartParams;
 using Task = System.Threading.Tasks.Task;
-using EvraVio.CYROREX.UI.ViewModel.Connection;
 
 namespace EvraVio.CYROREX.UI.ViewModel.State
 {

@@ -3,15 +3,10 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using EvraVio.CYROREX.Model;
-using EvraVio.CYROREX.Model.ConnectionManager;
 using EvraVio.CYROREX.Model.Dimensions;
-using EvraVio.CYROREX.Model.PropertyMapping;
 using EvraVio.CYROREX.Model.Task;
 using EvraVio.CYROREX.UI.ViewModel.Revit;
 using EvraVio.CYROREX.UI.ViewModel.Revit.Elements;
-using EvraVio.CYROREX.UI.ViewModel.Revit.Parameters;
-using EvraVio.CYROREX.UI.ViewModel.Revit.Tags;
-using EvraVio.CYROREX.UI.ViewModel.Revit.ViewPort;
 
 namespace EvraVio.CYROREX.UI.ViewModel.State
 {

@@ -9,16 +9,10 @@ using EvraVio.CYROREX.Model.Dimensions;
 using EvraVio.CYROREX.Model.Logger;
 using EvraVio.CYROREX.UI.ViewModel.Revit;
 using EvraVio.CYROREX.UI.ViewModel.Revit.Elements;
-using EvraVio.CYROREX.UI.ViewModel.Revit.Parameters;
-using EvraVio.CYROREX.UI.ViewModel.Revit.Tags;
 
 using EvraVio.CYROREX.Analytics;
 using EvraVio.CYROREX.Analytics.Helper;
-using EvraVio.CYROREX.Model.Module;
-using EvraVio.CYROREX.Model.PropertyMapping;
 using EvraVio.CYROREX.Model.Task;
-using EvraVio.CYROREX.Model.UserSettings;
-using EvraVio.CYROREX.UI.ViewModel.ExcelOption;
 
 namespace EvraVio.CYROREX.UI.ViewModel.StatusReport
 {
@@ -36,9 +30,9 @@ namespace EvraVio.CYROREX.UI.ViewModel.StatusReport
             }
             catch (Exception ex)
             {
-                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.SystemError.ToString(), AnalyticsEventStatus.Failed, new List<AnalyticsEventParam>()
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.ErrorException.ToString(), AnalyticsEventStatus.Failed, new List<AnalyticsEventParam>()
                 {
-                    new AnalyticsEventParam(EventProperty.ErrorMsg.ToString(), AnalyticsHelper.TrimErrorAndGetLine("d7bc:" + ex.Message + ex.StackTrace))
+                    new AnalyticsEventParam(EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine("d7bc:" + ex.Message + ex.StackTrace))
                 }, forcePost: true); // Analytic Event Post
             }
         }

@@ -28,5 +28,7 @@ namespace EvraVio.CYROREX.Model.Enums
         CenterElevation,
         [Description("Top")]
         Top,
+        [Description("Exterior")]
+        Exterior,
     }
 }

@@ -455,7 +455,7 @@ namespace EvraVio.CYROREX.Model.LanguageConverter
             // The zero sample follows the project unit setting, not the UI language: Imperial
             // shows feet and inches as 0' 0", every other unit shows 0.00. It is read on each
             // call, so a unit change shows up the next time the label is built.
-            string ZeroValue = (CYROREXState.Instance.RevitCYROREXUnit == CYROREXUnit.Imperial) ? "0' 0\"" : "0.00";
+            string ZeroValue = (CYROREXState.Instance.RevitCYROREXUnit == RevitDisplayUnit.Imperial) ? "0' 0\"" : "0.00";
             switch (CYROREXState.Instance.UILanguage)
             {
                 case LanguageType.English_USA:
@@ -487,7 +487,7 @@ namespace EvraVio.CYROREX.Model.LanguageConverter
 
             // Same unit rule as AutoRemoveZeroValues; keep both samples identical so the toggle
             // label and its tooltip show the same zero value.
-            string ZeroValue = (CYROREXState.Instance.RevitCYROREXUnit == CYROREXUnit.Imperial) ? "0' 0\"" : "0.00";
+            string ZeroValue = (CYROREXState.Instance.RevitCYROREXUnit == RevitDisplayUnit.Imperial) ? "0' 0\"" : "0.00";
             switch (CYROREXState.Instance.UILanguage)
             {
                 case LanguageType.English_USA:

@@ -1,11 +1,7 @@
 using System.Linq;
 using System.Threading.Tasks;
-using EvraVio.CYROREX.Model.Collections;
 using EvraVio.CYROREX.Model.Enums;
-using EvraVio.CYROREX.Model.Extensions;
 using EvraVio.CYROREX.Model.Models;
-using EvraVio.CYROREX.Model.Utility;
-using static EvraVio.CYROREX.Model.Utility.Constants;
 
 namespace EvraVio.CYROREX.Model.LanguageConverter
 {

@@ -1,5 +1,3 @@
-using EvraVio.CYROREX.Analytics.AnalyticsService;
-using EvraVio.CYROREX.Model.Analytics.InsightResults;
 using EvraVio.CYROREX.Model.Task;
 using System.Linq;
 

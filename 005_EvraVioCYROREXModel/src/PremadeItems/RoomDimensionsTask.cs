@@ -47,7 +47,7 @@ namespace EvraVio.CYROREX.Model.PremadeItems
             {
                 DimensionCategoryOrGroupSettings = new List<BaseDimensionCategorySetting> {
                     new DimensionCategorySetting(EnumToIntConverter.RoomCategoryEnum,
-                    new List<int>{ (int)FamilyInstanceReferenceType.Exterior },
+                    new List<int>{ (int)FamilyInstanceReferenceTypeCYROREX.Exterior },
                     DimStringTieCondition.ClosestGridEnd,
                     UnitUtil.ConvertBackToDisplayUnitsBasedOnProjectUnits(CYROREXState.Instance.RevitCYROREXUnit, 2))
                 }

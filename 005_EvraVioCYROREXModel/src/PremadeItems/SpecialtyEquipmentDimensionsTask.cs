@@ -45,7 +45,7 @@ namespace EvraVio.CYROREX.Model.PremadeItems
             {
                 DimensionCategoryOrGroupSettings = new List<BaseDimensionCategorySetting> {
                     new DimensionCategorySetting(-2001350,
-                    new List<int>{ (int)FamilyInstanceReferenceType.Exterior },
+                    new List<int>{ (int)FamilyInstanceReferenceTypeCYROREX.Exterior },
                     DimStringTieCondition.ClosestGridEnd, UnitUtil.ConvertBackToDisplayUnitsBasedOnProjectUnits(CYROREXState.Instance.RevitCYROREXUnit, 2))
                 },
             };

@@ -44,7 +44,7 @@ namespace EvraVio.CYROREX.Model.PremadeItems
             {
                 DimensionCategoryOrGroupSettings = new List<BaseDimensionCategorySetting> {
                     new DimensionCategorySetting(-2001320,
-                    new List<int>{ (int)FamilyInstanceReferenceType.Exterior },
+                    new List<int>{ (int)FamilyInstanceReferenceTypeCYROREX.Exterior },
                     DimStringTieCondition.ClosestGridEnd, UnitUtil.ConvertBackToDisplayUnitsBasedOnProjectUnits(CYROREXState.Instance.RevitCYROREXUnit, 2))
                 },
             };

@@ -5,7 +5,6 @@ using EvraVio.CYROREX.Model.LanguageConverter;
 using EvraVio.CYROREX.Model.Models;
 using EvraVio.CYROREX.Model.Resources;
 using EvraVio.CYROREX.Model.Selection;
-using EvraVio.CYROREX.Model.Serialization;
 using EvraVio.CYROREX.Model.Task;
 
 namespace EvraVio.CYROREX.Model.PremadeItems;

@@ -132,9 +132,9 @@ namespace EvraVio.CYROREX.Revit
                 TaskDialog.Show("Error in OnStartup method", ex.ToString());
                 // This reporting runs inside the catch, so if the state singleton or its analytics
                 // were never created here, this line throws out of Startup itself.
-                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.ExceptionLog.ToString(), AnalyticsEventStatus.ERROR, new List<AnalyticsEventParam>()
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.ErrorException.ToString(), AnalyticsEventStatus.Failed, new List<AnalyticsEventParam>()
                 {
-                    new AnalyticsEventParam(Analytics.Enum.EventProperty.ErrorLogException.ToString(),
+                    new AnalyticsEventParam(Analytics.Enum.EventProperty.ErrorMessage.ToString(),
                         AnalyticsHelper.TrimErrorAndGetLine($"a895:{ex.Message}{ex.StackTrace}"))
                 }, true, false);
                 // Returning Failed tells the host the add-in did not load.
@@ -171,9 +171,9 @@ namespace EvraVio.CYROREX.Revit
             }
             catch (Exception ex)
             {
-                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.ExceptionLog.ToString(), AnalyticsEventStatus.ERROR, new List<AnalyticsEventParam>()
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.ErrorException.ToString(), AnalyticsEventStatus.Failed, new List<AnalyticsEventParam>()
                 {
-                    new AnalyticsEventParam(Analytics.Enum.EventProperty.ErrorLogException.ToString(),
+                    new AnalyticsEventParam(Analytics.Enum.EventProperty.ErrorMessage.ToString(),
                         AnalyticsHelper.TrimErrorAndGetLine($"926c:{ex.Message}{ex.StackTrace}"))
                 }, true, false);
             }
@@ -284,9 +284,9 @@ namespace EvraVio.CYROREX.Revit
             }
             catch (Exception ex)
             {
-                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.ExceptionLog.ToString(), AnalyticsEventStatus.ERROR, new List<AnalyticsEventParam>()
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.ErrorException.ToString(), AnalyticsEventStatus.Failed, new List<AnalyticsEventParam>()
                 {
-                    new AnalyticsEventParam(Analytics.Enum.EventProperty.ErrorLogException.ToString(),
+                    new AnalyticsEventParam(Analytics.Enum.EventProperty.ErrorMessage.ToString(),
                         AnalyticsHelper.TrimErrorAndGetLine($"8d9b:{ex.Message}{ex.StackTrace}"))
                 }, true, false);
             }
@@ -354,9 +354,9 @@ namespace EvraVio.CYROREX.Revit
 
                 if (CYROREXState.Instance.AppAnalytics != null)
                 {
-                    CYROREXState.Instance.AppAnalytics?.PostRevitAnalyticsEvent(EventName.ErrorLog.ToString(), AnalyticsEventStatus.ERROR, new List<AnalyticsEventParam>()
+                    CYROREXState.Instance.AppAnalytics?.PostRevitAnalyticsEvent(EventName.ErrorCYROREX.ToString(), AnalyticsEventStatus.Failed, new List<AnalyticsEventParam>()
                     {
-                        new AnalyticsEventParam(Analytics.Enum.EventProperty.ErrorLogException.ToString(),
+                        new AnalyticsEventParam(Analytics.Enum.EventProperty.ErrorMessage.ToString(),
                             AnalyticsHelper.TrimErrorAndGetLine($"e510:{ex.Message}{ex.StackTrace}"))
                     }, true, false);
                 }
@@ -483,9 +483,9 @@ namespace EvraVio.CYROREX.Revit
             }
             catch (Exception ex)
             {
-                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.ExceptionLog.ToString(), AnalyticsEventStatus.ERROR, new List<AnalyticsEventParam>()
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.ErrorException.ToString(), AnalyticsEventStatus.Failed, new List<AnalyticsEventParam>()
                 {
-                    new AnalyticsEventParam(Analytics.Enum.EventProperty.ErrorLogException.ToString(),
+                    new AnalyticsEventParam(Analytics.Enum.EventProperty.ErrorMessage.ToString(),
                         AnalyticsHelper.TrimErrorAndGetLine($"5591:{ex.Message}{ex.StackTrace}"))
                 }, true, false);
             }

@@ -477,7 +477,7 @@ namespace EvraVio.CYROREX.Revit
 #pragma warning restore CA1031
 #pragma warning restore IDE0079
       {
-        CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.Revit_UserError.ToString(), AnalyticsEventStatus.Error,
+        CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.RevitWarningError.ToString(), AnalyticsEventStatus.Failed,
           [new AnalyticsEventParam($"{EventProperty.Message}", AnalyticsHelper.TrimErrorAndGetLine($"fa86z:" + e.Message + e.StackTrace))], true, false);
 
         OpenSnackBar("Adding to Ribbon Failed", ReportType.Error);

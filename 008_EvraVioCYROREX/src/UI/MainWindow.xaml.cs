@@ -6,10 +6,8 @@ using EvraVio.CYROREX.Core;
 using EvraVio.CYROREX.Core.DependencyInjection;
 using EvraVio.CYROREX.Core.State;
 using EvraVio.CYROREX.Model;
-using EvraVio.CYROREX.Model.Enums.Analytics;
 using EvraVio.CYROREX.Model.Enums.Licensing;
 using EvraVio.CYROREX.Revit;
-using EvraVio.CYROREX.Revit.ApplicationEventHandlers;
 using EvraVio.CYROREX.UI.ViewModel;
 using EvraVio.CYROREX.UI.Web2.Pages;
 using System;
@@ -135,11 +133,11 @@ namespace EvraVio.CYROREX.UI
             catch (Exception exception)
             {
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                    EventName.ButtonError.ToString(), 
-                    AnalyticsEventStatus.Fail, 
+                    EventName.ErrorCYROREX.ToString(), 
+                    AnalyticsEventStatus.Failed, 
                     new List<AnalyticsEventParam>
                 {
-                    new (EventProperty.ErrorMsg.ToString(), AnalyticsHelper.TrimErrorAndGetLine($"8d17:{exception.Message}{exception.StackTrace}"))
+                    new (EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine($"8d17:{exception.Message}{exception.StackTrace}"))
                 },
                     true,
                     false);

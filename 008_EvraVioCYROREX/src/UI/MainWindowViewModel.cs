@@ -6,7 +6,6 @@ using EvraVio.CYROREX.Model.Logger;
 using EvraVio.CYROREX.Model;
 using EvraVio.CYROREX.Revit;
 using EvraVio.CYROREX.Revit.Commands;
-using EvraVio.CYROREX.Revit.UI.Analytics;
 using EvraVio.CYROREX.UI.ViewModel;
 using System;
 using System.Collections.Generic;
@@ -66,7 +65,7 @@ namespace EvraVio.CYROREX.UI
                 // Failures are logged and reported to analytics, not rethrown, so a close request
                 // never propagates an exception to the caller.
                 RevitBlazorRevitSide.AddCYROREXLog(new AppLog { Status = Status.Error, AppAction = AppAction.Hide, Notes = ex.ToString() });
-                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.Regular_Analytics.ToString(), AnalyticsEventStatus.Error, new List<AnalyticsEventParam> { new AnalyticsEventParam(EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine("fcc8:" + ex.Message + ex.StackTrace)) }, true, false);
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.analytics.ToString(), AnalyticsEventStatus.Failed, new List<AnalyticsEventParam> { new AnalyticsEventParam(EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine("fcc8:" + ex.Message + ex.StackTrace)) }, true, false);
             }
         }
         private bool _IsMinimizeButtonClicked;

@@ -4,12 +4,8 @@ using EvraVio.CYROREX.Model.Logger;
 using EvraVio.CYROREX.Revit.Commands.Dimensions.Helpers;
 using EvraVio.CYROREX.Core.Helpers.Extensions;
 using EvraVio.CYROREX.Core.Elements;
-using EvraVio.CYROREX.Revit.Commands.Dimensions.Helpers.CommonDimensions;
-using EvraVio.CYROREX.Model.Formulator;
 using EvraVio.CYROREX.Core.Helpers;
 using EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences;
-using EvraVio.CYROREX.Core.Mapper;
-using EvraVio.CYROREX.Analytics.Entity;
 
 namespace EvraVio.CYROREX.Revit.Commands.Dimensions.ElevationSection
 {

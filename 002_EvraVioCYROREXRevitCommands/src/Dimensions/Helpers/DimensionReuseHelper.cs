@@ -7,7 +7,6 @@ using Autodesk.Revit.DB.Architecture;
 
 using EvraVio.CYROREX.Core.Elements;
 using EvraVio.CYROREX.Core.Helpers.Extensions;
-using EvraVio.CYROREX.Core.Services;
 using EvraVio.CYROREX.Core.State;
 using EvraVio.CYROREX.Model;
 using EvraVio.CYROREX.Model.CommandSettings.Dimensions;
@@ -15,7 +14,6 @@ using EvraVio.CYROREX.Model.Converters;
 using EvraVio.CYROREX.Model.Enums;
 using EvraVio.CYROREX.Model.Logger;
 using EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences;
-using EvraVio.CYROREX.Revit.Commands.Dimensions.Options;
 
 namespace EvraVio.CYROREX.Revit.Commands.Dimensions.Helpers;
 

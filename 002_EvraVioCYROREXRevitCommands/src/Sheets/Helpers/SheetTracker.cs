@@ -3,7 +3,6 @@ using EvraVio.CYROREX.Core.Helpers;
 using EvraVio.CYROREX.Model.Enums;
 using EvraVio.CYROREX.Model.LanguageConverter;
 using EvraVio.CYROREX.Model.Settings.SheetSchema;
-using EvraVio.CYROREX.Model.Settings.UserSchema;
 using System;
 using System.Collections.Generic;
 using System.Linq;

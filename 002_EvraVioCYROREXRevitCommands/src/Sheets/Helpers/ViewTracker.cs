@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Autodesk.Revit.DB;
-using EvraVio.CYROREX.Core.ExtensionMethods.Revit.DB.Element;
 using EvraVio.CYROREX.Core.Helpers;
 using EvraVio.CYROREX.Model.Exceptions;
 using EvraVio.CYROREX.Model.LanguageConverter;

@@ -129,8 +129,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets.Helpers
 
                 foreach (var item in Settings.ZonePackItemSettings)
                 {
-                    var zoneViewItemType = item.zoneViewItemType;
-                    var viewTypeFilterSelection = item.viewTypeFilterSelection;
+                    var zoneViewItemType = item.viewItemType;
+                    var viewTypeFilterSelection = item.viewType;
                     var filterSet = item.filterSet;
 
                     // This check runs in item order, so an Any/All item rejects a legend outright,

@@ -1,4 +1,3 @@
-using static EvraVio.CYROREX.UI.ViewModel.Filters.FilterExecution;
 
 namespace EvraVio.CYROREX.UI.ViewModel.Revit.Views
 {

@@ -66,8 +66,8 @@ namespace EvraVio.CYROREX.UI.ViewModel.SheetSchema.Zones
                 CYROREXLogger.Log(appLog);
                 // A failed delete is also posted to analytics as a warning, with the message and
                 // stack trace trimmed first.
-                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.WarningRaised.ToString(),
-                    AnalyticsEventStatus.CompletedWithErrors,
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.RevitWarningError.ToString(),
+                    AnalyticsEventStatus.SucceededWithErrors,
                     new List<AnalyticsEventParam> {
                             new(EventProperty.Value.ToString(),
                                 AnalyticsHelper.TrimErrorAndGetLine("e575:" + exception.Message + exception.StackTrace)),

@@ -46,42 +46,42 @@ namespace EvraVio.CYROREX.Model.CommandSettings.Views
             CreateCeilingPlanViewSetting(taskObject, true);
         }
 
-        public ViewCreationSettings CreateFloorPlanViewSetting(TaskObject taskObject, bool defaultMakeView)
+        public ViewCreationSettings CreateFloorPlanViewSetting(TaskObject taskObject, bool defaultMakeView = false)
         {
             return CreateViewSetting(defaultMakeView, taskObject, ViewType.Plan, LanguageConverter.LanguageConverter.FloorPlanString(LanguageType.NotSet));
         }
 
-        public ViewCreationSettings CreateCeilingPlanViewSetting(TaskObject taskObject, bool defaultMakeView)
+        public ViewCreationSettings CreateCeilingPlanViewSetting(TaskObject taskObject, bool defaultMakeView = false)
         {
             return CreateViewSetting(defaultMakeView, taskObject, ViewType.ReflectedCeilingPlan, LanguageConverter.LanguageConverter.CeilingPlanString(LanguageType.NotSet));
         }
-        public ViewCreationSettings CreateStructuralPlanViewSetting(TaskObject taskObject, bool defaultMakeView)
+        public ViewCreationSettings CreateStructuralPlanViewSetting(TaskObject taskObject, bool defaultMakeView = false)
         {
             return CreateViewSetting(defaultMakeView, taskObject, ViewType.StructuralPlan, LanguageConverter.LanguageConverter.StructuralPlanString(LanguageType.NotSet));
         }
-        public ViewCreationSettings CreateAreaPlanViewSetting(TaskObject taskObject, bool defaultMakeView)
+        public ViewCreationSettings CreateAreaPlanViewSetting(TaskObject taskObject, bool defaultMakeView = false)
         {
             return CreateViewSetting(defaultMakeView, taskObject, ViewType.AreaPlan, LanguageConverter.LanguageConverter.AreaPlanString(LanguageType.NotSet));
         }
-        public ViewCreationSettings CreateElevationViewSetting(TaskObject taskObject, bool defaultMakeView)
+        public ViewCreationSettings CreateElevationViewSetting(TaskObject taskObject, bool defaultMakeView = false)
         {
             return CreateViewSetting(defaultMakeView, taskObject, ViewType.Elevation, LanguageConverter.LanguageConverter.ElevationString(LanguageType.NotSet));
         }
-        public ViewCreationSettings CreateSectionViewSetting(TaskObject taskObject, bool defaultMakeView)
+        public ViewCreationSettings CreateSectionViewSetting(TaskObject taskObject, bool defaultMakeView = false)
         {
             return CreateViewSetting(defaultMakeView, taskObject, ViewType.Section, LanguageConverter.LanguageConverter.SectionString(LanguageType.NotSet));
         }
-        public ViewCreationSettings CreateDetailViewSetting(TaskObject taskObject, bool defaultMakeView)
+        public ViewCreationSettings CreateDetailViewSetting(TaskObject taskObject, bool defaultMakeView = false)
         {
             return CreateViewSetting(defaultMakeView, taskObject, ViewType.Detail, LanguageConverter.LanguageConverter.DetailViewString(LanguageType.NotSet));
         }
 
-        public ViewCreationSettings Create3DViewSetting(TaskObject taskObject, bool defaultMakeView)
+        public ViewCreationSettings Create3DViewSetting(TaskObject taskObject, bool defaultMakeView = false)
         {
             return CreateViewSetting(defaultMakeView, taskObject, ViewType.ThreeD, LanguageConverter.LanguageConverter.ThreeDViewString(LanguageType.NotSet));
         }
 
-        public ViewCreationSettings CreateRoomScheduleSetting(TaskObject taskObject, bool defaultMakeView)
+        public ViewCreationSettings CreateRoomScheduleSetting(TaskObject taskObject, bool defaultMakeView = false)
         {
             return CreateViewSetting(defaultMakeView, taskObject, ViewType.Schedule, LanguageConverter.LanguageConverter.ScheduleString(LanguageType.NotSet));
         }
@@ -194,7 +194,7 @@ namespace EvraVio.CYROREX.Model.CommandSettings.Views
         /// Suffix comes from the view family name for the view type rather than from the
         /// LanguageConverter strings used by the other create methods.
         /// </summary>
-        public ViewCreationSettings CreateAssemblyViewSetting(TaskObject taskObject, ViewType viewType, bool defaultMakeView)
+        public ViewCreationSettings CreateAssemblyViewSetting(TaskObject taskObject, ViewType viewType, bool defaultMakeView = false)
         {
             string nameSuffix = EnumExtensions.ViewTypeToRevitViewFamilyName(viewType, LanguageType.NotSet);
             return CreateViewSetting(defaultMakeView, taskObject, viewType, nameSuffix);

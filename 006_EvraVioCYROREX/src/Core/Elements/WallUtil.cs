@@ -6,7 +6,6 @@ using Autodesk.Revit.DB.Architecture;
 using EvraVio.CYROREX.Core.Extensions;
 using EvraVio.CYROREX.Core.Helpers;
 using EvraVio.CYROREX.Core.Helpers.Extensions;
-using EvraVio.CYROREX.Model.Extensions;
 
 namespace EvraVio.CYROREX.Core.Elements
 {

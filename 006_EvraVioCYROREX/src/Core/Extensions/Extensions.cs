@@ -1,11 +1,8 @@
 using Autodesk.Revit.DB;
-using EvraVio.CYROREX.Core.Cache;
-using EvraVio.CYROREX.Core.RBS;
 using EvraVio.CYROREX.Core.UI;
 using EvraVio.CYROREX.Model;
 using System;
 using System.Linq;
-using ApplicationCache = EvraVio.CYROREX.Core.Cache.Application;
 
 
 namespace EvraVio.CYROREX.Core.Extensions

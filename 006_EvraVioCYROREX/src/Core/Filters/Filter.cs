@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using EvraVio.CYROREX.Core.Cache;
 using EvraVio.CYROREX.Core.Extensions;
 using EvraVio.CYROREX.Model;
 using EvraVio.CYROREX.Model.Enums;

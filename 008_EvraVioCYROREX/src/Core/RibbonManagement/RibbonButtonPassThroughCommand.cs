@@ -7,7 +7,6 @@ using EvraVio.CYROREX.Analytics.Enum;
 using EvraVio.CYROREX.Analytics.Helper;
 using EvraVio.CYROREX.Core.Application;
 using EvraVio.CYROREX.Core.State;
-using EvraVio.CYROREX.Core.View.Revit;
 using EvraVio.CYROREX.Model;
 using EvraVio.CYROREX.Model.Enums;
 using EvraVio.CYROREX.Model.Exceptions;
@@ -15,14 +14,12 @@ using EvraVio.CYROREX.Model.Logger;
 using EvraVio.CYROREX.Model.Models;
 using EvraVio.CYROREX.Model.Task;
 using EvraVio.CYROREX.Revit;
-using EvraVio.CYROREX.Revit.Account;
 using EvraVio.CYROREX.Revit.Commands;
 using EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors;
 using EvraVio.CYROREX.Revit.State;
 using EvraVio.CYROREX.Revit.RibbonManagement;
 using EvraVio.CYROREX.Revit.Core.Commands;
 using EvraVio.CYROREX.UI;
-using EvraVio.CYROREX.UI.Main;
 using EvraVio.CYROREX.UI.RibbonTaskButtons;
 using EvraVio.CYROREX.UI.Tasks;
 using EvraVio.CYROREX.UI.ViewModel.Revit;
@@ -32,10 +29,8 @@ using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
-using EvraVio.CYROREX.UI.CopilotUI;
 using EvraVio.CYROREX.UI.ViewModel.State;
 using EvraVio.CYROREX.UI.ViewModel;
-using EvraVio.CYROREX.UI.ViewModel.Revit.Schedules;
 using Elements = EvraVio.CYROREX.UI.ViewModel.Revit.Elements;
 using ViewElements = EvraVio.CYROREX.UI.ViewModel.Revit.Views;
 using Wall = Autodesk.Revit.DB.Wall;
@@ -45,26 +40,14 @@ using EvraVio.CYROREX.UI.ViewModel.Revit.Views;
 using EvraVio.CYROREX.UI.ViewModel.Revit.Elements;
 using EvraVio.CYROREX.Revit.Convert.Units;
 using EvraVio.CYROREX.Revit.Core;
-using EvraVio.CYROREX.Revit.State.Revit;
 using EvraVio.CYROREX.Revit.Convert.UI;
 using EvraVio.CYROREX.Model.Converters;
-using EvraVio.CYROREX.Revit.Core.Services;
 using View = Autodesk.Revit.DB.View;
 using EvraVio.CYROREX.Model.CommandSettings.Views;
 using EvraVio.CYROREX.Model.CommandSettings.Dimensions;
-using EvraVio.CYROREX.Revit.State.Revit.Entities;
-using EvraVio.CYROREX.Revit.Core.Instances;
-using EvraVio.CYROREX.Revit.Core.Enum;
-using EvraVio.CYROREX.Core.Category;
-using EvraVio.CYROREX.Revit.Account.StateManager;
-using EvraVio.CYROREX.Analytics.ApiRequester;
 using EvraVio.CYROREX.Core.CommandQueue;
-using EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors.Services;
-using EvraVio.CYROREX.UI.ViewModel.Revit.Tags;
 using EvraVio.CYROREX.Model.CommandSettings.Tags;
-using EvraVio.CYROREX.UI.ViewModel.Revit.Other;
 using EvraVio.CYROREX.Model.Selection;
-using EvraVio.CYROREX.Model.Data;
 
 namespace EvraVio.CYROREX.Core.RibbonManagement
 {
@@ -114,12 +97,12 @@ namespace EvraVio.CYROREX.Core.RibbonManagement
 
                 // Each catch site tags its event with its own prefix so events from different
                 // catches can be told apart.
-                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.Crash.ToString(), AnalyticsEventStatus.FAILED, new List<AnalyticsEventParam>() { new AnalyticsEventParam(EventProperty.StackTrace.ToString(), AnalyticsHelper.TrimErrorAndGetLine("30a3h:" + ex.Message + ex.StackTrace)) });
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.ErrorException.ToString(), AnalyticsEventStatus.Failed, new List<AnalyticsEventParam>() { new AnalyticsEventParam(EventProperty.stack_trace.ToString(), AnalyticsHelper.TrimErrorAndGetLine("30a3h:" + ex.Message + ex.StackTrace)) });
                 return Autodesk.Revit.UI.Result.Succeeded;
             }
             catch (Exception ex)
             {
-                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.CriticalBug.ToString(), AnalyticsEventStatus.FAILED, new List<AnalyticsEventParam>() { new AnalyticsEventParam(EventProperty.StackTrace.ToString(), AnalyticsHelper.TrimErrorAndGetLine("30a3c:" + ex.Message + ex.StackTrace)) });
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.ErrorException.ToString(), AnalyticsEventStatus.Failed, new List<AnalyticsEventParam>() { new AnalyticsEventParam(EventProperty.stack_trace.ToString(), AnalyticsHelper.TrimErrorAndGetLine("30a3c:" + ex.Message + ex.StackTrace)) });
                 Autodesk.Revit.UI.TaskDialog.Show("Error in RibbonButtonPassThroughCommand method", ex.Message + ex.StackTrace);
                 return Autodesk.Revit.UI.Result.Succeeded;
             }
@@ -220,7 +203,7 @@ namespace EvraVio.CYROREX.Core.RibbonManagement
                     if(ribbonButtonWrapper != null) 
                         RibbonButtonTaskWrapper.HideRibbonTaskWrapper(ribbonButtonWrapper);
 
-                    CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.Crash.ToString(), AnalyticsEventStatus.FAILED, new List<AnalyticsEventParam>() { new AnalyticsEventParam(EventProperty.StackTrace.ToString(), AnalyticsHelper.TrimErrorAndGetLine("39da3:Getting task failed")) });
+                    CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.ErrorException.ToString(), AnalyticsEventStatus.Failed, new List<AnalyticsEventParam>() { new AnalyticsEventParam(EventProperty.stack_trace.ToString(), AnalyticsHelper.TrimErrorAndGetLine("39da3:Getting task failed")) });
                     TaskDialog.Show("Running Task", "Task was added to the ribbon (using the star button) but tasks were not saved to the project. Task button will be removed.");
                     return;
                 }
@@ -308,12 +291,12 @@ namespace EvraVio.CYROREX.Core.RibbonManagement
             }
             catch (CYROREXException ex)
             {
-                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.Crash.ToString(), AnalyticsEventStatus.FAILED, new List<AnalyticsEventParam>() { new AnalyticsEventParam(EventProperty.StackTrace.ToString(), AnalyticsHelper.TrimErrorAndGetLine("39da1:" + ex.Message + ex.StackTrace)) });
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.ErrorException.ToString(), AnalyticsEventStatus.Failed, new List<AnalyticsEventParam>() { new AnalyticsEventParam(EventProperty.stack_trace.ToString(), AnalyticsHelper.TrimErrorAndGetLine("39da1:" + ex.Message + ex.StackTrace)) });
                 throw ex;
             }
             catch (Exception ex)
             {
-                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.CriticalBug.ToString(), AnalyticsEventStatus.FAILED, new List<AnalyticsEventParam>() { new AnalyticsEventParam(EventProperty.StackTrace.ToString(), AnalyticsHelper.TrimErrorAndGetLine("39da2:" + ex.Message + ex.StackTrace)) });
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.ErrorException.ToString(), AnalyticsEventStatus.Failed, new List<AnalyticsEventParam>() { new AnalyticsEventParam(EventProperty.stack_trace.ToString(), AnalyticsHelper.TrimErrorAndGetLine("39da2:" + ex.Message + ex.StackTrace)) });
                 throw ex;
             }
         }

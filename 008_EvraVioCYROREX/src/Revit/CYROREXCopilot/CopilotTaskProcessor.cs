@@ -1,7 +1,5 @@
 using Autodesk.Revit.DB;
 using EvraVio.CYROREX.Core.JSON;
-using EvraVio.CYROREX.Model.CommandSettings.Field;
-using EvraVio.CYROREX.Model.CommandSettings.Tag;
 using EvraVio.CYROREX.Model.CommandSettings.Views;
 using EvraVio.CYROREX.Model.Converters;
 using EvraVio.CYROREX.Model.Enums;
@@ -13,9 +11,7 @@ using EvraVio.CYROREX.Model.Settings.NamingScheme;
 using EvraVio.CYROREX.Model.Task;
 using EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors;
 using EvraVio.CYROREX.UI.ViewModel;
-using EvraVio.CYROREX.UI.ViewModel.Document;
 using EvraVio.CYROREX.UI.ViewModel.Revit.Elements;
-using EvraVio.CYROREX.UI.ViewModel.Revit.Other;
 using EvraVio.CYROREX.UI.ViewModel.State;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;

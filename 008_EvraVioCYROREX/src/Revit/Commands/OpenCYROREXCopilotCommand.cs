@@ -4,7 +4,6 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI.Events;
 using EvraVio.CYROREX.Core.Application;
-using EvraVio.CYROREX.Core.Bootstrap;
 using EvraVio.CYROREX.Core.CommandQueue;
 using EvraVio.CYROREX.Core.State;
 using EvraVio.CYROREX.Model;
@@ -150,7 +149,7 @@ public class OpenCYROREXCopilotCommand : EvraVioRevitCommand
 
                 //Posting analytics event for UI Opening.
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.UIOpen.ToString(),
-                    AnalyticsEventStatus.Successful,
+                    AnalyticsEventStatus.Succeeded,
                     new List<AnalyticsEventParam>()
                     {
                         new AnalyticsEventParam(EventProperty.UIStatus.ToString(), true.ToString())
@@ -161,7 +160,7 @@ public class OpenCYROREXCopilotCommand : EvraVioRevitCommand
                 // A failure opening the window is reported here, so the outer catch does not also
                 // post it.
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.UIOpen.ToString(),
-                    AnalyticsEventStatus.Error,
+                    AnalyticsEventStatus.Failed,
                     new List<AnalyticsEventParam>()
                     {
                         new AnalyticsEventParam(EventProperty.UIStatus.ToString(),
@@ -175,7 +174,7 @@ public class OpenCYROREXCopilotCommand : EvraVioRevitCommand
         catch (Exception e)
         {
             // If the poster was never created, this call itself throws inside the catch.
-            CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.UIOpen.ToString(), AnalyticsEventStatus.Error,
+            CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.UIOpen.ToString(), AnalyticsEventStatus.Failed,
                 new List<AnalyticsEventParam>()
                 {
                     new AnalyticsEventParam(EventProperty.UIStatus.ToString(),
@@ -222,7 +221,7 @@ public class OpenCYROREXCopilotCommand : EvraVioRevitCommand
         {
             // Errors while checking the open documents are only posted to analytics, and the UI
             // stays open.
-            CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.UIClose.ToString(), AnalyticsEventStatus.Error,
+            CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.UIClose.ToString(), AnalyticsEventStatus.Failed,
                 new List<AnalyticsEventParam>()
                 {
                     new AnalyticsEventParam(EventProperty.UIStatus.ToString(),
@@ -249,7 +248,7 @@ public class OpenCYROREXCopilotCommand : EvraVioRevitCommand
         }
         catch (Exception e)
         {
-            CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.UIClose.ToString(), AnalyticsEventStatus.Error
+            CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.UIClose.ToString(), AnalyticsEventStatus.Failed
                 , new List<AnalyticsEventParam>()
                 {
                     new AnalyticsEventParam(EventProperty.UIStatus.ToString()

@@ -140,20 +140,20 @@ namespace EvraVio.CYROREX.Revit.Commands
                     MainWindow.OpenUI(Process.GetCurrentProcess().MainWindowHandle, () => OnSDWUICloseButton());
 
                     CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                                    Enum.GetName(typeof(EventName), EventName.sitemap),
-                                    AnalyticsEventStatus.opened,
+                                    Enum.GetName(typeof(EventName), EventName.open_ui),
+                                    AnalyticsEventStatus.Started,
                                     new List<AnalyticsEventParam>
                                     {
-                                        new AnalyticsEventParam(Enum.GetName(typeof(EventProperty), EventProperty.LogsToSentry), true.ToString())
+                                        new AnalyticsEventParam(Enum.GetName(typeof(EventProperty), EventProperty.details), true.ToString())
                                     });
                 }
                 catch (Exception exception)
                 {
-                    CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Enum.GetName(typeof(EventName), EventName.sitemap),
-                                                                    AnalyticsEventStatus.exception,
+                    CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Enum.GetName(typeof(EventName), EventName.open_ui),
+                                                                    AnalyticsEventStatus.Failed,
                                                                     new List<AnalyticsEventParam>
                                                                     {
-                                                                        new AnalyticsEventParam(Enum.GetName(typeof(EventProperty), EventProperty.LogsToSentry) , AnalyticsHelper.TrimErrorAndGetLine("2b7d:"+exception.Message+exception.StackTrace))
+                                                                        new AnalyticsEventParam(Enum.GetName(typeof(EventProperty), EventProperty.details) , AnalyticsHelper.TrimErrorAndGetLine("2b7d:"+exception.Message+exception.StackTrace))
                                                                     });
 
                     TaskDialog.Show("Error in OpenSDWUI method", exception.ToString());
@@ -164,11 +164,11 @@ namespace EvraVio.CYROREX.Revit.Commands
             catch (Exception ex)
             {
 
-                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Enum.GetName(typeof(EventName), EventName.sitemap),
-                                                AnalyticsEventStatus.exception,
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Enum.GetName(typeof(EventName), EventName.open_ui),
+                                                AnalyticsEventStatus.Failed,
                                                 new List<AnalyticsEventParam>
                                                 {
-                                                    new AnalyticsEventParam(Enum.GetName(typeof(EventProperty), EventProperty.LogsToSentry) , AnalyticsHelper.TrimErrorAndGetLine("2b7d:"+ex.Message+ex.StackTrace))
+                                                    new AnalyticsEventParam(Enum.GetName(typeof(EventProperty), EventProperty.details) , AnalyticsHelper.TrimErrorAndGetLine("2b7d:"+ex.Message+ex.StackTrace))
                                                 });
 
                 TaskDialog.Show("Error in OpenSDWUI method", ex.ToString());
@@ -237,10 +237,10 @@ namespace EvraVio.CYROREX.Revit.Commands
             catch (Exception ex)
             {
                 CYROREXState.Instance.AppAnalytics?.PostRevitAnalyticsEvent(
-                    EventName.error.ToString(),
-                    AnalyticsEventStatus.exception,
+                    EventName.ErrorCYROREX.ToString(),
+                    AnalyticsEventStatus.Failed,
                     new List<AnalyticsEventParam> {
-                                new AnalyticsEventParam(EventProperty.LogsToSentry.ToString(), AnalyticsHelper.TrimErrorAndGetLine("loginRes:" + ex.Message + ex.StackTrace))
+                                new AnalyticsEventParam(EventProperty.details.ToString(), AnalyticsHelper.TrimErrorAndGetLine("loginRes:" + ex.Message + ex.StackTrace))
                     });
             }
         }
@@ -314,11 +314,11 @@ namespace EvraVio.CYROREX.Revit.Commands
             }
             catch (Exception ex)
             {
-                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Enum.GetName(typeof(EventName), EventName.error),
-                                                AnalyticsEventStatus.exception,
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Enum.GetName(typeof(EventName), EventName.ErrorCYROREX),
+                                                AnalyticsEventStatus.Failed,
                                                 new List<AnalyticsEventParam>
                                                 {
-                                                    new AnalyticsEventParam(Enum.GetName(typeof(EventProperty), EventProperty.LogsToSentry) , AnalyticsHelper.TrimErrorAndGetLine("127c:"+ex.Message+ex.StackTrace))
+                                                    new AnalyticsEventParam(Enum.GetName(typeof(EventProperty), EventProperty.details) , AnalyticsHelper.TrimErrorAndGetLine("127c:"+ex.Message+ex.StackTrace))
                                                 });
             }
         }
@@ -342,11 +342,11 @@ namespace EvraVio.CYROREX.Revit.Commands
             }
             catch (Exception ex)
             {
-                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Enum.GetName(typeof(EventName), EventName.error),
-                                                AnalyticsEventStatus.exception,
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Enum.GetName(typeof(EventName), EventName.ErrorCYROREX),
+                                                AnalyticsEventStatus.Failed,
                                                 new List<AnalyticsEventParam>
                                                 {
-                                                    new AnalyticsEventParam(Enum.GetName(typeof(EventProperty), EventProperty.LogsToSentry) , AnalyticsHelper.TrimErrorAndGetLine("bc8c:"+ex.Message+ex.StackTrace))
+                                                    new AnalyticsEventParam(Enum.GetName(typeof(EventProperty), EventProperty.details) , AnalyticsHelper.TrimErrorAndGetLine("bc8c:"+ex.Message+ex.StackTrace))
                                                 });
             }
         }

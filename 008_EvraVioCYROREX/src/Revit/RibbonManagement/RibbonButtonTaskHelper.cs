@@ -1,26 +1,18 @@
 using Autodesk.Revit.DB;
 using EvraVio.CYROREX.Analytics;
-using EvraVio.CYROREX.Core.Revit.Interfaces;
-using EvraVio.CYROREX.Core.Revit.Processors;
-using EvraVio.CYROREX.Core.Sheets;
-using EvraVio.CYROREX.Model.CommandSettings.Field;
 using EvraVio.CYROREX.Model.Converters;
 using EvraVio.CYROREX.Model.Enums;
 using EvraVio.CYROREX.Model.Models;
 using EvraVio.CYROREX.Model.Selection;
 using EvraVio.CYROREX.Model.Task;
 using EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors;
-using EvraVio.CYROREX.Revit.Startup;
 using EvraVio.CYROREX.UI.Web2;
 using EvraVio.CYROREX.UI.ViewModel;
-using EvraVio.CYROREX.UI.ViewModel.Logs.Revit;
 using EvraVio.CYROREX.UI.ViewModel.Revit.Elements;
 using System.Collections.Generic;
 using System.Linq;
 using Task = EvraVio.CYROREX.Model.Task.CYROREXTask;
-using EvraVio.CYROREX.Revit.Convert.JsonConverter;
 using EvraVio.CYROREX.UI.ViewModel.Filters;
-using EvraVio.CYROREX.UI.ViewModel.History;
 using EvraVio.CYROREX.UI.ViewModel.State;
 
 namespace EvraVio.CYROREX.Revit.RibbonManagement

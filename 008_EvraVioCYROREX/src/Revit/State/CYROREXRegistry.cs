@@ -7,21 +7,17 @@ using Autodesk.Revit.DB;
 using EvraVio.CYROREX.Revit.Convert.UI;
 using EvraVio.CYROREX.Core.State;
 using EvraVio.CYROREX.Core.State.Events;
-using EvraVio.CYROREX.Model.Extensions;
 using EvraVio.CYROREX.UI.ViewModel.Revit.Elements;
 using EvraVio.CYROREX.UI.ViewModel.State;
-using EvraVio.CYROREX.Model.Revit.Element;
 using EvraVio.CYROREX.UI.ViewModel.Revit.Views;
 using EvraVio.CYROREX.Model.Converters;
 using EvraVio.CYROREX.Revit.Commands.Helpers;
-using EvraVio.CYROREX.Model.Core.Interfaces;
 using EvraVio.CYROREX.UI.Web2.Models;
 using EvraVio.CYROREX.UI.Web2.Pages;
 using Newtonsoft.Json;
 using EvraVio.CYROREX.UI.ViewModel;
 using EvraVio.CYROREX.Analytics;
 using EvraVio.CYROREX.Analytics.Helper;
-using EvraVio.CYROREX.UI.ViewModel.Tool;
 
 namespace EvraVio.CYROREX.Revit.State
 {
@@ -196,9 +192,9 @@ namespace EvraVio.CYROREX.Revit.State
             }
             catch (Exception e)
             {
-                EvraVio.CYROREX.Model.CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Analytics.Enum.EventName.RevitOperationException.ToString(),
-                                                                                  AnalyticsEventStatus.ErrorEvent,
-                                                                                  new List<AnalyticsEventParam>() { new AnalyticsEventParam(Analytics.Enum.EventProperty.Error.ToString(),
+                EvraVio.CYROREX.Model.CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Analytics.Enum.EventName.RevitWarningError.ToString(),
+                                                                                  AnalyticsEventStatus.Failed,
+                                                                                  new List<AnalyticsEventParam>() { new AnalyticsEventParam(Analytics.Enum.EventProperty.ErrorMessage.ToString(),
                                                                                                                                              AnalyticsHelper.TrimErrorAndGetLine("19ezc:" + e.Message + e.StackTrace)) });
             }
         }

@@ -106,7 +106,7 @@ namespace EvraVio.CYROREX.Revit.State
                 // its own message prefix so the source can be told apart, and none of them
                 // rethrows.
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                    name: EventName.Error.ToString(),
+                    name: EventName.ErrorCYROREX.ToString(),
                     AnalyticsEventStatus.Failed,
                     parameters: new List<AnalyticsEventParam> { new AnalyticsEventParam(EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine($"46dc1:{ex.Message}{ex.StackTrace}")) },
                     isErrorEvent: true,
@@ -117,7 +117,7 @@ namespace EvraVio.CYROREX.Revit.State
             catch (Exception ex)
             {
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                    name: EventName.UnknownError.ToString(),
+                    name: EventName.ErrorException.ToString(),
                     AnalyticsEventStatus.Failed,
                     parameters: new List<AnalyticsEventParam> { new AnalyticsEventParam(EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine($"46dc2:{ex.Message}{ex.StackTrace}")) },
                     isErrorEvent: true,
@@ -352,7 +352,7 @@ namespace EvraVio.CYROREX.Revit.State
                 // Null-conditional here because this can run during the first load, when
                 // AppAnalytics may not be set yet.
                 CYROREXState.Instance.AppAnalytics?.PostRevitAnalyticsEvent(
-                    name: EventName.Error.ToString(),
+                    name: EventName.ErrorCYROREX.ToString(),
                     AnalyticsEventStatus.Failed,
                     parameters: new List<AnalyticsEventParam> { new AnalyticsEventParam(EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine($"e5d0:{ex.Message}{ex.StackTrace}")) },
                     isErrorEvent: true,
@@ -393,7 +393,7 @@ namespace EvraVio.CYROREX.Revit.State
 
                 catch (Exception ex) {
                     CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                        name: EventName.Error.ToString(),
+                        name: EventName.ErrorCYROREX.ToString(),
                         AnalyticsEventStatus.Failed,
                         parameters: new List<AnalyticsEventParam> { new AnalyticsEventParam(EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine($"f1f8:{ex.Message}{ex.StackTrace}")) },
                         isErrorEvent: true,
@@ -438,7 +438,7 @@ namespace EvraVio.CYROREX.Revit.State
 
                     catch (Exception ex) {
                         CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                            name: EventName.Error.ToString(),
+                            name: EventName.ErrorCYROREX.ToString(),
                             AnalyticsEventStatus.Failed,
                             parameters: new List<AnalyticsEventParam> { new AnalyticsEventParam(EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine($"f873:{ex.Message}{ex.StackTrace}")) },
                             isErrorEvent: true,
@@ -482,7 +482,7 @@ namespace EvraVio.CYROREX.Revit.State
 
                     catch (Exception ex) {
                         CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                            name: EventName.Error.ToString(),
+                            name: EventName.ErrorCYROREX.ToString(),
                             AnalyticsEventStatus.Failed,
                             parameters: new List<AnalyticsEventParam> { new AnalyticsEventParam(EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine($"f873:{ex.Message}{ex.StackTrace}")) },
                             isErrorEvent: true,

@@ -2,7 +2,6 @@ using EvraVio.CYROREX.Core;
 using EvraVio.CYROREX.Core.DependencyInjection;
 using EvraVio.CYROREX.Core.State;
 using EvraVio.CYROREX.Model;
-using EvraVio.CYROREX.Model.Application;
 using EvraVio.CYROREX.UI.ViewModel;
 using MaterialDesignThemes.Wpf;
 using EvraVio.CYROREX.UI.Web2.Pages;

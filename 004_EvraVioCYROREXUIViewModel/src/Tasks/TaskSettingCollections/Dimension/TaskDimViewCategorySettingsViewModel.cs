@@ -15,7 +15,6 @@ using EvraVio.CYROREX.UI.ViewModel.State;
 using EvraVio.CYROREX.UI.ViewModel.Helpers;
 using EvraVio.CYROREX.UI.ViewModel.Selection;
 using EvraVio.CYROREX.Model.Utilities;
-using EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettings;
 using EvraVio.CYROREX.Model.LanguageConverter;
 using EvraVio.CYROREX.Model;
 

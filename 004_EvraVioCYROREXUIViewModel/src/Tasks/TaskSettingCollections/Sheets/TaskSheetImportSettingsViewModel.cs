@@ -4,8 +4,6 @@ using System.IO;
 using System.Linq;
 using EvraVio.CYROREX.Model.CommandSettings;
 using EvraVio.CYROREX.Model.CommandSettings.Sheets;
-using EvraVio.CYROREX.Model.EditabletWindow.Messages;
-using EvraVio.CYROREX.Model.EditabletWindow.Messages.Notification;
 using EvraVio.CYROREX.Model.LanguageConverter;
 using EvraVio.CYROREX.Model.ImportSheetsViewModels.IO;
 using EvraVio.CYROREX.Model.Utilities;

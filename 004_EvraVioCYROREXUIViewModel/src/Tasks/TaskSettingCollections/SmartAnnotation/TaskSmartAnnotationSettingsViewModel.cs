@@ -7,7 +7,6 @@ using EvraVio.CYROREX.Model.CommandSettings.SmartAnnotation;
 using EvraVio.CYROREX.Model.Enums.SmartAnnotation;
 using EvraVio.CYROREX.UI.ViewModel.Revit.Elements;
 using EvraVio.CYROREX.UI.ViewModel.State;
-using EvraVio.CYROREX.UI.ViewModel.ViewModels.Commands;
 
 namespace EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.SmartAnnotation;
 

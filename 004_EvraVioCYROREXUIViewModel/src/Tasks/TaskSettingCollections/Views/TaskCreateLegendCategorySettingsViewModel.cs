@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using EvraVio.CYROREX.Model.CommandSettings;
 using EvraVio.CYROREX.Model.CommandSettings.Sheets;
 using EvraVio.CYROREX.Model.Converters;
-using EvraVio.CYROREX.Model.SensitivityDecisions;
 using EvraVio.CYROREX.UI.ViewModel.Revit.Elements;
 using EvraVio.CYROREX.UI.ViewModel.State;
 

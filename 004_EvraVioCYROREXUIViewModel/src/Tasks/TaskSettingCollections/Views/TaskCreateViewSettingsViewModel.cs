@@ -9,7 +9,6 @@ using EvraVio.CYROREX.Model.Converters;
 using EvraVio.CYROREX.Model.Enums;
 using EvraVio.CYROREX.Model.Models;
 using EvraVio.CYROREX.Model.Settings.NamingScheme;
-using EvraVio.CYROREX.Model.SensitivityDecisions;
 using EvraVio.CYROREX.UI.ViewModel.AssemblyScheduler;
 using EvraVio.CYROREX.UI.ViewModel.ParameterSetter;
 using EvraVio.CYROREX.UI.ViewModel.Revit.Elements;

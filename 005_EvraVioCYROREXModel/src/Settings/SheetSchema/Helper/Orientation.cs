@@ -6,6 +6,7 @@ namespace EvraVio.CYROREX.Model.Settings.SheetSchema.Helper
     public enum Orientation
     {
         Horizontal,
-        Vertical
+        Vertical,
+        Rows = Horizontal, Columns = Vertical
     }
 }

@@ -7,9 +7,7 @@ using EvraVio.CYROREX.Core.Elements;
 using EvraVio.CYROREX.Core.Extensions;
 using EvraVio.CYROREX.Core.Helpers.Math;
 using Autodesk.Revit.DB.Analysis;
-using EvraVio.CYROREX.Core.Selection;
 using EvraVio.CYROREX.Core.UI;
-using EvraVio.CYROREX.Core.Geometry;
 
 namespace EvraVio.CYROREX.Revit.Commands.Helpers
 {

@@ -264,8 +264,8 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                             // are written to the report with Error status and no analytics event
                             // is posted.
                             CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                                nameof(EventName.TaskFailed),
-                                AnalyticsEventStatus.Error,
+                                nameof(EventName.ErrorCYROREX),
+                                AnalyticsEventStatus.Failed,
                                 new List<AnalyticsEventParam>
                                 {
                                     new AnalyticsEventParam(nameof(EventProperty.Message), AnalyticsHelper.TrimErrorAndGetLine("edea:"+ex.Message+ ex.StackTrace)),
@@ -350,8 +350,8 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                             RevitBlazorRevitSide.OpenSnackBar(ex.Message, ReportType.Error);
 
                             CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                                nameof(EventName.TaskFailed),
-                                AnalyticsEventStatus.Error,
+                                nameof(EventName.ErrorCYROREX),
+                                AnalyticsEventStatus.Failed,
                                 new List<AnalyticsEventParam>
                                 {
                                     new AnalyticsEventParam(nameof(EventProperty.Message), AnalyticsHelper.TrimErrorAndGetLine("edea:"+ex.Message+ ex.StackTrace)),
@@ -445,8 +445,8 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                             RevitBlazorRevitSide.OpenSnackBar(ex.Message, ReportType.Error);
 
                             CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                                nameof(EventName.TaskFailed),
-                                AnalyticsEventStatus.Error,
+                                nameof(EventName.ErrorCYROREX),
+                                AnalyticsEventStatus.Failed,
                                 new List<AnalyticsEventParam>
                                 {
                                     new AnalyticsEventParam(nameof(EventProperty.Message), AnalyticsHelper.TrimErrorAndGetLine("edea:"+ex.Message+ ex.StackTrace)),
@@ -513,8 +513,8 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 // warning, not an error.
                 RevitBlazorRevitSide.OpenSnackBar(ex.Message, ReportType.Warning);
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                    nameof(EventName.TaskFailed),
-                    AnalyticsEventStatus.Error,
+                    nameof(EventName.ErrorCYROREX),
+                    AnalyticsEventStatus.Failed,
                     new List<AnalyticsEventParam>
                     {
                                     new AnalyticsEventParam(nameof(EventProperty.Message), AnalyticsHelper.TrimErrorAndGetLine("edea:"+ex.Message+ ex.StackTrace)),
@@ -549,8 +549,8 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                     "Task failed, see report for more details.",
                     ReportType.Error);
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                    nameof(EventName.TaskError),
-                    AnalyticsEventStatus.Error,
+                    nameof(EventName.ErrorCYROREX),
+                    AnalyticsEventStatus.Failed,
                     new List<AnalyticsEventParam>
                     {
                                     new AnalyticsEventParam(nameof(EventProperty.Message), AnalyticsHelper.TrimErrorAndGetLine("edea:"+ex.Message+ ex.StackTrace)),
@@ -677,46 +677,46 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                     if (!view.MakeView)
                         continue;
                     if (view.ViewType == ViewType.Plan)
-                        eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.PlanView), (true).ToString()));
+                        eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.view_type_floorplan), (true).ToString()));
                     else if (view.ViewType == ViewType.Section)
-                        eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.Section), (true).ToString()));
+                        eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.view_type_section), (true).ToString()));
                     else if (view.ViewType == ViewType.Schedule)
-                        eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.Schedule), (true).ToString()));
+                        eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.view_type_schedule), (true).ToString()));
                     else if (view.ViewType == ViewType.Detail)
-                        eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.Detail), (true).ToString()));
+                        eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.details), (true).ToString()));
                     else if (view.ViewType == ViewType.Elevation)
-                        eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.Elevation), (true).ToString()));
+                        eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.view_type_elevation), (true).ToString()));
                     else if (view.ViewType == ViewType.Drafting)
                         eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.DraftingView), (true).ToString()));
                     else if (view.ViewType == ViewType.AreaPlan)
-                        eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.AreaPlan), (true).ToString()));
+                        eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.view_type_areaplan), (true).ToString()));
                     else if (view.ViewType == ViewType.AreaSchedule)
-                        eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.AreaSchedule), (true).ToString()));
+                        eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.view_type_schedule), (true).ToString()));
                 }
 
-                EventName key = EventName.ViewsByLevels;
+                EventName key = EventName.create_views_level;
                 var value = key.ToString();
 
                 // Levels is the default event; any project element not listed below also reports
                 // as by levels.
                 if (cyrorexTask.ProjectElement == TaskObject.ScopeBoxes)
                 {
-                    key = EventName.ViewsByScopeBoxes;
+                    key = EventName.create_views_scopebox;
                     value = key.ToString();
                 }
                 else if (cyrorexTask.ProjectElement == TaskObject.Rooms)
                 {
-                    key = EventName.ViewsByRooms;
+                    key = EventName.create_views_room;
                     value = key.ToString();
                 }
                 else if (cyrorexTask.ProjectElement == TaskObject.Categories)
                 {
-                    key = EventName.ViewsByCategories;
+                    key = EventName.create_views_category;
                     value = key.ToString();
                 }
                 else if (cyrorexTask.ProjectElement == TaskObject.Assembly)
                 {
-                    key = EventName.ViewsByAssembly;
+                    key = EventName.create_views_assembly;
                     value = key.ToString();
                 }
 
@@ -725,7 +725,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 _ = CYROREXState.Instance.AreAnalyticsAccepted;
                 _ = CYROREXState.Instance.AreAnalyticsValuesSet;
 
-                await CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Completed, eventParamList, notify: false);
+                await CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Succeeded, eventParamList, notify: false);
                 cyrorexTask = null;
                 cyrorexTaskData = null;
                 eventParamList = null;
@@ -738,9 +738,9 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.CreatedByUser), (cyrorexTask.ElementSelectionLists.Any(x => x.ElementsSelectedManually.Any())).ToString()));
                 eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.FileUsed), (cyrorexTask.ElementSelectionLists.Any(x => x.RevitModelsSelected.Any())).ToString()));
 
-                var value = nameof(EventName.LegendsByCategories);
+                var value = nameof(EventName.create_legend_category);
 
-                await CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Completed, eventParamList, notify: false);
+                await CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Succeeded, eventParamList, notify: false);
                 cyrorexTask = null;
                 cyrorexTaskData = null;
                 eventParamList = null;
@@ -752,31 +752,31 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.CreatedByUser), (cyrorexTask.ElementSelectionLists.Any(x => x.ElementsSelectedManually.Any())).ToString()));
                 eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.FileUsed), (cyrorexTask.ElementSelectionLists.Any(x => x.RevitModelsSelected.Any())).ToString()));
 
-                var key = EventName.SheetsByLevels;
+                var key = EventName.create_sheets_level;
                 var value = key.ToString();
 
                 if (cyrorexTask.ProjectElement == TaskObject.ScopeBoxes)
                 {
-                    key = EventName.SheetsByScopeBoxes;
+                    key = EventName.create_sheets_scopebox;
                     value = key.ToString();
                 }
                 else if (cyrorexTask.ProjectElement == TaskObject.Rooms)
                 {
-                    key = EventName.SheetsByRooms;
+                    key = EventName.create_sheets_room;
                     value = key.ToString();
                 }
                 else if (cyrorexTask.ProjectElement == TaskObject.Categories)
                 {
-                    key = EventName.SheetsByCategories;
+                    key = EventName.create_sheets_category;
                     value = key.ToString();
                 }
                 else if (cyrorexTask.ProjectElement == TaskObject.Assembly)
                 {
-                    key = EventName.SheetsByAssembly;
+                    key = EventName.create_sheets_assembly;
                     value = key.ToString();
                 }
 
-                await CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Completed, eventParamList, notify: false);
+                await CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Succeeded, eventParamList, notify: false);
                 cyrorexTask = null;
                 cyrorexTaskData = null;
                 eventParamList = null;
@@ -796,13 +796,13 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.SelectedCategories), string.Join(", ", cyrorexTask.ElementSelectionLists?.Where(x => x.AllowCategoryChange).Select(c => c.CategoryId))));
                 eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.SelectionMode), dimensionViewByCategorySettings.SelectionMode.ToString()));
 
-                var value = nameof(EventName.DimensionViewsByCategories);
+                var value = nameof(EventName.dimension_views_category);
                 if (cyrorexTask.ActionObject == TaskObject.Sheets)
                 {
-                    value = nameof(EventName.DimensionSheetsByCategories);
+                    value = nameof(EventName.dimension_sheets_category);
                 }
 
-                await CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Completed, eventParamList, notify: false);
+                await CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Succeeded, eventParamList, notify: false);
                 cyrorexTask = null;
                 cyrorexTaskData = null;
                 eventParamList = null;
@@ -820,15 +820,15 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.CreatedByUser), (cyrorexTask.ElementSelectionLists.Any(x => x.ElementsSelectedManually.Any())).ToString()));
                 eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.FileUsed), (cyrorexTask.ElementSelectionLists.Any(x => x.RevitModelsSelected.Any())).ToString()));
                 eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.SelectedCategories), string.Join(", ", cyrorexTask.ElementSelectionLists?.Where(x => x.AllowCategoryChange).Select(c => c.CategoryId))));
-                eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.AutoCollisionAvoidance), tagCreationSettings.TagCategorySettings.Any(x => x.AutoCollisionSelected).ToString()));
+                eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.collision_usage), tagCreationSettings.TagCategorySettings.Any(x => x.AutoCollisionSelected).ToString()));
 
-                var value = nameof(EventName.TagViewsByCategories);
+                var value = nameof(EventName.tag_views_category);
                 if (cyrorexTask.ActionObject == TaskObject.Sheets)
                 {
-                    value = nameof(EventName.TagSheetsByCategories);
+                    value = nameof(EventName.tag_sheets_category);
                 }
 
-                await CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Completed, eventParamList, notify: false);
+                await CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Succeeded, eventParamList, notify: false);
                 cyrorexTask = null;
                 cyrorexTaskData = null;
                 eventParamList = null;
@@ -840,9 +840,9 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.CreatedByUser), (cyrorexTask.ElementSelectionLists.Any(x => x.ElementsSelectedManually.Any())).ToString()));
                 eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.FileUsed), (cyrorexTask.ElementSelectionLists.Any(x => x.RevitModelsSelected.Any())).ToString()));
 
-                var value = nameof(EventName.AddViewsToSheets);
+                var value = nameof(EventName.place_views_sheet);
 
-                await CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Completed, eventParamList, notify: false);
+                await CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Succeeded, eventParamList, notify: false);
                 cyrorexTask = null;
                 cyrorexTaskData = null;
                 eventParamList = null;
@@ -853,9 +853,9 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.CreatedByUser), (cyrorexTask.ElementSelectionLists.Any(x => x.ElementsSelectedManually.Any())).ToString()));
                 eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.FileUsed), (cyrorexTask.ElementSelectionLists.Any(x => x.RevitModelsSelected.Any())).ToString()));
 
-                var value = nameof(EventName.ImportSheets);
+                var value = nameof(EventName.Import_sheets_spreadsheet);
 
-                await CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Completed, eventParamList, notify: false);
+                await CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Succeeded, eventParamList, notify: false);
                 cyrorexTask = null;
                 cyrorexTaskData = null;
                 eventParamList = null;
@@ -966,14 +966,14 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                         CYROREXPage.SendMessage(new PostMessage(RevitToBlazorFunctions.RevitBlazorSendImportInfoToBlazor.ToString(), cyrorexTaskString));
                         RevitBlazorCopilotSide.EndCopilotRun();
                         CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                            nameof(EventName.CopilotRequestSuccessful),
-                            AnalyticsEventStatus.Completed,
+                            nameof(EventName.copilot_run),
+                            AnalyticsEventStatus.Succeeded,
                             new List<AnalyticsEventParam>
                             {
                                     new AnalyticsEventParam(nameof(EventProperty.SelectedPage), copilotPage.ToString()),
                                     new AnalyticsEventParam(nameof(EventProperty.UserCommand), AnalyticsHelper.TrimErrorAndGetLine(request)),
                                     new AnalyticsEventParam(nameof(EventProperty.TaskProperties), cyrorexTask.GetCYROREXTaskProperty()),
-                                    new AnalyticsEventParam(nameof(EventProperty.Details), "" )
+                                    new AnalyticsEventParam(nameof(EventProperty.details), "" )
                             },
                             notify: false);
                     }
@@ -1000,14 +1000,14 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                         RevitBlazorCopilotSide.EndCopilotRun();
 
                         CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                            nameof(EventName.CopilotRequestSuccessful),
-                            AnalyticsEventStatus.Error,
+                            nameof(EventName.copilot_run),
+                            AnalyticsEventStatus.Failed,
                             new List<AnalyticsEventParam>
                             {
                                     new AnalyticsEventParam(nameof(EventProperty.SelectedPage), copilotPage.ToString()),
                                     new AnalyticsEventParam(nameof(EventProperty.UserCommand), AnalyticsHelper.TrimErrorAndGetLine(request)),
                                     new AnalyticsEventParam(nameof(EventProperty.TaskProperties), cyrorexTask.GetCYROREXTaskProperty()),
-                                    new AnalyticsEventParam(nameof(EventProperty.Details),  AnalyticsHelper.TrimErrorAndGetLine(ex.Message))
+                                    new AnalyticsEventParam(nameof(EventProperty.details),  AnalyticsHelper.TrimErrorAndGetLine(ex.Message))
                             },
                             notify: false);
 
@@ -1035,14 +1035,14 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                                     });
                         RevitBlazorCopilotSide.EndCopilotRun();
                         CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                            nameof(EventName.CopilotRequestSuccessful),
-                            AnalyticsEventStatus.Error,
+                            nameof(EventName.copilot_run),
+                            AnalyticsEventStatus.Failed,
                             new List<AnalyticsEventParam>
                             {
                                     new AnalyticsEventParam(nameof(EventProperty.SelectedPage), copilotPage.ToString()),
                                     new AnalyticsEventParam(nameof(EventProperty.UserCommand), AnalyticsHelper.TrimErrorAndGetLine(request)),
                                     new AnalyticsEventParam(nameof(EventProperty.TaskProperties), cyrorexTask.GetCYROREXTaskProperty()),
-                                    new AnalyticsEventParam(nameof(EventProperty.Details), AnalyticsHelper.TrimErrorAndGetLine(ex.Message+ ex.StackTrace))
+                                    new AnalyticsEventParam(nameof(EventProperty.details), AnalyticsHelper.TrimErrorAndGetLine(ex.Message+ ex.StackTrace))
                             },
                             notify: false);
                         RevitBlazorCopilotSide.AddCopilotAssistantMessage("Task failed. See report tab for more details");
@@ -1073,14 +1073,14 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 RevitBlazorCopilotSide.EndCopilotRun();
                 RevitBlazorRevitSide.OpenSnackBar(ex.Message, ReportType.Warning);
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                            nameof(EventName.CopilotRequestSuccessful),
-                            AnalyticsEventStatus.Error,
+                            nameof(EventName.copilot_run),
+                            AnalyticsEventStatus.Failed,
                             new List<AnalyticsEventParam>
                             {
                                     new AnalyticsEventParam(nameof(EventProperty.SelectedPage), copilotPage.ToString()),
                                     new AnalyticsEventParam(nameof(EventProperty.UserCommand), AnalyticsHelper.TrimErrorAndGetLine(request)),
                                     new AnalyticsEventParam(nameof(EventProperty.TaskProperties), cyrorexTask.GetCYROREXTaskProperty()),
-                                    new AnalyticsEventParam(nameof(EventProperty.Details), AnalyticsHelper.TrimErrorAndGetLine(ex.Message))
+                                    new AnalyticsEventParam(nameof(EventProperty.details), AnalyticsHelper.TrimErrorAndGetLine(ex.Message))
                             },
                             notify: false);
             }
@@ -1109,14 +1109,14 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                     "Task failed, see report for more details.",
                     ReportType.Error);
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                            nameof(EventName.CopilotRequestSuccessful),
-                            AnalyticsEventStatus.Error,
+                            nameof(EventName.copilot_run),
+                            AnalyticsEventStatus.Failed,
                             new List<AnalyticsEventParam>
                             {
                                     new AnalyticsEventParam(nameof(EventProperty.SelectedPage), copilotPage.ToString()),
                                     new AnalyticsEventParam(nameof(EventProperty.UserCommand), AnalyticsHelper.TrimErrorAndGetLine(request)),
                                     new AnalyticsEventParam(nameof(EventProperty.TaskProperties), cyrorexTask.GetCYROREXTaskProperty()),
-                                    new AnalyticsEventParam(nameof(EventProperty.Details), AnalyticsHelper.TrimErrorAndGetLine(ex.Message+ ex.StackTrace))
+                                    new AnalyticsEventParam(nameof(EventProperty.details), AnalyticsHelper.TrimErrorAndGetLine(ex.Message+ ex.StackTrace))
                             },
                             notify: false);
             }
@@ -1356,10 +1356,10 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                     {
                         UpdateProgress(100);
                         runSuccesfully = false;
-                        var eventName = exception is CYROREXException ? EventName.TaskFailed : EventName.TaskError;
+                        var eventName = exception is CYROREXException ? EventName.ErrorCYROREX : EventName.ErrorCYROREX;
                         CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
                             eventName.ToString(),
-                            AnalyticsEventStatus.Error,
+                            AnalyticsEventStatus.Failed,
                             new List<AnalyticsEventParam>
                             {
                                     new AnalyticsEventParam(nameof(EventProperty.Message), AnalyticsHelper.TrimErrorAndGetLine("78f0:"+exception.Message+ exception.StackTrace)),
@@ -1459,10 +1459,10 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                         });
                         UpdateProgress(100);
                         runSuccesfully = false;
-                        var eventName = taskException is CYROREXException ? EventName.TaskFailed : EventName.TaskError;
+                        var eventName = taskException is CYROREXException ? EventName.ErrorCYROREX : EventName.ErrorCYROREX;
                         CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
                             eventName.ToString(),
-                            AnalyticsEventStatus.Error,
+                            AnalyticsEventStatus.Failed,
                             new List<AnalyticsEventParam>
                             {
                                     new AnalyticsEventParam(nameof(EventProperty.Message), AnalyticsHelper.TrimErrorAndGetLine("78f0:"+taskException.Message+ taskException.StackTrace)),
@@ -2218,8 +2218,8 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                                 }
                             });
                         CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                            nameof(EventName.TaskError),
-                            AnalyticsEventStatus.Error,
+                            nameof(EventName.ErrorCYROREX),
+                            AnalyticsEventStatus.Failed,
                             new List<AnalyticsEventParam>
                             {
                                     new AnalyticsEventParam(nameof(EventProperty.Message), AnalyticsHelper.TrimErrorAndGetLine("7649:"+ex.Message+ ex.StackTrace))

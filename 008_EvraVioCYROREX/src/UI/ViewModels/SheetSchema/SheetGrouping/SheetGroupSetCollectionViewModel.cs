@@ -248,7 +248,7 @@ namespace EvraVio.CYROREX.UI.ViewModels.SheetSchema.SheetGrouping
 					AppAction = AppAction.RemoveViewFromSheetGroup,
 					Notes = ex.ToString()
 				});
-				CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Analytics.Enum.EventName.RevitAppError.ToString(), Analytics.AnalyticsEventStatus.SnAError, new List<Analytics.AnalyticsEventParam>
+				CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Analytics.Enum.EventName.RevitWarningError.ToString(), Analytics.AnalyticsEventStatus.Failed, new List<Analytics.AnalyticsEventParam>
 				{
 					new Analytics.AnalyticsEventParam(Analytics.Enum.EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine("c1ec:" + ex.Message + ex.StackTrace))
 				}, true, false);
@@ -289,7 +289,7 @@ namespace EvraVio.CYROREX.UI.ViewModels.SheetSchema.SheetGrouping
 					AppAction = AppAction.AddViewToSheetGroup,
 					Notes = ex.ToString()
 				});
-				CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Analytics.Enum.EventName.RevitAppError.ToString(), Analytics.AnalyticsEventStatus.SnAError, new List<Analytics.AnalyticsEventParam>
+				CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Analytics.Enum.EventName.RevitWarningError.ToString(), Analytics.AnalyticsEventStatus.Failed, new List<Analytics.AnalyticsEventParam>
 				{
 					new Analytics.AnalyticsEventParam(Analytics.Enum.EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine("6a29:" + ex.Message + ex.StackTrace))
 				}, true, false);
@@ -308,7 +308,7 @@ namespace EvraVio.CYROREX.UI.ViewModels.SheetSchema.SheetGrouping
 			{
 				if (!(obj is ViewGroupViewModel viewGroupViewModel) || SheetGroupViewModelSets == null || !SheetGroupViewModelSets.Any())
 				{
-					CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Analytics.Enum.EventName.RevitAppWarning.ToString(), Analytics.AnalyticsEventStatus.SnAError, new List<Analytics.AnalyticsEventParam>
+					CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Analytics.Enum.EventName.RevitWarningError.ToString(), Analytics.AnalyticsEventStatus.Failed, new List<Analytics.AnalyticsEventParam>
 					{
 						new Analytics.AnalyticsEventParam(Analytics.Enum.EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine("1ec03:SheetGroupViewModelSets is null or count=0"))
 					}, true, false);
@@ -358,7 +358,7 @@ namespace EvraVio.CYROREX.UI.ViewModels.SheetSchema.SheetGrouping
 				// is left as it is.
 				if (UnassignedAllsViewsSelectedTracker.FirstOrDefault((ElementViewModel x) => x.UniqueId.Equals(viewGroupViewModel.ViewSelected.UniqueId)) == null)
 				{
-					CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Analytics.Enum.EventName.RevitAppWarning.ToString(), Analytics.AnalyticsEventStatus.SnAError, new List<Analytics.AnalyticsEventParam>
+					CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Analytics.Enum.EventName.RevitWarningError.ToString(), Analytics.AnalyticsEventStatus.Failed, new List<Analytics.AnalyticsEventParam>
 					{
 						new Analytics.AnalyticsEventParam(Analytics.Enum.EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine("1ec03:View selected not found in unassigned tracker list"))
 					}, true, false);
@@ -378,7 +378,7 @@ namespace EvraVio.CYROREX.UI.ViewModels.SheetSchema.SheetGrouping
 					AppAction = AppAction.ViewSelectedWithinSheetGroupChanged,
 					Notes = ex.ToString()
 				});
-				CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Analytics.Enum.EventName.RevitAppError.ToString(), Analytics.AnalyticsEventStatus.SnAError, new List<Analytics.AnalyticsEventParam>
+				CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Analytics.Enum.EventName.RevitWarningError.ToString(), Analytics.AnalyticsEventStatus.Failed, new List<Analytics.AnalyticsEventParam>
 				{
 					new Analytics.AnalyticsEventParam(Analytics.Enum.EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine("1ec03:" + ex.Message + ex.StackTrace))
 				}, true, false);
