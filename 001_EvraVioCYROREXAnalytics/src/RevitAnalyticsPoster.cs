@@ -1,3 +1,5 @@
+using Microsoft.Win32;
+
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -8,20 +10,25 @@ using System.Net;
 namespace EvraVio.CYROREX.Analytics
 {
     /// <summary>
-    /// Where and as whom analytics events are sent. The endpoint is read from the
-    /// CYROREX_ANALYTICS_URL setting; without it nothing is sent.
+    /// Where and as whom analytics events are sent. The endpoint is the ANALYTICSENDPOINT value
+    /// under HKLM\Software\EvraVio\CYROREX; without it nothing is sent.
     /// </summary>
     public class AnalyticsPoster
     {
-        public const string EndpointSetting = "CYROREX_ANALYTICS_URL";
-
         public string MeasurementId { get; set; }
         [JsonIgnore]
         public string ApiSecret { get; set; }
         public string ClientId { get; set; }
         public string UserId { get; set; }
 
-        public string Endpoint => Environment.GetEnvironmentVariable(EndpointSetting);
+        public string Endpoint
+        {
+            get
+            {
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\EvraVio\CYROREX"))
+                    return key?.GetValue("ANALYTICSENDPOINT")?.ToString();
+            }
+        }
 
         public AnalyticsPoster(string measurementId, string apiSecret, string clientId, string userId)
         {
@@ -36,10 +43,10 @@ namespace EvraVio.CYROREX.Analytics
         /// </summary>
         public bool Post(string json)
         {
-            string endpoint = Endpoint;
-            if (string.IsNullOrEmpty(endpoint)) return false;
             try
             {
+                string endpoint = Endpoint;
+                if (string.IsNullOrEmpty(endpoint)) return false;
                 using (var client = new WebClient())
                 {
                     client.Headers[HttpRequestHeader.ContentType] = "application/json";

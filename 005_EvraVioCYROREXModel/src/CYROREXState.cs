@@ -176,7 +176,7 @@ namespace EvraVio.CYROREX.Model
                     return _versionCheckCache;
 
                 // The "current" version sent to the server is the fixed text here, not AppVersion.
-                string url = "https://cyrorex-vendor.example/api/v1/version/check?current=" + Uri.EscapeDataString("1.1.0");
+                string url = GetVersionServerAddress() + "/api/v1/version/check?current=" + Uri.EscapeDataString("1.1.0");
                 string text = GetStringFromURLTextNote(url);
                 // An empty body returns null and keeps any older cache entry and its timestamp
                 // unchanged.
@@ -186,6 +186,24 @@ namespace EvraVio.CYROREX.Model
                 return _versionCheckCache;
             }
             catch { return null; }
+        }
+
+        /// <summary>
+        /// The version server's base address: the VERSIONSERVER value under
+        /// HKLM\Software\EvraVio\CYROREX where it is set, else the vendor's own address.
+        /// </summary>
+        private static string GetVersionServerAddress()
+        {
+            try
+            {
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\EvraVio\CYROREX"))
+                {
+                    string address = key?.GetValue("VERSIONSERVER")?.ToString().Trim();
+                    if (!string.IsNullOrEmpty(address)) return address.TrimEnd('/');
+                }
+            }
+            catch (Exception) { }
+            return "https://cyrorex-vendor.example";
         }
 
         /// <summary>
