@@ -211,7 +211,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
                 return false;
             }
 
-            return list.ElementSelectionOptionSelected == ElementSelectionOption.PreviousTaskOutput &&
+            return list.ElementSelectionOptionSelected == ElementSelectionOption.ElementsPreviousTask &&
                    availableCategoryOutputs.ContainsKey(list.Category.ElementId);
         }
 
@@ -230,7 +230,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
                     continue;
                 }
 
-                if (selectionList.ElementSelectionOptionSelected != ElementSelectionOption.PreviousTaskOutput)
+                if (selectionList.ElementSelectionOptionSelected != ElementSelectionOption.ElementsPreviousTask)
                 {
                     int categoryId = selectionList.Category.ElementId;
                     if (!availableCategoryOutputs.ContainsKey(categoryId))
@@ -364,7 +364,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
                     // Unlike RefreshEnableBundleExecution, this does not check Category for null,
                     // so a list without a category throws here.
                     int currentCategoryId = elementViewModelSelectionList.Category.ElementId;
-                    if (elementViewModelSelectionList.ElementSelectionOptionSelected == ElementSelectionOption.PreviousTaskOutput)
+                    if (elementViewModelSelectionList.ElementSelectionOptionSelected == ElementSelectionOption.ElementsPreviousTask)
                     {
                         if (!availableCategorySelection.ContainsKey(currentCategoryId))
                         {
@@ -387,7 +387,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
                         {
                             if (newCYROREXTaskViewModels.Contains(task))
                             {
-                                elementViewModelSelectionList.ElementSelectionOptionSelected = ElementSelectionOption.PreviousTaskOutput;
+                                elementViewModelSelectionList.ElementSelectionOptionSelected = ElementSelectionOption.ElementsPreviousTask;
                             }
                         }
                     }
@@ -420,7 +420,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
 
                     // Fix invalid state: if the category wasn't produced earlier (e.g., newly inserted task after a category has been used)
                     // the UI can still retain the old "Previous Task Output" selection which breaks the Run button.
-                    if (elementViewModelSelectionList.ElementSelectionOptionSelected == ElementSelectionOption.PreviousTaskOutput &&
+                    if (elementViewModelSelectionList.ElementSelectionOptionSelected == ElementSelectionOption.ElementsPreviousTask &&
                         !availableCategorySelection.ContainsKey(currentCategoryId))
                     {
                         elementViewModelSelectionList.ElementSelectionOptionSelected = ElementSelectionOption.ActiveView;
@@ -434,7 +434,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
                     {
                         if (availableCategorySelection.ContainsKey(currentCategoryId))
                         {
-                            elementViewModelSelectionList.ElementSelectionOptionSelected = ElementSelectionOption.PreviousTaskOutput;
+                            elementViewModelSelectionList.ElementSelectionOptionSelected = ElementSelectionOption.ElementsPreviousTask;
                         }
                         else
                         {
@@ -501,7 +501,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
                     int currentCategoryId = elementViewModelSelectionList.Category.ElementId;
 
                     // List categories from the list view
-                    if (elementViewModelSelectionList.ElementSelectionOptionSelected == ElementSelectionOption.PreviousTaskOutput)
+                    if (elementViewModelSelectionList.ElementSelectionOptionSelected == ElementSelectionOption.ElementsPreviousTask)
                     {
                         // A "Previous Task Output" list is only valid when an earlier task in the
                         // bundle already supplied this category, either through one of its own
@@ -556,12 +556,12 @@ namespace EvraVio.CYROREX.UI.ViewModel
             try
             {
                 this.TaskViewModels.Remove(cyrorexTaskViewModel);
-                CYROREXLogger.Log(new AppLog() { Status = Status.Pass, AppAction = AppAction.TaskRemovedFromList, Name = cyrorexTaskViewModel.Name });
+                CYROREXLogger.Log(new AppLog() { Status = Status.Success, AppAction = AppAction.TaskRemovedFromBundle, Name = cyrorexTaskViewModel.Name });
                 this.RefreshEnableBundleExecution();
             }
             catch (Exception ex)
             {
-                CYROREXLogger.Log(new AppLog() { Status = Status.Fail, AppAction = AppAction.TaskRemovedFromList, Notes = ex.ToString() });
+                CYROREXLogger.Log(new AppLog() { Status = Status.Failed, AppAction = AppAction.TaskRemovedFromBundle, Notes = ex.ToString() });
             }
         }
 
@@ -594,12 +594,12 @@ namespace EvraVio.CYROREX.UI.ViewModel
                     this.TaskViewModels.Insert(insertAt + 1, cyrorexDuplicatedTaskViewModel);
                 }
 
-                CYROREXLogger.Log(new AppLog() { Status = Status.Pass, AppAction = AppAction.TaskDuplicatedInBundle, Name = cyrorexDuplicatedTaskViewModel.Name });
+                CYROREXLogger.Log(new AppLog() { Status = Status.Success, AppAction = AppAction.TaskDuplicatedInsideBundle, Name = cyrorexDuplicatedTaskViewModel.Name });
                 this.RefreshEnableBundleExecution();
             }
             catch (Exception ex)
             {
-                CYROREXLogger.Log(new AppLog() { Status = Status.Fail, AppAction = AppAction.TaskDuplicatedInBundle, Name = cyrorexTaskViewModel.Name });
+                CYROREXLogger.Log(new AppLog() { Status = Status.Failed, AppAction = AppAction.TaskDuplicatedInsideBundle, Name = cyrorexTaskViewModel.Name });
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(nameof(EventName.ErrorCYROREX), AnalyticsEventStatus.Failed, new List<AnalyticsEventParam>() { new AnalyticsEventParam(nameof(EventProperty.ErrorMessage), AnalyticsHelper.TrimErrorAndGetLine("df24:" + ex.Message + ex.StackTrace)) }, true, false);
             }
         }

@@ -188,7 +188,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
             if (ProjectElement == TaskObject.Level) return $"Select at least 1 {LanguageConverter.LevelString()}";
             if (ProjectElement == TaskObject.Viewport)return $"Select at least 1 {LanguageConverter.LevelString()} and 1 {LanguageConverter.ScopeBoxString()} ";
             if (ProjectElement == TaskObject.Room)return $"Select at least 1 {LanguageConverter.RoomString()} ";
-            if (Action == ItemAction.Dimension || Action == ItemAction.Update || Action == ItemAction.UpdateElevationMarker || Action == ItemAction.Create_Or_Update_Spot_Elevations || Action == ItemAction.Undim) return $"Select at least 1 view";
+            if (Action == ItemAction.Dimension || Action == ItemAction.Tag || Action == ItemAction.SpotElevation || Action == ItemAction.SpotCoordinate || Action == ItemAction.Undim) return $"Select at least 1 view";
             if (Action == ItemAction.Place) return $"Select at least 1 sheet and 1 view";
             return "No elements selected";
         }
@@ -241,8 +241,8 @@ namespace EvraVio.CYROREX.UI.ViewModel
 
                 var log = new AppLog()
                 {
-                    Status = Status.FAILED,
-                    AppAction = AppAction.Add_Category_Selection,
+                    Status = Status.Failed,
+                    AppAction = AppAction.AddCategory,
                     Notes = ex.Message
                 };
                 CYROREXLogger.Log(log);
@@ -286,8 +286,8 @@ namespace EvraVio.CYROREX.UI.ViewModel
 
                 var log = new AppLog()
                 {
-                    Status = Status.FAILED,
-                    AppAction = AppAction.Add_Category_Selection,
+                    Status = Status.Failed,
+                    AppAction = AppAction.AddCategory,
                     Notes = ex.Message
                 };
                 CYROREXLogger.Log(log);
@@ -345,7 +345,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
 
             // Only Update and Dimension tasks keep settings for each category. For every other
             // action, the list itself is the whole change.
-            if (Action != ItemAction.Update && Action != ItemAction.Dimension)
+            if (Action != ItemAction.Tag && Action != ItemAction.Dimension)
             {
                 return null;
             }
@@ -353,7 +353,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
             // A tag category is registered only when none exists yet for this category id, unlike
             // AddNewCategorySelectionList, which always registers one. Every path through this
             // method returns null.
-            if (Action == ItemAction.Update && SettingsCollection is TaskTagSettingsViewsModel taskTagSettingsViewsModel && taskTagSettingsViewsModel.CategoriesSelected
+            if (Action == ItemAction.Tag && SettingsCollection is TaskTagSettingsViewsModel taskTagSettingsViewsModel && taskTagSettingsViewsModel.CategoriesSelected
                 .FirstOrDefault(x => x.CategoryIdBeingTagged.Equals(categoryViewModel.ElementId)) == null)
             {
                 taskTagSettingsViewsModel.AddCategoryToLoadedTagsList(categoryViewModel);
@@ -392,12 +392,12 @@ namespace EvraVio.CYROREX.UI.ViewModel
 
             SelectableElementsLists.Add(elementViewModelSelectionList);
 
-            if (Action != ItemAction.Update && Action != ItemAction.Dimension)
+            if (Action != ItemAction.Tag && Action != ItemAction.Dimension)
             {
                 return null;
             }
 
-            if (Action == ItemAction.Update && SettingsCollection is TaskTagSettingsViewsModel taskTagSettingsViewsModel)
+            if (Action == ItemAction.Tag && SettingsCollection is TaskTagSettingsViewsModel taskTagSettingsViewsModel)
             {
                 taskTagSettingsViewsModel.AddCategoryToLoadedTagsList(categoryViewModel);
                 DebugLogger.Log("AddCategoryToLoadedTagsList called");
@@ -436,11 +436,11 @@ namespace EvraVio.CYROREX.UI.ViewModel
             SelectableElementsLists.Remove(selectionListToDelete);
             // The list is removed before the settings entry. For actions other than Update and
             // Dimension, removing the list is the whole change.
-            if (Action != ItemAction.Update && Action != ItemAction.Dimension)
+            if (Action != ItemAction.Tag && Action != ItemAction.Dimension)
             {
                 return;
             }
-            if (Action == ItemAction.Update && SettingsCollection is TaskTagSettingsViewsModel taskTagSettingsViewsModel)
+            if (Action == ItemAction.Tag && SettingsCollection is TaskTagSettingsViewsModel taskTagSettingsViewsModel)
             {
                 taskTagSettingsViewsModel.DeleteTagCategory(selectionListToDelete.Category.ElementId);
                 return;
@@ -484,7 +484,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
 
         public bool AddElementViewModelSelectionListInsideGroup(GroupElementViewModelSelectionList groupSelectionList)
         {
-            if ((Action != ItemAction.Update && Action != ItemAction.Dimension) || groupSelectionList == null)
+            if ((Action != ItemAction.Tag && Action != ItemAction.Dimension) || groupSelectionList == null)
             {
                 return false;
             }
@@ -574,7 +574,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
                     
                     CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(Analytics.Enum.EventName.task_created.ToString(),Analytics.AnalyticsEventStatus.Failed, new List<Analytics.AnalyticsEventParam>
                     {
-                        new Analytics.AnalyticsEventParam(Analytics.Enum.EventProperty.Task_Name.ToString() ,Analytics.Helper.AnalyticsHelper.TrimErrorAndGetLine("9085:" + Task.GetCYROREXTaskProperty())),
+                        new Analytics.AnalyticsEventParam(Analytics.Enum.EventProperty.TaskProperties.ToString() ,Analytics.Helper.AnalyticsHelper.TrimErrorAndGetLine("9085:" + Task.GetCYROREXTaskProperty())),
                         new Analytics.AnalyticsEventParam(Analytics.Enum.EventProperty.ErrorMessage.ToString(), Analytics.Helper.AnalyticsHelper.TrimErrorAndGetLine("9085:"+"IndexOrderList is -1."+"Category " + categoryToUpdateTo.Name))
                     }, true);
                     DebugLogger.Log($"UpdateElementsForSelection Doesn't contain list - CATEGORY - {selectionList.Category.ElementId}");
@@ -895,7 +895,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
                 true);
                     lists.Add(scopeBoxList);
                     return lists;
-                case TaskObject.Scope_Box:
+                case TaskObject.ScopeBox:
                     var scopeBoxSheetList = new ElementViewModelSelectionList(
                         "0",
                         false,
@@ -979,7 +979,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
             {
                 item.AssociatedCYROREXTaskViewModel = this;
             }
-            if (Action == ItemAction.Update && SettingsCollection is TaskTagSettingsViewsModel viewSettingsVM)
+            if (Action == ItemAction.Tag && SettingsCollection is TaskTagSettingsViewsModel viewSettingsVM)
             {
                 foreach (var selectableList in SelectableElementsLists)
                 {
@@ -992,9 +992,9 @@ namespace EvraVio.CYROREX.UI.ViewModel
                     else if (selectableList is GroupElementViewModelSelectionList groupElementViewModel)
                     {
 
-                        foreach(var categorySelectionList in groupElementViewModel.ElementSelectionViewModelsListInsideGroup)
+                        foreach(var groupedSelectionList in groupElementViewModel.ElementSelectionViewModelsListInsideGroup)
                         {
-                            viewSettingsVM.AddCategoryToLoadedTagsList(categorySelectionList.Category);
+                            viewSettingsVM.AddCategoryToLoadedTagsList(groupedSelectionList.Category);
                         }
                     }
                 }
@@ -1021,7 +1021,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
                     var creation = GetCreationByCategorySelectionListsByTaskObject(actionObject);
                     lists.Add(creation);
                     break;
-                case ItemAction.Update:
+                case ItemAction.Tag:
                     ElementViewModelSelectionList? updateElementCategoryInListTag;
                     if (actionObject == TaskObject.View)
                     {
@@ -1099,8 +1099,8 @@ namespace EvraVio.CYROREX.UI.ViewModel
                 true);
                     lists.Add(elementViewModelUndimSelectionListDimension);
                     break;
-                case ItemAction.UpdateElevationMarker:
-                case ItemAction.Create_Or_Update_Spot_Elevations:
+                case ItemAction.SpotElevation:
+                case ItemAction.SpotCoordinate:
                     var elementViewModelSelectionListSpotElevationMarker =
                         new ElementViewModelSelectionList(
                             "0",
@@ -1117,7 +1117,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
                     // Elevation-marker updates and spot elevations start from different
                     // categories. Both fall back to -2000011 when their own category is not
                     // available.
-                    var spotDefaultCategoryId = itemAction == ItemAction.UpdateElevationMarker ? -2000032 : -2001330;
+                    var spotDefaultCategoryId = itemAction == ItemAction.SpotElevation ? -2000032 : -2001330;
                     var firstOrDefault =
                         RevitStateViewModel.Instance.Categories.FirstOrDefault(c => c.ElementId.Equals(spotDefaultCategoryId)) ??
                         RevitStateViewModel.Instance.Categories.FirstOrDefault(c => c.ElementId.Equals(-2000011));

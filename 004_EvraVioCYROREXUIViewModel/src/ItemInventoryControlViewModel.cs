@@ -26,7 +26,6 @@ using EvraVio.CYROREX.Model.Settings.NamingScheme;
 using EvraVio.CYROREX.Model.Settings.SheetSchema;
 using EvraVio.CYROREX.Model.Task;
 using EvraVio.CYROREX.Model.Utilities;
-using EvraVio.CYROREX.UI.ViewModel.Helpers;
 using EvraVio.CYROREX.UI.ViewModel.ItemUserControls;
 using EvraVio.CYROREX.UI.ViewModel.Revit.Elements;
 using EvraVio.CYROREX.UI.ViewModel.Selection;
@@ -342,7 +341,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
                     ItemActionName = "Spot Coordinate"
                 },
                      new ItemActions {
-                    ItemAction = ItemAction.AutoAnnotation,
+                    ItemAction = ItemAction.SmartAnnotate,
                     ActiveTaskObjects = new List<TaskObjects>
                     {
                         new TaskObjects
@@ -372,8 +371,8 @@ namespace EvraVio.CYROREX.UI.ViewModel
                 var items = GetAllItemsForExport(true);
                 CYROREXLogger.Log(new AppLog
                 {
-                    Status = Status.Pass,
-                    AppAction = AppAction.ExportBundle,
+                    Status = Status.Success,
+                    AppAction = AppAction.TaskExport,
                     Name = $"{items.Count} Bundles/Tasks Were Exported"
                 });
                 // Tasks and bundles are split into the two lists of the item list. An empty export
@@ -384,8 +383,8 @@ namespace EvraVio.CYROREX.UI.ViewModel
             {
                 CYROREXLogger.Log(new AppLog
                 {
-                    Status = Status.Fail,
-                    AppAction = AppAction.ExportBundle,
+                    Status = Status.Failed,
+                    AppAction = AppAction.TaskExport,
                     Notes = ex.ToString()
                 });
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
@@ -506,7 +505,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
                 // Create the CYROREXBundle using the duplicated taskVMs and add it to the CurrentCYROREXItemViewModels
                 CYROREXBundleViewModel newCYROREXBundle = new CYROREXBundleViewModel(
                     new CYROREXBundle(
-                        IconHelper.GetBase64IconBasedOnTask(ItemAction.Move_Delete, TaskObject.View)
+                        IconHelper.GetBase64IconBasedOnTask(ItemAction.Bundle, TaskObject.View)
                         
                         , taskVMs.Select(x => x.Task).ToList()
                     )
@@ -529,8 +528,8 @@ namespace EvraVio.CYROREX.UI.ViewModel
 
                 CYROREXLogger.Log(new AppLog
                 {
-                    Status = Status.Pass,
-                    AppAction = AppAction.BundleTask,
+                    Status = Status.Success,
+                    AppAction = AppAction.BundleCreated,
                     Name = newCYROREXBundle.Name
                 });
                 return newCYROREXBundle;
@@ -539,8 +538,8 @@ namespace EvraVio.CYROREX.UI.ViewModel
             {
                 CYROREXLogger.Log(new AppLog
                 {
-                    Status = Status.Fail,
-                    AppAction = AppAction.BundleTask,
+                    Status = Status.Failed,
+                    AppAction = AppAction.BundleCreated,
                     Notes = ex.ToString()
                 });
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
@@ -581,7 +580,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
             // writes into the stored Bundle object itself.
             if (newCYROREXBundle.Bundle?.IconPathBase64 == null || newCYROREXBundle.Bundle.IconPathBase64.Contains("pack://application") || string.IsNullOrEmpty(newCYROREXBundle.Bundle?.IconPathBase64))
             {
-                newCYROREXBundle.Bundle.IconPathBase64 = IconHelper.GetBase64IconBasedOnTask(ItemAction.Move_Delete, TaskObject.View);
+                newCYROREXBundle.Bundle.IconPathBase64 = IconHelper.GetBase64IconBasedOnTask(ItemAction.Bundle, TaskObject.View);
             }
             if (addToList)
             {
@@ -656,8 +655,8 @@ namespace EvraVio.CYROREX.UI.ViewModel
 
             CYROREXLogger.Log(new AppLog
             {
-                Status = Status.Pass,
-                AppAction = AppAction.DuplicateTask,
+                Status = Status.Success,
+                AppAction = AppAction.TaskDuplicated,
                 Name = taskToDuplicate.Name
 
             });
@@ -1034,8 +1033,8 @@ namespace EvraVio.CYROREX.UI.ViewModel
                 }
                 CYROREXLogger.Log(new AppLog
                 {
-                    Status = Status.Pass,
-                    AppAction = AppAction.CreateTask,
+                    Status = Status.Success,
+                    AppAction = AppAction.TaskCreated,
                     Name = newCYROREXTaskViewModel.Name
                 });
                 return newCYROREXTaskViewModel;
@@ -1044,8 +1043,8 @@ namespace EvraVio.CYROREX.UI.ViewModel
             {
                 CYROREXLogger.Log(new AppLog
                 {
-                    Status = Status.Fail,
-                    AppAction = AppAction.CreateTask,
+                    Status = Status.Failed,
+                    AppAction = AppAction.TaskCreated,
                     Notes = ex.ToString()
                 });
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
@@ -1300,7 +1299,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
                         // whether the element name contains the English legend text. The modify
                         // branch below uses the same test, so both branches agree on where an
                         // element lives.
-                        if (addModInfo.addModInfo.ElementName.Contains(LanguageConverter.LegendString(LanguageType.English)))
+                        if (addModInfo.addModInfo.ElementName.Contains(LanguageConverter.LegendString(LanguageType.English_USA)))
                         {
                             RevitStateViewModel.Instance.Legends.Add(addModInfo.addModInfo);
                         }
@@ -1385,7 +1384,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
                     }
                     else if (addModInfo.categoryId == -2000279)
                     {
-                        if (addModInfo.addModInfo.ElementName.Contains(LanguageConverter.LegendString(LanguageType.English)))
+                        if (addModInfo.addModInfo.ElementName.Contains(LanguageConverter.LegendString(LanguageType.English_USA)))
                         {
                             var old = RevitStateViewModel.Instance.Legends.FirstOrDefault(s => s.ElementId == elementId);
                             if (old != null)

@@ -131,14 +131,14 @@ namespace EvraVio.CYROREX.UI.ViewModel.AssemblyScheduler
                 return;
             }
 
-            var namingScheme = NamingSchemeUtil.CreateDefaultNamingSchemeSetting(TaskObject.ScheduleView);
+            var namingScheme = NamingSchemeUtil.CreateDefaultNamingSchemeSetting(TaskObject.Schedule);
             namingScheme.AddUserUnit("Schedule");
             
             // Either default may be null when the model has no schedule template or no schedule
             // view type; the schedule is still added.
             var defaultViewTemplate = RevitStateViewModel.Instance.ViewTemplates.FirstOrDefault(x => x.IsScheduleViewTemplate);
             var defaultViewFamilyType = RevitStateViewModel.Instance.ViewFamilyTypes
-                .FirstOrDefault(x => x.ElementName.StartsWith(ViewType.ScheduleView.ViewTypeToRevitViewFamilyName(CYROREXState.Instance.RevitLanguage) + ":"));
+                .FirstOrDefault(x => x.ElementName.StartsWith(ViewType.Schedule.ViewTypeToRevitViewFamilyName(CYROREXState.Instance.RevitLanguage) + ":"));
 
             AssemblySchedules.Add(new AssemblyScheduleViewModel(categoryFirst.ElementId)
             {
@@ -198,7 +198,7 @@ namespace EvraVio.CYROREX.UI.ViewModel.AssemblyScheduler
                 }
 
                 // Resolve naming scheme
-                var namingScheme = cyrorexSchedule.ViewNaming ?? NamingSchemeUtil.CreateDefaultNamingSchemeSetting(TaskObject.ScheduleView);
+                var namingScheme = cyrorexSchedule.ViewNaming ?? NamingSchemeUtil.CreateDefaultNamingSchemeSetting(TaskObject.Schedule);
 
                 // Resolve view template
                 var viewTemplate = RevitStateViewModel.Instance.ViewTemplates
@@ -220,7 +220,7 @@ namespace EvraVio.CYROREX.UI.ViewModel.AssemblyScheduler
                 {
                     // Fallback to any schedule view type
                     viewFamilyType = RevitStateViewModel.Instance.ViewFamilyTypes
-                        .FirstOrDefault(x => x.ElementName.StartsWith(ViewType.ScheduleView.ViewTypeToRevitViewFamilyName(CYROREXState.Instance.RevitLanguage) + ":"));
+                        .FirstOrDefault(x => x.ElementName.StartsWith(ViewType.Schedule.ViewTypeToRevitViewFamilyName(CYROREXState.Instance.RevitLanguage) + ":"));
                 }
                 
                 var schedule = new AssemblyScheduleViewModel(category.ElementId)
@@ -242,14 +242,14 @@ namespace EvraVio.CYROREX.UI.ViewModel.AssemblyScheduler
             var assemblySchedules = new ObservableCollection<AssemblyScheduleViewModel>();
             foreach (var category in AvailableCategories)
             {
-                var namingScheme = NamingSchemeUtil.CreateDefaultNamingSchemeSetting(TaskObject.ScheduleView);
+                var namingScheme = NamingSchemeUtil.CreateDefaultNamingSchemeSetting(TaskObject.Schedule);
                 // Each default name includes its category, e.g. "Walls Schedule" for a category
                 // named "Walls".
                 namingScheme.AddUserUnit(category.Name + " Schedule");
                 
                 var defaultViewTemplate = RevitStateViewModel.Instance.ViewTemplates.Where(x => x.IsScheduleViewTemplate).FirstOrDefault();
                 var defaultViewFamilyType = RevitStateViewModel.Instance.ViewFamilyTypes
-                    .FirstOrDefault(x => x.ElementName.StartsWith(ViewType.ScheduleView.ViewTypeToRevitViewFamilyName(CYROREXState.Instance.RevitLanguage) + ":"));
+                    .FirstOrDefault(x => x.ElementName.StartsWith(ViewType.Schedule.ViewTypeToRevitViewFamilyName(CYROREXState.Instance.RevitLanguage) + ":"));
 
                 var schedule = new AssemblyScheduleViewModel(category.ElementId)
                 {

@@ -11,7 +11,7 @@ namespace EvraVio.CYROREX.UI.ViewModel.Revit
         #region Constructor
 
         public ParameterViewModel(int categoryEnum, string parameterName,
-                                  int parameterId,  bool userModifiable, bool isReadOnly, bool isInstance, StorageType storageType)
+                                  int parameterId,  bool userModifiable, bool isReadOnly = false, bool isInstance = true, StorageType storageType = StorageType.String)
         {
             CategoryEnum = categoryEnum;
             ParameterName = parameterName;

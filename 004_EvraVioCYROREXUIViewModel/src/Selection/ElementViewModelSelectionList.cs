@@ -248,19 +248,19 @@ namespace EvraVio.CYROREX.UI.ViewModel.Selection
 
             // Any category without a branch below gets an empty list.
             ObservableCollection<ElementViewModel> filteredElements = new();
-            if (catId == (int)BuiltInCategory.OST_Levels)
+            if (catId == (int)CYROREXBuiltInCategory.OST_Levels)
                 filteredElements = RevitStateViewModel.Instance.Levels;
             else if (catId == EnumToIntConverter.ScopeBoxCategoryEnum)
                 filteredElements = RevitStateViewModel.Instance.ScopeBoxes;
             else if (catId == EnumToIntConverter.RoomCategoryEnum)
                 filteredElements = RevitStateViewModel.Instance.Rooms;
-            else if (catId == (int)BuiltInCategory.OST_Views)
+            else if (catId == (int)CYROREXBuiltInCategory.OST_Views)
                 filteredElements = RevitStateViewModel.Instance.Views;
             else if (catId == EnumToIntConverter.SheetCategoryEnum)
                 filteredElements = RevitStateViewModel.Instance.Sheets;
             else if (catId == EnumToIntConverter.TitleBlockCategoryEnum)
                 filteredElements = RevitStateViewModel.Instance.TitleBlocks;
-            else if (catId == (int)BuiltInCategory.OST_Assemblies)
+            else if (catId == (int)CYROREXBuiltInCategory.OST_Assemblies)
                 filteredElements = RevitStateViewModel.Instance.Assemblies;
 
             UpdateElementsForSelection(catId, filteredElements);
@@ -299,13 +299,13 @@ namespace EvraVio.CYROREX.UI.ViewModel.Selection
                 // produce an empty list.
                 if (model.IsActiveDocument)
                 {
-                    if (Category.ElementId == (int)BuiltInCategory.OST_Levels)
+                    if (Category.ElementId == (int)CYROREXBuiltInCategory.OST_Levels)
                         temp = RevitStateViewModel.Instance.Levels;
                     else if (Category.ElementId == EnumToIntConverter.ScopeBoxCategoryEnum)
                         temp = RevitStateViewModel.Instance.ScopeBoxes;
                     else if (Category.ElementId == EnumToIntConverter.RoomCategoryEnum)
                         temp = RevitStateViewModel.Instance.Rooms;
-                    else if (Category.ElementId == (int)BuiltInCategory.OST_Assemblies)
+                    else if (Category.ElementId == (int)CYROREXBuiltInCategory.OST_Assemblies)
                         temp = RevitStateViewModel.Instance.Assemblies;
 
                     outputFilteredElements.AddRange(temp);
@@ -314,7 +314,7 @@ namespace EvraVio.CYROREX.UI.ViewModel.Selection
                 {
                     // Linked models provide only levels, scope boxes and rooms; assemblies from a
                     // linked model give nothing.
-                    if (Category.ElementId == (int)BuiltInCategory.OST_Levels)
+                    if (Category.ElementId == (int)CYROREXBuiltInCategory.OST_Levels)
                         temp = model.Levels;
                     else if (Category.ElementId == EnumToIntConverter.ScopeBoxCategoryEnum)
                         temp = model.ScopeBoxes;

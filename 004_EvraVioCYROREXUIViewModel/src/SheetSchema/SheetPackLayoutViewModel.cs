@@ -10,7 +10,6 @@ using EvraVio.CYROREX.Model.Settings.SheetSchema.Helper;
 using EvraVio.CYROREX.Model.Utilities;
 using EvraVio.CYROREX.Model;
 using EvraVio.CYROREX.UI.ViewModel.Filters;
-using EvraVio.CYROREX.UI.ViewModel.Revit.Elements;
 using EvraVio.CYROREX.UI.ViewModel.SheetSchema.Zones;
 using EvraVio.CYROREX.UI.ViewModel.State;
 using ZoneViewModel = EvraVio.CYROREX.UI.ViewModel.SheetSchema.Zones.ZoneViewModel;

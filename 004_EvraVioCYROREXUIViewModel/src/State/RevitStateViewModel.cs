@@ -68,7 +68,7 @@ namespace EvraVio.CYROREX.UI.ViewModel.State
                 {
                     // Each bundle is wrapped on its own, so an exception from one bundle is
                     // swallowed and the others are still added.
-                    ItemInventoryControlViewModel.Instance.AddCYROREXBundle(cyrorexBundle, addWholeBundle: true);
+                    ItemInventoryControlViewModel.Instance.AddCYROREXBundle(cyrorexBundle, addToList: true);
                 }
                 catch (Exception)
                 {

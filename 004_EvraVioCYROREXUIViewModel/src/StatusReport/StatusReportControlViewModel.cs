@@ -8,7 +8,6 @@ using EvraVio.CYROREX.Model;
 using EvraVio.CYROREX.Model.Dimensions;
 using EvraVio.CYROREX.Model.Logger;
 using EvraVio.CYROREX.UI.ViewModel.Revit;
-using EvraVio.CYROREX.UI.ViewModel.Revit.Elements;
 
 using EvraVio.CYROREX.Analytics;
 using EvraVio.CYROREX.Analytics.Helper;
@@ -101,7 +100,7 @@ namespace EvraVio.CYROREX.UI.ViewModel.StatusReport
                 if (areThereSuccessStatuses && !areThereDropStatuses && !areThereFailedStatuses)
                     return Status.Success;
                 else if (areThereSuccessStatuses && areThereDropStatuses)
-                    return Status.SuccessWithDrop;
+                    return Status.PartiallyCompleted;
                 else if (areThereFailedStatuses && !areThereDropStatuses)
                     return Status.Failed;
                 else

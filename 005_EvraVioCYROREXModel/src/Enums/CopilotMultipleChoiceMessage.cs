@@ -31,5 +31,7 @@ namespace EvraVio.CYROREX.Model.Enums
         DontAskMeAgainOpenTask,
         [Description("No, Don't Ask Me Again")]
         DontAskMeAgainSaveTask,
+        [Description("Unset")]
+        Unset,
     }
 }

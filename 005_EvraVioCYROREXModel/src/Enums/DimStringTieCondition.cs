@@ -32,6 +32,10 @@ namespace EvraVio.CYROREX.Model.Enums
         [Description("Elevation: Tie to All Intersecting Grids and Levels")]
         AllGridsAndLevels,
         [Description("Elevation: Tie to Hosted Level")]
-        HostedLevel
+        HostedLevel,
+        [Description("All: Tie to the Most Frequent Reference")]
+        MostOccurrences,
+        [Description("All: Keep Exact References")]
+        PreserveExact,
     }
 }

@@ -25,5 +25,11 @@ namespace EvraVio.CYROREX.Model.Enums
         /// </summary>
         [Description("Individual Dimensions With Grouped References")]
         IndividualDimensionsWithGroupedReferences,
+        [Description("Separate Groups")]
+        SeparateGroups,
+        [Description("Category Default")]
+        Default,
+        [Description("Host Mark Only")]
+        HostMarkOnly,
     }
 }

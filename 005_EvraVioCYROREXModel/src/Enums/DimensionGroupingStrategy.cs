@@ -13,5 +13,7 @@ namespace EvraVio.CYROREX.Model.Enums
         Composer,
         [Description("Combine Categories")]
         Combine,
+        [Description("Layer Dimensions")]
+        Layers,
     }
 }

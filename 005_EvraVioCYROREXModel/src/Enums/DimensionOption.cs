@@ -148,5 +148,35 @@ namespace EvraVio.CYROREX.Model.Enums
         /// </summary>
         [Description("Plan - Wall To Datum Grid"), ElementType(-2000011)]
         WallToDatumGrid = 36,
+        [Description("Plan - Entire Wall Assembly"), ElementType(-2000011)]
+        EntireAssembly = 37,
+        [Description("Plan - Wall Core Faces"), ElementType(-2000011)]
+        CoreFaces = 38,
+        [Description("Plan - Wall Faces"), ElementType(-2000011)]
+        Faces = 39,
+        [Description("Plan - Wall Centerline"), ElementType(-2000011)]
+        WallCenterline = 40,
+        [Description("Plan - Wall Openings"), ElementType(-2000011)]
+        Openings = 41,
+        [Description("Plan - Stairs Risers"), ElementType(-2000011)]
+        StairsRisers = 42,
+        [Description("Plan - Tread Length"), ElementType(-2000011)]
+        TreadLength = 43,
+        [Description("Plan - Wall Midpoints"), ElementType(-2000011)]
+        WallMidpoints = 44,
+        [Description("Stairs"), ElementType(-2001320)]
+        Stairs = 45,
+        [Description("Tagged Room Separation"), ElementType(-2008000)]
+        TaggedRoomSeparation = 46,
+        [Description("Center Overall"), ElementType(-2008044)]
+        CenterOverall = 47,
+        [Description("Union of Host Openings"), ElementType(-2008130)]
+        UnionOfHostOpenings = 48,
+        [Description("Exclude Finished Face"), ElementType(-2008208)]
+        ExcludeFinishedFace = 49,
+        [Description("Location Centerline"), ElementType(-2008203)]
+        LocationCenterline = 50,
+        [Description("Along")]
+        Along = 51,
     }
 }

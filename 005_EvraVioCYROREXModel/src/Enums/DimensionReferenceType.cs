@@ -12,6 +12,8 @@ namespace EvraVio.CYROREX.Model.Enums
         [Description("By Reference Planes")]
         ByReferencePlanes = 0,
         [Description("By Faces")]
-        ByFaces
+        ByFaces,
+        [Description("By Centerlines")]
+        Centerlines,
     }
 }

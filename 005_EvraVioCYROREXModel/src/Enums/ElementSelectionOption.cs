@@ -13,5 +13,11 @@ namespace EvraVio.CYROREX.Model.Enums
         ExistingElements = 0,
         [Description("Output from Previous Task")]
         ElementsPreviousTask,
+        [Description("Active View")]
+        ActiveView,
+        [Description("Don't Select")]
+        DontSelect,
+        [Description("Pick in Revit")]
+        SelectByPicker,
     }
 }

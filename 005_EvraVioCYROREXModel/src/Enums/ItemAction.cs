@@ -13,6 +13,13 @@ namespace EvraVio.CYROREX.Model.Enums
         Bundle,
         SpotElevation,
         SpotCoordinate,
-        SmartAnnotate
+        SmartAnnotate,
+        Undim,
+        Archive,
+        Delete,
+        Duplicate,
+        Evaluate,
+        Filter,
+        Transfer,
     }
 }

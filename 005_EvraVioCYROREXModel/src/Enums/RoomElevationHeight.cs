@@ -23,5 +23,9 @@ namespace EvraVio.CYROREX.Model.Enums
         /// </summary>
         [Description("Top of Ceiling/Floor")]
         TopOfCeilingOrFloor,
+        [Description("2 m")]
+        TwoMeters,
+        [Description("1 m")]
+        OneMeter,
     }
 }

@@ -14,5 +14,7 @@ namespace EvraVio.CYROREX.Model.Enums
         ByView,
         [Description("By Line")]
         ByLine,
+        [Description("Bundled")]
+        Bundled,
     }
 }

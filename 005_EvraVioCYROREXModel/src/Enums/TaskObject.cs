@@ -25,6 +25,30 @@ namespace EvraVio.CYROREX.Model.Enums
         Phase,
         Spreadsheet,
         Category,
-        Assembly
+        Assembly,
+        None,
+        Viewport,
+        Selection,
+        [Description("Schedule on Sheet")]
+        ScheduleSheetInstance,
+        Schedule,
+        Text,
+        Grid,
+        [Description("Annotation Symbol")]
+        AnnotationSymbol,
+        Insert,
+        Plan,
+        [Description("IFC Entity")]
+        IfcEntity,
+        [Description("Sheet (Generic)")]
+        SheetCreationGeneric,
+        [Description("Sheet from Excel Data")]
+        CreateSheetWithExcelData,
+        [Description("Elevation / Section")]
+        ElevationSection,
+        [Description("Assembly Drawings")]
+        AssemblyDrawings,
+        Reporting,
+        Callout,
     }
 }

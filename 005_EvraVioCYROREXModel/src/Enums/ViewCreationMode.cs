@@ -15,5 +15,9 @@ namespace EvraVio.CYROREX.Model.Enums
         Dependent,
         [Description("Callout")]
         Callout,
+        [Description("Duplicate View")]
+        DuplicateView,
+        [Description("Duplicate with Detailing")]
+        DuplicateViewWithDetailingAsTemplate,
     }
 }

@@ -66,5 +66,21 @@ namespace EvraVio.CYROREX.Model.Enums
         AssemblyView,
         [Description("Assembly 3D View")]
         Assembly3DView,
+        [Description("Room Elevation")]
+        RoomElevation,
+        [Description("Interior Elevation")]
+        ElevationInterior,
+        [Description("Assembly Plan View")]
+        AssemblyPlanView,
+        [Description("Assembly List View")]
+        AssemblyListView,
+        [Description("Assembly Schedules")]
+        AssemblyScheduling,
+        [Description("BCF")]
+        BCF,
+        [Description("Zone")]
+        Zone,
+        [Description("Room Tag")]
+        RoomTag,
     }
 }

@@ -39,5 +39,11 @@ namespace EvraVio.CYROREX.Model.Enums
 
         [Description("Elevation: Mullion's Centerline")]
         ElevationCenterMullion,
+        [Description("Stairs: Nosing Start")]
+        NosingStart,
+        [Description("Stairs: Riser Start")]
+        RiserStart,
+        [Description("Stairs: Riser End")]
+        RiserEnd,
     }
 }

@@ -20,7 +20,11 @@ namespace EvraVio.CYROREX.Model.Logger
         PartiallyCompleted,
 
         [Description("Failed")]
-        Failed
+        Failed,
+        [Description("Dropped")]
+        Drop,
+        [Description("Warning")]
+        Warning,
     }
 
     /// <summary>

@@ -1,3 +1,4 @@
+using EvraVio.CYROREX.Model.Commands;
 using EvraVio.CYROREX.Model.CommandSettings;
 using EvraVio.CYROREX.Model.Enums;
 using EvraVio.CYROREX.Model.Selection;
@@ -19,6 +20,8 @@ namespace EvraVio.CYROREX.Model.Task
         public TaskObject ActionObject { get; set; }
         public TaskObject ProjectElement { get; set; }
         public ISDWTaskSettings Settings { get; set; }
+        public ISDWExternalCommand Command { get; set; }
+        public List<int> Categories { get; set; } = new List<int>();
         public List<ElementSelectionList> ElementSelectionLists { get; set; } = new List<ElementSelectionList>();
         public List<GroupedElementSelectionLists> GroupedElementSelectionLists { get; set; } = new List<GroupedElementSelectionLists>();
         public List<ElementSelectionOption> ElementSelectionOptions { get; set; } = new List<ElementSelectionOption>();

@@ -44,7 +44,7 @@ namespace EvraVio.CYROREX.UI.ViewModel.SheetSchema.Zones
                 // A failed add is only logged as a warning and is not posted to analytics.
                 AppLog appLog = new();
                 appLog.Status = Status.Warning;
-                appLog.AppAction = AppAction.AppendZonePack;
+                appLog.AppAction = AppAction.SheetPackZoneSettingItemAdded;
                 appLog.Notes = exception.ToString();
                 CYROREXLogger.Log(appLog);
             }
@@ -61,7 +61,7 @@ namespace EvraVio.CYROREX.UI.ViewModel.SheetSchema.Zones
             {
                 AppLog appLog = new();
                 appLog.Status = Status.Warning;
-                appLog.AppAction = AppAction.DeleteZonePack;
+                appLog.AppAction = AppAction.SheetPackZoneSettingItemDeleted;
                 appLog.Notes = exception.ToString();
                 CYROREXLogger.Log(appLog);
                 // A failed delete is also posted to analytics as a warning, with the message and

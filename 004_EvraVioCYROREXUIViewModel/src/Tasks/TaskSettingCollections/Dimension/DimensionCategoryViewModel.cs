@@ -82,7 +82,7 @@ namespace EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.Dimension
                                 _selectedReferences = References
                                     .Where(r => r != null &&
                                                (r.ReferenceEnum == (int)WallLocationReference.RiserEnd ||
-                                                r.ReferenceEnum == (int)WallLocationReference.MiddleCenterLines))
+                                                r.ReferenceEnum == (int)WallLocationReference.PlanCoreCenterline))
                                     .ToList();
                             }
                         }
@@ -117,8 +117,8 @@ namespace EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.Dimension
 
             // These four values count as placement positions. The Centerlines filter and
             // VisibleReferences both rely on this set, so keep them consistent.
-            return reference.ReferenceEnum == (int)WallLocationReference.MiddleCenterLines ||
-                   reference.ReferenceEnum == (int)WallLocationReference.FaceFinishInterior ||
+            return reference.ReferenceEnum == (int)WallLocationReference.PlanCoreCenterline ||
+                   reference.ReferenceEnum == (int)WallLocationReference.PlanFinishFaceInterior ||
                    reference.ReferenceEnum == (int)WallLocationReference.RiserEnd ||
                    reference.ReferenceEnum == (int)WallLocationReference.NosingStart;
         }
@@ -320,21 +320,21 @@ namespace EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.Dimension
                 categoryId.Equals(FabricationPipeworkCategoryId) ||
                 categoryId.Equals(FabricationHangersCategoryId))
             {
-                references.Add(new ReferenceViewModel("Curve References", (int)WallLocationReference.MiddleCenterLines));
+                references.Add(new ReferenceViewModel("Curve References", (int)WallLocationReference.PlanCoreCenterline));
                 return references;
             }
 
             if (categoryId.Equals(EnumToIntConverter.FloorsCategoryEnum) || categoryId.Equals(EnumToIntConverter.CeilingsCategoryEnum) || categoryId.Equals(EnumToIntConverter.RoomCategoryEnum))
             {
-                references.Add(new ReferenceViewModel("Perimeter References", (int)WallLocationReference.MiddleCenterLines));
+                references.Add(new ReferenceViewModel("Perimeter References", (int)WallLocationReference.PlanCoreCenterline));
                 return references;
             }
 
             if (categoryId.Equals(DoorsCategoryId) || categoryId.Equals(WindowsCategoryId))
             {
                 var instance = categoryId.Equals(DoorsCategoryId) ? "Door" : "Window";
-                references.Add(new ReferenceViewModel("Plan: Center of " + instance, (int)WallLocationReference.MiddleCenterLines));
-                references.Add(new ReferenceViewModel("Plan/Elevation: Rough Openings", (int)WallLocationReference.FaceFinishExterior));
+                references.Add(new ReferenceViewModel("Plan: Center of " + instance, (int)WallLocationReference.PlanCoreCenterline));
+                references.Add(new ReferenceViewModel("Plan/Elevation: Rough Openings", (int)WallLocationReference.PlanFinishFaceExterior));
                 return references;
             }
 
@@ -350,7 +350,7 @@ namespace EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.Dimension
                 categoryId.Equals(PipeCurvesCategoryId) ||
                 categoryId.Equals(CableTrayCategoryId))
             {
-                references.Add(new ReferenceViewModel("Center Line", (int)WallLocationReference.MiddleCenterLines));
+                references.Add(new ReferenceViewModel("Center Line", (int)WallLocationReference.PlanCoreCenterline));
                 return references;
             }
 
@@ -562,12 +562,12 @@ namespace EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.Dimension
                 dimensionWallOptions.Contains(DimensionOption.WallMidpoints)
                )
             {
-                wallLocationReferences.Add(WallLocationReference.MiddleCenterLines);
-                wallLocationReferences.Add(WallLocationReference.FaceFinishExterior);
-                wallLocationReferences.Add(WallLocationReference.FaceFinishInterior);
-                wallLocationReferences.Add(WallLocationReference.FaceCoreExterior);
-                wallLocationReferences.Add(WallLocationReference.FaceCoreInterior);
-                wallLocationReferences.Add(WallLocationReference.WallCenterLine);
+                wallLocationReferences.Add(WallLocationReference.PlanCoreCenterline);
+                wallLocationReferences.Add(WallLocationReference.PlanFinishFaceExterior);
+                wallLocationReferences.Add(WallLocationReference.PlanFinishFaceInterior);
+                wallLocationReferences.Add(WallLocationReference.PlanCoreExterior);
+                wallLocationReferences.Add(WallLocationReference.PlanCoreInterior);
+                wallLocationReferences.Add(WallLocationReference.PlanCenterline);
             }
 
             if (dimensionWallOptions.Contains(DimensionOption.StairsRisers))
@@ -617,12 +617,12 @@ namespace EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.Dimension
         {
             return new List<WallLocationReference>
             {
-                WallLocationReference.MiddleCenterLines,
-                WallLocationReference.FaceFinishExterior,
-                WallLocationReference.FaceFinishInterior,
-                WallLocationReference.FaceCoreExterior,
-                WallLocationReference.FaceCoreInterior,
-                WallLocationReference.WallCenterLine,
+                WallLocationReference.PlanCoreCenterline,
+                WallLocationReference.PlanFinishFaceExterior,
+                WallLocationReference.PlanFinishFaceInterior,
+                WallLocationReference.PlanCoreExterior,
+                WallLocationReference.PlanCoreInterior,
+                WallLocationReference.PlanCenterline,
             }.ToObservableCollection();
         }
 
@@ -671,8 +671,8 @@ namespace EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.Dimension
             {
                 foreach (var reference in References)
                 {
-                    if (reference.ReferenceEnum == (int)WallLocationReference.MiddleCenterLines ||
-                        reference.ReferenceEnum == (int)WallLocationReference.FaceFinishInterior ||
+                    if (reference.ReferenceEnum == (int)WallLocationReference.PlanCoreCenterline ||
+                        reference.ReferenceEnum == (int)WallLocationReference.PlanFinishFaceInterior ||
                         reference.ReferenceEnum == (int)WallLocationReference.NosingStart ||
                         reference.ReferenceEnum == (int)WallLocationReference.RiserEnd)
                     {
@@ -688,7 +688,7 @@ namespace EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.Dimension
 
             foreach (var reference in References)
             {
-                if (reference.ReferenceEnum == (int)WallLocationReference.FaceFinishExterior)
+                if (reference.ReferenceEnum == (int)WallLocationReference.PlanFinishFaceExterior)
                 {
                     _selectedReferences.Add(reference);
                 }
@@ -708,7 +708,7 @@ namespace EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.Dimension
                 categoryId == LightingFixturesCategoryId ||
                 categoryId == PlumbingFixturesCategoryId)
             {
-                return DimensionGroupOption.Proximity;
+                return DimensionGroupOption.GroupByProximity;
             }
             else if (categoryId == FabricationPipeworkCategoryId)
             {
@@ -716,10 +716,10 @@ namespace EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.Dimension
             }
             else if (categoryId == FabricationHangersCategoryId)
             {
-                return DimensionGroupOption.Proximity;
+                return DimensionGroupOption.GroupByProximity;
             }
 
-            return DimensionGroupOption.NoGroup;
+            return DimensionGroupOption.None;
         }
 
         /// <summary>
@@ -910,7 +910,7 @@ namespace EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.Dimension
                     {
                         if (!SelectedReferences.Any(x => x.ReferenceEnum < (int)WallLocationReference.NosingStart))
                         {
-                            refs.Add(References.FirstOrDefault(x => x.ReferenceEnum == (int)WallLocationReference.MiddleCenterLines));
+                            refs.Add(References.FirstOrDefault(x => x.ReferenceEnum == (int)WallLocationReference.PlanCoreCenterline));
                         }
                     }
 
@@ -949,7 +949,7 @@ namespace EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.Dimension
                     {
                         if (!SelectedReferences.Any(x => x.ReferenceEnum < (int)WallLocationReference.NosingStart))
                         {
-                            refs.Add(References.FirstOrDefault(x => x.ReferenceEnum == (int)WallLocationReference.FaceFinishInterior));
+                            refs.Add(References.FirstOrDefault(x => x.ReferenceEnum == (int)WallLocationReference.PlanFinishFaceInterior));
                         }
                     }
                 }

@@ -61,9 +61,9 @@ public class GroupDimensionCategoryViewModel : BaseDimensionCategoryViewModel
 
 		// This runs even when the strategy was not overridden, so adding a Compose-only category
 		// always switches the group to Compose. Nothing here switches it back to Combine.
-		if (CombineStrategy == DimensionGroupingStrategy.Combine && GetDimensionGroupingStrategyAvailable(category.CategoryElementId) == DimensionGroupingStrategy.Compose)
+		if (CombineStrategy == DimensionGroupingStrategy.Combine && GetDimensionGroupingStrategyAvailable(category.CategoryElementId) == DimensionGroupingStrategy.Composer)
 		{
-			CombineStrategy = DimensionGroupingStrategy.Compose;
+			CombineStrategy = DimensionGroupingStrategy.Composer;
 		}
 
 		foreach (var sortabelDimension in category.AllDimensionOptions.Where(x => x.IsSelected))
@@ -94,7 +94,7 @@ public class GroupDimensionCategoryViewModel : BaseDimensionCategoryViewModel
 		if (category == -2000011 || category == -2000023 || category == -2000014 || category == -2000220)
 		{
 			DebugLogger.Log("GetDimensionGroupingStrategyAvailable Composer");
-			return DimensionGroupingStrategy.Compose;
+			return DimensionGroupingStrategy.Composer;
 		}
 
 		DebugLogger.Log("GetDimensionGroupingStrategyAvailable Combine2");
@@ -111,11 +111,11 @@ public class GroupDimensionCategoryViewModel : BaseDimensionCategoryViewModel
 		if (CYROREXDimensions.FamilyInstanceCategoryInts.Contains(category))
 		{
 			toReturn.Add(DimensionGroupingStrategy.Combine);
-			toReturn.Add(DimensionGroupingStrategy.Compose);
+			toReturn.Add(DimensionGroupingStrategy.Composer);
 		}
 		else if ((category == -2000011) || (category == -2000023) || (category == -2000014) || (category == -2000220))
 		{
-			toReturn.Add(DimensionGroupingStrategy.Compose);
+			toReturn.Add(DimensionGroupingStrategy.Composer);
 		}
 		else
 		{

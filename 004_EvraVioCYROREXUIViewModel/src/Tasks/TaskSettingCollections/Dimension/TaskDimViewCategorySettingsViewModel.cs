@@ -10,7 +10,6 @@ using EvraVio.CYROREX.Model.Enums;
 using System.Text.RegularExpressions;
 using EvraVio.CYROREX.Model.Dimensions;
 using EvraVio.CYROREX.Model.Converters;
-using EvraVio.CYROREX.UI.ViewModel.Revit.Elements;
 using EvraVio.CYROREX.UI.ViewModel.State;
 using EvraVio.CYROREX.UI.ViewModel.Helpers;
 using EvraVio.CYROREX.UI.ViewModel.Selection;
@@ -193,14 +192,14 @@ namespace EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.Dimension
             ObservableCollection<BaseDimensionCategoryViewModel> selectedCategories = new ObservableCollection<BaseDimensionCategoryViewModel>();
             // The wall name comes from the loaded categories when present, else from the language
             // strings.
-            var defaultCategoryElement = RevitStateViewModel.Instance.Categories.FirstOrDefault(x => x.ElementId.Equals((int)BuiltInCategory.OST_Walls));
+            var defaultCategoryElement = RevitStateViewModel.Instance.Categories.FirstOrDefault(x => x.ElementId.Equals((int)CYROREXBuiltInCategory.OST_Walls));
             string defaultName = defaultCategoryElement == null ? LanguageConverter.WallString() : defaultCategoryElement.ElementName;
             selectedCategories.Add(new DimensionCategoryViewModel(
                 defaultName,
-                (int)BuiltInCategory.OST_Walls,
+                (int)CYROREXBuiltInCategory.OST_Walls,
                 new List<int> { (int)CYROREXDimCategoryReferences.Wall_Centerline_Reference },
                 DimStringTieCondition.MostOccurrences,
-                WallLocationReference.WallCenterLine,
+                WallLocationReference.PlanCenterline,
                 null,
                 DimensionGroupOption.GroupByProximity,
                 new List<DimensionOption> { DimensionOption.Along },
@@ -271,7 +270,7 @@ namespace EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.Dimension
             // For doors and windows the saved references do not follow the selection: any
             // reference other than the framing centerline is saved as centerline plus face, and
             // the centerline is saved as the side reference.
-            if (dimCategoryViewModel.CategoryElementId.Equals((int)BuiltInCategory.OST_Doors) || dimCategoryViewModel.CategoryElementId.Equals((int)BuiltInCategory.OST_Windows))
+            if (dimCategoryViewModel.CategoryElementId.Equals((int)CYROREXBuiltInCategory.OST_Doors) || dimCategoryViewModel.CategoryElementId.Equals((int)CYROREXBuiltInCategory.OST_Windows))
             {
                 if (!dimCategoryViewModel.ReferenceSelected.ReferenceEnum.Equals((int)CYROREXDimCategoryReferences.Framing_Element_Centerline_Reference))
                 {
@@ -300,7 +299,7 @@ namespace EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.Dimension
             int groupedDimensionOption = groupingOption;
             // Walls, grids and levels save the ticked entries of AllDimensionOptions; other
             // categories save SelectedDimensionOptions, which may be saved as null.
-            List<DimensionOption> dimensionOptions = dimCategoryViewModel.CategoryElementId == (int)BuiltInCategory.OST_Walls || dimCategoryViewModel.CategoryElementId == (int)BuiltInCategory.OST_Grids || dimCategoryViewModel.CategoryElementId == (int)BuiltInCategory.OST_Levels ? dimCategoryViewModel.AllDimensionOptions.Where(x => x.IsSelected).Select(e => e.DimensionOption).ToList() : dimCategoryViewModel.SelectedDimensionOptions?.ToList();
+            List<DimensionOption> dimensionOptions = dimCategoryViewModel.CategoryElementId == (int)CYROREXBuiltInCategory.OST_Walls || dimCategoryViewModel.CategoryElementId == (int)CYROREXBuiltInCategory.OST_Grids || dimCategoryViewModel.CategoryElementId == (int)CYROREXBuiltInCategory.OST_Levels ? dimCategoryViewModel.AllDimensionOptions.Where(x => x.IsSelected).Select(e => e.DimensionOption).ToList() : dimCategoryViewModel.SelectedDimensionOptions?.ToList();
             double groupedProximityDistance = dimCategoryViewModel.GroupedProximityDistance;
             double groupedDirectionToleranceDistance = dimCategoryViewModel.GroupedDirectionToleranceDistance;
             double dimensionOffset = dimCategoryViewModel.Offset;
@@ -367,10 +366,10 @@ namespace EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.Dimension
                     categoryId,
                     null,
                     DimStringTieCondition.MostOccurrences,
-                    WallLocationReference.WallCenterLine,
+                    WallLocationReference.PlanCenterline,
                     null,
-                    DimensionGroupOption.DontGroup,
-                    new(),
+                    DimensionGroupOption.None,
+                    new List<DimensionOption>(),
                     1,
                     1,
                     1,
@@ -398,10 +397,10 @@ namespace EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.Dimension
                 categoryId,
                 null,
                 DimStringTieCondition.MostOccurrences,
-                WallLocationReference.WallCenterLine,
+                WallLocationReference.PlanCenterline,
                 null,
-                DimensionGroupOption.DontGroup,
-                new(),
+                DimensionGroupOption.None,
+                new List<DimensionOption>(),
                 1,
                 1,
                 1,
@@ -497,10 +496,10 @@ namespace EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.Dimension
                     categoryEnum,
                     null,
                     DimStringTieCondition.MostOccurrences,
-                   WallLocationReference.WallCenterLine,
+                   WallLocationReference.PlanCenterline,
                     null,
-                    DimensionGroupOption.DontGroup,
-                    new(),
+                    DimensionGroupOption.None,
+                    new List<DimensionOption>(),
                     1,
                     1,
                     1,

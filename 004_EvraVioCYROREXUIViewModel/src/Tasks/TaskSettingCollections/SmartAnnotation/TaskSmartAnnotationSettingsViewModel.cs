@@ -128,10 +128,10 @@ public class SmartAnnotationDisciplineViewModel : BaseViewModel
     /// </summary>
     public string DisplayName => _discipline.Discipline switch
     {
-        MEPDiscipline.HVAC => "HVAC",
-        MEPDiscipline.Piping => "Piping",
-        MEPDiscipline.Plumbing => "Plumbing",
-        MEPDiscipline.Fire => "Fire",
+        MEPDiscipline.Hvac => "HVAC",
+        MEPDiscipline.PipingHydronic => "Piping",
+        MEPDiscipline.PlumbingDrainage => "Plumbing",
+        MEPDiscipline.FireProtection => "Fire",
         _ => "Electrical",
     };
 

@@ -24,7 +24,7 @@ namespace EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.Views
         public bool AvoidDuplicateViews { get; set; } = true;
         public ViewType ViewType { get; set; }
 
-        public string ViewTypeName { get => ViewType.ViewTypeToRevitViewFamilyName(LanguageType.English); }
+        public string ViewTypeName { get => ViewType.ViewTypeToRevitViewFamilyName(LanguageType.English_USA); }
 
         private bool _MakeView { get; set; }
 
@@ -257,7 +257,7 @@ namespace EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.Views
 
             // This 3D branch runs the same query as the final return, so it selects the same
             // family type.
-            if(taskProjectElement == TaskObject.View && ViewType == ViewType.ThreeDView)
+            if(taskProjectElement == TaskObject.View && ViewType == ViewType.ThreeD)
             {
                 var _preferredFamType = _famTypes.Where(x => x.ElementName.StartsWith(_viewFamilyNamePrefix + ":")).ToList().FirstOrDefault();
 
@@ -289,12 +289,12 @@ namespace EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.Views
                     return ViewType.Schedule.ViewTypeToRevitViewFamilyName(revitLanguage);
                 }
 
-                if(ViewType != ViewType.ThreeDView)
+                if(ViewType != ViewType.ThreeD)
                 {
                     return ViewType.Section.ViewTypeToRevitViewFamilyName(revitLanguage);
                 }
 
-                return ViewType.ThreeDView.ViewTypeToRevitViewFamilyName(revitLanguage);
+                return ViewType.ThreeD.ViewTypeToRevitViewFamilyName(revitLanguage);
             }
             return ViewType.ViewTypeToRevitViewFamilyName(revitLanguage);
         }
@@ -308,28 +308,28 @@ namespace EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.Views
         private IList<ViewCreationMode> GetCreationModesByTaskObjectAndViewType(TaskObject obj, ViewType type, out ViewCreationMode viewCreationSelected)
         {
             IList<ViewCreationMode> _modes = new List<ViewCreationMode>();
-            viewCreationSelected = ViewCreationMode.CreateNew;
+            viewCreationSelected = ViewCreationMode.NewView;
 
             switch (obj)
             {
                 case TaskObject.View:
 
-                    if (type == ViewType.FloorPlan || type == ViewType.CeilingPlan)
+                    if (type == ViewType.Plan || type == ViewType.ReflectedCeilingPlan)
                     {
-                        _modes.Add(ViewCreationMode.CreateNew);
+                        _modes.Add(ViewCreationMode.NewView);
                         _modes.Add(ViewCreationMode.DuplicateViewWithDetailingAsTemplate);
                         viewCreationSelected = ViewCreationMode.DuplicateViewWithDetailingAsTemplate;
                     }
                     else
                     {
-                        _modes.Add(ViewCreationMode.CreateNew);
-                        viewCreationSelected = ViewCreationMode.CreateNew;
+                        _modes.Add(ViewCreationMode.NewView);
+                        viewCreationSelected = ViewCreationMode.NewView;
                     }
                     break;
 
                 case TaskObject.Reporting:
 
-                    _modes.Add(ViewCreationMode.CreateNew);
+                    _modes.Add(ViewCreationMode.NewView);
                     _modes.Add(ViewCreationMode.DuplicateView);
                     break;
 
@@ -337,20 +337,20 @@ namespace EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.Views
 
                     // Callouts allow duplicating only on plan and elevation types; other types can
                     // only create new views.
-                    if(type== ViewType.FloorPlan || type == ViewType.CeilingPlan || type == ViewType.Elevation || type == ViewType.ElevationInterior)
+                    if(type== ViewType.Plan || type == ViewType.ReflectedCeilingPlan || type == ViewType.Elevation || type == ViewType.ElevationInterior)
                     {
-                        _modes.Add(ViewCreationMode.CreateNew);
+                        _modes.Add(ViewCreationMode.NewView);
                         _modes.Add(ViewCreationMode.DuplicateView);
                     }
                     else
                     {
-                        _modes.Add(ViewCreationMode.CreateNew);
+                        _modes.Add(ViewCreationMode.NewView);
                     }
                     
                     break;
                 case TaskObject.ElevationSection:
 
-                    _modes.Add(ViewCreationMode.CreateNew);
+                    _modes.Add(ViewCreationMode.NewView);
                     break;
             }
             return _modes;

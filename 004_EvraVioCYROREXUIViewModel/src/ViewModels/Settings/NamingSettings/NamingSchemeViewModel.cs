@@ -321,8 +321,8 @@ namespace EvraVio.CYROREX.UI.ViewModel.ViewModels.Settings.NamingSettings
             {
                 AppLog namingSchemeLog = new AppLog
                 {
-                    Status = Status.Fail,
-                    AppAction = AppAction.NamingSetting,
+                    Status = Status.Failed,
+                    AppAction = AppAction.AddingNamingParameter,
                     Notes = e.ToString()
                 };
                 CYROREXLogger.Log(namingSchemeLog);
@@ -342,8 +342,8 @@ namespace EvraVio.CYROREX.UI.ViewModel.ViewModels.Settings.NamingSettings
             {
                 AppLog namingSchemeLog = new AppLog
                 {
-                    Status = Status.Fail,
-                    AppAction = AppAction.NamingSetting,
+                    Status = Status.Failed,
+                    AppAction = AppAction.AddingNamingParameter,
                     Notes = e.ToString()
                 };
                 CYROREXLogger.Log(namingSchemeLog);
@@ -388,8 +388,8 @@ namespace EvraVio.CYROREX.UI.ViewModel.ViewModels.Settings.NamingSettings
             {
                 AppLog namingSchemeLog = new AppLog
                 {
-                    Status = Status.Fail,
-                    AppAction = AppAction.NamingSettingDelete,
+                    Status = Status.Failed,
+                    AppAction = AppAction.DeletingNamingParameter,
                     Notes = e.ToString()
                 };
                 CYROREXLogger.Log(namingSchemeLog);

@@ -111,7 +111,7 @@ namespace EvraVio.CYROREX.Revit.UI.ViewModel.Copilot
             {
                 var selected = this.Text;
 
-                if(selected != CopilotMultipleChoiceMessage.CancelRequest)
+                if(selected != CopilotMultipleChoiceMessage.Cancel)
                 {
                     // add user message
                     CopilotAIControlViewModel.Instance.AssistantMessageCollectionViewModel.AddUserMessage(selected.GetEnumDescription());
