@@ -225,60 +225,60 @@ namespace EvraVio.CYROREX.UI.Web2.Pages
 
                 switch (function)
                 {
-                    case BlazorToRevitFunction.ButtonClicked:
-                        SendMessage(new PostMessage(RevitToBlazorFunctions.SendIsSubscribed.ToString(), JsonConvert.SerializeObject(CYROREXState.Instance)));
+                    case BlazorToRevitFunction.MainWindowReady:
+                        SendMessage(new PostMessage(RevitToBlazorFunctions.SetCYROREXState.ToString(), JsonConvert.SerializeObject(CYROREXState.Instance)));
                         // TypeNameHandling.Objects embeds $type names so the panel can tell
                         // concrete analytics and task types apart.
-                        SendMessage(new PostMessage(RevitToBlazorFunctions.SendAnalyticsPoster.ToString(), JsonConvert.SerializeObject(CYROREXState.Instance.AppAnalytics.AnalyticsPoster, settings)));
-                        SendMessage(new PostMessage(RevitToBlazorFunctions.SendAnalyticsData.ToString(), JsonConvert.SerializeObject(CYROREXState.Instance.AppAnalytics, settings)));
-                        SendMessage(new PostMessage(RevitToBlazorFunctions.SendRevitState.ToString(), JsonConvert.SerializeObject(RevitStateViewModel.Instance)));
-                        SendMessage(new PostMessage(RevitToBlazorFunctions.SendTaskList.ToString(), JsonConvert.SerializeObject(CYROREXItemList, settings)));
+                        SendMessage(new PostMessage(RevitToBlazorFunctions.SetAnalyticsPosterProperties.ToString(), JsonConvert.SerializeObject(CYROREXState.Instance.AppAnalytics.AnalyticsPoster, settings)));
+                        SendMessage(new PostMessage(RevitToBlazorFunctions.SetAnalyticsProperties.ToString(), JsonConvert.SerializeObject(CYROREXState.Instance.AppAnalytics, settings)));
+                        SendMessage(new PostMessage(RevitToBlazorFunctions.SetRevitState.ToString(), JsonConvert.SerializeObject(RevitStateViewModel.Instance)));
+                        SendMessage(new PostMessage(RevitToBlazorFunctions.SetCYROREXItemList.ToString(), JsonConvert.SerializeObject(CYROREXItemList, settings)));
                         // The bool is interpolated, so the panel receives "True" or "False".
-                        SendMessage(new PostMessage(RevitToBlazorFunctions.SendBoolForIsRibbonUI.ToString(), $"{CYROREXState.Instance.IsRibbonUI}"));
+                        SendMessage(new PostMessage(RevitToBlazorFunctions.SetIsRibbonUI.ToString(), $"{CYROREXState.Instance.IsRibbonUI}"));
 
                         if (CYROREXState.Instance.IsRibbonUI)
                         {
-                            SendMessage(new PostMessage(RevitToBlazorFunctions.SendSelectedTaskId.ToString(), SelectedTaskId));
+                            SendMessage(new PostMessage(RevitToBlazorFunctions.SetSelectedCYROREXItemForRibbonUI.ToString(), SelectedTaskId));
                         }
 
                         if (CYROREXState.Instance.IsCopilotUI)
                         {
-                            SendMessage(new PostMessage(RevitToBlazorFunctions.SendBoolForIsCopilotUI.ToString(), CYROREXState.Instance.IsCopilotUI.ToString()));
+                            SendMessage(new PostMessage(RevitToBlazorFunctions.setIsCopilotUI.ToString(), CYROREXState.Instance.IsCopilotUI.ToString()));
                         }
 
                         // TaskCompleted is sent after all state messages, and script execution is
                         // queued in call order.
-                        SendMessage(new PostMessage(RevitToBlazorFunctions.TaskCompleted.ToString(), $"{true}"));
+                        SendMessage(new PostMessage(RevitToBlazorFunctions.SetFinalizeInitiation.ToString(), $"{true}"));
 
                         break;
-                    case BlazorToRevitFunction.SaveTasks:
+                    case BlazorToRevitFunction.SaveItems:
                         // The custom converters are needed to rebuild polymorphic task settings,
                         // naming units and dimension settings from the panel's JSON.
                         RevitConnector.SaveTasks(JsonConvert.DeserializeObject<CYROREXItemList>(paramMessages.LastOrDefault(), new CYROREXTaskSettingsJsonConverter(), new NamingUnitJsonConverter(), new BaseDimensionCategorySettingJsonConverter()));
                         break;
-                    case BlazorToRevitFunction.SaveTasksAndChangeModel:
+                    case BlazorToRevitFunction.SaveItemsChangeModel:
                         RevitConnector.SaveTasksAndChangeModel(JsonConvert.DeserializeObject<CYROREXItemList>(paramMessages.LastOrDefault(), new CYROREXTaskSettingsJsonConverter(), new NamingUnitJsonConverter(), new BaseDimensionCategorySettingJsonConverter()));
                         break;
-                    case BlazorToRevitFunction.AddOrDeleteTaskToRibbon:
+                    case BlazorToRevitFunction.SaveOrDeleteTaskToRibbon:
                         RevitConnector.AddOrDeleteTaskToRibbon(JsonConvert.DeserializeObject<CYROREXTask>(paramMessages.LastOrDefault(), new CYROREXTaskSettingsJsonConverter(), new NamingUnitJsonConverter(), new BaseDimensionCategorySettingJsonConverter()));
                         break;
-                    case BlazorToRevitFunction.WhenAnalyticsAccepted:
+                    case BlazorToRevitFunction.SaveAnalyticsChoice:
                         CYROREXState.Instance.AcceptAnalytics(paramMessages.LastOrDefault());
 
                         break;
-                    case BlazorToRevitFunction.WhenAnalyticsChanged:
+                    case BlazorToRevitFunction.SaveEULAAcceptedVersionAndAnalytics:
                         CYROREXState.Instance.AcceptAndSaveEULAVersionAndAnalytics(paramMessages.LastOrDefault());
                         break;
-                    case BlazorToRevitFunction.GetActiveViewOrSheet:
+                    case BlazorToRevitFunction.SendActiveView:
                         var viewResult = RevitConnector.GetActiveViewOrSheet();
-                        SendMessage(new PostMessage(RevitToBlazorFunctions.SendViewList.ToString(), JsonConvert.SerializeObject(viewResult, settings)));
+                        SendMessage(new PostMessage(RevitToBlazorFunctions.ReceiveActiveView.ToString(), JsonConvert.SerializeObject(viewResult, settings)));
                         break;
-                    case BlazorToRevitFunction.GetPickViewsOrSheets:
+                    case BlazorToRevitFunction.PickViewsOrSheets:
                         // A missing or non-numeric argument leaves celement at 0, because TryParse
                         // overwrites the initial -1.
                         int.TryParse(paramMessages.LastOrDefault(), out celement);
                         var pickResult = RevitConnector.GetPickViewsOrSheets(celement);
-                        SendMessage(new PostMessage(RevitToBlazorFunctions.SendPickedViews.ToString(), JsonConvert.SerializeObject(pickResult, settings)));
+                        SendMessage(new PostMessage(RevitToBlazorFunctions.ReceivePickViewsOrSheets.ToString(), JsonConvert.SerializeObject(pickResult, settings)));
                         break;
                     case BlazorToRevitFunction.PickElements:
                         // Indexing directly throws when fewer than two segments arrive. The
@@ -287,10 +287,10 @@ namespace EvraVio.CYROREX.UI.Web2.Pages
                         var elementType = paramMessages.LastOrDefault();
                         RevitConnector.PickElements(celement, elementType);
                         break;
-                    case BlazorToRevitFunction.FinishOrCancelButtonRevit:
+                    case BlazorToRevitFunction.FinishOrCancel:
                         RevitConnector.FinishOrCancelButtonRevit(paramMessages.LastOrDefault());
                         break;
-                    case BlazorToRevitFunction.GetElementsFromSelection:
+                    case BlazorToRevitFunction.GetFilteredElements:
                         var elementParameter = paramMessages.ElementAtOrDefault(1);
                         var settings2 = JsonConvert.DeserializeObject<ElementSelectionList>(paramMessages.LastOrDefault());
                         var pickResult2 = RevitConnector.GetFilteredElements(settings2);
@@ -299,20 +299,20 @@ namespace EvraVio.CYROREX.UI.Web2.Pages
                         pickResult2.Insert(0,settings2.CategoryId.ToString());
                         // The reply reuses the "/--/" separator, with the element parameter echoed
                         // after the JSON so the panel can route the result.
-                        SendMessage(new PostMessage(RevitToBlazorFunctions.SendPickedElements.ToString(), JsonConvert.SerializeObject(pickResult2, settings) + "/--/" + elementParameter));
+                        SendMessage(new PostMessage(RevitToBlazorFunctions.ReceiveFilteredElementsOnly.ToString(), JsonConvert.SerializeObject(pickResult2, settings) + "/--/" + elementParameter));
                         break;
-                    case BlazorToRevitFunction.GetParameterListFromCategory:
+                    case BlazorToRevitFunction.GetParametersFromCategory:
                         int.TryParse(paramMessages.LastOrDefault(), out celement);
                         var pickResult3 = RevitConnector.GetParametersFromCategory(celement);
                         // The category argument is echoed back after the separator alongside the
                         // parameter list.
-                        SendMessage(new PostMessage(RevitToBlazorFunctions.SendParameterListFromCategory.ToString(), pickResult3 + "/--/" + paramMessages.LastOrDefault()));
+                        SendMessage(new PostMessage(RevitToBlazorFunctions.ReceiveNewParametersFromCategory.ToString(), pickResult3 + "/--/" + paramMessages.LastOrDefault()));
                         break;
                     case BlazorToRevitFunction.SetActiveMode:
                         var mode = paramMessages.LastOrDefault();
                         RevitConnector.SetActiveMode(mode);
                         break;
-                    case BlazorToRevitFunction.GetFiltersFromSchedule:
+                    case BlazorToRevitFunction.BuildScheduleFilterSetViewModels:
                         var scheduleName = paramMessages.LastOrDefault();
                         var parameterName = paramMessages.ElementAtOrDefault(1);
                         var filtersResult = RevitConnector.GetFiltersFromSchedule(scheduleName);
@@ -323,18 +323,18 @@ namespace EvraVio.CYROREX.UI.Web2.Pages
                         var filterResultJson = JsonConvert.SerializeObject(filterSet, settings);
                         // The panel receives three segments in this order: parameter name,
                         // schedule name, then the filter JSON.
-                        SendMessage(new PostMessage(RevitToBlazorFunctions.SendFiltersFromSchedule.ToString(), parameterName + "/--/" + scheduleName + "/--/" + filterResultJson));
+                        SendMessage(new PostMessage(RevitToBlazorFunctions.ReceiveScheduleFilters.ToString(), parameterName + "/--/" + scheduleName + "/--/" + filterResultJson));
                         break;
-                    case BlazorToRevitFunction.RunTask:
+                    case BlazorToRevitFunction.ExecuteTask:
                         RevitConnector.RunTask(JsonConvert.DeserializeObject<CYROREXTask>(paramMessages.LastOrDefault(), new CYROREXTaskSettingsJsonConverter(), new NamingUnitJsonConverter(), new BaseDimensionCategorySettingJsonConverter()));
                         break;
-                    case BlazorToRevitFunction.RunBundle:
+                    case BlazorToRevitFunction.ExecuteBundle:
                         RevitConnector.RunBundle(JsonConvert.DeserializeObject<CYROREXBundle>(paramMessages.LastOrDefault(), new CYROREXTaskSettingsJsonConverter(), new NamingUnitJsonConverter(), new BaseDimensionCategorySettingJsonConverter()));
                         break;
-                    case BlazorToRevitFunction.RunCopilotTask:
+                    case BlazorToRevitFunction.ExecuteCYROREXCopilotTask:
                         RevitConnector.RunCopilotTask(paramMessages.LastOrDefault());
                         break;
-                    case BlazorToRevitFunction.CancelCopilotRun:
+                    case BlazorToRevitFunction.CancelCYROREXCopilotRun:
                         RevitConnector.CancelCopilotRun();
                         break;
                     case BlazorToRevitFunction.ClearCopilotConversationHistory:
@@ -349,22 +349,22 @@ namespace EvraVio.CYROREX.UI.Web2.Pages
                             OnLoginResultReceived?.Invoke(data);
                             break;
                         }
-                    case BlazorToRevitFunction.LogoutResult:
+                    case BlazorToRevitFunction.LogoutUser:
                         OnLogoutRequested?.Invoke();
                         break;
                     case BlazorToRevitFunction.GetStartedQuicklyButtonClicked:
                         {
                             var action = paramMessages.LastOrDefault();
                             RevitConnector.GetStartedQuicklyButtonClicked(action);
-                            SendMessage(new PostMessage(RevitToBlazorFunctions.ShowHomeTabFromRevit.ToString(), "QuickStart action: " + action));
+                            SendMessage(new PostMessage(RevitToBlazorFunctions.ConsoleLog.ToString(), "QuickStart action: " + action));
                             break;
                         }
-                    case BlazorToRevitFunction.DismissGetStartedQuicklyButton:
+                    case BlazorToRevitFunction.IsGetStartedButtonsDismissed:
                         {
                             RevitConnector.DismissGetStartedQuicklyButton(paramMessages.LastOrDefault());
                             break;
                         }
-                    case BlazorToRevitFunction.DismissTaskBundleReport:
+                    case BlazorToRevitFunction.IsTaskBundleReportDismissed:
                         {
                             RevitConnector.DismissTaskBundleReport(paramMessages.LastOrDefault());
                             break;
@@ -380,7 +380,7 @@ namespace EvraVio.CYROREX.UI.Web2.Pages
             {
                 // The exception text and stack trace are pushed to the panel's home tab, and a
                 // failure analytics event is also posted.
-                SendMessage(new PostMessage(RevitToBlazorFunctions.ShowHomeTabFromRevit.ToString(), "EXCEPTION " + ex.Message + " " + ex.StackTrace));
+                SendMessage(new PostMessage(RevitToBlazorFunctions.ConsoleLog.ToString(), "EXCEPTION " + ex.Message + " " + ex.StackTrace));
                 Console.WriteLine(ex);
 
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(

@@ -423,7 +423,7 @@ namespace EvraVio.CYROREX.Revit
             OpenUICommand.RequestSavedBlazorCYROREXItemsDocumentChanged();
 
             // Clear the value.
-            CYROREXPage.SendMessage(new PostMessage(RevitToBlazorFunctions.requestTaskBundleListRestart.ToString(), string.Format("{0}", false)));
+            CYROREXPage.SendMessage(new PostMessage(RevitToBlazorFunctions.SetFinalizeInitiation.ToString(), string.Format("{0}", false)));
         }
 
         public static List<RibbonButtonTaskWrapper> ConstructRibbonButtonTaskWrappers()
@@ -707,7 +707,7 @@ namespace EvraVio.CYROREX.Revit
             RevitState.Updater = CYROREXUpdater.InitializeUpdater(uiapp.ActiveAddInId);
 
             // hack to initialize delegate.
-            RevitExecutionQueue.Enqueue(() => { }, ThreadRouter.AnyThread/*this is executed at startup*/);
+            RevitExecutionQueue.Enqueue(() => { }, ThreadRouter.Main/*this is executed at startup*/);
 
             // The services are registered lazily, so the active document and the item list are
             // read on first use and not now; the dispatcher and thread are taken from the calling

@@ -205,7 +205,7 @@ namespace EvraVio.CYROREX.Revit
           }
           catch (Exception)
           {
-            CYROREXPage.SendMessage(new(RevitToBlazorFunctions.CancelSelectionFromRevit.ToString(), ""));
+            CYROREXPage.SendMessage(new(RevitToBlazorFunctions.ClosePickElementsDialog.ToString(), ""));
           }
 #pragma warning restore CA1031
 #pragma warning restore IDE0079
@@ -224,7 +224,7 @@ namespace EvraVio.CYROREX.Revit
           // An empty pick sends an empty list, with neither the category nor the list id in front.
           if (!elementIds.Any())
           {
-            CYROREXPage.SendMessage(new(RevitToBlazorFunctions.ElementsSelected.ToString(), JsonConvert.SerializeObject(elementsSelectedManually, jsonSerializerSettings)));
+            CYROREXPage.SendMessage(new(RevitToBlazorFunctions.ReceivePickElements.ToString(), JsonConvert.SerializeObject(elementsSelectedManually, jsonSerializerSettings)));
             return;
           }
 
@@ -239,7 +239,7 @@ namespace EvraVio.CYROREX.Revit
           // unique ids.
           elementsSelectedManually.Insert(0, listVMGuid);
           elementsSelectedManually.Insert(0, category.ToString());
-          CYROREXPage.SendMessage(new(RevitToBlazorFunctions.ElementsSelected.ToString(), JsonConvert.SerializeObject(elementsSelectedManually, jsonSerializerSettings)));
+          CYROREXPage.SendMessage(new(RevitToBlazorFunctions.ReceivePickElements.ToString(), JsonConvert.SerializeObject(elementsSelectedManually, jsonSerializerSettings)));
         });
       }
 #pragma warning disable IDE0079
@@ -248,7 +248,7 @@ namespace EvraVio.CYROREX.Revit
 #pragma warning restore CA1031
 #pragma warning restore IDE0079
       {
-        CYROREXPage.SendMessage(new(RevitToBlazorFunctions.CancelSelectionFromRevit.ToString(), ""));
+        CYROREXPage.SendMessage(new(RevitToBlazorFunctions.ClosePickElementsDialog.ToString(), ""));
       }
     }
 
@@ -366,22 +366,22 @@ namespace EvraVio.CYROREX.Revit
 
           // send CYROREX State
           var cyrorexStateJson = JsonConvert.SerializeObject(CYROREXState.Instance);
-          CYROREXPage.SendMessage(new(RevitToBlazorFunctions.SendCYROREXState.ToString(), cyrorexStateJson));
+          CYROREXPage.SendMessage(new(RevitToBlazorFunctions.SetCYROREXState.ToString(), cyrorexStateJson));
 
           // send analytics
           var analyticsJson = JsonConvert.SerializeObject(CYROREXState.Instance.AppAnalytics.AnalyticsPoster, jsonSerializerSettings);
-          CYROREXPage.SendMessage(new(RevitToBlazorFunctions.SendAnalytics.ToString(), analyticsJson));
+          CYROREXPage.SendMessage(new(RevitToBlazorFunctions.SetAnalyticsPosterProperties.ToString(), analyticsJson));
           
           // Send RevitStateViewModel
           var revitStateViewModelJson = JsonConvert.SerializeObject(RevitStateViewModel.Instance);
-          CYROREXPage.SendMessage(new(RevitToBlazorFunctions.SendRevitState.ToString(), revitStateViewModelJson));
+          CYROREXPage.SendMessage(new(RevitToBlazorFunctions.SetRevitState.ToString(), revitStateViewModelJson));
           
           // Send the CYROREXItemList
           var itemsJson = JsonConvert.SerializeObject(RevitState.CYROREXItemList, jsonSerializerSettings);
-          CYROREXPage.SendMessage(new(RevitToBlazorFunctions.SendItemsFromRevit.ToString(), itemsJson));
+          CYROREXPage.SendMessage(new(RevitToBlazorFunctions.SetCYROREXItemList.ToString(), itemsJson));
           
           // Signal that the document change is done
-          CYROREXPage.SendMessage(new(RevitToBlazorFunctions.DocumentChangeDone.ToString(), $"{true}"));
+          CYROREXPage.SendMessage(new(RevitToBlazorFunctions.SetFinalizeInitiation.ToString(), $"{true}"));
         });
       }
 #pragma warning disable IDE0079
@@ -434,13 +434,13 @@ namespace EvraVio.CYROREX.Revit
           if (ribbonButtonTaskWrapper == null)
           {
             // The reply is the task id and a true or false flag joined by "///".
-            CYROREXPage.SendMessage(new(RevitToBlazorFunctions.IsTaskAddedInRibbon.ToString(), $"{cyrorexTask.CYROREXItemId.ToString()}///{false}"));
+            CYROREXPage.SendMessage(new(RevitToBlazorFunctions.TaskAddedSuccessfullyToTheRibbon.ToString(), $"{cyrorexTask.CYROREXItemId.ToString()}///{false}"));
             return;
           }
           
           ribbonButtonTaskWrapper.RibbonItem.Visible = false;
           ribbonButtonTaskWrapper.TaskCommand = null;
-          CYROREXPage.SendMessage(new(RevitToBlazorFunctions.IsTaskAddedInRibbon.ToString(), $"{cyrorexTask.CYROREXItemId.ToString()}///{false}"));
+          CYROREXPage.SendMessage(new(RevitToBlazorFunctions.TaskAddedSuccessfullyToTheRibbon.ToString(), $"{cyrorexTask.CYROREXItemId.ToString()}///{false}"));
         }
         else
         {
@@ -448,7 +448,7 @@ namespace EvraVio.CYROREX.Revit
           if (cyrorexTask.Action == ItemAction.UseCYROREXTaskBasedOnTask)
           {
             OpenSnackBar("Task cannot be added to ribbon.", ReportType.Error);
-            CYROREXPage.SendMessage(new(RevitToBlazorFunctions.IsTaskAddedInRibbon.ToString(), $"{cyrorexTask.CYROREXItemId.ToString()}///{false}"));
+            CYROREXPage.SendMessage(new(RevitToBlazorFunctions.TaskAddedSuccessfullyToTheRibbon.ToString(), $"{cyrorexTask.CYROREXItemId.ToString()}///{false}"));
             return;
           }
 
@@ -459,12 +459,12 @@ namespace EvraVio.CYROREX.Revit
           if (ribbonButtonWrapper == null)
           {
             OpenSnackBar("There are no more CYROREX Task Buttons available", ReportType.Error);
-            CYROREXPage.SendMessage(new(RevitToBlazorFunctions.IsTaskAddedInRibbon.ToString(), $"{cyrorexTask.CYROREXItemId.ToString()}///{false}"));
+            CYROREXPage.SendMessage(new(RevitToBlazorFunctions.TaskAddedSuccessfullyToTheRibbon.ToString(), $"{cyrorexTask.CYROREXItemId.ToString()}///{false}"));
             return;
           }
 
           CYROREXExtApp.UpdateRibbonProperties(cyrorexTask, ribbonButtonWrapper);
-          CYROREXPage.SendMessage(new(RevitToBlazorFunctions.IsTaskAddedInRibbon.ToString(), $"{cyrorexTask.CYROREXItemId.ToString()}///{true}"));
+          CYROREXPage.SendMessage(new(RevitToBlazorFunctions.TaskAddedSuccessfullyToTheRibbon.ToString(), $"{cyrorexTask.CYROREXItemId.ToString()}///{true}"));
 
           // Runs only after the button is set up and the panel is told, so the stored list holds
           // the updated task.
@@ -617,7 +617,7 @@ namespace EvraVio.CYROREX.Revit
       };
       var snackBarMessageJson = JsonConvert.SerializeObject(snackBarMessage);
       
-      CYROREXPage.SendMessage(new(RevitToBlazorFunctions.SendSnackBarMessage.ToString(), snackBarMessageJson));
+      CYROREXPage.SendMessage(new(RevitToBlazorFunctions.OpenSnackBar.ToString(), snackBarMessageJson));
     }
     
     public static void AddCYROREXLog(CYROREXLog cyrorexLog)
@@ -655,7 +655,7 @@ namespace EvraVio.CYROREX.Revit
         TypeNameHandling = TypeNameHandling.Objects,
         TypeNameAssemblyFormatHandling = TypeNameAssemblyFormatHandling.Simple
       };
-      CYROREXPage.SendMessage(new(RevitToBlazorFunctions.AddCYROREXLog.ToString(), JsonConvert.SerializeObject(cyrorexLog, jsonSerializerSettings)));
+      CYROREXPage.SendMessage(new(RevitToBlazorFunctions.SendCYROREXLog.ToString(), JsonConvert.SerializeObject(cyrorexLog, jsonSerializerSettings)));
     }
   }
 }

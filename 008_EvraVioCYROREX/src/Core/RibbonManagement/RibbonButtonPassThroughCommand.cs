@@ -113,7 +113,7 @@ namespace EvraVio.CYROREX.Core.RibbonManagement
         {
             try
             {
-                RevitExecutionQueue.Enqueue(RunTask, ThreadRouter.Revit);
+                RevitExecutionQueue.Enqueue(RunTask, ThreadRouter.Main);
             }
             catch (CYROREXException ex)
             {

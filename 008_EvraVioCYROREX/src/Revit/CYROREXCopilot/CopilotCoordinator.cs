@@ -237,7 +237,7 @@ namespace EvraVio.CYROREX.Revit.CYROREXCopilot
                 }
 
                 // Send generated task to the Copilot page
-                CYROREXPage.SendMessage(new PostMessage(RevitToBlazorFunctions.CYROREX_COPILOT_TASK_DISPLAY_RESPONSE.ToString(), data:generatedTaskJson));
+                CYROREXPage.SendMessage(new PostMessage(RevitToBlazorFunctions.AddTasksOrBundles.ToString(), data:generatedTaskJson));
             }
             catch (Exception)
             {
@@ -338,7 +338,7 @@ namespace EvraVio.CYROREX.Revit.CYROREXCopilot
                     {
                         RevitBlazorCopilotSide.AddCopilotAssistantMessage("I encountered an error while executing the task. Please check your Revit model and try again.");
                     }
-                }, ThreadRouter.UIThread);
+                }, ThreadRouter.Main);
             }
             catch (JsonException)
             {

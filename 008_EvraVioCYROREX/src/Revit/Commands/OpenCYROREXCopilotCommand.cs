@@ -57,7 +57,7 @@ public class OpenCYROREXCopilotCommand : EvraVioRevitCommand
                 return Autodesk.Revit.UI.Result.Cancelled;
 
             //Sets up the Command Queue for the External Event and puts OpenSDWUI as the method to run in the queue.
-            RevitExecutionQueue.Enqueue(OpenSDWUI, ThreadRouter.UiThread);
+            RevitExecutionQueue.Enqueue(OpenSDWUI, ThreadRouter.Main);
 
             // Created once per session; later runs reuse the poster already stored in state.
             if (CYROREXState.Instance.AppAnalytics == null)

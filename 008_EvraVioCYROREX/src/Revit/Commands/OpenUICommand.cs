@@ -229,7 +229,7 @@ namespace EvraVio.CYROREX.Revit.Commands
                 CYROREXState.Instance.TrialCYROREXAssistantUse = CYROREXState.SetCYROREXAssistantUsage();
 
                 CYROREXPage.SendMessage(new PostMessage(
-                    RevitToBlazorFunctions.LoginState.ToString(),
+                    RevitToBlazorFunctions.SetCYROREXState.ToString(),
                     JsonConvert.SerializeObject(CYROREXState.Instance)
                 ));
             }
@@ -379,7 +379,7 @@ namespace EvraVio.CYROREX.Revit.Commands
         /// </summary>
         public static void RequestSavedBlazorCYROREXItems()
         {
-            CYROREXPage.SendMessage(new PostMessage(RevitToBlazorFunctions.UpdateCYROREXItems.ToString(), ""));
+            CYROREXPage.SendMessage(new PostMessage(RevitToBlazorFunctions.RequestSaveItems.ToString(), ""));
         }
 
         /// <summary>
@@ -387,7 +387,7 @@ namespace EvraVio.CYROREX.Revit.Commands
         /// </summary>
         public static void RequestSavedBlazorCYROREXItemsDocumentChanged()
         {
-            CYROREXPage.SendMessage(new PostMessage(RevitToBlazorFunctions.OnDocumentsChanged.ToString(), ""));
+            CYROREXPage.SendMessage(new PostMessage(RevitToBlazorFunctions.RequestSaveItemsDocumentChanged.ToString(), ""));
         }
     }
 }

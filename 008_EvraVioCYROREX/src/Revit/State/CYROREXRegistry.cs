@@ -85,7 +85,7 @@ namespace EvraVio.CYROREX.Revit.State
                 {
                     List<ElementViewModel> testDelDataList = (deletedElementIds.Select(x => new ElementViewModel(RevitState.Document?.Title, x, "", "", false))).ToList();
                     var data = new ElementsTracker(-1, testDelDataList);
-                    PostMessage postMsg = new PostMessage(RevitToBlazorFunctions.OnElementDeleted.ToString(), JsonConvert.SerializeObject(data, settings));
+                    PostMessage postMsg = new PostMessage(RevitToBlazorFunctions.ReceiveDeleteElements.ToString(), JsonConvert.SerializeObject(data, settings));
                     CYROREXPage.SendMessage(postMsg);
                 }
 
@@ -111,13 +111,13 @@ namespace EvraVio.CYROREX.Revit.State
                         if (categoryChangesChanges.ModifiedElements != null)
                         {
                             var data = new ElementsTracker(categoryChangesChanges.CategoryId, categoryChangesChanges.ModifiedElements);
-                            PostMessage postMsg = new PostMessage(RevitToBlazorFunctions.OnElementModified.ToString(), JsonConvert.SerializeObject(data, settings));
+                            PostMessage postMsg = new PostMessage(RevitToBlazorFunctions.ReceiveModifiedElements.ToString(), JsonConvert.SerializeObject(data, settings));
                             CYROREXPage.SendMessage(postMsg);
                         }
                         if (categoryChangesChanges.AddedElements != null)
                         {
                             var data = new ElementsTracker(categoryChangesChanges.CategoryId, categoryChangesChanges.AddedElements);
-                            PostMessage postMsg = new PostMessage(RevitToBlazorFunctions.OnElementAdded.ToString(), JsonConvert.SerializeObject(data, settings));
+                            PostMessage postMsg = new PostMessage(RevitToBlazorFunctions.ReceiveAddedElements.ToString(), JsonConvert.SerializeObject(data, settings));
                             CYROREXPage.SendMessage(postMsg);
                         }
                         // Skips the shared modified and added handling so view messages are not
@@ -164,7 +164,7 @@ namespace EvraVio.CYROREX.Revit.State
                     if (categoryChangesChanges.ModifiedElements != null)
                     {
                         var data = new ElementsTracker(categoryChangesChanges.CategoryId, categoryChangesChanges.ModifiedElements);
-                        PostMessage postMsg = new PostMessage(RevitToBlazorFunctions.OnElementModified.ToString(), JsonConvert.SerializeObject(data, settings));
+                        PostMessage postMsg = new PostMessage(RevitToBlazorFunctions.ReceiveModifiedElements.ToString(), JsonConvert.SerializeObject(data, settings));
                         CYROREXPage.SendMessage(postMsg);
 
                         foreach (var vm in categoryChangesChanges.ModifiedElements)
@@ -176,7 +176,7 @@ namespace EvraVio.CYROREX.Revit.State
                     if (categoryChangesChanges.AddedElements != null)
                     {
                         var data = new ElementsTracker(categoryChangesChanges.CategoryId, categoryChangesChanges.AddedElements);
-                        PostMessage postMsg = new PostMessage(RevitToBlazorFunctions.OnElementAdded.ToString(), JsonConvert.SerializeObject(data, settings));
+                        PostMessage postMsg = new PostMessage(RevitToBlazorFunctions.ReceiveAddedElements.ToString(), JsonConvert.SerializeObject(data, settings));
                         CYROREXPage.SendMessage(postMsg);
 
                         // Added elements are only announced and pushed to the task modal; they are

@@ -47,7 +47,7 @@ namespace EvraVio.CYROREX.UI.Style
         private void LogOutButton_OnClick(object sender, RoutedEventArgs e)
         {
            // Log out sends a message with an empty payload and does not close the window.
-           Web2.Pages.CYROREXPage.SendMessage(new Web2.Models.PostMessage(RevitToBlazorFunctions.RevitHasLogOut.ToString(), string.Empty));
+           Web2.Pages.CYROREXPage.SendMessage(new Web2.Models.PostMessage(RevitToBlazorFunctions.RequestLogout.ToString(), string.Empty));
         }
     }
 }

@@ -482,7 +482,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                                 ReportType.Error);
                         }
                         }),
-                        ThreadRouter.RevitDirect);
+                        ThreadRouter.Main);
                 }
             }
             catch (CYROREXException ex)
@@ -586,7 +586,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 cyrorexTaskString = JsonConvert.SerializeObject(cyrorexTask, settings);
             }
 
-            CYROREXPage.SendMessage(new PostMessage(RevitToBlazorFunctions.RevitBlazorMakeQuickStartButtonEnabled.ToString(), cyrorexTaskString));
+            CYROREXPage.SendMessage(new PostMessage(RevitToBlazorFunctions.QuickStartButtonEnded.ToString(), cyrorexTaskString));
         }
 
         /// <summary>
@@ -963,7 +963,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
 
                         // copilot favorite
                         string cyrorexTaskString = JsonConvert.SerializeObject(new CYROREXItemList(new List<CYROREXTask>() { cyrorexTask }, new List<CYROREXBundle>()), settings);
-                        CYROREXPage.SendMessage(new PostMessage(RevitToBlazorFunctions.RevitBlazorSendImportInfoToBlazor.ToString(), cyrorexTaskString));
+                        CYROREXPage.SendMessage(new PostMessage(RevitToBlazorFunctions.AskUserToSaveTaskToLibrary.ToString(), cyrorexTaskString));
                         RevitBlazorCopilotSide.EndCopilotRun();
                         CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
                             nameof(EventName.copilot_run),
@@ -1048,7 +1048,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                         RevitBlazorCopilotSide.AddCopilotAssistantMessage("Task failed. See report tab for more details");
                     }
                 }),
-                ThreadRouter.RevitDirect);
+                ThreadRouter.Main);
             }
             catch (CYROREXException ex)
             {
@@ -1298,7 +1298,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
 
             if (taskObject == TaskObject.Views)
             {
-                CYROREXPage.SendMessage(new PostMessage(RevitToBlazorFunctions.RevitBlazorSelectElementInRevit.ToString(), JsonConvert.SerializeObject(new ElementsTracker(EnumToIntConverter.ViewCategoryEnum, lastCreatedViews), settings)));
+                CYROREXPage.SendMessage(new PostMessage(RevitToBlazorFunctions.ReceiveAddedElements.ToString(), JsonConvert.SerializeObject(new ElementsTracker(EnumToIntConverter.ViewCategoryEnum, lastCreatedViews), settings)));
                 foreach (var item in lastCreatedViews)
                 {
                     RevitStateViewModel.Instance.Views.Add(item);
@@ -1306,7 +1306,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
             }
             else
             {
-                CYROREXPage.SendMessage(new PostMessage(RevitToBlazorFunctions.RevitBlazorSelectElementInRevit.ToString(), JsonConvert.SerializeObject(new ElementsTracker(EnumToIntConverter.SheetCategoryEnum, lastCreatedViews), settings)));
+                CYROREXPage.SendMessage(new PostMessage(RevitToBlazorFunctions.ReceiveAddedElements.ToString(), JsonConvert.SerializeObject(new ElementsTracker(EnumToIntConverter.SheetCategoryEnum, lastCreatedViews), settings)));
                 foreach (var item in lastCreatedViews)
                 {
                     RevitStateViewModel.Instance.Sheets.Add(item);
@@ -1430,8 +1430,8 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                         // These two yields run after the synchronous command has completed. They
                         // give the queue a pending external-event cycle, then return to direct
                         // Revit execution, before the next task starts.
-                        yield return ThreadRouter.ExternalEventPending;
-                        yield return ThreadRouter.RevitDirect;
+                        yield return ThreadRouter.MainRelease;
+                        yield return ThreadRouter.Main;
                     }
 
                     if (taskException != null)
@@ -2254,7 +2254,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
         private static void UpdateProgress(int progress)
         {
             CYROREXPage.SendMessage(new PostMessage(
-                RevitToBlazorFunctions.RevitBlazorUpdateProgress.ToString(),
+                RevitToBlazorFunctions.UpdateProgressBar.ToString(),
                 $"{CYROREXItemRunning?.CYROREXItemId}///{progress}"));
         }
 
