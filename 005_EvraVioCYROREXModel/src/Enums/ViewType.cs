@@ -82,5 +82,11 @@ namespace EvraVio.CYROREX.Model.Enums
         Zone,
         [Description("Room Tag")]
         RoomTag,
+        [Description("Legend")]
+        Legend,
+        [Description("Callout")]
+        Callout,
+        [Description("Camera")]
+        Camera,
     }
 }

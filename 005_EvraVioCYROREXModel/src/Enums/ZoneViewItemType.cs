@@ -13,6 +13,8 @@ namespace EvraVio.CYROREX.Model.Enums
         Views,
         Legend,
         Schedule,
-        None
+        None,
+        SheetIndex,
+        WorldSheetSchedule
     }
 }

@@ -31,7 +31,7 @@ namespace EvraVio.CYROREX.Model.Logger
         /// previous step. Example: steps at 10:00:01.000 and 10:00:01.250 give the second step 250
         /// ms.
         /// </summary>
-        public static void Log(TaskLog log)
+        public static void Log(this TaskLog log)
         {
             log.Name = CurrentItemName;
             if (!TaskLogs.ContainsKey(CurrentTaskLogId))

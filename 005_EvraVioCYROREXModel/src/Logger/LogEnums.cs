@@ -188,7 +188,10 @@ namespace EvraVio.CYROREX.Model.Logger
         AddedViewFromSheetGroup,
 
         [Description("View Selection Changed in Sheet Group")]
-        ViewSelectionChangedInSheetGroup
+        ViewSelectionChangedInSheetGroup,
+
+        [Description("Event Handler Failed")]
+        EventHandlerFail
 
     }
 

@@ -5,6 +5,7 @@ using Autodesk.Revit.UI.Events;
 using Autodesk.Revit.DB;
 using EvraVio.CYROREX.Model;
 using Autodesk.Revit.DB.Events;
+using EvraVio.CYROREX.Core.Helpers;
 
 namespace EvraVio.CYROREX.Core.Application
 {

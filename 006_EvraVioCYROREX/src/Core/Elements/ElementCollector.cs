@@ -29,7 +29,7 @@ namespace EvraVio.CYROREX.Core.Elements
                 new ElementCategoryFilter(BuiltInCategory.OST_Levels)).ToElements().OfType<Level>().ToList();
         }
 
-        public static IList<View> CollectAllViewsInDocument(Document doc)
+        public static IList<View> CollectAllViewsInDocument(this Document doc)
         {
             return new FilteredElementCollector(doc).WherePasses(
                 new ElementCategoryFilter(BuiltInCategory.OST_Views)).WhereElementIsNotElementType().ToElements().Select(x => x as View).ToList();

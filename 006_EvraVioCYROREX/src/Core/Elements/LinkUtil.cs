@@ -6,7 +6,7 @@ using System.Linq;
 
 public static class LinkUtil
 {
-    public static Element GetElementFromLinkElement(Document doc, Reference selection)
+    public static Element GetElementFromLinkElement(this Document doc, Reference selection)
     {
         // The reference resolves to the link instance in this document; LinkedElementId is looked
         // up in the link's own document.
@@ -14,7 +14,7 @@ public static class LinkUtil
         return instance.GetLinkDocument().GetElement(selection.LinkedElementId);
     }
 
-    public static RevitLinkInstance GetLinkInstanceFromString(Document doc, string linkedDocNameAndId)
+    public static RevitLinkInstance GetLinkInstanceFromString(this Document doc, string linkedDocNameAndId)
     {
         var linkedInstances = new FilteredElementCollector(doc)
             .OfClass(typeof(RevitLinkInstance))
@@ -34,7 +34,7 @@ public static class LinkUtil
         return linkedDocNameAndIdInstance;
     }
 
-    public static List<RevitLinkInstance> GetLinkInstancesFromString(Document doc, string docName)
+    public static List<RevitLinkInstance> GetLinkInstancesFromString(this Document doc, string docName)
     {
         var linkedInstances = new FilteredElementCollector(doc)
             .OfClass(typeof(RevitLinkInstance))

@@ -73,7 +73,7 @@ namespace EvraVio.CYROREX.Core.Filters
                             elementParameter = e.LookupParameter(parameterName);
                         }
                         // A missing parameter becomes an empty string here, so it can still match
-                        // NotEquals or DoesntContain.
+                        // DoesNotEqual or DoesNotContain.
                         if (Compare(filterEvaluator, GetParameterValueAsString(elementParameter).ToUpper(), input.ToUpper()))
                             result.Add(e);
                     }
@@ -90,7 +90,7 @@ namespace EvraVio.CYROREX.Core.Filters
                         Parameter elementParameter = typeParameter ?? e.LookupParameter(parameterName);
 
                         // Elements without the parameter are skipped for every evaluator,
-                        // NotEquals included.
+                        // DoesNotEqual included.
                         if (elementParameter != null && elementParameter.Element != null)
                         {
                             Parameter userSelectedParameterValue = null;
@@ -140,19 +140,19 @@ namespace EvraVio.CYROREX.Core.Filters
         private static IEnumerable<FilterEvaluator> stringEvaluators = new List<FilterEvaluator>
         {
             FilterEvaluator.Equals,
-            FilterEvaluator.NotEquals,
+            FilterEvaluator.DoesNotEqual,
             FilterEvaluator.Contains,
-            FilterEvaluator.DoesntContain,
-            FilterEvaluator.BeginsWith,
+            FilterEvaluator.DoesNotContain,
+            FilterEvaluator.StartsWith,
             FilterEvaluator.EndsWith
         };
 
         private static IEnumerable<FilterEvaluator> doubleEvaluators = new List<FilterEvaluator>
         {
             FilterEvaluator.Equals,
-            FilterEvaluator.NotEquals,
-            FilterEvaluator.IsGreater_ThanInt,
-            FilterEvaluator.IsLess_ThanInt
+            FilterEvaluator.DoesNotEqual,
+            FilterEvaluator.GreaterThan,
+            FilterEvaluator.LessThan
         };
 
         /// <summary>
@@ -161,7 +161,7 @@ namespace EvraVio.CYROREX.Core.Filters
         private static IEnumerable<FilterEvaluator> intEvaluators = new List<FilterEvaluator>
         {
             FilterEvaluator.Equals,
-            FilterEvaluator.NotEquals
+            FilterEvaluator.DoesNotEqual
         };
 
         /// <summary>
@@ -286,9 +286,9 @@ namespace EvraVio.CYROREX.Core.Filters
             {
                 switch (filterEvaluator)
                 {
-                    case FilterEvaluator.IsGreater_ThanInt:
+                    case FilterEvaluator.GreaterThan:
                         return elementParameter.AsInteger().CompareTo(userSelectedParameterValue.AsInteger()) == 1;
-                    case FilterEvaluator.IsLess_ThanInt:
+                    case FilterEvaluator.LessThan:
                         return elementParameter.AsInteger().CompareTo(userSelectedParameterValue.AsInteger()) == -1;
                 }
             }
@@ -297,9 +297,9 @@ namespace EvraVio.CYROREX.Core.Filters
             {
                 switch (filterEvaluator)
                 {
-                    case FilterEvaluator.IsGreater_ThanInt:
+                    case FilterEvaluator.GreaterThan:
                         return elementParameter.AsDouble().CompareTo(userSelectedParameterValue.AsDouble()) == 1;
-                    case FilterEvaluator.IsLess_ThanInt:
+                    case FilterEvaluator.LessThan:
                         return elementParameter.AsDouble().CompareTo(userSelectedParameterValue.AsDouble()) == -1;
                 }
             }
@@ -319,9 +319,9 @@ namespace EvraVio.CYROREX.Core.Filters
                 {
                     switch (filterEvaluator)
                     {
-                        case FilterEvaluator.IsGreater_ThanInt:
+                        case FilterEvaluator.GreaterThan:
                             return int1.CompareTo(int2) == 1;
-                        case FilterEvaluator.IsLess_ThanInt:
+                        case FilterEvaluator.LessThan:
                             return int1.CompareTo(int2) == -1;
                     }
                 }
@@ -333,9 +333,9 @@ namespace EvraVio.CYROREX.Core.Filters
                 {
                     switch (filterEvaluator)
                     {
-                        case FilterEvaluator.IsGreater_ThanInt:
+                        case FilterEvaluator.GreaterThan:
                             return double1.CompareTo(double2) == 1;
-                        case FilterEvaluator.IsLess_ThanInt:
+                        case FilterEvaluator.LessThan:
                             return double1.CompareTo(double2) == -1;
                     }
                 }
@@ -346,7 +346,7 @@ namespace EvraVio.CYROREX.Core.Filters
 
         public static bool Compare(FilterEvaluator filterEvaluator, string value1, string value2)
         {
-            // A null on either side never matches, even for NotEquals or DoesntContain.
+            // A null on either side never matches, even for DoesNotEqual or DoesNotContain.
             if (value1 == null || value2 == null) return false;
             switch (filterEvaluator)
             {
@@ -354,18 +354,18 @@ namespace EvraVio.CYROREX.Core.Filters
                     // Equals and Contains are ordinal and case-sensitive, which is why callers
                     // upper-case first where case should not matter.
                     return value1.Equals(value2);
-                case FilterEvaluator.NotEquals:
+                case FilterEvaluator.DoesNotEqual:
                     return !value1.Equals(value2);
-                case FilterEvaluator.IsGreater_ThanInt:
+                case FilterEvaluator.GreaterThan:
                     // This is a culture-sensitive text order, so "10" sorts before "9".
                     return value1.CompareTo(value2) > 0;
-                case FilterEvaluator.IsLess_ThanInt:
+                case FilterEvaluator.LessThan:
                     return value1.CompareTo(value2) == -1;
                 case FilterEvaluator.Contains:
                     return value1.ToString().Contains(value2);
-                case FilterEvaluator.DoesntContain:
+                case FilterEvaluator.DoesNotContain:
                     return !value1.ToString().Contains(value2);
-                case FilterEvaluator.BeginsWith:
+                case FilterEvaluator.StartsWith:
                     return value1.StartsWith(value2);
                 case FilterEvaluator.EndsWith:
                     return value1.EndsWith(value2);

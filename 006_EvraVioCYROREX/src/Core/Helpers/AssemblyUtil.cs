@@ -34,5 +34,13 @@ namespace EvraVio.CYROREX.Core.Helpers
         {
             return a.GetName().Version;
         }
+
+        /// <summary>
+        /// The version as "major.minor.build.revision", e.g. "1.1.0.0".
+        /// </summary>
+        public static string GetAssemblyVersionStr(Assembly a)
+        {
+            return GetAssemblyVersion(a).ToString();
+        }
     }
 }

@@ -13,7 +13,7 @@ namespace EvraVio.CYROREX.Core.Helpers
         /// Subtracts half of each extent from Max. For example, Max (10,4,6) with width 4, height 2
         /// and Z height 6 gives (8,3,3).
         /// </summary>
-        public static XYZ GetBoundingBoxCenter(BoundingBoxXYZ bb)
+        public static XYZ GetBoundingBoxCenter(this BoundingBoxXYZ bb)
         {
             var widthHalf = bb.GetWidth() / 2;
             var heightHalf = bb.GetHeight() / 2;
@@ -27,7 +27,7 @@ namespace EvraVio.CYROREX.Core.Helpers
         /// <summary>
         /// Returns null when the list is empty or no element has a box in the view.
         /// </summary>
-        public static BoundingBoxXYZ MakeBoundingBoxFromElements(View v, IList<Element> elements)
+        public static BoundingBoxXYZ MakeBoundingBoxFromElements(this View v, IList<Element> elements)
         {
             BoundingBoxXYZ bbox = null;
             foreach (var e in elements)
@@ -48,6 +48,22 @@ namespace EvraVio.CYROREX.Core.Helpers
                 }
             }
             return bbox;
+        }
+
+        /// <summary>
+        /// The four corners at Min.Z in the box's own coordinates, in perimeter order: (Min.X,Min.Y),
+        /// (Max.X,Min.Y), (Max.X,Max.Y), (Min.X,Max.Y).
+        /// </summary>
+        public static List<XYZ> GetBottomCorners(this BoundingBoxXYZ bbox)
+        {
+            var z = bbox.Min.Z;
+            return new List<XYZ>
+            {
+                new XYZ(bbox.Min.X, bbox.Min.Y, z),
+                new XYZ(bbox.Max.X, bbox.Min.Y, z),
+                new XYZ(bbox.Max.X, bbox.Max.Y, z),
+                new XYZ(bbox.Min.X, bbox.Max.Y, z),
+            };
         }
 
         /// <summary>
@@ -84,12 +100,12 @@ namespace EvraVio.CYROREX.Core.Helpers
 
             foreach (XYZ point in points.Skip(1))
             {
-                boundingBox.Min = new XYZ(Math.Min(boundingBox.Min.X, point.X),
-                    Math.Min(boundingBox.Min.Y, point.Y),
-                    Math.Min(boundingBox.Min.Z, point.Z));
-                boundingBox.Max = new XYZ(Math.Max(boundingBox.Max.X, point.X),
-                    Math.Max(boundingBox.Max.Y, point.Y),
-                    Math.Max(boundingBox.Max.Z, point.Z));
+                boundingBox.Min = new XYZ(System.Math.Min(boundingBox.Min.X, point.X),
+                    System.Math.Min(boundingBox.Min.Y, point.Y),
+                    System.Math.Min(boundingBox.Min.Z, point.Z));
+                boundingBox.Max = new XYZ(System.Math.Max(boundingBox.Max.X, point.X),
+                    System.Math.Max(boundingBox.Max.Y, point.Y),
+                    System.Math.Max(boundingBox.Max.Z, point.Z));
             }
 
             return boundingBox;

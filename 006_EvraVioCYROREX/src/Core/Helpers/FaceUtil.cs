@@ -6,7 +6,7 @@ namespace EvraVio.CYROREX.Core.Helpers
     {
         private static readonly Options opsWithRefs = new Options() { ComputeReferences = true };
 
-        public static UV GetFaceCenter(Face f)
+        public static UV GetFaceCenter(this Face f)
         {
             UV bboxMax = f.GetBoundingBox().Max;
             UV bboxMin = f.GetBoundingBox().Min;

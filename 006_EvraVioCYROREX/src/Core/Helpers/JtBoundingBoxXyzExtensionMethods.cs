@@ -31,14 +31,14 @@ namespace EvraVio.CYROREX.Core.Helpers
             XYZ p)
         {
             bb.Min = new XYZ(
-              Math.Min(bb.Min.X, p.X),
-              Math.Min(bb.Min.Y, p.Y),
-              Math.Min(bb.Min.Z, p.Z));
+              System.Math.Min(bb.Min.X, p.X),
+              System.Math.Min(bb.Min.Y, p.Y),
+              System.Math.Min(bb.Min.Z, p.Z));
 
             bb.Max = new XYZ(
-              Math.Max(bb.Max.X, p.X),
-              Math.Max(bb.Max.Y, p.Y),
-              Math.Max(bb.Max.Z, p.Z));
+              System.Math.Max(bb.Max.X, p.X),
+              System.Math.Max(bb.Max.Y, p.Y),
+              System.Math.Max(bb.Max.Z, p.Z));
         }
 
         /// <summary>

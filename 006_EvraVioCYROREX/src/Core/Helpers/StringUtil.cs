@@ -12,7 +12,7 @@ namespace EvraVio.CYROREX.Core.Helpers
         /// trailing symbols. "A9" gives "A10", "007" gives "008", "Z" gives "AA" and "az-" gives
         /// "ba-". Null or empty returns empty.
         /// </summary>
-        public static string IncrementAlphanumString(string stringToIncriment)
+        public static string IncrementAlphanumString(this string stringToIncriment)
         {
             if (string.IsNullOrEmpty(stringToIncriment))
             {

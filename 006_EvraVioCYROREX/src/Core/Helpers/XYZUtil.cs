@@ -53,7 +53,7 @@ namespace EvraVio.CYROREX.Core.Helpers
             return pointLineFirstPoint - pointOnFirstDir;
         }
 
-        public static XYZ MovePointByVectorAndDistance(XYZ point, XYZ moveVector, double distance)
+        public static XYZ MovePointByVectorAndDistance(this XYZ point, XYZ moveVector, double distance)
         {
             if (point is null || moveVector is null)
                 return null;

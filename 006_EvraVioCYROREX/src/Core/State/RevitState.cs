@@ -140,7 +140,7 @@ namespace EvraVio.CYROREX.Core.State
             catch (Exception ev)
             {
                 AppLog log = new AppLog();
-                log.Status = Status.Fail;
+                log.Status = Status.Failed;
                 log.AppAction = AppAction.EventHandlerFail;
                 log.Notes = ev.ToString();
                 CYROREXLogger.Log(log);

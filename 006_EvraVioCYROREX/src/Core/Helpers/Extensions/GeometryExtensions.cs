@@ -18,6 +18,15 @@ namespace EvraVio.CYROREX.Core.Helpers.Extensions
             return x.CrossProduct(y).IsAlmostEqualTo(XYZ.Zero);
         }
 
+        /// <summary>
+        /// True when the vector points straight up or down, along the Z axis.
+        /// </summary>
+        public static bool IsVertical(this XYZ x)
+        {
+            var normalized = x.Normalize();
+            return Math.Math.IsAlmostZero(normalized.X) && Math.Math.IsAlmostZero(normalized.Y) && !normalized.IsZeroLength();
+        }
+
         public static XYZ Direction(this Edge e, out XYZ endDir)
         {
             endDir = e.ComputeDerivatives(1.0).BasisX.Normalize();

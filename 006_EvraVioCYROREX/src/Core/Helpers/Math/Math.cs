@@ -15,7 +15,7 @@ namespace EvraVio.CYROREX.Core.Helpers.Math
             return 360 / (System.Math.PI * 2) * rads;
         }
 
-        public static double InToFt(double inches)
+        public static double InToFt(this double inches)
         {
             // Revit's internal length unit is feet.
             return inches / 12;

@@ -20,7 +20,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Helpers
         /// Sanitizes first, then appends or bumps a " Copy - N" suffix until the name is absent
         /// from existingNames, so "A" with "A" and "A Copy - 1" taken becomes "A Copy - 2".
         /// </summary>
-        public static string GetUniqueViewName(string name,
+        public static string GetUniqueViewName(this string name,
             IList<string> existingNames, out bool hadProhibitedCharacters)
         {
             //sanitize the name, the easiest way to get the checking done is to just check against things that could be view names
@@ -304,7 +304,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Helpers
         /// Cuts from the first " Copy - " to the end, undoing the suffix added by
         /// GetUniqueViewName.
         /// </summary>
-        public static string RemoveUniqueViewName(string name)
+        public static string RemoveUniqueViewName(this string name)
         {
             if (name.Contains(" Copy - "))
             {
