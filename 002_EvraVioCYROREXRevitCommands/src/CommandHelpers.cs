@@ -16,6 +16,7 @@ using EvraVio.CYROREX.Core.Helpers.Extensions;
 using EvraVio.CYROREX.Model.Exceptions;
 using View = Autodesk.Revit.DB.View;
 using System.Numerics;
+using Plane = Autodesk.Revit.DB.Plane;
 using EvraVio.CYROREX.Revit.Commands.Dimensions.Helpers;
 using EvraVio.CYROREX.Revit.Commands.Tags.Helpers;
 using EvraVio.CYROREX.Core.Elements;
@@ -41,7 +42,7 @@ namespace EvraVio.CYROREX.Revit.Commands
                     {
                         new TaskLog
                         {
-                            Status = Status.Failure,
+                            Status = Status.Failed,
                             Notes = $"Invalid format for id '{id}'. Expected format 'elementId@documentTitle'."
                         }.Log();
                         continue;
@@ -49,7 +50,7 @@ namespace EvraVio.CYROREX.Revit.Commands
                     var selectedDoc = RevitState.Document.Application.Documents.OfType<Document>().FirstOrDefault(x => x.Title.Equals(subs.ElementAt(1)));
                     if (selectedDoc == null)
                     {
-                        new TaskLog() { Status = Status.Failure, Notes = "Document selected is invalid." }.Log();
+                        new TaskLog() { Status = Status.Failed, Notes = "Document selected is invalid." }.Log();
                         continue;
                     }
 
@@ -91,9 +92,9 @@ namespace EvraVio.CYROREX.Revit.Commands
                     {
                         new TaskLog()
                         {
-                            ElementAction = ElementAction.Warn,
+                            ElementAction = ElementAction.Error,
                             Notes = $"Could not find parameter '{pvm.ParameterName}' for naming view.",
-                            Status = Status.Failure
+                            Status = Status.Failed
                         }.Log();
                         // A missing parameter stops the whole name rather than giving a partial
                         // name. The log entry comes first, so it is written even though the

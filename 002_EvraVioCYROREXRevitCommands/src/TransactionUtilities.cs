@@ -22,4 +22,12 @@ public static class TransactionUtilities
 
         return transaction;
     }
+
+    /// <summary>
+    /// The same failure handling, for callers that start from the transaction's document.
+    /// </summary>
+    public static Transaction SetFailureHandling(this Document document, Transaction transaction)
+    {
+        return transaction.SetFailureHandling();
+    }
 }

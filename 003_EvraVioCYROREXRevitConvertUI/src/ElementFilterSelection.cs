@@ -29,19 +29,19 @@ namespace EvraVio.CYROREX.Revit.Convert.UI
                 return elementsSelected;
             }
 
-            if (specialFilter.Equals(UniqueElementSelection.UniqueFamily))
+            if (specialFilter.Equals(UniqueElementSelection.UniqueElementsByFamily))
             {
                 return SpecialFilterUniqueFamilies(elements);
             }
-            if (specialFilter.Equals(UniqueElementSelection.UniqueType))
+            if (specialFilter.Equals(UniqueElementSelection.UniqueElementsByType))
             {
                 return SpecialFilterUniqueTypes(elements);
             }
-            if (specialFilter.Equals(UniqueElementSelection.UniqueGeometry))
+            if (specialFilter.Equals(UniqueElementSelection.UniqueElementsByGeometry))
             {
                 return SpecialFilterUniqueGeometry(elements);
             }
-            if (specialFilter.Equals(UniqueElementSelection.UniqueMark))
+            if (specialFilter.Equals(UniqueElementSelection.UniqueElementsByMark))
             {
                 return SpecialFilterUniqueMark(elements);
             }

@@ -7,6 +7,8 @@ using EvraVio.CYROREX.Model.Enums;
 using EvraVio.CYROREX.Model.LanguageConverter;
 using EvraVio.CYROREX.UI.ViewModel.Revit;
 using Autodesk.Revit.DB;
+using StorageType = Autodesk.Revit.DB.StorageType;
+using ViewType = Autodesk.Revit.DB.ViewType;
 
 namespace EvraVio.CYROREX.Revit.Convert.UI;
 
@@ -187,7 +189,7 @@ public static class ParameterViewModelBuilder
         switch (storageType)
         {
             case Autodesk.Revit.DB.StorageType.None:
-                return Model.Enums.StorageType.None;
+                return Model.Enums.StorageType.Invalid;
             case Autodesk.Revit.DB.StorageType.Integer:
                 return Model.Enums.StorageType.Integer;
             case Autodesk.Revit.DB.StorageType.Double:
@@ -198,7 +200,7 @@ public static class ParameterViewModelBuilder
                 return Model.Enums.StorageType.ElementId;
             default:
                 // Storage types outside the known set map to None.
-                return Model.Enums.StorageType.None;
+                return Model.Enums.StorageType.Invalid;
         }
     }
 

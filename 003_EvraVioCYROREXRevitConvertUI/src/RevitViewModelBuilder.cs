@@ -14,6 +14,7 @@ using EvraVio.CYROREX.UI.ViewModel.Revit;
 using EvraVio.CYROREX.UI.ViewModel.Revit.Elements;
 using EvraVio.CYROREX.UI.ViewModel.Revit.Views;
 using Autodesk.Revit.DB;
+using ViewType = Autodesk.Revit.DB.ViewType;
 using Autodesk.Revit.DB.Architecture;
 using System;
 using System.Collections;
@@ -289,7 +290,7 @@ namespace EvraVio.CYROREX.Revit.Convert.UI
                 {
                     foreach (var task in bundle.Tasks)
                     {
-                        if (task == null || task.ProjectElement != TaskObject.Model || task.ElementSelectionLists == null)
+                        if (task == null || task.ProjectElement != TaskObject.Category || task.ElementSelectionLists == null)
                         {
                             continue;
                         }
@@ -300,7 +301,7 @@ namespace EvraVio.CYROREX.Revit.Convert.UI
                             customCategories.Add(list2.CategoryId);
                         }
 
-                        if (task.Action != ItemAction.Remove) continue;
+                        if (task.Action != ItemAction.Dimension) continue;
                         if (!task.GroupedElementSelectionLists.Any()) continue;
                         foreach (var groupedSelectionLists in task.GroupedElementSelectionLists)
                         {
@@ -317,7 +318,7 @@ namespace EvraVio.CYROREX.Revit.Convert.UI
 
                 foreach (CYROREXTask task in list.Tasks)
                 {
-                    if (task == null || task.ProjectElement != TaskObject.Model || task.ElementSelectionLists == null)
+                    if (task == null || task.ProjectElement != TaskObject.Category || task.ElementSelectionLists == null)
                     {
                         continue;
                     }
@@ -328,7 +329,7 @@ namespace EvraVio.CYROREX.Revit.Convert.UI
                         customCategories.Add(list2.CategoryId);
                     }
 
-                    if (task.Action != ItemAction.Remove) continue;
+                    if (task.Action != ItemAction.Dimension) continue;
                     if (!task.GroupedElementSelectionLists.Any()) continue;
                     foreach (var groupedSelectionLists in task.GroupedElementSelectionLists)
                     {
@@ -699,9 +700,9 @@ namespace EvraVio.CYROREX.Revit.Convert.UI
             }
         }
 
-        public static IEnumerable<ElementViewModel> BuildSpotDimensionTypeViewModels(Document doc, bool coordinate)
+        public static IEnumerable<ElementViewModel> BuildSpotDimensionTypeViewModels(Document doc, bool isCoordinateType)
         {
-            var styleType = coordinate ? DimensionStyleType.SpotCoordinate : DimensionStyleType.SpotElevation;
+            var styleType = isCoordinateType ? DimensionStyleType.SpotCoordinate : DimensionStyleType.SpotElevation;
 
             IList<DimensionType> dimTypes = new FilteredElementCollector(doc)
                 .OfClass(typeof(DimensionType))
@@ -819,7 +820,7 @@ namespace EvraVio.CYROREX.Revit.Convert.UI
             }
         }
 
-        private static IEnumerable<RevitViewViewModel> BuildRevitViewViewModels(Document doc)
+        private static IEnumerable<ElementViewModel> BuildRevitViewViewModels(Document doc)
         {
             ElementFilter viewTemplateExcludedFilter = new ElementParameterFilter(
                 new FilterIntegerRule(
@@ -832,7 +833,7 @@ namespace EvraVio.CYROREX.Revit.Convert.UI
                     new ParameterValueProvider(
                             new ElementId(BuiltInParameter.VIEW_FAMILY)),
                     new FilterStringContains(),
-                    LanguageConverter.LegendString(LanguageType.English)),
+                    LanguageConverter.LegendString(LanguageType.English_USA)),
                 inverted: true);
 
             var viewsFromFilteredElementCollector = doc
@@ -849,7 +850,7 @@ namespace EvraVio.CYROREX.Revit.Convert.UI
             }
         }
 
-        private static IEnumerable<RevitViewViewModel> BuildRevitViewViewModels(IEnumerable<View> revitViews)
+        private static IEnumerable<ElementViewModel> BuildRevitViewViewModels(IEnumerable<View> revitViews)
         {
             foreach (var view in revitViews)
             {
@@ -901,7 +902,7 @@ namespace EvraVio.CYROREX.Revit.Convert.UI
         {
             var legend_provider = new ParameterValueProvider(new ElementId((BuiltInParameter)(-1012109)));
             FilterStringRule legend_filter_string = new FilterStringRule(
-                legend_provider, new FilterStringEquals(), LanguageConverter.LegendString(LanguageType.English) + "s");
+                legend_provider, new FilterStringEquals(), LanguageConverter.LegendString(LanguageType.English_USA) + "s");
             ElementParameterFilter legend_param_filter = new ElementParameterFilter(legend_filter_string);
             var viewsIfLegendFilter = doc.NewCollector()
                 .OfClass(typeof(View)) //views

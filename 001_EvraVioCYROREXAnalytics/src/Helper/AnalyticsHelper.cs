@@ -2,10 +2,10 @@ using System;
 
 namespace EvraVio.CYROREX.Analytics.Helper
 {
-    public class AnalyticsHelper
+    public static class AnalyticsHelper
     {
         // Método para limitar la longitud de una cadena
-        public static string TrimErrorAndGetLine(string value)
+        public static string TrimErrorAndGetLine(this string value)
         {
             // A null value makes the first Replace throw, and the empty catch then returns null
             // from the final return.

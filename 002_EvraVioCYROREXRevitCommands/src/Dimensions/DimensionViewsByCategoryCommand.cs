@@ -31,6 +31,7 @@ using EvraVio.CYROREX.Revit.Core.Commands;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ViewType = Autodesk.Revit.DB.ViewType;
 
 namespace EvraVio.CYROREX.Revit.Commands.Dimensions;
 
@@ -61,7 +62,7 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
         {
             TaskLog log = new() 
             { 
-                Status = Status.Fail,
+                Status = Status.Failed,
                 Notes = e.ToString(),
             };
 
@@ -215,7 +216,7 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
         // This is a cooperative routine. Each yielded ThreadRouter tells the caller on which
         // context to resume the next step, MainAPI for model work and RevitIdle to let a requested
         // view change take effect.
-        ThreadRouter thread = ThreadRouter.MainAPI;
+        ThreadRouter thread = ThreadRouter.Main;
         Action<int> safeProgress = updateProgressBar;
         yield return thread;
 
@@ -257,9 +258,9 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
             if (!IsViewWarm(entry.View, uiapp.GetOpenUIViews(), doc))
             {
                 uiapp.RequestViewChange(entry.View);
-                thread = ThreadRouter.RevitIdle;
+                thread = ThreadRouter.MainRelease;
                 yield return thread;
-                thread = ThreadRouter.MainAPI;
+                thread = ThreadRouter.Main;
                 yield return thread;
             }
             else
@@ -302,9 +303,9 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
                 if (uiapp.ActiveGraphicalView.Id.Equals(entry.View.Id))
                 {
                     uiapp.RequestViewChange(originalView);
-                    thread = ThreadRouter.RevitIdle;
+                    thread = ThreadRouter.MainRelease;
                     yield return thread;
-                    thread = ThreadRouter.MainAPI;
+                    thread = ThreadRouter.Main;
                     yield return thread;
                 }
 
@@ -318,9 +319,9 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
                     }
                 }
 
-                thread = ThreadRouter.RevitIdle;
+                thread = ThreadRouter.MainRelease;
                 yield return thread;
-                thread = ThreadRouter.MainAPI;
+                thread = ThreadRouter.Main;
             }
 
             // Stops at the first failing view. Views after it are not processed and their results
@@ -331,7 +332,7 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
             }
         }
 
-        thread = ThreadRouter.MainAPI;
+        thread = ThreadRouter.Main;
         yield return thread;
 
         // On failure, only onError is called. The original view is not re-activated on this path.
@@ -345,9 +346,9 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
         if (!uiapp.ActiveGraphicalView.Id.Equals(originalView.Id))
         {
             uiapp.RequestViewChange(originalView);
-            thread = ThreadRouter.RevitIdle;
+            thread = ThreadRouter.MainRelease;
             yield return thread;
-            thread = ThreadRouter.MainAPI;
+            thread = ThreadRouter.Main;
             yield return thread;
         }
 
@@ -410,7 +411,7 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
             {
                 ElementId = $"{view.Id} - {setting.CategoryId}",
                 ElementName = $"{view.Title}" + " - " + category?.Name,
-                ElementAction = ElementAction.Modify,
+                ElementAction = ElementAction.DimensionsCreated,
                 Status = Status.Warning,
                 Notes = "No dimensions were created."
             };
@@ -459,7 +460,7 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
         // Everything except grids and walls, and every run started outside Revit, goes through the
         // settings-driven builders. For grids and walls inside Revit the user is prompted to pick
         // a line.
-        if (selectionMode == SelectionModeEnum.OutsideRevit
+        if (selectionMode != SelectionModeEnum.ByLine
             || !directContext3dSupportedCategories.Any(x => x.Equals(category.Id.GetElementIdInteger())))
         {
             // Non-plan views, including elevations and sections, go through the section builder.
@@ -542,7 +543,7 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
 
             // Face-to-face in plan moves the line clear of the element faces and may add an
             // overall refinery. That refinery is processed after this loop.
-            if (settings.DimensionReferenceTypeSelected == DimensionReferenceType.FaceToFace && view is ViewPlan)
+            if (settings.DimensionReferenceTypeSelected == DimensionReferenceType.ByFaces && view is ViewPlan)
             {
                 dimensionRefinery.Line = DimensionRefineryHelper.ShiftLineOutsideElementFaces(dimensionRefinery.Line, dimensionRefinery.ElementsBeingDimensioned);
                 var overallFaceToFaceRefinery = DimensionRefineryHelper.CreateOverallFaceToFaceRefinery(doc, dimensionRefinery, settings.DimensionOffset);
@@ -696,8 +697,8 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
                         {
                             ElementId = $"{view.Id.GetElementIdInteger()}",
                             ElementName = $"{view.Title}" + " - " + wallCategory?.Name,
-                            ElementAction = ElementAction.Modify,
-                            Status = Status.Fail,
+                            ElementAction = ElementAction.DimensionsCreated,
+                            Status = Status.Failed,
                             Notes = ex.Message + "." + ex.StackTrace
                         };
 
@@ -705,9 +706,9 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
 
                         var state = CYROREXState.Instance;
                         state?.AppAnalytics?.PostRevitAnalyticsEvent(
-                                command: EventName.ErrorCYROREX.ToString(),
+                                eventName: EventName.ErrorCYROREX.ToString(),
                                 status: AnalyticsEventStatus.Failed,
-                                customParameters: new()
+                                eventParams: new()
                                 {
                                         new AnalyticsEventParam(EventProperty.stack_trace.ToString(), $"x443:{dimensionCategorySetting.CategoryId}{ex.Message}{ex.StackTrace}".TrimErrorAndGetLine())
                                 },
@@ -741,7 +742,7 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
                 {
                     ElementId = $"{view.Id.GetElementIdInteger()}",
                     ElementName = $"{view.Title}" + " - " + wallCategory?.Name,
-                    ElementAction = ElementAction.Modify,
+                    ElementAction = ElementAction.DimensionsCreated,
                     Status = Status.Warning,
                     Notes = "No dimensions were created. You need at least one element and a grid, or two elements, to create a dimension. Possible solution: Change the tie condition setting."
                 };
@@ -756,8 +757,8 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
                     {
                         ElementId = $"{view.Id.GetElementIdInteger()}",
                         ElementName = $"{view.Title}" + " - " + wallCategory?.Name,
-                        ElementAction = ElementAction.ElevationFail,
-                        Status = Status.OK,
+                        ElementAction = ElementAction.ReviseWallReferences,
+                        Status = Status.Success,
                         Notes = "Revise red circle to ensure correct wall reference was used"
                     };
 
@@ -773,8 +774,8 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
                 {
                     ElementId = $"{view.Id.GetElementIdInteger()}",
                     ElementName = $"{view.Title}" + " - " + wallCategory?.Name,
-                    ElementAction = ElementAction.Modify,
-                    Status = Status.OK,
+                    ElementAction = ElementAction.DimensionsCreated,
+                    Status = Status.Success,
                     Notes = $"{createdDimensions.Count} dimensions processed{newDimsText}"
                 };
 
@@ -904,7 +905,7 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
             {
                 ElementId = $"{view.Id} - {groupName}",
                 ElementName = $"{view.Title}" + " - " + groupName,
-                ElementAction = ElementAction.Modify,
+                ElementAction = ElementAction.DimensionsCreated,
                 Status = Status.Warning,
                 Notes = $"No dimension refineries could be created for combined group '{groupName}' with categories ({categoryList})."
             };
@@ -975,8 +976,8 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
             {
                 ElementId = $"{view.Id} - {groupName}",
                 ElementName = $"{view.Title}" + " - " + groupName,
-                ElementAction = ElementAction.Modify,
-                Status = Status.OK,
+                ElementAction = ElementAction.DimensionsCreated,
+                Status = Status.Success,
                 Notes = $"Combined group '{groupName}' with categories ({categories}): {createdDimensions.Count} dimensions created{breakdown}"
             };
 
@@ -1081,8 +1082,8 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
             {
                 ElementId = $"{view.Id.GetElementIdInteger()}",
                 ElementName = $"{view.Title}" + " - Mixed Categories",
-                ElementAction = ElementAction.Modify,
-                Status = Status.Fail,
+                ElementAction = ElementAction.DimensionsCreated,
+                Status = Status.Failed,
                 Notes = $"Failed to process GroupDimensionRefinery: " + ex.Message
             };
 
@@ -1123,7 +1124,7 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
             {
                 ElementId = $"{view.Id} - {groupName}",
                 ElementName = $"{view.Title}" + " - " + groupName,
-                ElementAction = ElementAction.Modify,
+                ElementAction = ElementAction.DimensionsCreated,
                 Status = Status.Warning,
                 Notes = $"No dimension options selected for composer group '{groupName}'. " +
                        "Please select at least one dimension option to create dimensions."
@@ -1135,7 +1136,7 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
 
         var dimensionComposer = new DimensionComposerManager(
             view,
-            offsetBetweenOptions: groupSettings.OffsetBetweenLayers);
+            baseOffset: groupSettings.OffsetBetweenLayers);
 
         var allDimensionRefineriesWithOptions = DimensionComposerManager.PreprocessDimensionOptions(
             view,
@@ -1155,8 +1156,7 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
         composerDimensionOptions,
         groupedDimensionData,
         dimensionComposer,
-        annotationCollision,
-        addGridLevelReference: true);
+        annotationCollision);
 
         createdDimensions.AddRange(composedDimensions);
 
@@ -1209,8 +1209,8 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
             {
                 ElementId = $"{view.Id} - {groupName}",
                 ElementName = $"{view.Title}" + " - " + groupName,
-                ElementAction = ElementAction.Modify,
-                Status = Status.OK,
+                ElementAction = ElementAction.DimensionsCreated,
+                Status = Status.Success,
                 Notes = $"Composer group '{groupName}' with categories ({categories}): {createdDimensions.Count} dimensions created"
             };
 
@@ -1222,7 +1222,7 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
             {
                 ElementId = $"{view.Id} - {groupName}",
                 ElementName = $"{view.Title}" + " - " + groupName,
-                ElementAction = ElementAction.Modify,
+                ElementAction = ElementAction.DimensionsCreated,
                 Status = Status.Warning,
                 Notes = $"No dimensions were created for composer group '{groupName}' with categories ({categories})."
             };
@@ -1297,7 +1297,7 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
             case null:
                 TaskLog log = new() { ElementId = category.Id.ToString() };
                 log.ElementName = $"{category.Name}" ?? "";
-                log.ElementAction = ElementAction.Level;
+                log.ElementAction = ElementAction.CategorySupported;
                 log.Status = Status.Warning;
                 log.Notes = "Category is not supported on view plans.";
                 CYROREXLogger.Log(log);
@@ -1355,7 +1355,7 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
             default:
                 TaskLog log = new() { ElementId = category.Id.ToString() };
                 log.ElementName = $"{category.Name}" ?? "";
-                log.ElementAction = ElementAction.Level;
+                log.ElementAction = ElementAction.CategorySupported;
                 log.Status = Status.Warning;
                 log.Notes = "Category is not supported on view plans";
                 CYROREXLogger.Log(log);
@@ -1401,7 +1401,7 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
 
                 // Face-to-face on structural framing also adds overall length dimensions along
                 // each member.
-                if (builtInCategory == BuiltInCategory.OST_StructuralFraming && dimensionCategorySetting.DimensionReferenceTypeSelected == DimensionReferenceType.FaceToFace)
+                if (builtInCategory == BuiltInCategory.OST_StructuralFraming && dimensionCategorySetting.DimensionReferenceTypeSelected == DimensionReferenceType.ByFaces)
                 {
                     createdDimensions.AddRange(DimensionRefineryPlanArchitectural.CreateLocationCurveLengthDimensionRefineries(view, elements, dimensionOffset));
                 }
@@ -1434,7 +1434,7 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
 
         if (startPoint is null)
         {
-            throw new CYROREXException(Status.Fail, "Failed creating starting point");
+            throw new CYROREXException(Status.Failed, "Failed creating starting point");
         }
 
         XYZ? endPoint = null;
@@ -1450,7 +1450,7 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
                 {
                     BasePoint = startPoint
                 },
-                DimensionSettings = (view.Document, view, elementType, references, customReferences, categoryId, dimStringTieCondition, new(wallLocationReference))
+                DimensionSettings = (view.Document, view, elementType, references, customReferences, categoryId, dimStringTieCondition, wallLocationReference)
             };
 
             lineJig.DrawJig();
@@ -1474,12 +1474,12 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
         {
             TaskLog log = new() { ElementId = category.Id.ToString() };
             log.ElementName = $"{category.Name}" ?? "";
-            log.ElementAction = ElementAction.Dimension;
-            log.Status = Status.Fail;
+            log.ElementAction = ElementAction.ByLineDimensions;
+            log.Status = Status.Failed;
             log.Notes = "Could not make dimensions since Line did not crossed any elements";
             CYROREXLogger.Log(log);
 
-            throw new CYROREXException(Status.Fail, "Failed creating dimensions");
+            throw new CYROREXException(Status.Failed, "Failed creating dimensions");
         }
 
         // Only the largest same-direction group of crossed elements is dimensioned, and it needs
@@ -1488,7 +1488,7 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
 
         if (dimElements is null || !dimElements.Any())
         {
-            throw new CYROREXException(Status.Fail, "Please, select at least 2 elements with the same direction.");
+            throw new CYROREXException(Status.Failed, "Please, select at least 2 elements with the same direction.");
         }
 
         // Delete jig direct context 3d dimension
@@ -1501,7 +1501,7 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
         double dimensionOffset = startPoint.DistanceTo(endPoint);
 
         var newPoint = lineJigPoint.MovePointByVectorAndDistance(
-             dimElements.First().ElementCurve.Direction().GetPerpendicularDirection(),
+             DimensionRefineryUtilities.GetPerpendicularDirection(dimElements.First().ElementCurve.Direction()),
              dimensionOffset);
         Line? theLine = null;
 
@@ -1609,15 +1609,15 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
                 int firstReference = (int)referencesSelectedIndexes.FirstOrDefault();
                 switch ((WallLocationReference)firstReference)
                 {
-                    case WallLocationReference.CurtainSection:
+                    case WallLocationReference.SectionHeightAndOpenings:
                         return DimensionRefineryElevationArchitectural.CreateWallSectionDimensionRefineries(view, elements, dimensionOffset);
-                    case WallLocationReference.CurtainElevation:
-                    case WallLocationReference.CurtainLongitudinal:
+                    case WallLocationReference.ElevationCenterMullion:
+                    case WallLocationReference.ElevationMullionWidths:
                         return DimensionRefineryElevationArchitectural.CreateWallElevationDimensionRefineries(view, elements, (WallLocationReference)firstReference, dimensionOffset);
                     default:
                         TaskLog log = new() { ElementId = category.Id.ToString() };
                         log.ElementName = $"{category.Name}" ?? "";
-                        log.ElementAction = ElementAction.Level;
+                        log.ElementAction = ElementAction.CategorySupported;
                         log.Status = Status.Warning;
                         log.Notes = "CYROREX does not support dimensioning regular walls in an elevation—only curtain walls.";
                         CYROREXLogger.Log(log);
@@ -1654,7 +1654,7 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
             default:
                 TaskLog log1 = new() { ElementId = category.Id.ToString() };
                 log1.ElementName = $"{category.Name}" ?? "";
-                log1.ElementAction = ElementAction.Level;
+                log1.ElementAction = ElementAction.CategorySupported;
                 log1.Status = Status.Warning;
                 log1.Notes = "Category is not supported on Elevations/Sections views.";
                 CYROREXLogger.Log(log1);

@@ -91,11 +91,11 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
             {
                 TaskLog invalidSettings = new()
                 {
-                    Status = Status.Error,
+                    Status = Status.Failed,
                     Notes = "Task settings were not found."
                 };
                 CYROREXLogger.Log(invalidSettings);
-                throw new CYROREXException(Status.Error, "Task settings were not found.");
+                throw new CYROREXException(Status.Failed, "Task settings were not found.");
             }
 
             // Input ids from all units are merged and de-duplicated, so an assembly selected twice
@@ -121,7 +121,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                 {
                     TaskLog invalidLog = new()
                     {
-                        Status = Status.Error,
+                        Status = Status.Failed,
                         Notes = "Assembly selected is invalid."
                     };
                     CYROREXLogger.Log(invalidLog);
@@ -147,11 +147,11 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
             {
                 TaskLog invalidTitle = new()
                 {
-                    Status = Status.Error,
+                    Status = Status.Failed,
                     Notes = "Title Block selected is invalid."
                 };
                 CYROREXLogger.Log(invalidTitle);
-                throw new CYROREXException(Status.Error, "Title Block selected is invalid.");
+                throw new CYROREXException(Status.Failed, "Title Block selected is invalid.");
             }
 
             // Each output unit pairs the source assembly ids with the unique ids of the sheets
@@ -203,7 +203,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                     {
                         TaskLog invalidAssemblyLog = new()
                         {
-                            Status = Status.Error,
+                            Status = Status.Failed,
                             Notes = "Assembly instance could not be resolved for sheet creation."
                         };
                         CYROREXLogger.Log(invalidAssemblyLog);
@@ -229,8 +229,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                         {
                             ElementId = reusableSheet.Id.ToString(),
                             ElementName = reusableSheet.Title,
-                            ElementAction = ElementAction.Nothing,
-                            Status = Status.Information,
+                            ElementAction = ElementAction.Empty,
+                            Status = Status.SuccessSeeNotes,
                             Notes = "Sheet Reused due to " + Model.LanguageConverter.LanguageConverter.AvoidDuplicateSheets() + " setting."
                         };
                         CYROREXLogger.Log(reuseSheetLog);
@@ -300,8 +300,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                             {
                                 ElementId = viewSheet.Id.ToString(),
                                 ElementName = viewSheet.Title,
-                                ElementAction = ElementAction.Create,
-                                Status = Status.Information
+                                ElementAction = ElementAction.CreateSheet,
+                                Status = Status.SuccessSeeNotes
                             };
                             CYROREXLogger.Log(sheetLog);
 
@@ -316,8 +316,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                                     {
                                         ElementId = viewSheet.Id.ToString(),
                                         ElementName = viewSheet.Title,
-                                        Status = !successParameter ? Status.Error : Status.Information,
-                                        ElementAction = ElementAction.Modify,
+                                        Status = !successParameter ? Status.Failed : Status.SuccessSeeNotes,
+                                        ElementAction = ElementAction.SetParameter,
                                         Notes = "Parameter Name:" + filter.ParameterName + ". " + parameterNote
                                     };
                                     CYROREXLogger.Log(parameterLog);
@@ -342,7 +342,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                             }
                             TaskLog errorLog = new()
                             {
-                                Status = Status.Error,
+                                Status = Status.Failed,
                                 Notes = e.ToString()
                             };
                             CYROREXLogger.Log(errorLog);
@@ -426,7 +426,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                     {
                         TaskLog invalidLog = new()
                         {
-                            Status = Status.Error,
+                            Status = Status.Failed,
                             Notes = "Assembly selected is invalid."
                         };
                         CYROREXLogger.Log(invalidLog);

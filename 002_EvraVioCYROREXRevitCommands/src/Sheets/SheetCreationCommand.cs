@@ -33,11 +33,11 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
       {
         var log = new TaskLog
         {
-          Status = Status.Fatal,
+          Status = Status.Failed,
           Notes = "Task settings were not found.",
         };
         CYROREXLogger.Log(log);
-        throw new CYROREXException(Status.Fatal, "Task settings were not found.");
+        throw new CYROREXException(Status.Failed, "Task settings were not found.");
       }
 
       var revitVariables = RevitState.Document;
@@ -51,11 +51,11 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
       {
         var log = new TaskLog
         {
-          Status = Status.FatalWithReset,
+          Status = Status.Failed,
           Notes = "No elements were selected.",
         };
         CYROREXLogger.Log(log);
-        throw new CYROREXException(Status.FatalWithReset, "No elements were selected.");
+        throw new CYROREXException(Status.Failed, "No elements were selected.");
       }
 
       foreach (var inputId in inputIds)
@@ -76,7 +76,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
           {
             var log = new TaskLog
             {
-              Status = Status.Fatal,
+              Status = Status.Failed,
               Notes = "Document selected is invalid.",
             };
             CYROREXLogger.Log(log);
@@ -100,11 +100,11 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
       {
         var log = new TaskLog
         {
-          Status = Status.FatalWithReset,
+          Status = Status.Failed,
           Notes = "No elements were selected or some input element was invalid",
         };
         CYROREXLogger.Log(log);
-        throw new CYROREXException(Status.FatalWithReset, "No elements were selected or some input element was invalid");
+        throw new CYROREXException(Status.Failed, "No elements were selected or some input element was invalid");
       }
 
       var titleBlock = revitVariables.GetElement(sheetCreationSettings.TitleBlockTypeUniqueId);
@@ -112,11 +112,11 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
       {
         var log = new TaskLog
         {
-          Status = Status.Fatal,
+          Status = Status.Failed,
           Notes = "Title Block selected is invalid.",
         };
         CYROREXLogger.Log(log);
-        throw new CYROREXException(Status.Fatal, "Title Block selected is invalid.");
+        throw new CYROREXException(Status.Failed, "Title Block selected is invalid.");
       }
 
       var resultSheetsdwElementUnits = SheetCreationExecute(
@@ -230,24 +230,24 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
               {
                 ElementId = sheet.Id.ToString(),
                 ElementName = sheet.Title,
-                ElementAction = ElementAction.Sheet,
-                Status = Status.OK
+                ElementAction = ElementAction.CreateSheet,
+                Status = Status.Success
               };
               CYROREXLogger.Log(sheetLog);
               var newElementLog = new TaskLog
               {
                 ElementId = sheet.Id.ToString(),
                 ElementName = sheet.Title,
-                ElementAction = ElementAction.New,
-                Status = Status.OK
+                ElementAction = ElementAction.CreateSheet,
+                Status = Status.Success
               };
               CYROREXLogger.Log(newElementLog);
               var titleBlockLog = new TaskLog
               {
                 ElementId = sheet.Id.ToString(),
                 ElementName = sheet.Title,
-                ElementAction = ElementAction.TitleBlock,
-                Status = Status.OK
+                ElementAction = ElementAction.CreateSheet,
+                Status = Status.Success
               };
               CYROREXLogger.Log(titleBlockLog);
               // Each filter is applied independently. A failed parameter is logged as Fatal but
@@ -257,14 +257,14 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                 foreach (var filter in creator.ParameterSetter.Filters)
                 {
                   if (ParameterSetterUtil.SetParameter
-                    (element: sheet, parameterName: filter.ParameterName, cyrorexSetValue: filter.Input, out var notes))
+                    (sheet, filter.ParameterName, filter.Input, out var notes))
                   {
                     var log = new TaskLog
                     {
                       ElementId = sheet.Id.ToString(),
                       ElementName = sheet.Title,
-                      Status = Status.OK,
-                      ElementAction = ElementAction.Parameters,
+                      Status = Status.Success,
+                      ElementAction = ElementAction.SetParameter,
                       Notes = $"Parameter Name:{filter.ParameterName}. {notes}"
                     };
                     CYROREXLogger.Log(log);
@@ -275,8 +275,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                     {
                       ElementId = sheet.Id.ToString(),
                       ElementName = sheet.Title,
-                      Status = Status.Fatal,
-                      ElementAction = ElementAction.Parameters,
+                      Status = Status.Failed,
+                      ElementAction = ElementAction.SetParameter,
                       Notes = $"Parameter Name:{filter.ParameterName}. {notes}"
                     };
                     CYROREXLogger.Log(log);
@@ -291,7 +291,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
               if (transaction.HasStarted()) { transaction.RollBack(); }
               var log = new TaskLog
               {
-                Status = Status.Fatal,
+                Status = Status.Failed,
                 Notes = exception.ToString(),
               };
               CYROREXLogger.Log(log);
@@ -419,7 +419,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
             {
               var log = new TaskLog
               {
-                Status = Status.Fatal,
+                Status = Status.Failed,
                 Notes = "Document selected is invalid.",
               };
               CYROREXLogger.Log(log);

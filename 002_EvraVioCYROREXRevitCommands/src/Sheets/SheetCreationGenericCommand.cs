@@ -32,11 +32,11 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
             {
                 var log = new TaskLog()
                 {
-                    Status = Status.Failure,
+                    Status = Status.Failed,
                     Notes = "Task settings were not found."
                 };
                 CYROREXLogger.Log(log);
-                throw new CYROREXException(Status.Failure, "Task settings were not found.");
+                throw new CYROREXException(Status.Failed, "Task settings were not found.");
             }
 
             var elementSettings = taskSettings as SheetCreationSettings;
@@ -66,11 +66,11 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
             {
                 var log = new TaskLog()
                 {
-                    Status = Status.Failure,
+                    Status = Status.Failed,
                     Notes = "Title Block selected is invalid."
                 };
                 CYROREXLogger.Log(log);
-                throw new CYROREXException(Status.Failure, "Title Block selected is invalid.");
+                throw new CYROREXException(Status.Failed, "Title Block selected is invalid.");
             }
 
             List<string> sheetUniqueIds;
@@ -183,7 +183,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                             {
                                 ElementId = viewSheet.Id.ToString(),
                                 ElementName = viewSheet.Title,
-                                ElementAction = ElementAction.Create
+                                ElementAction = ElementAction.CreateSheet
                             };
                             log.Status = Status.Success;
                             CYROREXLogger.Log(log);
@@ -191,7 +191,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                             {
                                 ElementId = viewSheet.Id.ToString(),
                                 ElementName = viewSheet.Title,
-                                ElementAction = ElementAction.Add
+                                ElementAction = ElementAction.CreateSheet
                             };
 
                             log2.Status = Status.Success;
@@ -200,7 +200,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                             {
                                 ElementId = viewSheet.Id.ToString(),
                                 ElementName = viewSheet.Title,
-                                ElementAction = ElementAction.TaskSpecific
+                                ElementAction = ElementAction.SetParameter
                             };
 
                             log3.Status = Status.Success;
@@ -215,8 +215,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                                     {
                                         ElementId = viewSheet.Id.ToString(),
                                         ElementName = viewSheet.Name,
-                                        Status = success ? Status.Success : Status.Failure,
-                                        ElementAction = ElementAction.Set,
+                                        Status = success ? Status.Success : Status.Failed,
+                                        ElementAction = ElementAction.SetParameter,
                                         Notes = "Parameter Name:" + filters.ParameterName + ". " + message,
                                     };
                                     CYROREXLogger.Log(log4);
@@ -238,7 +238,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
 
                             var log = new TaskLog()
                             {
-                                Status = Status.Failure,
+                                Status = Status.Failed,
                                 Notes = ex.ToString()
                             };
                             CYROREXLogger.Log(log);
@@ -272,7 +272,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                     var log = new TaskLog()
                     {
                         Status = Status.Warning,
-                        ElementAction = ElementAction.Create,
+                        ElementAction = ElementAction.CreateSheet,
                         Notes = "If using the task as a generic task, no parameter must be present in the naming scheme. Possible solution: Delete the parameter naming unit or uncheck \"Use as Generic Task \". Verify name"
                     };
                     CYROREXLogger.Log(log);

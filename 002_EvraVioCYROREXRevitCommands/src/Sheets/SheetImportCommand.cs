@@ -165,7 +165,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                         var taskLog = new TaskLog()
                         {
                             ElementName = "",
-                            ElementAction = ElementAction.Create
+                            ElementAction = ElementAction.CreateSheet
                         };
                         taskLog.Status = Model.Logger.Status.Failed;
                         taskLog.Notes = e.ToString();
@@ -181,7 +181,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                         {
                             ElementId = vs.UniqueId,
                             ElementName = vs.Title,
-                            ElementAction = ElementAction.Create
+                            ElementAction = ElementAction.CreateSheet
                         };
                         taskLog.Status = Model.Logger.Status.Success;
                         taskLog.Notes = "";
@@ -265,9 +265,9 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                                         {
                                             ElementId = vs.UniqueId,
                                             ElementName = vs.Title,
-                                            ElementAction = ElementAction.Create
+                                            ElementAction = ElementAction.CreateSheet
                                         };
-                                        guidTaskLog.Status = Model.Logger.Status.Unknown;
+                                        guidTaskLog.Status = Model.Logger.Status.Warning;
                                         guidTaskLog.Notes = message;
                                         CYROREXLogger.Log(guidTaskLog);
                                     }
@@ -280,15 +280,15 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                                 {
                                     t.RollBack();
                                 }
-                                var taskLog = new TaskLog()
+                                var parameterLog = new TaskLog()
                                 {
                                     ElementId = vs.Id.ToString(),
                                     ElementName = vs.Title,
-                                    ElementAction = ElementAction.Modify
+                                    ElementAction = ElementAction.SetParameter
                                 };
-                                taskLog.Status = Model.Logger.Status.Failed;
-                                taskLog.Notes = se.Message;
-                                CYROREXLogger.Log(taskLog);
+                                parameterLog.Status = Model.Logger.Status.Failed;
+                                parameterLog.Notes = se.Message;
+                                CYROREXLogger.Log(parameterLog);
                             }
                             catch (Exception e)
                             {
@@ -296,15 +296,15 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                                 {
                                     t.RollBack();
                                 }
-                                var taskLog = new TaskLog()
+                                var parameterLog = new TaskLog()
                                 {
                                     ElementId = vs.Id.ToString(),
                                     ElementName = vs.Title,
-                                    ElementAction = ElementAction.Modify
+                                    ElementAction = ElementAction.SetParameter
                                 };
-                                taskLog.Status = Model.Logger.Status.Failed;
-                                taskLog.Notes = e.ToString();
-                                CYROREXLogger.Log(taskLog);
+                                parameterLog.Status = Model.Logger.Status.Failed;
+                                parameterLog.Notes = e.ToString();
+                                CYROREXLogger.Log(parameterLog);
                             }
                         }
 
@@ -312,7 +312,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                         {
                             ElementId = vs.Id.ToString(),
                             ElementName = vs.Title,
-                            ElementAction = ElementAction.Create
+                            ElementAction = ElementAction.CreateSheet
                         };
                         log.Status = Model.Logger.Status.Success;
                         CYROREXLogger.Log(log);

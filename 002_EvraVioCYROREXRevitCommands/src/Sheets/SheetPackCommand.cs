@@ -77,9 +77,9 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
             // Any settings object that is not SheetPackSettings, including null, is rejected here.
             if (!(taskSettings is SheetPackSettings settings))
             {
-                TaskLog taskLog = new TaskLog { Status = Status.FatalError, Notes = SheetPackError.InvalidSettings.GetDescription() };
+                TaskLog taskLog = new TaskLog { Status = Status.Failed, Notes = SheetPackError.InvalidSettings.GetDescription() };
                 CYROREXLogger.Log(taskLog);
-                throw new InvalidSheetPackSettingsException(Status.FatalError);
+                throw new InvalidSheetPackSettingsException(Status.Failed);
             }
             SheetPackInput sheetPackInput;
             List<(ZonePanel, ZoneSettings)> zonesAndZoneSettings;
@@ -96,13 +96,13 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
             }
             catch (CYROREXException e)
             {
-                throw new CYROREXException(Status.FatalError, e.Message);
+                throw new CYROREXException(Status.Failed, e.Message);
             }
             catch (Exception e)
             {
-                TaskLog taskLog = new TaskLog { Status = Status.FatalError, Notes = SheetPackError.InvalidElementList.GetDescription() };
+                TaskLog taskLog = new TaskLog { Status = Status.Failed, Notes = SheetPackError.InvalidElementList.GetDescription() };
                 CYROREXLogger.Log(taskLog);
-                throw new InvalidElementListException(Status.FatalError);
+                throw new InvalidElementListException(Status.Failed);
             }
 
 
@@ -111,9 +111,9 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
             // must stay ahead of it.
             if (settings.SelectedSheetPackLayout == null)
             {
-                TaskLog taskLog = new TaskLog { Status = Status.FatalError, Notes = SheetPackError.NoSelectedSheetPackLayout.GetDescription() };
+                TaskLog taskLog = new TaskLog { Status = Status.Failed, Notes = SheetPackError.NoSelectedSheetPackLayout.GetDescription() };
                 CYROREXLogger.Log(taskLog);
-                throw new NoSheetPackLayoutSelectedException(Status.FatalError);
+                throw new NoSheetPackLayoutSelectedException(Status.Failed);
             }
             zonesAndZoneSettings = sheetpackSettings.SelectedSheetPackLayout.NewZonesAndSettings;
 
@@ -125,22 +125,22 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
 
                 if (zoneSettings.HorizontalSpacing < 0 || zoneSettings.HorizontalSpacing > 100)
                 {
-                    TaskLog taskLog = new TaskLog { Status = Status.FatalError, Notes = SheetPackError.InvalidHorizontalSpacing.GetDescription() };
+                    TaskLog taskLog = new TaskLog { Status = Status.Failed, Notes = SheetPackError.InvalidHorizontalSpacing.GetDescription() };
                     CYROREXLogger.Log(taskLog);
-                    throw new InvalidHorizontalSpacingException(Status.FatalError);
+                    throw new InvalidHorizontalSpacingException(Status.Failed);
                 }
                 if (zoneSettings.VerticalSpacing < 0 || zoneSettings.VerticalSpacing > 100)
                 {
-                    TaskLog taskLog = new TaskLog { Status = Status.FatalError, Notes = SheetPackError.InvalidVerticalSpacing.GetDescription() };
+                    TaskLog taskLog = new TaskLog { Status = Status.Failed, Notes = SheetPackError.InvalidVerticalSpacing.GetDescription() };
                     CYROREXLogger.Log(taskLog);
-                    throw new InvalidVerticalSpacingException(Status.FatalError);
+                    throw new InvalidVerticalSpacingException(Status.Failed);
                 }
                 var zoneAnchorPoint = zoneSettings.AnchorPoint;
                 if (!SupportedAnchorPoints.Contains(zoneSettings.AnchorPoint))
                 {
-                    TaskLog taskLog = new TaskLog { Status = Status.FatalError, Notes = SheetPackError.UnsupportedZoneAnchordPoint.GetDescription() };
+                    TaskLog taskLog = new TaskLog { Status = Status.Failed, Notes = SheetPackError.UnsupportedZoneAnchordPoint.GetDescription() };
                     CYROREXLogger.Log(taskLog);
-                    throw new UnsupportedZoneAnchordPointException(Status.FatalError);
+                    throw new UnsupportedZoneAnchordPointException(Status.Failed);
                 }
             }
 
@@ -154,15 +154,15 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
             // its own, more specific error.
             if (!views.Any() && !sheets.Any())
             {
-                TaskLog taskLog = new TaskLog { Status = Status.FatalError, Notes = SheetPackError.NoValidSheetsOrViews.GetDescription() };
+                TaskLog taskLog = new TaskLog { Status = Status.Failed, Notes = SheetPackError.NoValidSheetsOrViews.GetDescription() };
                 CYROREXLogger.Log(taskLog);
-                throw new NoValidSheetsOrViewsException(Status.FatalError);
+                throw new NoValidSheetsOrViewsException(Status.Failed);
             }
             if (!sheets.Any())
             {
-                TaskLog taskLog = new TaskLog { Status = Status.FatalError, Notes = SheetPackError.NoValidSheets.GetDescription() };
+                TaskLog taskLog = new TaskLog { Status = Status.Failed, Notes = SheetPackError.NoValidSheets.GetDescription() };
                 CYROREXLogger.Log(taskLog);
-                throw new NoValidSheetsException(Status.FatalError);
+                throw new NoValidSheetsException(Status.Failed);
             }
             // A layout with no views can still be valid when some zone is configured to carry a
             // legend or schedule. That zone's items are looked up by unique id later, not taken
@@ -174,9 +174,9 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
             // Views are required only when no zone supplies legends or schedules of its own.
             if (!views.Any() && !checkGrouping)
             {
-                TaskLog taskLog = new TaskLog { Status = Status.FatalError, Notes = SheetPackError.NoValidViews.GetDescription() };
+                TaskLog taskLog = new TaskLog { Status = Status.Failed, Notes = SheetPackError.NoValidViews.GetDescription() };
                 CYROREXLogger.Log(taskLog);
-                throw new NoValidViewsException(Status.FatalError);
+                throw new NoValidViewsException(Status.Failed);
             }
 
             var placedElementIds = SheetPackExecute(RevitState.Document, settings, sheetPackInput, updateProgressBar);
@@ -269,7 +269,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                         {
                             // With OverflowIgnore, the whole grouping goes onto its first sheet
                             // with overflow allowed, and no new sheets are created.
-                            if (sheetPackSettings.SheetPackOverflowSetting == SheetPackOverflowSetting.OverflowIgnore)
+                            if (sheetPackSettings.SheetPackOverflowSetting == SheetPackOverflowSetting.LeaveViewsOnSheet)
                             {
                                 TryToPositionViewsOnSheet(doc, grouping.SheetTrackers.First(), grouping.ViewTrackers, true);
                             }
@@ -317,7 +317,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                             }
                         }
                         // If no sheets use default settings to place views
-                        else if (sheetPackSettings.SheetPackItemSetting == SheetPackItemSetting.AlwaysNew)
+                        else if (sheetPackSettings.SheetPackItemSetting == SheetPackItemSetting.SingleItemPerSheet)
                         {
                             // Prefers an ungrouped sheet that has nothing positioned on it yet.
                             // Otherwise it falls back to the last ungrouped sheet, which is null
@@ -330,9 +330,9 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                             {
                                 // Under OverflowIgnore no sheet may be created, so this grouping
                                 // is logged and skipped.
-                                if (sheetPackSettings.SheetPackOverflowSetting == SheetPackOverflowSetting.OverflowIgnore)
+                                if (sheetPackSettings.SheetPackOverflowSetting == SheetPackOverflowSetting.LeaveViewsOnSheet)
                                 {
-                                    TaskLog taskLog = new TaskLog { Status = Status.FatalError, Notes = SheetPackError.LastSheetWasUsed.GetDescription() };
+                                    TaskLog taskLog = new TaskLog { Status = Status.Failed, Notes = SheetPackError.LastSheetWasUsed.GetDescription() };
                                     CYROREXLogger.Log(taskLog);
                                     continue;
                                 }
@@ -355,7 +355,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                                 sheetWithPlacedViews.Last() : sheetPackInput.UngroupedSheetTrackers.FirstOrDefault();
                             if (uniqueSheetPositions == null)
                             {
-                                TaskLog taskLog = new TaskLog { Status = Status.FatalError, Notes = SheetPackError.LastSheetWasUsed.GetDescription() };
+                                TaskLog taskLog = new TaskLog { Status = Status.Failed, Notes = SheetPackError.LastSheetWasUsed.GetDescription() };
                                 CYROREXLogger.Log(taskLog);
                             }
                             else if (!TryToPositionViewsOnSheet(doc, uniqueSheetPositions, grouping.ViewTrackers, false, true))
@@ -364,7 +364,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                                 // has content and the overflow setting allows creation. Otherwise
                                 // the same sheet is reused with overflow.
                                 var noNewSheetAndUsedRemainging = sheetPackInput.UngroupedSheetTrackers.Where(st => !st.PositionedViews.Any()).FirstOrDefault() == null;
-                                var tempSheetTracker = noNewSheetAndUsedRemainging && sheetPackSettings.SheetPackOverflowSetting == SheetPackOverflowSetting.OverflowCreateNewSheet
+                                var tempSheetTracker = noNewSheetAndUsedRemainging && sheetPackSettings.SheetPackOverflowSetting == SheetPackOverflowSetting.CreateANewSheet
                                     ? DuplicateSheetTracker(doc, uniqueSheetPositions, zonesAndZoneSettings) : uniqueSheetPositions;
                                 // Reference comparison: only a freshly duplicated tracker is added
                                 // to the list.
@@ -408,7 +408,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                             // Under OverflowIgnore, the view is forced onto the last sheet.
                             // Otherwise a duplicate of that sheet receives it.
                             var sheetToPositionViewOn = unusedSheet
-                                ?? (sheetPackSettings.SheetPackOverflowSetting == SheetPackOverflowSetting.OverflowIgnore ? lastNotEmptySheet :
+                                ?? (sheetPackSettings.SheetPackOverflowSetting == SheetPackOverflowSetting.LeaveViewsOnSheet ? lastNotEmptySheet :
                                     DuplicateSheetTracker(doc, lastNotEmptySheet, zonesAndZoneSettings));
                             var titleBlockTypeId = SheetUtil.GetTitleBlockInstance(doc.GetElement(lastNotEmptySheet.RevitId) as ViewSheet).Symbol.Id;
                             if (sheetToPositionViewOn != lastNotEmptySheet && unusedSheet == null)
@@ -505,10 +505,10 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                     }
                     else
                     {
-                        status = Status.FatalError;
+                        status = Status.Failed;
                         message = "Failed to place view \'" + viewName + "\'";
                     }
-                    TaskLog taskLog = new TaskLog { Status = status, ElementAction = ElementAction.Placed, ElementId = sheetTracker.RevitId.ToString(), ElementName = sheetNumber, Notes = message };
+                    TaskLog taskLog = new TaskLog { Status = status, ElementAction = ElementAction.PlacedView, ElementId = sheetTracker.RevitId.ToString(), ElementName = sheetNumber, Notes = message };
                     CYROREXLogger.Log(taskLog);
                 }
             }
@@ -522,7 +522,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                 {
                     viewName = spgvSheetView.Title;
                 }
-                TaskLog taskLog = new TaskLog { Status = Status.FatalError, ElementAction = ElementAction.Placed, ElementId = view.Id.GetElementIdInteger().ToString(), ElementName = viewName, Notes = "Could not place view on any sheets" };
+                TaskLog taskLog = new TaskLog { Status = Status.Failed, ElementAction = ElementAction.PlacedView, ElementId = view.Id.GetElementIdInteger().ToString(), ElementName = viewName, Notes = "Could not place view on any sheets" };
                 CYROREXLogger.Log(taskLog);
             }
             return new List<CYROREXElementUnit>();
@@ -629,7 +629,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                             // so the whole run stops.
                             if (!settings.GroupSheetsWithViewsIds.ContainsKey(viewOrSheet.UniqueId))
                             {
-                                TaskLog taskLog = new TaskLog { Status = Status.FatalError, Notes = SheetPackError.GroupMapperFailed.GetDescription() };
+                                TaskLog taskLog = new TaskLog { Status = Status.Failed, Notes = SheetPackError.GroupMapperFailed.GetDescription() };
                                 CYROREXLogger.Log(taskLog);
                                 throw new CYROREXException("Rerun sheet with views mapper.");
                             }
@@ -662,7 +662,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                                     else
                                     {
                                         TaskLog taskLog = new TaskLog { ElementId = viewUniqueId };
-                                        taskLog.Status = Status.FatalError;
+                                        taskLog.Status = Status.Failed;
                                         taskLog.Notes = "View selected is Invalid";
                                         CYROREXLogger.Log(taskLog);
                                     }
@@ -683,7 +683,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                 // Lets relax the check, can't work with a sheet thats empty.
                 if (!FilterOutInvalidIds(doc, element.InputUniqueIds).Any() && !FilterOutInvalidIds(doc, element.OutputUniqueIds).Any())
                 {
-                    TaskLog taskLog = new TaskLog { Status = Status.ExceptionWarning, Notes = SheetPackWarning.EmptyElementUnit.GetDescription() };
+                    TaskLog taskLog = new TaskLog { Status = Status.Warning, Notes = SheetPackWarning.EmptyElementUnit.GetDescription() };
                     CYROREXLogger.Log(taskLog);
                     continue;
                 }
@@ -842,7 +842,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                     var isFakeElement = uniqueId.Contains(SheetCreationGenericCommand.fakeUniqueIdPrefix);
                     if ((!isFakeElement && element == null) || ((isFakeElement) && warnAboutFakeElements))
                     {
-                        TaskLog taskLog = new TaskLog { Status = Status.ExceptionWarning, Notes = SheetPackWarning.InvalidUniqueId.GetDescription(), ElementId = uniqueId };
+                        TaskLog taskLog = new TaskLog { Status = Status.Warning, Notes = SheetPackWarning.InvalidUniqueId.GetDescription(), ElementId = uniqueId };
                         CYROREXLogger.Log(taskLog);
                     }
                     if (element != null)
@@ -870,7 +870,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                 }
                 else
                 {
-                    TaskLog taskLog = new TaskLog { Status = Status.ExceptionWarning, Notes = SheetPackWarning.ExpectedView.GetDescription(), ElementId = potentialView.Id.ToString() };
+                    TaskLog taskLog = new TaskLog { Status = Status.Warning, Notes = SheetPackWarning.ExpectedView.GetDescription(), ElementId = potentialView.Id.ToString() };
                     CYROREXLogger.Log(taskLog);
                 }
             }
@@ -888,7 +888,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                 {
                     if (!IsValidSheetPackingSheet(viewOrSheet as ViewSheet))
                     {
-                        TaskLog taskLog = new TaskLog { Status = Status.ExceptionWarning, Notes = SheetPackWarning.InvalidSheet.GetDescription(), ElementId = viewOrSheet.Id.GetElementIdInteger().ToString() };
+                        TaskLog taskLog = new TaskLog { Status = Status.Warning, Notes = SheetPackWarning.InvalidSheet.GetDescription(), ElementId = viewOrSheet.Id.GetElementIdInteger().ToString() };
                         CYROREXLogger.Log(taskLog);
                     }
                     else
@@ -900,7 +900,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                 {
                     if (!IsValidSheetPackingView(viewOrSheet))
                     {
-                        TaskLog taskLog = new TaskLog { Status = Status.ExceptionWarning, Notes = SheetPackWarning.InvalidView.GetDescription(), ElementId = viewOrSheet.Id.GetElementIdInteger().ToString() };
+                        TaskLog taskLog = new TaskLog { Status = Status.Warning, Notes = SheetPackWarning.InvalidView.GetDescription(), ElementId = viewOrSheet.Id.GetElementIdInteger().ToString() };
                         CYROREXLogger.Log(taskLog);
                     }
                     else
@@ -928,7 +928,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                 }
                 else
                 {
-                    TaskLog taskLog = new TaskLog { Status = Status.ExceptionWarning, Notes = SheetPackWarning.InvalidGroupingElement.GetDescription(), ElementId = element.Id.ToString() };
+                    TaskLog taskLog = new TaskLog { Status = Status.Warning, Notes = SheetPackWarning.InvalidGroupingElement.GetDescription(), ElementId = element.Id.ToString() };
                     CYROREXLogger.Log(taskLog);
                 }
             }

@@ -65,7 +65,7 @@ public class SmartAnnotateCommand : CYROREXExternalCommand
 			catch (Exception ex)
 			{
 				// One failed view is logged and the remaining views still run.
-				CYROREXLogger.Log(new TaskLog { ElementAction = ElementAction.SPOT_ANNOTATION, Status = Status.FAILED, ElementName = views[i].Name, ElementId = views[i].Id.ToString(), Notes = ex.Message });
+				CYROREXLogger.Log(new TaskLog { ElementAction = ElementAction.SmartAnnotationsCreated, Status = Status.Failed, ElementName = views[i].Name, ElementId = views[i].Id.ToString(), Notes = ex.Message });
 			}
 		}
 		updateProgressBar?.Invoke(100);
@@ -112,12 +112,12 @@ public class SmartAnnotateCommand : CYROREXExternalCommand
 			// differs.
 			bool outdated = settings.RerunMode switch
 			{
-				SmartAnnotationRerunMode.ReownAll => true,
-				SmartAnnotationRerunMode.OnlyNew => host == null,
+				SmartAnnotationRerunMode.FullReset => true,
+				SmartAnnotationRerunMode.TagUntaggedOnly => host == null,
 				_ => host == null || changed
 			};
 			// Text-note fallbacks of these kinds are regenerated so that native annotations can replace them.
-			if (!outdated && settings.RerunMode != SmartAnnotationRerunMode.OnlyNew && owned.Annotation is TextNote)
+			if (!outdated && settings.RerunMode != SmartAnnotationRerunMode.TagUntaggedOnly && owned.Annotation is TextNote)
 			{
 				// Owner keys end in ":kind" (tag, run0, spot1, slope, risedrop); no colon gives an
 				// index of 0 and an empty kind, which matches none of the regenerated kinds.
@@ -195,7 +195,7 @@ public class SmartAnnotateCommand : CYROREXExternalCommand
 		{
 			// Dropped placements get no creation order; an order is kept only when its request key
 			// has a payload.
-			if (planned.Outcome != PlacementOutcome.Dropped && ordersByKey.TryGetValue(planned.Request.Key, out var orderData))
+			if (planned.Outcome != PlacementOutcome.Skipped && ordersByKey.TryGetValue(planned.Request.Key, out var orderData))
 			{
 				orderData.Plan = planned;
 				viewPlan.Orders.Add(orderData);
@@ -229,7 +229,7 @@ public class SmartAnnotateCommand : CYROREXExternalCommand
 			{
 				Key = ownerKey,
 				ElementKey = point.UniqueId,
-				Priority = point.IsEquipment ? AnnotationPriority.EquipmentTag : AnnotationPriority.Fitting,
+				Priority = point.IsEquipment ? AnnotationPriority.Equipment : AnnotationPriority.PointElement,
 				Anchor = point.LocationPaper,
 				WidthMm = width,
 				HeightMm = height,
@@ -264,7 +264,7 @@ public class SmartAnnotateCommand : CYROREXExternalCommand
 					byId[linear.UniqueId] = linear;
 				}
 			}
-			var runs = RunGrouping.Group(runInputs, gapToleranceMm: 1.0, breakAngleDegrees: 5.0, slopeTolerance: 0.02);
+			var runs = RunGrouping.Group(runInputs, joinToleranceMm: 1.0, angleToleranceDeg: 5.0, elevationToleranceM: 0.02);
 			foreach (var run in runs)
 			{
 				// The first segment's element stands for the whole run: its rule, settings, keys
@@ -278,7 +278,7 @@ public class SmartAnnotateCommand : CYROREXExternalCommand
 				}
 				var anchors = run.RepeatPoints(representative.Rule.RepeatIntervalMm);
 				bool wantElevation = representative.DisciplineSettings.ElevationEnabled;
-				bool spotMode = settings.ElevationOutputMode == ElevationOutputMode.SpotElevation;
+				bool spotMode = settings.ElevationOutputMode == ElevationOutputMode.NativeSpotElevations;
 				for (int i = 0; i < anchors.Count; i++)
 				{
 					string runKey = representative.UniqueId + ":run" + i;
@@ -304,7 +304,7 @@ public class SmartAnnotateCommand : CYROREXExternalCommand
 							{
 								Key = spotKey,
 								ElementKey = representative.UniqueId,
-								Priority = AnnotationPriority.RunSizeTag,
+								Priority = AnnotationPriority.LinearRun,
 								Anchor = mapper.ToPaper(target.Value.point),
 								WidthMm = width,
 								HeightMm = height,
@@ -329,7 +329,7 @@ public class SmartAnnotateCommand : CYROREXExternalCommand
 					{
 						Key = runKey,
 						ElementKey = representative.UniqueId,
-						Priority = AnnotationPriority.RunSizeTag,
+						Priority = AnnotationPriority.LinearRun,
 						Anchor = anchors[i],
 						WidthMm = runWidth,
 						HeightMm = runHeight,
@@ -369,7 +369,7 @@ public class SmartAnnotateCommand : CYROREXExternalCommand
 				{
 					Key = ownerKey,
 					ElementKey = vertical.UniqueId,
-					Priority = AnnotationPriority.Fitting,
+					Priority = AnnotationPriority.PointElement,
 					Anchor = vertical.StartPaper,
 					WidthMm = rWidth,
 					HeightMm = rHeight,
@@ -490,7 +490,7 @@ public class SmartAnnotateCommand : CYROREXExternalCommand
 		{
 			return;
 		}
-		string text = EvraVio.CYROREX.Model.SmartAnnotation.SlopeMath.Format(slope, representative.DisciplineSettings.SlopeFormat == SlopeFormat.ReciprocalFraction);
+		string text = EvraVio.CYROREX.Model.SmartAnnotation.SlopeMath.Format(slope, representative.DisciplineSettings.SlopeFormat == SlopeFormat.Ratio);
 		double height;
 		double width;
 			if (!string.IsNullOrEmpty(representative.DisciplineSettings.SlopeTagTypeUniqueId))
@@ -513,7 +513,7 @@ public class SmartAnnotateCommand : CYROREXExternalCommand
 		{
 			Key = ownerKey,
 			ElementKey = representative.UniqueId,
-			Priority = AnnotationPriority.ElevationBlock,
+			Priority = AnnotationPriority.FixedElevation,
 			Anchor = new Point2D(mid.X + nx * offset, mid.Y + ny * offset),
 			WidthMm = width,
 			HeightMm = height,
@@ -598,7 +598,7 @@ public class SmartAnnotateCommand : CYROREXExternalCommand
 		}
 		if (representative.DisciplineSettings.FlowArrowsEnabled && !representative.FlowDefined)
 		{
-			viewPlan.Review.Add(new ReviewEntry(representative.UniqueId, ReviewIssueKind.FlowDirectionUndefined, $"Flow direction undefined on {representative.SizeText} {representative.SystemText}; flow arrow skipped."));
+			viewPlan.Review.Add(new ReviewEntry(representative.UniqueId, ReviewIssueKind.UndefinedFlow, $"Flow direction undefined on {representative.SizeText} {representative.SystemText}; flow arrow skipped."));
 		}
 	}
 
@@ -624,7 +624,7 @@ public class SmartAnnotateCommand : CYROREXExternalCommand
 	{
 		try
 		{
-			if (settings.DatumMode == ElevationDatumMode.SharedSite)
+			if (settings.DatumMode == ElevationDatumMode.SurveyPoint)
 				{
 					var position = doc.ActiveProjectLocation.GetProjectPosition(XYZ.Zero);
 					// The shared-site datum is the negated shared elevation of the project origin,
@@ -701,11 +701,11 @@ public class SmartAnnotateCommand : CYROREXExternalCommand
 				{
 					// A failed annotation becomes a review entry and the remaining orders
 					// continue.
-					viewPlan.Review.Add(new ReviewEntry(order.HostUniqueId, ReviewIssueKind.LeaderGap, $"\"{order.Text.Replace('\n', ' ')}\" failed to create: {ex.Message}"));
+					viewPlan.Review.Add(new ReviewEntry(order.HostUniqueId, ReviewIssueKind.NotPlaced, $"\"{order.Text.Replace('\n', ' ')}\" failed to create: {ex.Message}"));
 				}
 			}
 			ResolveResidualOverlaps(doc, view, mapper, created, viewPlan);
-			if (settings.ElevationOutputMode == ElevationOutputMode.SharedParameters)
+			if (settings.ElevationOutputMode == ElevationOutputMode.SharedParameterTags)
 			{
 				// Parameters are written inside the same transaction as the annotations.
 				WriteSharedParameters(settings, linears, viewPlan);
@@ -916,7 +916,7 @@ public class SmartAnnotateCommand : CYROREXExternalCommand
 		catch (Exception) { }
 		if (remaining)
 		{
-			viewPlan.Review.Add(new ReviewEntry("", ReviewIssueKind.Overlap, "Some annotations still overlap after the automatic tidy passes; adjust them manually."));
+			viewPlan.Review.Add(new ReviewEntry("", ReviewIssueKind.BestEffortPlacement, "Some annotations still overlap after the automatic tidy passes; adjust them manually."));
 		}
 	}
 
@@ -1098,7 +1098,7 @@ public class SmartAnnotateCommand : CYROREXExternalCommand
 	private void WriteLogs(View view, ViewAnnotationPlan viewPlan)
 	{
 		int placed = viewPlan.Orders.Count(o => o.Plan.Outcome == PlacementOutcome.Placed);
-		int conflicted = viewPlan.Orders.Count(o => o.Plan.Outcome == PlacementOutcome.BestEffort);
+		int conflicted = viewPlan.Orders.Count(o => o.Plan.Outcome == PlacementOutcome.PlacedBestEffort);
 		var notes = new List<string>();
 		if (conflicted > 0)
 		{
@@ -1114,8 +1114,8 @@ public class SmartAnnotateCommand : CYROREXExternalCommand
 		}
 		CYROREXLogger.Log(new TaskLog
 		{
-			ElementAction = ElementAction.SPOT_ANNOTATION,
-			Status = conflicted > 0 || viewPlan.Review.Count > 0 ? Status.WARNING : Status.SUCCESS,
+			ElementAction = ElementAction.SmartAnnotationsCreated,
+			Status = conflicted > 0 || viewPlan.Review.Count > 0 ? Status.Warning : Status.Success,
 			ElementName = view.Name,
 			ElementId = view.Id.ToString(),
 			Notes = $"Placed {placed + conflicted} annotation(s). {string.Join(" ", notes)}".Trim()
@@ -1143,8 +1143,8 @@ public class SmartAnnotateCommand : CYROREXExternalCommand
 				catch (Exception) { }
 				CYROREXLogger.Log(new TaskLog
 				{
-					ElementAction = ElementAction.SPOT_ANNOTATION,
-					Status = Status.WARNING,
+					ElementAction = ElementAction.SmartAnnotationsCreated,
+					Status = Status.Warning,
 					ElementName = review.Kind.ToString(),
 					ElementId = hostId,
 					Notes = review.Message
@@ -1154,8 +1154,8 @@ public class SmartAnnotateCommand : CYROREXExternalCommand
 			{
 				CYROREXLogger.Log(new TaskLog
 				{
-					ElementAction = ElementAction.SPOT_ANNOTATION,
-					Status = Status.WARNING,
+					ElementAction = ElementAction.SmartAnnotationsCreated,
+					Status = Status.Warning,
 					ElementName = group.Key.ToString(),
 					ElementId = "",
 					Notes = $"...and {total - shown} more element(s) with the same issue in view '{view.Name}'."
@@ -1167,7 +1167,7 @@ public class SmartAnnotateCommand : CYROREXExternalCommand
 	public IEnumerable<EvraVio.CYROREX.Core.CommandQueue.ThreadRouter> ExecuteWithViewSwitching(ISDWTaskSettings taskSettings, List<CYROREXElementUnit> inputElementUnits, Action<int>? updateProgressBar, Action<List<CYROREXElementUnit>> onComplete, Action<Exception> onError)
 	{
 		// The whole run executes on the Revit API thread before completion or error is reported.
-		yield return EvraVio.CYROREX.Core.CommandQueue.ThreadRouter.RevitApiThread;
+		yield return EvraVio.CYROREX.Core.CommandQueue.ThreadRouter.Main;
 		List<CYROREXElementUnit>? result = null;
 		Exception? error = null;
 		try

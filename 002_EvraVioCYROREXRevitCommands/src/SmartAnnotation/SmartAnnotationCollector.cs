@@ -151,7 +151,7 @@ internal static class SmartAnnotationCollector
             if (element is Pipe pipe && pipe.MEPSystem is PipingSystem pipingSystem)
                 return FromPipeSystem(pipingSystem.SystemType.ToString());
             if (element is Duct)
-                return MEPDiscipline.HVAC;
+                return MEPDiscipline.Hvac;
             if (element is FamilyInstance { MEPModel.ConnectorManager: { } connectors })
             {
                 foreach (Connector connector in connectors.Connectors)
@@ -178,7 +178,7 @@ internal static class SmartAnnotationCollector
     {
         if (systemType == "Sanitary" || systemType == "Vent"
             || systemType.StartsWith("Domestic", StringComparison.Ordinal))
-            return MEPDiscipline.Plumbing;
+            return MEPDiscipline.PlumbingDrainage;
         if (systemType.StartsWith("FireProtect", StringComparison.Ordinal))
             return MEPDiscipline.FireProtection;
         return MEPDiscipline.Electrical;
@@ -423,9 +423,9 @@ internal static class SmartAnnotationCollector
         {
             switch (discipline.UndergroundRule)
             {
-                case UndergroundRule.LevelReference:
+                case UndergroundRule.BelowReferenceLevel:
                     return topZ < referenceLevelZ;
-                case UndergroundRule.ParameterName:
+                case UndergroundRule.ParameterFlag:
                     if (string.IsNullOrEmpty(discipline.UndergroundParameterName))
                         return false;
                     Parameter? parameter = mepCurve.LookupParameter(discipline.UndergroundParameterName);

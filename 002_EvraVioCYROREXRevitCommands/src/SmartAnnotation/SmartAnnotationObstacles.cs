@@ -37,11 +37,11 @@ internal static class SmartAnnotationObstacles
                 if (element is IndependentTag or TextNote or Dimension or SpotDimension
                     or AnnotationSymbol)
                 {
-                    kind = ObstacleKind.Annotation;
+                    kind = ObstacleKind.ExistingAnnotation;
                 }
                 else if (element.Category is { CategoryType: CategoryType.Model })
                 {
-                    kind = ObstacleKind.Model;
+                    kind = ObstacleKind.ModelGeometry;
                 }
                 else
                 {
@@ -76,7 +76,7 @@ internal static class SmartAnnotationObstacles
                 {
                     Point2D end = mapper.ToPaper(curve.GetEndPoint(index));
                     grid.Insert(Rect2D.FromCenter(end,
-                        GridBubbleRadiusMm * 2, GridBubbleRadiusMm * 2), ObstacleKind.Annotation);
+                        GridBubbleRadiusMm * 2, GridBubbleRadiusMm * 2), ObstacleKind.ExistingAnnotation);
                 }
             }
             catch (Exception)
@@ -110,10 +110,10 @@ internal static class SmartAnnotationObstacles
             // Four 2000 mm bands fill everything outside the inset frame. The top and bottom bands
             // span the full width, and the side bands cover the remaining height.
             const double Band = 2000;
-            grid.Insert(new Rect2D(minX - Band, maxY, maxX + Band, maxY + Band), ObstacleKind.CropFrame);
-            grid.Insert(new Rect2D(minX - Band, minY - Band, maxX + Band, minY), ObstacleKind.CropFrame);
-            grid.Insert(new Rect2D(minX - Band, minY, minX, maxY), ObstacleKind.CropFrame);
-            grid.Insert(new Rect2D(maxX, minY, maxX + Band, maxY), ObstacleKind.CropFrame);
+            grid.Insert(new Rect2D(minX - Band, maxY, maxX + Band, maxY + Band), ObstacleKind.CropMargin);
+            grid.Insert(new Rect2D(minX - Band, minY - Band, maxX + Band, minY), ObstacleKind.CropMargin);
+            grid.Insert(new Rect2D(minX - Band, minY, minX, maxY), ObstacleKind.CropMargin);
+            grid.Insert(new Rect2D(maxX, minY, maxX + Band, maxY), ObstacleKind.CropMargin);
         }
         catch (Exception)
         {

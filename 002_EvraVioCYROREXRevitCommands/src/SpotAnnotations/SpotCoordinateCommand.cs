@@ -101,7 +101,7 @@ namespace EvraVio.CYROREX.Revit.Commands.SpotAnnotations
                         {
                             CYROREXLogger.Log(new TaskLog
                             {
-                                ElementAction = ElementAction.CreateSpotCoordinate,
+                                ElementAction = ElementAction.SpotCoordinatesCreated,
                                 Status = Status.Warning,
                                 ElementName = element.Name,
                                 ElementId = element.Id.ToString(),
@@ -126,7 +126,7 @@ namespace EvraVio.CYROREX.Revit.Commands.SpotAnnotations
                             {
                                 CYROREXLogger.Log(new TaskLog
                                 {
-                                    ElementAction = ElementAction.CreateSpotCoordinate,
+                                    ElementAction = ElementAction.SpotCoordinatesCreated,
                                     Status = Status.Warning,
                                     ElementName = element.Name + " — " + view.Name,
                                     ElementId = element.Id.ToString(),
@@ -179,8 +179,8 @@ namespace EvraVio.CYROREX.Revit.Commands.SpotAnnotations
                     {
                         CYROREXLogger.Log(new TaskLog
                         {
-                            ElementAction = ElementAction.CreateSpotCoordinate,
-                            Status = Status.Error,
+                            ElementAction = ElementAction.SpotCoordinatesCreated,
+                            Status = Status.Failed,
                             ElementName = element.Name + " — " + view.Name,
                             ElementId = element.Id.ToString(),
                             Notes = ex.Message
@@ -240,8 +240,8 @@ namespace EvraVio.CYROREX.Revit.Commands.SpotAnnotations
                     bool anyFailed = created < plan.Placements.Count;
                     CYROREXLogger.Log(new TaskLog
                     {
-                        ElementAction = ElementAction.CreateSpotCoordinate,
-                        Status = anyFailed ? Status.Error : (created > 0 && plan.Skipped == 0 ? Status.Success : Status.Warning),
+                        ElementAction = ElementAction.SpotCoordinatesCreated,
+                        Status = anyFailed ? Status.Failed : (created > 0 && plan.Skipped == 0 ? Status.Success : Status.Warning),
                         ElementName = plan.ElementName,
                         ElementId = plan.ElementId,
                         Notes = string.Join(" ", plan.Notes.Distinct())
@@ -309,7 +309,7 @@ namespace EvraVio.CYROREX.Revit.Commands.SpotAnnotations
             Action<Exception> onError)
         {
             // Run the whole task step on the main thread.
-            yield return ThreadRouter.MainThread;
+            yield return ThreadRouter.Main;
 
             List<CYROREXElementUnit> results = null;
             Exception caughtException = null;

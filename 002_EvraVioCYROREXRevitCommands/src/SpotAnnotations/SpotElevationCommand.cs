@@ -55,7 +55,7 @@ namespace EvraVio.CYROREX.Revit.Commands.SpotAnnotations
             (List<View> targetViews, List<Element> elements) = SpotAnnotationDuplicateGuard.SplitViewsAndElements(document, cyrorexElementUnits);
             if (!elements.Any())
             {
-                throw new CYROREXException(Status.Error, "No elements were selected.");
+                throw new CYROREXException(Status.Failed, "No elements were selected.");
             }
 
             DimensionType spotType = string.IsNullOrEmpty(settings.SpotTypeUniqueId) ? null : document.GetElement(settings.SpotTypeUniqueId) as DimensionType;
@@ -85,7 +85,7 @@ namespace EvraVio.CYROREX.Revit.Commands.SpotAnnotations
                         var bounds = element.get_BoundingBox(targetView);
                         if (bounds == null)
                         {
-                            CYROREXLogger.Log(new TaskLog { ElementAction = ElementAction.PlaceSpotElevation, Status = Status.Error, ElementName = element.Name, ElementId = element.Id.ToString(), Notes = $"Element is not visible in view \"{targetView.Name}\"; skipped." });
+                            CYROREXLogger.Log(new TaskLog { ElementAction = ElementAction.SpotElevationsCreated, Status = Status.Failed, ElementName = element.Name, ElementId = element.Id.ToString(), Notes = $"Element is not visible in view \"{targetView.Name}\"; skipped." });
                         }
                         else
                         {
@@ -143,7 +143,7 @@ namespace EvraVio.CYROREX.Revit.Commands.SpotAnnotations
                     }
                     catch (Exception ex)
                     {
-                        CYROREXLogger.Log(new TaskLog { ElementAction = ElementAction.PlaceSpotElevation, Status = Status.Failed, ElementName = $"{element.Name} — {targetView.Name}", ElementId = element.Id.ToString(), Notes = ex.Message });
+                        CYROREXLogger.Log(new TaskLog { ElementAction = ElementAction.SpotElevationsCreated, Status = Status.Failed, ElementName = $"{element.Name} — {targetView.Name}", ElementId = element.Id.ToString(), Notes = ex.Message });
                     }
                     stepId++;
                     updateProgressBar?.Invoke(stepId * 50 / step);
@@ -183,7 +183,7 @@ namespace EvraVio.CYROREX.Revit.Commands.SpotAnnotations
                     }
                     // A plan that fails to place anything must not log as Success.
                     bool ran = created < plan.Placements.Count;
-                    CYROREXLogger.Log(new TaskLog { ElementAction = ElementAction.PlaceSpotElevation, Status = ran ? Status.Failed : (created > 0 && !plan.Notes.Any() ? Status.Success : Status.Error), ElementName = plan.ElementName, ElementId = plan.ElementId, Notes = string.Join(" ", plan.Notes.Distinct()) });
+                    CYROREXLogger.Log(new TaskLog { ElementAction = ElementAction.SpotElevationsCreated, Status = ran ? Status.Failed : (created > 0 && !plan.Notes.Any() ? Status.Success : Status.Failed), ElementName = plan.ElementName, ElementId = plan.ElementId, Notes = string.Join(" ", plan.Notes.Distinct()) });
                     done++;
                     updateProgressBar?.Invoke(50 + done * 50 / total);
                 }
@@ -195,7 +195,7 @@ namespace EvraVio.CYROREX.Revit.Commands.SpotAnnotations
 
         public IEnumerable<ThreadRouter> ExecuteWithViewSwitching(ISDWTaskSettings taskSettings, List<CYROREXElementUnit> inputElementUnits, Action<int> updateProgressBar, Action<List<CYROREXElementUnit>> onComplete, Action<Exception> onError)
         {
-            yield return ThreadRouter.ToRevitTask;
+            yield return ThreadRouter.Main;
             List<CYROREXElementUnit> result = null;
             Exception error = null;
             try

@@ -42,16 +42,16 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags
             }
             catch (CYROREXException cyrorexEx)
             {
-                var log = new TaskLog { ElementAction = ElementAction.Tagging };
-                log.Status = Status.Failure;
+                var log = new TaskLog { ElementAction = ElementAction.TagsCreated };
+                log.Status = Status.Failed;
                 log.Notes = cyrorexEx.Message;
                 CYROREXLogger.Log(log);
                 throw cyrorexEx;
             }
             catch (Exception ex)
             {
-                var log = new TaskLog { ElementAction = ElementAction.Tagging };
-                log.Status = Status.Failure;
+                var log = new TaskLog { ElementAction = ElementAction.TagsCreated };
+                log.Status = Status.Failed;
                 log.Notes = ex.ToString();
                 CYROREXLogger.Log(log);
                 throw ex;
@@ -85,7 +85,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags
         {
             // The first step is routed to the external thread before any work is done, so the
             // preprocessor never runs on the caller's thread.
-            yield return ThreadRouter.ExternalThread;
+            yield return ThreadRouter.Secondary;
 
             List<ViewTagData> viewTagData;
             TagCreationSettings tagSettings;
@@ -116,7 +116,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags
                 // 33-66 and 66-100, so the last slice always ends exactly at 100.
                 int sliceEnd = (viewIdx + 1) * 100 / total;
                 var currentData = viewTagData[viewIdx];
-                yield return ThreadRouter.ExternalThread;
+                yield return ThreadRouter.Secondary;
 
                 // Only views that are not already open, either directly or placed on an open
                 // sheet, are opened and later closed, so views the user already had open stay
@@ -129,10 +129,10 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags
                     // The view change is only requested here. Yielding to the API thread lets
                     // Revit carry it out before tagging resumes on the external thread.
                     uiDoc.RequestViewChange(currentData.View);
-                    yield return ThreadRouter.ApiThread;
+                    yield return ThreadRouter.Main;
 
                     // Execute tagging on the EXTERNAL thread — view is now active
-                    yield return ThreadRouter.ExternalThread;
+                    yield return ThreadRouter.Secondary;
                 }
 
                 var slicedCallback = updateProgressBar == null ? null : new Action<int>(pct =>
@@ -159,8 +159,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags
                     if (uiDoc.ActiveGraphicalView.Id.Equals(currentData.View.Id))
                     {
                         uiDoc.RequestViewChange(originalView);
-                        yield return ThreadRouter.ApiThread;
-                        yield return ThreadRouter.ExternalThread;
+                        yield return ThreadRouter.Main;
+                        yield return ThreadRouter.Secondary;
                     }
 
 
@@ -173,7 +173,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags
                     }
                     // This yields so the close request is processed on the API thread before the
                     // next view is handled.
-                    yield return ThreadRouter.ApiThread;
+                    yield return ThreadRouter.Main;
                 }
 
                 // Processing stops at the first failed view. Views tagged earlier keep their tags,
@@ -181,7 +181,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags
                 if (capturedError != null) break;
             }
 
-            yield return ThreadRouter.ExternalThread;
+            yield return ThreadRouter.Secondary;
 
             if (capturedError != null)
             {
@@ -194,8 +194,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags
             if (!uiDoc.ActiveGraphicalView.Id.Equals(originalView.Id))
             {
                 uiDoc.RequestViewChange(originalView);
-                yield return ThreadRouter.ApiThread;
-                yield return ThreadRouter.ExternalThread;
+                yield return ThreadRouter.Main;
+                yield return ThreadRouter.Secondary;
             }
             // Ensure progress bar reaches 100%
             updateProgressBar?.Invoke(100);
@@ -248,8 +248,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags
                             {
                                 ElementId = view.Id.GetElementIdInteger().ToString(),
                                 ElementName = view.Title ?? "",
-                                ElementAction = ElementAction.AnnotationCollisionDetection,
-                                Status = Status.NoneOrOne,
+                                ElementAction = ElementAction.TagsCollision,
+                                Status = Status.Warning,
                                 Notes = exportImageResultString
                             });
                         }
@@ -275,7 +275,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags
                             {
                                 ElementId = view.Id.GetElementIdInteger().ToString(),
                                 ElementName = $"{view.Title} - {category.Name}",
-                                ElementAction = ElementAction.Tagging,
+                                ElementAction = ElementAction.TagsCreated,
                                 Status = Status.Success,
                                 Notes = $"{annotationResult.Count}"
                             });
@@ -339,8 +339,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags
                 {
                     ElementId = view.Id.GetElementIdInteger().ToString(),
                     ElementName = $"{view.Title} - {category.Name}",
-                    ElementAction = ElementAction.AnnotationCollisionDetection,
-                    Status = Status.NoneOrOne,
+                    ElementAction = ElementAction.TagsCollision,
+                    Status = Status.Warning,
                     Notes = "Max offset from element cannot be less than 0. Negative offset can only be used when annotation collision is off"
                 });
             }
@@ -351,7 +351,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags
             var tagOrientation = tagCreationSetting.TagOrientation == Model.Enums.TagOrientation.Horizontal ? TagOrientation.Horizontal :
                 TagOrientation.Vertical;
 
-            var tagCondition = tagCreationSetting.TagEndCondition == Model.Enums.TagLeaderCondition.Free ? LeaderEndCondition.Free : LeaderEndCondition.Attached;
+            var tagCondition = tagCreationSetting.TagEndCondition == Model.Enums.TagLeaderCondition.FreeEnd ? LeaderEndCondition.Free : LeaderEndCondition.Attached;
 
             // A custom elbow needs the tag size even when collision detection is off, so it is
             // measured here if it was not measured above.
@@ -363,15 +363,15 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags
             // Process tags based on grouping strategy
             switch (tagCreationSetting.GroupingStrategy)
             {
-                case Model.Enums.TagGroupingStrategy.IndividualTags:
+                case Model.Enums.TagGroupingStrategy.SingleIndividual:
                     allCreatedAnnotations.AddRange(CreateIndividualTags(doc, view, tagElements, tagCreationSetting, annotationCollision, tagFamilySize, tagOrientation, tagCondition, category));
                     break;
 
-                case Model.Enums.TagGroupingStrategy.MultiLeaderGrouped:
+                case Model.Enums.TagGroupingStrategy.GroupByProximityMultiLeader:
                     allCreatedAnnotations.AddRange(CreateMultiLeaderGroupedTags(doc, view, tagElements, tagCreationSetting, annotationCollision, tagFamilySize, tagOrientation, tagCondition, category));
                     break;
 
-                case Model.Enums.TagGroupingStrategy.SingleTagPerGroup:
+                case Model.Enums.TagGroupingStrategy.GroupByProximitySingleTag:
                     allCreatedAnnotations.AddRange(CreateSingleTagPerGroup(doc, view, tagElements, tagCreationSetting, annotationCollision, tagFamilySize, tagOrientation, tagCondition, category));
                     break;
 
@@ -619,8 +619,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags
                 {
                     ElementId = view.Id.GetElementIdInteger().ToString(),
                     ElementName = $"{view.Title} - {category.Name}",
-                    ElementAction = ElementAction.Tagging,
-                    Status = Status.Failure,
+                    ElementAction = ElementAction.TagsCreated,
+                    Status = Status.Failed,
                     Notes = "Failed to create multi-leader tag: " + ex.Message
                 });
                 return null;
@@ -756,8 +756,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags
                 {
                     ElementId = view.Id.GetElementIdInteger().ToString(),
                     ElementName = $"{view.Title} - {category.Name}",
-                    ElementAction = ElementAction.AnnotationCollisionDetection,
-                    Status = Status.Failure,
+                    ElementAction = ElementAction.TagsCollision,
+                    Status = Status.Failed,
                 });
             }
 

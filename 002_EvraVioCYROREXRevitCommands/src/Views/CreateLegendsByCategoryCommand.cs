@@ -9,6 +9,7 @@ using EvraVio.CYROREX.Core.Elements;
 using EvraVio.CYROREX.Core.Extensions;
 using EvraVio.CYROREX.Core.Helpers;
 using EvraVio.CYROREX.Core.Helpers.Extensions;
+using static EvraVio.CYROREX.Core.Helpers.Math.Math;
 using EvraVio.CYROREX.Core.State;
 using EvraVio.CYROREX.Model.CommandSettings;
 using EvraVio.CYROREX.Model.CommandSettings.Sheets;
@@ -26,6 +27,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using ViewType = EvraVio.CYROREX.Model.Enums.ViewType;
+using LanguageType = EvraVio.CYROREX.Model.Enums.LanguageType;
 
 namespace EvraVio.CYROREX.Revit.Commands.Views
 {
@@ -84,11 +86,11 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
             {
                 var log = new TaskLog()
                 {
-                    Status = Status.Error,
+                    Status = Status.Failed,
                     Notes = "No legend creation settings were chosen."
                 };
                 CYROREXLogger.Log(log);
-                throw new CYROREXException(Status.Error, log.Notes);
+                throw new CYROREXException(Status.Failed, log.Notes);
             }
 
             // Get distinct family names
@@ -142,7 +144,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                 CYROREXLogger.Log(log);
                 // The log entry is written as a warning, but the exception is raised with Error
                 // status.
-                throw new CYROREXException(Status.Error, "No family symbol are unique.");
+                throw new CYROREXException(Status.Failed, "No family symbol are unique.");
             }
 
             var phaseCreated = (Phase)null;
@@ -218,7 +220,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
             {
                 // Known failures are re-raised with Error status whatever status they first
                 // carried, so warnings from preprocessing surface as errors here.
-                throw new CYROREXException(Status.Error, e.Message);
+                throw new CYROREXException(Status.Failed, e.Message);
             }
             catch (Exception e)
             {
@@ -226,7 +228,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                 // e" resets the stack trace to this method.
                 var log = new TaskLog()
                 {
-                    Status = Status.Error,
+                    Status = Status.Failed,
                     Notes = e.ToString()
                 };
 
@@ -269,7 +271,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                 {
                     var log = new TaskLog()
                     {
-                        Status = Status.Error,
+                        Status = Status.Failed,
                         Notes = e.ToString()
                     };
                     CYROREXLogger.Log(log);
@@ -308,13 +310,13 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                     {
                         var logDuplicateLegend = new TaskLog()
                         {
-                            Status = Status.Error,
+                            Status = Status.Failed,
                             Notes = $"Failed to duplicate existing legend view"
                         };
 
                         CYROREXLogger.Log(logDuplicateLegend);
 
-                        throw new CYROREXException(Status.Error, $"Failed to duplicate existing legend view");
+                        throw new CYROREXException(Status.Failed, $"Failed to duplicate existing legend view");
                     }
 
                     duplicateLegend = newlyDuplicatedLegend;
@@ -349,12 +351,12 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
             {
                 var log = new TaskLog()
                 {
-                    Status = Status.Error,
+                    Status = Status.Failed,
                     Notes = "Failed to get legend component on newly created legend view"
                 };
                 CYROREXLogger.Log(log);
 
-                throw new CYROREXException(Status.Error, "Failed to get legend component on newly created legend view");
+                throw new CYROREXException(Status.Failed, "Failed to get legend component on newly created legend view");
             }
 
             // Every component after the first is deleted, leaving exactly one template component
@@ -652,7 +654,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                         var log = new TaskLog()
                         {
                             ElementName = planViewName,
-                            ElementAction = ElementAction.Create,
+                            ElementAction = ElementAction.CreatePlanView,
                             Status = Status.Warning,
                             Notes = $"View name contained prohibited characters (\\/:{{}}[]|;<>?~) which were removed. New name: '{planViewName}'"
                         };
@@ -661,7 +663,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                     }
 
                     // The plan is cropped to the wall with a margin of 6 on every side.
-                    View planView = CreatePlanViewByElement(doc, elementRefined, planViewName, GetViewTypeIdByType(doc, ViewType.FloorPlan), phaseCreated, viewCropOffset: (6, 6, 6, 6));
+                    View planView = CreatePlanViewByElement(doc, elementRefined, planViewName, GetViewTypeIdByType(doc, ViewType.Plan), phaseCreated, viewCropOffset: (6, 6, 6, 6));
 
                     updateProgressBar(40);
 
@@ -672,7 +674,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                         var log = new TaskLog()
                         {
                             ElementName = nameOfLegend,
-                            ElementAction = ElementAction.Modify,
+                            ElementAction = ElementAction.NameChanged,
                             Status = Status.Warning,
                             Notes = $"View name contained prohibited characters (\\/:{{}}[]|;<>?~) which were removed. New name: '{nameOfLegend}'"
                         };
@@ -721,7 +723,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                 {
                     var log = new TaskLog()
                     {
-                        Status = Status.Error,
+                        Status = Status.Failed,
                         Notes = e.ToString()
                     };
 
@@ -1063,7 +1065,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                                     // Get correct width value then round
                                     var valueToCheck = Math.Round(curve.X, 2);
 
-                                    if (!distance.AlmostEquals(0) || edgeVerticalXValueTrackers.Contains(valueToCheck))
+                                    if (!distance.IsAlmostEqual(0) || edgeVerticalXValueTrackers.Contains(valueToCheck))
                                     {
                                         return false;
                                     }
@@ -1111,7 +1113,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                                             // Get correct width value then round
                                             var valueToCheck = Math.Round(curve.X, 2);
 
-                                            if (!distance.AlmostEquals(0) || edgeVerticalXValueTrackers.Contains(valueToCheck))
+                                            if (!distance.IsAlmostEqual(0) || edgeVerticalXValueTrackers.Contains(valueToCheck))
                                             {
                                                 return false;
                                             }
@@ -1143,7 +1145,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                                     // Get Z value and check if it equals wall height
                                     double zValue = Convert.ToInt32(curve.Z);
 
-                                    if (!distance.AlmostEquals(0) || edgeHorizontalXValueTrackers.Contains(valueToCheck) || zValue.Equals(wallHeight) || zValue.Equals(levelToUse.ProjectElevation))
+                                    if (!distance.IsAlmostEqual(0) || edgeHorizontalXValueTrackers.Contains(valueToCheck) || zValue.Equals(wallHeight) || zValue.Equals(levelToUse.ProjectElevation))
                                     {
                                         return false;
                                     }
@@ -1228,7 +1230,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
             WallUtil.GetWallEdges(wall, out List<Edge> edgesTwo, out List<Edge> faceEdgesTwo);
 
             // Face edges exactly on the centre plane are the opening sides, matched by rounded X.
-            var bottomEdge = faceEdgesTwo.Where(x => DimensionRefineryHelper.DistanceBetweenPlaneAndPoint(plane, x.AsCurve().GetEndPoint(0)).AlmostEquals(0)).ToList();
+            var bottomEdge = faceEdgesTwo.Where(x => DimensionRefineryHelper.DistanceBetweenPlaneAndPoint(plane, x.AsCurve().GetEndPoint(0)).IsAlmostEqual(0)).ToList();
 
             var horizontalEdges = edgesTwo.Where(x =>
                 {
@@ -1239,7 +1241,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                     // Get Z value and check if it equals wall height
                     double zValue = Convert.ToInt32(curve.Z);
 
-                    if (!distance.AlmostEquals(0) || zValue.Equals(wallHeight) || zValue.Equals(levelToUse.ProjectElevation))
+                    if (!distance.IsAlmostEqual(0) || zValue.Equals(wallHeight) || zValue.Equals(levelToUse.ProjectElevation))
                     {
                         return false;
                     }
@@ -1380,7 +1382,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                         ElementName = elevation.Name
                     };
                     logElevation.Status = Status.Success;
-                    logElevation.ElementAction = ElementAction.Modify;
+                    logElevation.ElementAction = ElementAction.NameChanged;
                     CYROREXLogger.Log(logElevation);
 
 
@@ -1390,7 +1392,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                         ElementName = uniqueName
                     };
                     logElevationName.Status = Status.Success;
-                    logElevationName.ElementAction = ElementAction.Modify;
+                    logElevationName.ElementAction = ElementAction.NameChanged;
                     CYROREXLogger.Log(logElevationName);
 
                     elevation.get_Parameter(BuiltInParameter.VIEW_DETAIL_LEVEL).Set((int)ViewDetailLevel.Medium);
@@ -1413,7 +1415,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                         ElementName = uniqueName
                     };
                     logElevationColor.Status = Status.Success;
-                    logElevationColor.ElementAction = ElementAction.Color;
+                    logElevationColor.ElementAction = ElementAction.Empty;
                     CYROREXLogger.Log(logElevationColor);
 
                     transaction.Commit();
@@ -1494,7 +1496,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                         ElementName = uniqueName
                     };
                     logCreate.Status = Status.Success;
-                    logCreate.ElementAction = ElementAction.Create;
+                    logCreate.ElementAction = ElementAction.CreatePlanView;
                     logCreate.Notes = "Legend plan view created.";
                     CYROREXLogger.Log(logCreate);
 
@@ -1525,7 +1527,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                         ElementName = uniqueName
                     };
                     logNameChange.Status = Status.Success;
-                    logNameChange.ElementAction = ElementAction.Color;
+                    logNameChange.ElementAction = ElementAction.Empty;
                     CYROREXLogger.Log(logNameChange);
 
                     var logPlanCreate = new TaskLog()
@@ -1535,7 +1537,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                     };
 
                     logPlanCreate.Status = Status.Success;
-                    logPlanCreate.ElementAction = ElementAction.Create;
+                    logPlanCreate.ElementAction = ElementAction.CreatePlanView;
                     logPlanCreate.Notes = "Legend plan view created.";
                     CYROREXLogger.Log(logPlanCreate);
 
@@ -1734,7 +1736,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                 ElementName = elevationView.Title
             };
             logDims.Status = Status.Success;
-            logDims.ElementAction = ElementAction.AddDimensions;
+            logDims.ElementAction = ElementAction.LegendDimensions;
             logDims.Notes = $"{dimensions.Count} dimensions created.";
             CYROREXLogger.Log(logDims);
 
@@ -1832,7 +1834,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                     {
                         Status = Status.Warning,
                         ElementName = targetView.Name,
-                        ElementAction = ElementAction.Modify,
+                        ElementAction = ElementAction.NameChanged,
                         Notes = $"Could not fully match the chosen view's appearance: {e.Message}"
                     };
 
@@ -2052,8 +2054,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                  var dlog = new TaskLog
                  {
                      Name = elementRefined.Name,
-                     Status = Status.Error,
-                     ElementAction = ElementAction.CropView,
+                     Status = Status.Failed,
+                     ElementAction = ElementAction.SetCropBox,
                      Notes = $"Unable to crop view. Crop region curves were invalid."
                  };
                  CYROREXLogger.Log(dlog);
@@ -2148,29 +2150,29 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
 
             switch (vt)
             {
-                case ViewType.FloorPlan:
-                    viewTypeName = LanguageConverter.FloorPlanString(LanguageType.English);
+                case ViewType.Plan:
+                    viewTypeName = LanguageConverter.FloorPlanString(LanguageType.English_USA);
                     break;
                 case ViewType.Elevation:
-                    viewTypeName = LanguageConverter.ElevationString(LanguageType.English);
+                    viewTypeName = LanguageConverter.ElevationString(LanguageType.English_USA);
                     break;
                 case ViewType.Section:
-                    viewTypeName = LanguageConverter.SectionString(LanguageType.English);
+                    viewTypeName = LanguageConverter.SectionString(LanguageType.English_USA);
                     break;
-                case ViewType.CeilingPlan:
-                    viewTypeName = LanguageConverter.CeilingPlanString(LanguageType.English);
+                case ViewType.ReflectedCeilingPlan:
+                    viewTypeName = LanguageConverter.CeilingPlanString(LanguageType.English_USA);
                     break;
                 case ViewType.StructuralPlan:
-                    viewTypeName = LanguageConverter.StructuralPlanString(LanguageType.English);
+                    viewTypeName = LanguageConverter.StructuralPlanString(LanguageType.English_USA);
                     break;
                 case ViewType.AreaPlan:
-                    viewTypeName = LanguageConverter.AreaPlanString(LanguageType.English);
+                    viewTypeName = LanguageConverter.AreaPlanString(LanguageType.English_USA);
                     break;
                 case ViewType.Detail:
-                    viewTypeName = LanguageConverter.DetailViewString(LanguageType.English);
+                    viewTypeName = LanguageConverter.DetailViewString(LanguageType.English_USA);
                     break;
                 case ViewType.ThreeD:
-                    viewTypeName = LanguageConverter.ThreeDViewString(LanguageType.English);
+                    viewTypeName = LanguageConverter.ThreeDViewString(LanguageType.English_USA);
                     break;
                 default:
                     return null;

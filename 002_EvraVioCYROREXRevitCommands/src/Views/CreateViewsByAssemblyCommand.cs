@@ -66,10 +66,10 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
             if (vcs == null)
             {
                 TaskLog log = new TaskLog();
-                log.Status = Status.Error;
+                log.Status = Status.Failed;
                 log.Notes = "No view creation settings were chosen.";
                 CYROREXLogger.Log(log);
-                throw new CYROREXException(Status.Error, "No view creation settings were chosen.");
+                throw new CYROREXException(Status.Failed, "No view creation settings were chosen.");
             }
 
             // At least one view type must have MakeView set. Otherwise every per-type setting
@@ -92,7 +92,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                 if (el == null || el is not AssemblyInstance)
                 {
                     TaskLog log = new TaskLog();
-                    log.Status = Status.Error;
+                    log.Status = Status.Failed;
                     log.Notes = "Assembly selected is invalid.";
                     CYROREXLogger.Log(log);
 
@@ -107,26 +107,26 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                 log.Status = Status.Warning;
                 log.Notes = "No valid assemblies were selected.";
                 CYROREXLogger.Log(log);
-                throw new CYROREXException(Status.Error, "No valid assemblies were selected.");
+                throw new CYROREXException(Status.Failed, "No valid assemblies were selected.");
             }
 
             // get the settings for each view type we should make views for selected
-            ViewCreationSetting planSetting = vcs.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.FloorPlan);
+            ViewCreationSetting planSetting = vcs.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.Plan);
             // FirstOrDefault takes only the first enabled setting of each type. A second enabled
             // setting of the same type is ignored.
             ViewCreationSetting threeDSetting = vcs.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.ThreeD);
             ViewCreationSetting elevSetting = vcs.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.Elevation);
 
-            ViewCreationSetting elevTopSetting = vcs.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.ElevationCutTop);
-            ViewCreationSetting elevBottomSetting = vcs.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.ElevationCutBottom);
-            ViewCreationSetting elevLeftSetting = vcs.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.ElevationCutLeft);
-            ViewCreationSetting elevRightSetting = vcs.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.ElevationCutRight);
-            ViewCreationSetting elevFrontSetting = vcs.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.ElevationCutFront);
-            ViewCreationSetting elevBackSetting = vcs.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.ElevationCutBack);
+            ViewCreationSetting elevTopSetting = vcs.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.ElevationTop);
+            ViewCreationSetting elevBottomSetting = vcs.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.ElevationBottom);
+            ViewCreationSetting elevLeftSetting = vcs.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.ElevationLeft);
+            ViewCreationSetting elevRightSetting = vcs.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.ElevationRight);
+            ViewCreationSetting elevFrontSetting = vcs.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.ElevationFront);
+            ViewCreationSetting elevBackSetting = vcs.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.ElevationBack);
             ViewCreationSetting sectionASetting = vcs.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.SectionA);
             ViewCreationSetting sectionBSetting = vcs.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.SectionB);
             ViewCreationSetting partListSetting = vcs.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.PartList);
-            ViewCreationSetting materialTakeOffSetting = vcs.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.MaterialTakeoff);
+            ViewCreationSetting materialTakeOffSetting = vcs.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.MaterialTakeOff);
             ViewCreationSetting categoryScheduleSetting = vcs.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.CategorySchedule);
 
             return (assemblies, planSetting, threeDSetting, elevSetting, elevTopSetting, elevBottomSetting, elevLeftSetting, (elevRightSetting, elevFrontSetting, elevBackSetting, sectionASetting, sectionBSetting, partListSetting,materialTakeOffSetting, categorySchedule: categoryScheduleSetting));
@@ -161,14 +161,14 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
             {
                 // Known failures are re-wrapped as Error, whatever status they had. A warning
                 // about an empty selection therefore reaches the caller as an error.
-                throw new CYROREXException(Status.Error, e.Message ?? "");
+                throw new CYROREXException(Status.Failed, e.Message ?? "");
             }
             catch (Exception e)
             {
                 // Only unexpected exceptions are logged here. CYROREXExceptions were already logged
                 // where they were raised.
                 TaskLog log = new TaskLog();
-                log.Status = Status.Error;
+                log.Status = Status.Failed;
                 log.Notes = e.ToString();
                 CYROREXLogger.Log(log);
 
@@ -248,7 +248,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                     // which names are claimed. When two types resolve to the same base name, the
                     // earlier type keeps the plain name.
                     if (planSetting != null)
-                        CreateAssemblyView(doc, assembly, planSetting, ViewType.FloorPlan, existingViewNamesForAssembly, finalViews, existingAssemblyViews, existingViewNames);
+                        CreateAssemblyView(doc, assembly, planSetting, ViewType.Plan, existingViewNamesForAssembly, finalViews, existingAssemblyViews, existingViewNames);
 
                     if (threeDSetting != null)
                         CreateAssemblyView(doc, assembly, threeDSetting, ViewType.ThreeD, existingViewNamesForAssembly, finalViews, existingAssemblyViews, existingViewNames);
@@ -257,22 +257,22 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                         CreateAssemblyView(doc, assembly, elevSetting, ViewType.Elevation, existingViewNamesForAssembly, finalViews, existingAssemblyViews, existingViewNames);
 
                     if (elevTopSetting != null)
-                        CreateAssemblyView(doc, assembly, elevTopSetting, ViewType.ElevationCutTop, existingViewNamesForAssembly, finalViews, existingAssemblyViews, existingViewNames);
+                        CreateAssemblyView(doc, assembly, elevTopSetting, ViewType.ElevationTop, existingViewNamesForAssembly, finalViews, existingAssemblyViews, existingViewNames);
 
                     if (elevBottomSetting != null)
-                        CreateAssemblyView(doc, assembly, elevBottomSetting, ViewType.ElevationCutBottom, existingViewNamesForAssembly, finalViews, existingAssemblyViews, existingViewNames);
+                        CreateAssemblyView(doc, assembly, elevBottomSetting, ViewType.ElevationBottom, existingViewNamesForAssembly, finalViews, existingAssemblyViews, existingViewNames);
 
                     if (elevLeftSetting != null)
-                        CreateAssemblyView(doc, assembly, elevLeftSetting, ViewType.ElevationCutLeft, existingViewNamesForAssembly, finalViews, existingAssemblyViews, existingViewNames);
+                        CreateAssemblyView(doc, assembly, elevLeftSetting, ViewType.ElevationLeft, existingViewNamesForAssembly, finalViews, existingAssemblyViews, existingViewNames);
 
                     if (elevRightSetting != null)
-                        CreateAssemblyView(doc, assembly, elevRightSetting, ViewType.ElevationCutRight, existingViewNamesForAssembly, finalViews, existingAssemblyViews, existingViewNames);
+                        CreateAssemblyView(doc, assembly, elevRightSetting, ViewType.ElevationRight, existingViewNamesForAssembly, finalViews, existingAssemblyViews, existingViewNames);
 
                     if (elevFrontSetting != null)
-                        CreateAssemblyView(doc, assembly, elevFrontSetting, ViewType.ElevationCutFront, existingViewNamesForAssembly, finalViews, existingAssemblyViews, existingViewNames);
+                        CreateAssemblyView(doc, assembly, elevFrontSetting, ViewType.ElevationFront, existingViewNamesForAssembly, finalViews, existingAssemblyViews, existingViewNames);
 
                     if (elevBackSetting != null)
-                        CreateAssemblyView(doc, assembly, elevBackSetting, ViewType.ElevationCutBack, existingViewNamesForAssembly, finalViews, existingAssemblyViews, existingViewNames);
+                        CreateAssemblyView(doc, assembly, elevBackSetting, ViewType.ElevationBack, existingViewNamesForAssembly, finalViews, existingAssemblyViews, existingViewNames);
 
                     if (sectionASetting != null)
                     {
@@ -295,7 +295,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                         CreateAssemblyView(doc, assembly, partListSetting, ViewType.PartList, existingViewNamesForAssembly, finalViews, existingAssemblyViews, existingViewNames);
 
                     if (materialTakeOffSetting != null)
-                        CreateAssemblyView(doc, assembly, materialTakeOffSetting, ViewType.MaterialTakeoff, existingViewNamesForAssembly, finalViews, existingAssemblyViews, existingViewNames);
+                        CreateAssemblyView(doc, assembly, materialTakeOffSetting, ViewType.MaterialTakeOff, existingViewNamesForAssembly, finalViews, existingAssemblyViews, existingViewNames);
 
                     // Category schedules are made through a separate path that can create several
                     // schedules. Nothing is created when no schedule set was chosen.
@@ -401,13 +401,13 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                     ElementId = assembly.Id.ToString(),
                     ElementName = assembly.Name
                 };
-                log.Status = Status.Error;
+                log.Status = Status.Failed;
                 log.Notes = e.Message;
                 CYROREXLogger.Log(log);
 
                 // Any failure is logged against the assembly and re-thrown. The exception aborts
                 // the whole run, not just this view.
-                throw new CYROREXException(Status.Error, e.Message);
+                throw new CYROREXException(Status.Failed, e.Message);
             }
             catch (Exception e)
             {
@@ -416,11 +416,11 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                     ElementId = assembly.Id.ToString(),
                     ElementName = assembly.Name
                 };
-                log.Status = Status.Error;
+                log.Status = Status.Failed;
                 log.Notes = e.ToString();
                 CYROREXLogger.Log(log);
 
-                throw new CYROREXException(Status.Error, e.Message + " " + e.StackTrace);
+                throw new CYROREXException(Status.Failed, e.Message + " " + e.StackTrace);
             }
         }
 
@@ -478,7 +478,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                     switch (viewType)
                     {
                         // Plan
-                        case ViewType.FloorPlan:
+                        case ViewType.Plan:
                             // The plan is produced as a horizontal assembly detail view.
                             outputView = AssemblyViewUtils.CreateDetailSection(doc, assemblyId, AssemblyDetailViewOrientation.HorizontalDetail);
                             break;
@@ -509,39 +509,39 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                             break;
 
                         // ElevationCutTop
-                        case ViewType.ElevationCutTop:
+                        case ViewType.ElevationTop:
                             outputView = AssemblyViewUtils.CreateDetailSection(doc, assemblyId, AssemblyDetailViewOrientation.ElevationTop);
                             break;
 
                         // ElevationCutBottom
-                        case ViewType.ElevationCutBottom:
+                        case ViewType.ElevationBottom:
                             outputView = AssemblyViewUtils.CreateDetailSection(doc, assemblyId, AssemblyDetailViewOrientation.ElevationBottom);
                             break;
 
                         // ElevationCutLeft
-                        case ViewType.ElevationCutLeft:
+                        case ViewType.ElevationLeft:
                             outputView = AssemblyViewUtils.CreateDetailSection(doc, assemblyId, AssemblyDetailViewOrientation.ElevationLeft);
                             break;
 
                         // ElevationCutRight
-                        case ViewType.ElevationCutRight:
+                        case ViewType.ElevationRight:
                             outputView = AssemblyViewUtils.CreateDetailSection(doc, assemblyId, AssemblyDetailViewOrientation.ElevationRight);
                             break;
 
                         // ElevationCutFront
-                        case ViewType.ElevationCutFront:
+                        case ViewType.ElevationFront:
                             outputView = AssemblyViewUtils.CreateDetailSection(doc, assemblyId, AssemblyDetailViewOrientation.ElevationFront);
                             break;
 
                         // ElevationCutBack
-                        case ViewType.ElevationCutBack:
+                        case ViewType.ElevationBack:
                             outputView = AssemblyViewUtils.CreateDetailSection(doc, assemblyId, AssemblyDetailViewOrientation.ElevationBack);
                             break;
                         // Schedules
                         case ViewType.PartList:
                             outputView = AssemblyViewUtils.CreatePartList(doc, assemblyId);
                             break;
-                        case ViewType.MaterialTakeoff:
+                        case ViewType.MaterialTakeOff:
                             outputView = AssemblyViewUtils.CreateMaterialTakeoff(doc,assemblyId);   
                             break;
                         case ViewType.CategorySchedule:
@@ -561,7 +561,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                     }
 
                     // Check for duplicates after view creation
-                    if (setting.AvoidDuplicateViews && AssemblyViewClassifier.IsAssemblyViewType(viewType))
+                    if (setting.AvoidDuplicateViews && AssemblyViewClassifier.IsAssemblyViewType(outputView.ViewType))
                     {
                         // The duplicate check needs the new view's orientation, so the view is
                         // created first and then deleted if an existing assembly view already
@@ -577,7 +577,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                             {
                                 ElementId = existingViewWithSameOrientation.Id.GetElementIdInteger().ToString(),
                                 ElementName = existingViewWithSameOrientation.Title,
-                                ElementAction = ElementAction.ViewCreateAssembly
+                                ElementAction = ElementAction.AssemblyView
                             };
                             skipLog.Status = Status.Success;
                             skipLog.Notes = $"Assembly view '{viewType}' with same orientation already exists (view: '{existingViewWithSameOrientation.Name}'). Skipped creation due to {LanguageConverter.AvoidDuplicateViews()} setting.";
@@ -595,7 +595,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                     {
                         ElementId = outputView.Id.GetElementIdInteger().ToString(),
                         ElementName = outputView.Title,
-                        ElementAction = ElementAction.ViewCreateAssembly
+                        ElementAction = ElementAction.AssemblyView
                     };
                     log.Status = Status.Success;
                     log.Notes = "";
@@ -635,8 +635,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                             {
                                 ElementId = assembly.Id.ToString(),
                                 ElementName = assembly.Name,
-                                Status = outcome ? Status.Success : Status.Error,
-                                ElementAction = ElementAction.ParameterSet,
+                                Status = outcome ? Status.Success : Status.Failed,
+                                ElementAction = ElementAction.SetParameter,
                                 Notes = "Parameter Name:" + parameter.ParameterName + ". " + str
                             };
                             CYROREXLogger.Log(log1);
@@ -722,7 +722,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                                 {
                                     ElementId = viewSchedule.Id.ToString(),
                                     ElementName = viewSchedule.Title,
-                                    ElementAction = ElementAction.ViewCreate
+                                    ElementAction = ElementAction.ScheduleCreated
                                 };
                                 log.Status = Status.Success;
                                 log.Notes = "";

@@ -19,6 +19,7 @@ using EvraVio.CYROREX.Revit.Commands.General.ParameterSetter;
 using EvraVio.CYROREX.Revit.Commands.Helpers;
 using EvraVio.CYROREX.Revit.Commands.Views.Helpers;
 using EvraVio.CYROREX.Revit.Core.Commands;
+using StorageType = Autodesk.Revit.DB.StorageType;
 
 namespace EvraVio.CYROREX.Revit.Commands.Views
 {
@@ -51,10 +52,10 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 		if (taskSettings is not ViewCreationSettings factorySetting)
 		{
 			var log = new TaskLog();
-			log.Status = Status.Fail;
+			log.Status = Status.Failed;
 			log.Notes = "Setting are invalid.";
 			CYROREXLogger.Log(log);
-			throw new CYROREXException(Status.Fail, "Setting are invalid.");
+			throw new CYROREXException(Status.Failed, "Setting are invalid.");
 		}
 
 		var viewSettingsToUse = factorySetting.AllViewCreationSettings.Where(x => x.MakeView).ToList();
@@ -77,10 +78,10 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 			if (planViewFamilyTypeUnitySelected == null)
 			{
 				var log = new TaskLog();
-				log.Status = Status.Fail;
+				log.Status = Status.Failed;
 				log.Notes = "Plan view family type selected is invalid.";
 				CYROREXLogger.Log(log);
-				throw new CYROREXException(Status.Fail, "Plan view family type selected is invalid.");
+				throw new CYROREXException(Status.Failed, "Plan view family type selected is invalid.");
 			}
 
 			// The chosen family type must belong to the family that matches its view type,
@@ -88,38 +89,38 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 			if (!planViewFamilyTypeUnitySelected.FamilyName.Equals(planSettings.ViewType.ViewTypeToRevitViewFamilyName()))
 			{
 				var log = new TaskLog();
-				log.ElementAction = ElementAction.Create;
-				log.Status = Status.Fail;
+				log.ElementAction = ElementAction.CreatePlanView;
+				log.Status = Status.Failed;
 				log.Notes = "View family type is not valid to create " + planSettings.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s";
 				CYROREXLogger.Log(log);
-				throw new CYROREXException(Status.Fail, "View family type is not valid to create " + planSettings.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
+				throw new CYROREXException(Status.Failed, "View family type is not valid to create " + planSettings.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
 			}
 
 			planViewSettings = (planSettings, planViewFamilyTypeUnitySelected, doc.GetElement(planSettings.ViewTemplate) as View);
 		}
 
 
-		var rcpSettings = factorySetting.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == EvraVio.CYROREX.Model.Enums.ViewType.Ceiling);
+		var rcpSettings = factorySetting.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == EvraVio.CYROREX.Model.Enums.ViewType.ReflectedCeilingPlan);
 		if (rcpSettings != null)
 		{
 			var rcpViewFamilyTypeUnitySelected = rcpSettings.ViewFamilyTypeId != null ? doc.GetElement(rcpSettings.ViewFamilyTypeId) as ViewFamilyType : null;
 			if (rcpViewFamilyTypeUnitySelected == null)
 			{
 				var log = new TaskLog();
-				log.Status = Status.Fail;
+				log.Status = Status.Failed;
 				log.Notes = "Plan view family type selected is invalid.";
 				CYROREXLogger.Log(log);
-				throw new CYROREXException(Status.Fail, "Plan view family type selected is invalid.");
+				throw new CYROREXException(Status.Failed, "Plan view family type selected is invalid.");
 			}
 
 			if (!rcpViewFamilyTypeUnitySelected.FamilyName.Equals(rcpSettings.ViewType.ViewTypeToRevitViewFamilyName()))
 			{
 				var log = new TaskLog();
-				log.ElementAction = ElementAction.Create;
-				log.Status = Status.Fail;
+				log.ElementAction = ElementAction.CreatePlanView;
+				log.Status = Status.Failed;
 				log.Notes = "View family type is not valid to create " + rcpSettings.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s";
 				CYROREXLogger.Log(log);
-				throw new CYROREXException(Status.Fail, "View family type is not valid to create " + rcpSettings.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
+				throw new CYROREXException(Status.Failed, "View family type is not valid to create " + rcpSettings.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
 			}
 
 			rcpViewSettings = (rcpSettings, rcpViewFamilyTypeUnitySelected, doc.GetElement(rcpSettings.ViewTemplate) as View);
@@ -133,20 +134,20 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 			if (elevationFamilyType == null)
 			{
 				var log = new TaskLog();
-				log.Status = Status.Fail;
+				log.Status = Status.Failed;
 				log.Notes = "Elevation view family type selected is invalid.";
 				CYROREXLogger.Log(log);
-				throw new CYROREXException(Status.Fail, "Elevation view family type selected is invalid.");
+				throw new CYROREXException(Status.Failed, "Elevation view family type selected is invalid.");
 			}
 
 			if (!elevationFamilyType.FamilyName.Equals(elevationSettings.ViewType.ViewTypeToRevitViewFamilyName()))
 			{
 				var log = new TaskLog();
-				log.ElementAction = ElementAction.Modify;
-				log.Status = Status.Fail;
+				log.ElementAction = ElementAction.NameChanged;
+				log.Status = Status.Failed;
 				log.Notes = "View family type is not valid to create " + elevationSettings.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s";
 				CYROREXLogger.Log(log);
-				throw new CYROREXException(Status.Fail, "View family type is not valid to create " + elevationSettings.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
+				throw new CYROREXException(Status.Failed, "View family type is not valid to create " + elevationSettings.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
 			}
 
 			var elevationViewTemplate = elevationSettings != null ? doc.GetElement(elevationSettings.ViewTemplate) as View : null;
@@ -154,27 +155,27 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 		}
 
 
-		var threeDSettings = factorySetting.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == EvraVio.CYROREX.Model.Enums.ViewType.ThreeDimensional);
+		var threeDSettings = factorySetting.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == EvraVio.CYROREX.Model.Enums.ViewType.ThreeD);
 		if (threeDSettings != null)
 		{
 			var familyTypeToUse = threeDSettings.ViewFamilyTypeId != null ? doc.GetElement(threeDSettings.ViewFamilyTypeId) as ViewFamilyType : null;
 			if (familyTypeToUse == null)
 			{
 				var log = new TaskLog();
-				log.Status = Status.Fail;
+				log.Status = Status.Failed;
 				log.Notes = "Elevation view family type selected is invalid.";
 				CYROREXLogger.Log(log);
-				throw new CYROREXException(Status.Fail, "Elevation view family type selected is invalid.");
+				throw new CYROREXException(Status.Failed, "Elevation view family type selected is invalid.");
 			}
 
 			if (!familyTypeToUse.FamilyName.Equals(threeDSettings.ViewType.ViewTypeToRevitViewFamilyName()))
 			{
 				var log = new TaskLog();
-				log.ElementAction = ElementAction.Modify;
-				log.Status = Status.Fail;
+				log.ElementAction = ElementAction.NameChanged;
+				log.Status = Status.Failed;
 				log.Notes = "View family type is not valid to create " + threeDSettings.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s";
 				CYROREXLogger.Log(log);
-				throw new CYROREXException(Status.Fail, "View family type is not valid to create " + threeDSettings.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
+				throw new CYROREXException(Status.Failed, "View family type is not valid to create " + threeDSettings.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
 			}
 
 			var viewTemplateToUse = threeDSettings != null ? doc.GetElement(threeDSettings.ViewTemplate) as View : null;
@@ -194,7 +195,7 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 					ElementId = uniqueId,
 					ElementName = ""
 				};
-				log.Status = Status.Fail;
+				log.Status = Status.Failed;
 				log.Notes = "Element Invalid.";
 				CYROREXLogger.Log(log);
 				continue;
@@ -209,7 +210,7 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 					ElementId = uniqueId,
 					ElementName = ""
 				};
-				log.Status = Status.Fail;
+				log.Status = Status.Failed;
 				log.Notes = "Element boundingBox Invalid.";
 				CYROREXLogger.Log(log);
 				continue;
@@ -223,10 +224,10 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 		if (!elementsRefined.Any())
 		{
 			var log = new TaskLog();
-			log.Status = Status.Fail;
+			log.Status = Status.Failed;
 			log.Notes = "No elements selected are valid.";
 			CYROREXLogger.Log(log);
-			throw new CYROREXException(Status.Fail, "No elements selected are valid.");
+			throw new CYROREXException(Status.Failed, "No elements selected are valid.");
 		}
 
 		return (elementsRefined, planViewSettings, rcpViewSettings, elevationViewSettings, threeDViewSettings);
@@ -252,12 +253,12 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
         catch (CYROREXException exception)
         {
             // This discards the inner status and stack and always reports a failure.
-            throw new CYROREXException(Status.Fail, exception.Message);
+            throw new CYROREXException(Status.Failed, exception.Message);
         }
         catch (Exception exception)
         {
             var log = new TaskLog();
-            log.Status = Status.Fail;
+            log.Status = Status.Failed;
             log.Notes = exception.ToString();
             CYROREXLogger.Log(log);
             throw exception;
@@ -310,7 +311,7 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 						{
 							ElementId = elementRefined.Element.Id.ToString(),
 							ElementName = elementRefined.Element.Name,
-							ElementAction = ElementAction.Create
+							ElementAction = ElementAction.CreatePlanView
 						};
 						log.Status = Status.Warning;
 						log.Notes = $"View name '{uniqueViewName}' contained prohibited characters (\\/:{{}}[]|;<>?~) which were removed. " +
@@ -335,9 +336,9 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 						{
 							ElementId = elementRefined.Element.Id.ToString(),
 							ElementName = elementRefined.Element.Name,
-							ElementAction = ElementAction.Create
+							ElementAction = ElementAction.CreatePlanView
 						};
-						log.Status = Status.Fail;
+						log.Status = Status.Failed;
 						log.Notes = exception.Message;
 						CYROREXLogger.Log(log);
 					}
@@ -347,12 +348,12 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 						{
 							ElementId = elementRefined.Element.Id.ToString(),
 							ElementName = elementRefined.Element.Name,
-							ElementAction = ElementAction.Create
+							ElementAction = ElementAction.CreatePlanView
 						};
-						log.Status = Status.Fail;
+						log.Status = Status.Failed;
 						log.Notes = exception.ToString();
 						CYROREXLogger.Log(log);
-						throw new CYROREXException(Status.Fail, "9012" + exception.Message + exception.StackTrace);
+						throw new CYROREXException(Status.Failed, "9012" + exception.Message + exception.StackTrace);
 					}
 				}
 				
@@ -372,7 +373,7 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 						{
 							ElementId = elementRefined.Element.Id.ToString(),
 							ElementName = elementRefined.Element.Name,
-							ElementAction = ElementAction.Rename
+							ElementAction = ElementAction.NameChanged
 						};
 						log.Status = Status.Warning;
 						log.Notes = $"View name '{uniqueViewName}' contained prohibited characters (\\/:{{}}[]|;<>?~) which were removed. " +
@@ -397,9 +398,9 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 						{
 							ElementId = elementRefined.Element.Id.ToString(),
 							ElementName = elementRefined.Element.Name,
-							ElementAction = ElementAction.Create
+							ElementAction = ElementAction.CreatePlanView
 						};
-						log.Status = Status.Fail;
+						log.Status = Status.Failed;
 						log.Notes = exception.Message;
 						CYROREXLogger.Log(log);
 					}
@@ -409,12 +410,12 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 						{
 							ElementId = elementRefined.Element.Id.ToString(),
 							ElementName = elementRefined.Element.Name,
-							ElementAction = ElementAction.Create
+							ElementAction = ElementAction.CreatePlanView
 						};
-						log.Status = Status.Fail;
+						log.Status = Status.Failed;
 						log.Notes = exception.ToString();
 						CYROREXLogger.Log(log);
-						throw new CYROREXException(Status.Fail, "9013" + exception.Message + exception.StackTrace);
+						throw new CYROREXException(Status.Failed, "9013" + exception.Message + exception.StackTrace);
 					}
 				}
 
@@ -435,7 +436,7 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 						{
 							ElementId = elementRefined.Element.Id.ToString(),
 							ElementName = elementRefined.Element.Name,
-							ElementAction = ElementAction.Modify
+							ElementAction = ElementAction.NameChanged
 						};
 						log.Status = Status.Warning;
 						log.Notes = $"View name '{uniqueViewName}' contained prohibited characters (\\/:{{}}[]|;<>?~) which were removed. New name: '{uniqueViewNameHadIllegalChars}'";
@@ -463,9 +464,9 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 						{
 							ElementId = elementRefined.Element.Id.ToString(),
 							ElementName = elementRefined.Element.Name,
-							ElementAction = ElementAction.Modify
+							ElementAction = ElementAction.NameChanged
 						};
-						log.Status = Status.Fail;
+						log.Status = Status.Failed;
 						log.Notes = exception.Message;
 						CYROREXLogger.Log(log);
 					}
@@ -475,12 +476,12 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 						{
 							ElementId = elementRefined.Element.Id.ToString(),
 							ElementName = elementRefined.Element.Name,
-							ElementAction = ElementAction.Modify
+							ElementAction = ElementAction.NameChanged
 						};
-						log.Status = Status.Fail;
+						log.Status = Status.Failed;
 						log.Notes = exception.ToString();
 						CYROREXLogger.Log(log);
-						throw new CYROREXException(Status.Fail, "9014" + exception.Message + exception.StackTrace);
+						throw new CYROREXException(Status.Failed, "9014" + exception.Message + exception.StackTrace);
 					}
 				}
 
@@ -501,7 +502,7 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 						{
 							ElementId = elementRefined.Element.Id.ToString(),
 							ElementName = elementRefined.Name,
-							ElementAction = ElementAction.Create3D
+							ElementAction = ElementAction.Create3DView
 						};
 						log.Status = Status.Warning;
 						log.Notes = $"View name '{uniqueViewName}' contained prohibited characters (\\/:{{}}[]|;<>?~) which were removed. New name: '{uniqueViewNameHadIllegalChars}'";
@@ -525,9 +526,9 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 						{
 							ElementId = elementRefined.Element.Id.ToString(),
 							ElementName = elementRefined.Name,
-							ElementAction = ElementAction.Create3D
+							ElementAction = ElementAction.Create3DView
 						};
-						log.Status = Status.Fail;
+						log.Status = Status.Failed;
 						log.Notes = exception.Message;
 						CYROREXLogger.Log(log);
 					}
@@ -537,9 +538,9 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 						{
 							ElementId = elementRefined.Element.Id.ToString(),
 							ElementName = elementRefined.Name,
-							ElementAction = ElementAction.Create3D
+							ElementAction = ElementAction.Create3DView
 						};
-						log.Status = Status.Fail;
+						log.Status = Status.Failed;
 						log.Notes = exception.ToString();
 						CYROREXLogger.Log(log);
 					}
@@ -578,9 +579,9 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 				{
 					ElementId = "-1",
 					ElementName = "All",
-					ElementAction = ElementAction.Sorting
+					ElementAction = ElementAction.SortingViews
 				};
-				log.Status = Status.Fail;
+				log.Status = Status.Failed;
 				log.Notes = "Sorting Views Failed, parameter not found in family";
 				CYROREXLogger.Log(log);
 				return initialInput;
@@ -595,7 +596,7 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 		}
 
 		List<(Element Element, List<View> Views, string ParameterValue)> sortedInputList;
-		if (viewSortingOption == ViewSortingOption.Ascending)
+		if (viewSortingOption == ViewSortingOption.NameAscending)
 		{
 			sortedInputList = initialInputWithParameterValue.OrderBy(s => ExtractAlphaNumericParts((s.ParameterValue)), new AlphaNumericComparer()).ToList();
 		}
@@ -616,7 +617,7 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 		{
 			ElementId = "-1",
 			ElementName = "All",
-			ElementAction = ElementAction.Sorting
+			ElementAction = ElementAction.SortingViews
 		};
 		log2.Status = Status.Success;
 		log2.Notes = "";
@@ -693,7 +694,7 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 					ElementName = viewPlan.Name
 				};
 				taskLog.Status = Status.Success;
-				taskLog.ElementAction = ElementAction.Create;
+				taskLog.ElementAction = ElementAction.CreatePlanView;
 				CYROREXLogger.Log(taskLog);
 				
 				if (viewTemplate != null && viewTemplate.IsTemplate)
@@ -707,7 +708,7 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 					ElementName = viewPlan.Name
 				};
 				templateLog.Status = Status.Success;
-				templateLog.ElementAction = ElementAction.SetTemplate;
+				templateLog.ElementAction = ElementAction.ViewTemplateApplied;
 				CYROREXLogger.Log(templateLog);
 
 				tx.Commit();
@@ -751,8 +752,8 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 							ElementId = viewPlan.Id.ToString(),
 							ElementName = viewPlan.Name
 						};
-						setParameterLog.Status = isValid ? Status.Success : Status.Fail;
-						setParameterLog.ElementAction = ElementAction.ParameterSet;
+						setParameterLog.Status = isValid ? Status.Success : Status.Failed;
+						setParameterLog.ElementAction = ElementAction.SetParameter;
 						setParameterLog.Notes = "Parameter Name:" + cyrorexFilter.ParameterName + ". " + message;
 						CYROREXLogger.Log(setParameterLog);
 					}
@@ -789,7 +790,7 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 			var wallOrientation = wall.Orientation;
 			// For walls, Outside places the marker along the normal. The assembly branch below
 			// uses the reverse mapping, and RotateView mirrors both choices.
-			var elevationMarkerDirection = viewOrientation == ViewOrientationEnum.Outside
+			var elevationMarkerDirection = viewOrientation == ViewOrientationEnum.Exterior
 				? elementRefined.ElOrient 
 				: elementRefined.ElOrient.Negate();
 			// An offset of zero or less is raised to 1 foot so the marker never sits on the wall
@@ -818,7 +819,7 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 			if (elementRefined.ElementBoundingBox != null)
 			{
 				var wallOrientation = elementRefined.ElOrient;
-				var elevationMarkerDirection = viewOrientation == ViewOrientationEnum.Outside
+				var elevationMarkerDirection = viewOrientation == ViewOrientationEnum.Exterior
 					? elementRefined.ElOrient.Negate()
 					: elementRefined.ElOrient;
 				if (elevationMarkerOffset <= 0)
@@ -859,7 +860,7 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 					ElementName = elevation.Name
 				};
 				taskLog.Status = Status.Success;
-				taskLog.ElementAction = ElementAction.Modify;
+				taskLog.ElementAction = ElementAction.NameChanged;
 				CYROREXLogger.Log(taskLog);
 
 				tx.Commit();
@@ -928,7 +929,7 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 					ElementName = elevation.Name
 				};
 				templateLog.Status = Status.Success;
-				templateLog.ElementAction = ElementAction.SetTemplate;
+				templateLog.ElementAction = ElementAction.ViewTemplateApplied;
 				CYROREXLogger.Log(templateLog);
 
 				tx.Commit();
@@ -970,8 +971,8 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 							ElementId = elevation.Id.ToString(),
 							ElementName = elevation.Name
 						};
-						setParameterLog.Status = isValid ? Status.Success : Status.Fail;
-						setParameterLog.ElementAction = ElementAction.ParameterSet;
+						setParameterLog.Status = isValid ? Status.Success : Status.Failed;
+						setParameterLog.ElementAction = ElementAction.SetParameter;
 						setParameterLog.Notes = "Parameter Name:" + cyrorexFilter.ParameterName + ". " + message;
 						CYROREXLogger.Log(setParameterLog);
 					}
@@ -1015,7 +1016,7 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 					ElementId = FamilyElementUtil.GetElementIdInteger(view3D.Id).ToString(),
 					ElementName = view3D.Name
 				};
-				taskLog.ElementAction = ElementAction.Create3D;
+				taskLog.ElementAction = ElementAction.Create3DView;
 				taskLog.Status = Status.Success;
 				CYROREXLogger.Log(taskLog);
 
@@ -1024,7 +1025,7 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 					ElementId = FamilyElementUtil.GetElementIdInteger(view3D.Id).ToString(),
 					ElementName = view3D.Name
 				};
-				taskLog2.ElementAction = ElementAction.None;
+				taskLog2.ElementAction = ElementAction.Empty;
 				taskLog2.Status = Status.Success;
 				CYROREXLogger.Log(taskLog2);
 
@@ -1038,7 +1039,7 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 					ElementId = FamilyElementUtil.GetElementIdInteger(view3D.Id).ToString(),
 					ElementName = view3D.Name
 				};
-				templateLog.ElementAction = ElementAction.SetTemplate;
+				templateLog.ElementAction = ElementAction.ViewTemplateApplied;
 				templateLog.Status = Status.Success;
 				CYROREXLogger.Log(templateLog);
 
@@ -1074,7 +1075,7 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 					ElementId = FamilyElementUtil.GetElementIdInteger(view3D.Id).ToString(),
 					ElementName = view3D.Name
 				};
-				taskLog3.ElementAction = ElementAction.Crop;
+				taskLog3.ElementAction = ElementAction.SetCropBox;
 				taskLog3.Status = Status.Success;
 				CYROREXLogger.Log(taskLog3);
 				tx.Commit();
@@ -1103,8 +1104,8 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 							ElementId = FamilyElementUtil.GetElementIdInteger(view3D.Id).ToString(),
 							ElementName = view3D.Name
 						};
-						setParameterLog.Status = isValid ? Status.Success : Status.Fail;
-						setParameterLog.ElementAction = ElementAction.ParameterSet;
+						setParameterLog.Status = isValid ? Status.Success : Status.Failed;
+						setParameterLog.ElementAction = ElementAction.SetParameter;
 						setParameterLog.Notes = "Parameter Name:" + cyrorexFilter.ParameterName + ". " + message;
 						CYROREXLogger.Log(setParameterLog);
 					}
@@ -1148,7 +1149,7 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 
 			switch (viewOrientation)
 			{
-				case ViewOrientationEnum.Outside:
+				case ViewOrientationEnum.Exterior:
 				{
 					if (!wall.Flipped)
 					{
@@ -1324,8 +1325,8 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 			{
 				var log = new TaskLog();
 				log.Name = elementRefined.Name;
-				log.Status = Status.Fail;
-				log.ElementAction = ElementAction.Crop;
+				log.Status = Status.Failed;
+				log.ElementAction = ElementAction.SetCropBox;
 				log.Notes = "Unable to crop view. Crop region curves were invalid.";
 				CYROREXLogger.Log(log);
 			}
@@ -1335,8 +1336,8 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 			{
 				var log = new TaskLog();
 				log.Name = elementRefined.Name;
-				log.Status = Status.Fail;
-				log.ElementAction = ElementAction.Crop;
+				log.Status = Status.Failed;
+				log.ElementAction = ElementAction.SetCropBox;
 				log.Notes = "Unable to crop view. Crop region curves were invalid.";
 				CYROREXLogger.Log(log);
 				throw new CYROREXException("Unable to crop view. Crop region curves were invalid.");
@@ -1380,24 +1381,24 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 			point = elementRefined.LineMidpoint + elementRefined.ElOrient;
 			if (isOrientationEnabled && elementRefined.Element is Wall)
 			{
-				var elevationMarkerDirection = viewOrientation == ViewOrientationEnum.Outside
+				var elevationMarkerDirection = viewOrientation == ViewOrientationEnum.Exterior
 					? elementRefined.ElOrient 
 					: elementRefined.ElOrient.Negate();
 				point = elementRefined.LineMidpoint + (elevationMarkerDirection * elevationMarkerOffset);
 				// For Inside orientation the angle is taken from the reversed normal, so the view
 				// faces back toward the wall.
-				if (viewOrientation == ViewOrientationEnum.Inside)
+				if (viewOrientation == ViewOrientationEnum.Interior)
 				{
 					theta = Math.Atan2(elementRefined.ElOrient.Negate().Y, elementRefined.ElOrient.Negate().X) + (0.5 * Math.PI);
 				}
 			}else if (elementRefined.Element is AssemblyInstance)
 			{
-			var elevationMarkerDirection = viewOrientation == ViewOrientationEnum.Outside
+			var elevationMarkerDirection = viewOrientation == ViewOrientationEnum.Exterior
 				? elementRefined.ElOrient.Negate() 
 				: elementRefined.ElOrient;
 			point = elementRefined.LineMidpoint + (elevationMarkerDirection * elevationMarkerOffset);
 			theta = Math.Atan2(elevationMarkerDirection.Y, elevationMarkerDirection.X) + (0.5 * Math.PI);
-			if (viewOrientation == ViewOrientationEnum.Inside)
+			if (viewOrientation == ViewOrientationEnum.Interior)
 			{
 				theta = Math.Atan2(elementRefined.ElOrient.Y, elementRefined.ElOrient.X) + (0.5 * Math.PI);
 			}
@@ -1482,7 +1483,7 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 		// The crop box is turned by the normal's angle ±90 degrees, depending on whether the wall
 		// is flipped. Inside orientation adds a further 180 degrees so the opposite face reads
 		// upright.
-		var lastRotationAngle = viewOrientation == ViewOrientationEnum.Outside
+		var lastRotationAngle = viewOrientation == ViewOrientationEnum.Exterior
 			? wall.Flipped
 				? Math.Atan2(elementRefined.ElOrient.Y, elementRefined.ElOrient.X) + 0.5 * Math.PI
 				: Math.Atan2(elementRefined.ElOrient.Y, elementRefined.ElOrient.X) - (0.5 * Math.PI)

@@ -52,8 +52,8 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
         // Any settings object that is not a ViewCreationSettings is treated as no settings chosen.
         if (taskSettings is not ViewCreationSettings viewSettings)
         {
-            CYROREXLogger.Log(new TaskLog { Status = Status.Error, Notes = "No view creation settings were chosen." });
-            throw new CYROREXException(Status.Error, "No view creation settings were chosen.");
+            CYROREXLogger.Log(new TaskLog { Status = Status.Failed, Notes = "No view creation settings were chosen." });
+            throw new CYROREXException(Status.Failed, "No view creation settings were chosen.");
         }
 
         var toCreate = viewSettings.AllViewCreationSettings.Where(x => x.MakeView).ToList();
@@ -78,7 +78,7 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
             var element = doc.GetElement(levelId);
             if (element == null || element is not Level)
             {
-                CYROREXLogger.Log(new TaskLog { Status = Status.Error, Notes = "Level selected is invalid." });
+                CYROREXLogger.Log(new TaskLog { Status = Status.Failed, Notes = "Level selected is invalid." });
                 continue;
             }
 
@@ -88,7 +88,7 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
         if (!ret.Any())
         {
             CYROREXLogger.Log(new TaskLog { Status = Status.Warning, Notes = "No Levels were selected." });
-            throw new CYROREXException(Status.Error, "No Levels were selected.");
+            throw new CYROREXException(Status.Failed, "No Levels were selected.");
         }
 
         // Only the first enabled Plan setting is used; any other enabled setting of the same type
@@ -101,8 +101,8 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
             // not resolve to a ViewFamilyType. Past this check, planViewFamilyType is non-null.
             if (planViewSetting.ViewFamilyTypeId == null || (planViewFamilyType = doc.GetElement(planViewSetting.ViewFamilyTypeId) as ViewFamilyType) == null)
             {
-                CYROREXLogger.Log(new TaskLog { Status = Status.Error, Notes = "Plan view family type selected is invalid." });
-                throw new CYROREXException(Status.Error, "Plan view family type selected is invalid.");
+                CYROREXLogger.Log(new TaskLog { Status = Status.Failed, Notes = "Plan view family type selected is invalid." });
+                throw new CYROREXException(Status.Failed, "Plan view family type selected is invalid.");
             }
             // A ViewFamilyType of a different family, such as a ceiling plan type chosen for a
             // floor plan, would make ViewPlan.Create or ChangeTypeId fail. It is rejected here,
@@ -111,20 +111,20 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
             {
                 CYROREXLogger.Log(new TaskLog
                 {
-                    Status = Status.Error,
+                    Status = Status.Failed,
                     Notes = "View family type is not valid to create " + planViewSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s",
-                    ElementAction = ElementAction.Modified
+                    ElementAction = ElementAction.CreatePlanView
                 });
-                throw new CYROREXException(Status.Error, "View family type is not valid to create " + planViewSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
+                throw new CYROREXException(Status.Failed, "View family type is not valid to create " + planViewSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
             }
 
-            if (planViewSetting.CreationModeSelected == ViewCreationMode.UseDefaults)
+            if (planViewSetting.CreationModeSelected == ViewCreationMode.NewView)
             {
                 // The template lookup may give null or a view that is not a template.
                 // CreatePlanView applies it only when IsTemplate is true.
                 planViewSettings = (planViewSetting, planViewFamilyType, null, doc.GetElement(planViewSetting.ViewTemplate) as View);
             }
-            if (planViewSetting.CreationModeSelected == ViewCreationMode.DuplicateViewsTemplate)
+            if (planViewSetting.CreationModeSelected == ViewCreationMode.DuplicateViewWithDetailingAsTemplate)
             {
                 var parentView = doc.GetElement(planViewSetting!.ParentViewIdSelected) as View;
                 // This checks the parent up front with the same duplicate option CreatePlanView
@@ -132,8 +132,8 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
                 // processed, not partway through.
                 if (parentView is null || !parentView.CanViewBeDuplicated(ViewDuplicateOption.WithDetailing))
                 {
-                    CYROREXLogger.Log(new TaskLog { Status = Status.Error, Notes = "Parent view selected is invalid." });
-                    throw new CYROREXException(Status.Error, "Parent view selected is invalid.");
+                    CYROREXLogger.Log(new TaskLog { Status = Status.Failed, Notes = "Parent view selected is invalid." });
+                    throw new CYROREXException(Status.Failed, "Parent view selected is invalid.");
                 }
                 planViewSettings = (planViewSetting, planViewFamilyType, parentView, doc.GetElement(planViewSetting.ViewTemplate) as View);
             }
@@ -146,37 +146,37 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
             View RcpViewViewTemplate)
             rcpViewSettings = default;
 
-        var rcpViewSetting = viewSettings.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.CeilingPlan);
+        var rcpViewSetting = viewSettings.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.ReflectedCeilingPlan);
         if (rcpViewSetting != null)
         {
             ViewFamilyType? planViewFamilyType = null;
             if (rcpViewSetting.ViewFamilyTypeId == null || (planViewFamilyType = doc.GetElement(rcpViewSetting.ViewFamilyTypeId) as ViewFamilyType) == null)
             {
-                CYROREXLogger.Log(new TaskLog { Status = Status.Error, Notes = "RCP view family type selected is invalid." });
-                throw new CYROREXException(Status.Error, "RCP view family type selected is invalid.");
+                CYROREXLogger.Log(new TaskLog { Status = Status.Failed, Notes = "RCP view family type selected is invalid." });
+                throw new CYROREXException(Status.Failed, "RCP view family type selected is invalid.");
             }
             if (!planViewFamilyType.FamilyName.Equals(rcpViewSetting.ViewType.ViewTypeToRevitViewFamilyName()))
             {
                 CYROREXLogger.Log(new TaskLog
                 {
-                    Status = Status.Error,
+                    Status = Status.Failed,
                     Notes = "View family type is not valid to create " + rcpViewSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s",
-                    ElementAction = ElementAction.AddedFromFamilyDefault
+                    ElementAction = ElementAction.CreateRCPView
                 });
-                throw new CYROREXException(Status.Error, "View family type is not valid to create " + rcpViewSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
+                throw new CYROREXException(Status.Failed, "View family type is not valid to create " + rcpViewSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
             }
 
-            if (rcpViewSetting.CreationModeSelected == ViewCreationMode.UseDefaults)
+            if (rcpViewSetting.CreationModeSelected == ViewCreationMode.NewView)
             {
                 rcpViewSettings = (rcpViewSetting, planViewFamilyType, null, doc.GetElement(rcpViewSetting.ViewTemplate) as View);
             }
-            if (rcpViewSetting.CreationModeSelected == ViewCreationMode.DuplicateViewsTemplate)
+            if (rcpViewSetting.CreationModeSelected == ViewCreationMode.DuplicateViewWithDetailingAsTemplate)
             {
                 var parentView = doc.GetElement(rcpViewSetting!.ParentViewIdSelected) as View;
                 if (parentView is null || !parentView.CanViewBeDuplicated(ViewDuplicateOption.WithDetailing))
                 {
-                    CYROREXLogger.Log(new TaskLog { Status = Status.Error, Notes = "Parent view selected is invalid." });
-                    throw new CYROREXException(Status.Error, "Parent view selected is invalid.");
+                    CYROREXLogger.Log(new TaskLog { Status = Status.Failed, Notes = "Parent view selected is invalid." });
+                    throw new CYROREXException(Status.Failed, "Parent view selected is invalid.");
                 }
                 rcpViewSettings = (rcpViewSetting, planViewFamilyType, parentView, doc.GetElement(rcpViewSetting.ViewTemplate) as View);
             }
@@ -195,30 +195,30 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
             ViewFamilyType? planViewFamilyType = null;
             if (structPlanSetting.ViewFamilyTypeId == null || (planViewFamilyType = doc.GetElement(structPlanSetting.ViewFamilyTypeId) as ViewFamilyType) == null)
             {
-                CYROREXLogger.Log(new TaskLog { Status = Status.Error, Notes = "Plan view family type selected is invalid." });
-                throw new CYROREXException(Status.Error, "Plan view family type selected is invalid.");
+                CYROREXLogger.Log(new TaskLog { Status = Status.Failed, Notes = "Plan view family type selected is invalid." });
+                throw new CYROREXException(Status.Failed, "Plan view family type selected is invalid.");
             }
             if (!planViewFamilyType.FamilyName.Equals(structPlanSetting.ViewType.ViewTypeToRevitViewFamilyName()))
             {
                 CYROREXLogger.Log(new TaskLog
                 {
-                    Status = Status.Error,
+                    Status = Status.Failed,
                     Notes = "View family type is not valid to create " + structPlanSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s",
-                    ElementAction = ElementAction.Modified
+                    ElementAction = ElementAction.CreatePlanView
                 });
-                throw new CYROREXException(Status.Error, "View family type is not valid to create " + structPlanSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
+                throw new CYROREXException(Status.Failed, "View family type is not valid to create " + structPlanSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
             }
-            if (structPlanSetting.CreationModeSelected == ViewCreationMode.UseDefaults)
+            if (structPlanSetting.CreationModeSelected == ViewCreationMode.NewView)
             {
                 structPlanSettings = (structPlanSetting, planViewFamilyType, null, doc.GetElement(structPlanSetting.ViewTemplate) as View);
             }
-            if (structPlanSetting.CreationModeSelected == ViewCreationMode.DuplicateViewsTemplate)
+            if (structPlanSetting.CreationModeSelected == ViewCreationMode.DuplicateViewWithDetailingAsTemplate)
             {
                 var parentView = doc.GetElement(structPlanSetting!.ParentViewIdSelected) as View;
                 if (parentView is null || !parentView.CanViewBeDuplicated(ViewDuplicateOption.WithDetailing))
                 {
-                    CYROREXLogger.Log(new TaskLog { Status = Status.Error, Notes = "Parent view selected is invalid." });
-                    throw new CYROREXException(Status.Error, "Parent view selected is invalid.");
+                    CYROREXLogger.Log(new TaskLog { Status = Status.Failed, Notes = "Parent view selected is invalid." });
+                    throw new CYROREXException(Status.Failed, "Parent view selected is invalid.");
                 }
                 structPlanSettings = (structPlanSetting, planViewFamilyType, parentView, doc.GetElement(structPlanSetting.ViewTemplate) as View);
             }
@@ -230,37 +230,37 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
             View AreaViewTemplate)
             areaSettings = default;
 
-        var areaViewSetting = viewSettings.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.Area);
+        var areaViewSetting = viewSettings.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.AreaPlan);
         if (areaViewSetting != null)
         {
             ViewFamilyType? planViewFamilyType = null;
             if (areaViewSetting.ViewFamilyTypeId == null || (planViewFamilyType = doc.GetElement(areaViewSetting.ViewFamilyTypeId) as ViewFamilyType) == null)
             {
-                CYROREXLogger.Log(new TaskLog { Status = Status.Error, Notes = "Plan view family type selected is invalid." });
-                throw new CYROREXException(Status.Error, "Plan view family type selected is invalid.");
+                CYROREXLogger.Log(new TaskLog { Status = Status.Failed, Notes = "Plan view family type selected is invalid." });
+                throw new CYROREXException(Status.Failed, "Plan view family type selected is invalid.");
             }
             if (!planViewFamilyType.FamilyName.Equals(areaViewSetting.ViewType.ViewTypeToRevitViewFamilyName()))
             {
                 CYROREXLogger.Log(new TaskLog
                 {
-                    Status = Status.Error,
+                    Status = Status.Failed,
                     Notes = "View family type is not valid to create " + areaViewSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s",
-                    ElementAction = ElementAction.Modified
+                    ElementAction = ElementAction.CreatePlanView
                 });
-                throw new CYROREXException(Status.Error, "View family type is not valid to create " + areaViewSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
+                throw new CYROREXException(Status.Failed, "View family type is not valid to create " + areaViewSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
             }
 
-            if (areaViewSetting.CreationModeSelected == ViewCreationMode.UseDefaults)
+            if (areaViewSetting.CreationModeSelected == ViewCreationMode.NewView)
             {
                 areaSettings = (areaViewSetting, planViewFamilyType, null, doc.GetElement(areaViewSetting.ViewTemplate) as View);
             }
-            if (areaViewSetting.CreationModeSelected == ViewCreationMode.DuplicateViewsTemplate)
+            if (areaViewSetting.CreationModeSelected == ViewCreationMode.DuplicateViewWithDetailingAsTemplate)
             {
                 var parentView = doc.GetElement(areaViewSetting!.ParentViewIdSelected) as View;
                 if (parentView is null || !parentView.CanViewBeDuplicated(ViewDuplicateOption.WithDetailing))
                 {
-                    CYROREXLogger.Log(new TaskLog { Status = Status.Error, Notes = "Parent view selected is invalid." });
-                    throw new CYROREXException(Status.Error, "Parent view selected is invalid.");
+                    CYROREXLogger.Log(new TaskLog { Status = Status.Failed, Notes = "Parent view selected is invalid." });
+                    throw new CYROREXException(Status.Failed, "Parent view selected is invalid.");
                 }
                 areaSettings = (areaViewSetting, planViewFamilyType, parentView, doc.GetElement(areaViewSetting.ViewTemplate) as View);
             }
@@ -303,11 +303,11 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
             // This catch rewraps CYROREXExceptions with Error status, including those thrown as
             // warnings for empty selections, and keeps only the message. Other exceptions are
             // logged in full before being rethrown unchanged.
-            throw new CYROREXException(Status.Error, e.Message ?? "");
+            throw new CYROREXException(Status.Failed, e.Message ?? "");
         }
         catch (Exception e)
         {
-            CYROREXLogger.Log(new TaskLog { Status = Status.Error, Notes = e.ToString() });
+            CYROREXLogger.Log(new TaskLog { Status = Status.Failed, Notes = e.ToString() });
             throw;
         }
     }
@@ -359,7 +359,7 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
                         {
                             ElementId = level.Id.ToString(),
                             ElementName = level.Name,
-                            ElementAction = ElementAction.Modified,
+                            ElementAction = ElementAction.CreatePlanView,
                             Status = Status.Warning,
                             Notes = $"View name '{settings.ViewNaming.GetSettingString(level)}' contained prohibited characters (\\/:{{}}[]|;<>?~) which were removed. New name: '{uniqueName}'"
                         });
@@ -380,11 +380,11 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
                         {
                             ElementId = level.Id.ToString(),
                             ElementName = level.Name,
-                            ElementAction = ElementAction.Modified,
-                            Status = Status.Error,
+                            ElementAction = ElementAction.CreatePlanView,
+                            Status = Status.Failed,
                             Notes = v.Message
                         });
-                        throw new CYROREXException(Status.Error, v.Message);
+                        throw new CYROREXException(Status.Failed, v.Message);
                     }
                     catch (Exception e)
                     {
@@ -392,13 +392,13 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
                         {
                             ElementId = level.Id.ToString(),
                             ElementName = level.Name,
-                            ElementAction = ElementAction.Modified,
-                            Status = Status.Error,
+                            ElementAction = ElementAction.CreatePlanView,
+                            Status = Status.Failed,
                             Notes = e.ToString(),
                         });
                         // The stack trace is folded into the message because the CYROREXException
                         // built here carries no inner exception.
-                        throw new CYROREXException(Status.Error, e.Message + " " + e.StackTrace);
+                        throw new CYROREXException(Status.Failed, e.Message + " " + e.StackTrace);
                     }
                 }
 
@@ -417,7 +417,7 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
                         {
                             ElementId = level.Id.ToString(),
                             ElementName = level.Name,
-                            ElementAction = ElementAction.AddedFromFamilyDefault,
+                            ElementAction = ElementAction.CreateRCPView,
                             Status = Status.Warning,
                             Notes = $"View name '{settings.ViewNaming.GetSettingString(level)}' contained prohibited characters (\\/:{{}}[]|;<>?~) which were removed. New name: '{uniqueName}'"
                         });
@@ -434,11 +434,11 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
                         {
                             ElementId = level.Id.ToString(),
                             ElementName = level.Name,
-                            ElementAction = ElementAction.AddedFromFamilyDefault,
-                            Status = Status.Error,
+                            ElementAction = ElementAction.CreateRCPView,
+                            Status = Status.Failed,
                             Notes = v.Message
                         });
-                        throw new CYROREXException(Status.Error, v.Message);
+                        throw new CYROREXException(Status.Failed, v.Message);
                     }
                     catch (Exception e)
                     {
@@ -446,11 +446,11 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
                         {
                             ElementId = level.Id.ToString(),
                             ElementName = level.Name,
-                            ElementAction = ElementAction.AddedFromFamilyDefault,
-                            Status = Status.Error,
+                            ElementAction = ElementAction.CreateRCPView,
+                            Status = Status.Failed,
                             Notes = e.ToString()
                         });
-                        throw new CYROREXException(Status.Error, e.Message + " " + e.StackTrace);
+                        throw new CYROREXException(Status.Failed, e.Message + " " + e.StackTrace);
                     }
                 }
 
@@ -468,7 +468,7 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
                         {
                             ElementId = level.Id.ToString(),
                             ElementName = level.Name,
-                            ElementAction = ElementAction.Modified,
+                            ElementAction = ElementAction.CreatePlanView,
                             Status = Status.Warning,
                             Notes = $"View name '{settings.ViewNaming.GetSettingString(level)}' contained prohibited characters (\\/:{{}}[]|;<>?~) which were removed. New name: '{uniqueName}'"
                         });
@@ -486,11 +486,11 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
                         {
                             ElementId = level.Id.ToString(),
                             ElementName = level.Name,
-                            ElementAction = ElementAction.Modified,
-                            Status = Status.Error,
+                            ElementAction = ElementAction.CreatePlanView,
+                            Status = Status.Failed,
                             Notes = v.Message
                         });
-                        throw new CYROREXException(Status.Error, v.Message);
+                        throw new CYROREXException(Status.Failed, v.Message);
                     }
                     catch (Exception e)
                     {
@@ -498,11 +498,11 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
                         {
                             ElementId = level.Id.ToString(),
                             ElementName = level.Name,
-                            ElementAction = ElementAction.Modified,
-                            Status = Status.Error,
+                            ElementAction = ElementAction.CreatePlanView,
+                            Status = Status.Failed,
                             Notes = e.ToString()
                         });
-                        throw new CYROREXException(Status.Error, e.Message + " " + e.StackTrace);
+                        throw new CYROREXException(Status.Failed, e.Message + " " + e.StackTrace);
                     }
                 }
 
@@ -521,7 +521,7 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
                         {
                             ElementId = level.Id.ToString(),
                             ElementName = level.Name,
-                            ElementAction = ElementAction.Modified,
+                            ElementAction = ElementAction.CreatePlanView,
                             Status = Status.Warning,
                             Notes = $"View name '{settings.ViewNaming.GetSettingString(level)}' contained prohibited characters (\\/:{{}}[]|;<>?~) which were removed. New name: '{uniqueName}'"
                         });
@@ -538,11 +538,11 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
                         {
                             ElementId = level.Id.ToString(),
                             ElementName = level.Name,
-                            ElementAction = ElementAction.Modified,
-                            Status = Status.Error,
+                            ElementAction = ElementAction.CreatePlanView,
+                            Status = Status.Failed,
                             Notes = v.Message
                         });
-                        throw new CYROREXException(Status.Error, v.Message);
+                        throw new CYROREXException(Status.Failed, v.Message);
                     }
                     catch (Exception e)
                     {
@@ -550,11 +550,11 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
                         {
                             ElementId = level.Id.ToString(),
                             ElementName = level.Name,
-                            ElementAction = ElementAction.Modified,
-                            Status = Status.Error,
+                            ElementAction = ElementAction.CreatePlanView,
+                            Status = Status.Failed,
                             Notes = e.ToString()
                         });
-                        throw new CYROREXException(Status.Error, e.Message + " " + e.StackTrace);
+                        throw new CYROREXException(Status.Failed, e.Message + " " + e.StackTrace);
                     }
                 }
 
@@ -587,7 +587,7 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
             try
             {
                 trans.Start("Create Plan View");
-                if (viewCreationMode == ViewCreationMode.UseDefaults)
+                if (viewCreationMode == ViewCreationMode.NewView)
                 {
                     viewPlan = ViewPlan.Create(doc, viewFamilyType.Id, level.Id);
                 }
@@ -613,8 +613,8 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
                 {
                     ElementId = level.Id.ToString(),
                     ElementName = level.Name,
-                    ElementAction = ElementAction.Modified,
-                    Status = Status.OK,
+                    ElementAction = ElementAction.CreatePlanView,
+                    Status = Status.Success,
                 });
 
                 viewPlan.Name = uniqueName;
@@ -623,8 +623,8 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
                 {
                     ElementId = level.Id.ToString(),
                     ElementName = level.Name,
-                    ElementAction = ElementAction.Renamed,
-                    Status = Status.OK,
+                    ElementAction = ElementAction.NameChanged,
+                    Status = Status.Success,
                 });
 
                 // A template is applied only when the element really is a template; otherwise the
@@ -635,8 +635,8 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
                 {
                     ElementId = level.Id.ToString(),
                     ElementName = level.Name,
-                    ElementAction = ElementAction.FailParameterBadValue,
-                    Status = Status.OK
+                    ElementAction = ElementAction.ViewTemplateApplied,
+                    Status = Status.Success
                 });
 
                 trans.Commit();
@@ -663,8 +663,8 @@ public class CreateViewsByLevelCommand : CYROREXExternalCommand
                         {
                             ElementId = level.Id.ToString(),
                             ElementName = level.Name,
-                            ElementAction = ElementAction.Parameter,
-                            Status = setSuccess ? Status.OK : Status.Error,
+                            ElementAction = ElementAction.SetParameter,
+                            Status = setSuccess ? Status.Success : Status.Failed,
                             Notes = $"Parameter Name:{filter.ParameterName}. {reportMessage}"
                         });
                     }

@@ -38,22 +38,22 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
             {
                 var logItem = new TaskLog
                 {
-                    Status = Status.ERROR,
+                    Status = Status.Failed,
                     Notes = "No elements selected."
                 };
                 CYROREXLogger.Log(logItem);
-                throw new CYROREXException(Status.ERROR, "No elements selected.");
+                throw new CYROREXException(Status.Failed, "No elements selected.");
             }
 
             if (taskSettings is not ViewCreationSettings settings)
             {
                 var logItem = new TaskLog
                 {
-                    Status = Status.FAIL,
+                    Status = Status.Failed,
                     Notes = "Task settings were not found."
                 };
                 CYROREXLogger.Log(logItem);
-                throw new CYROREXException(Status.FAIL, "Task settings were not found.");
+                throw new CYROREXException(Status.Failed, "Task settings were not found.");
             }
 
             // Only settings with MakeView set count. The per-kind lookups below take the first
@@ -64,11 +64,11 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
             {
                 var logItem = new TaskLog
                 {
-                    Status = Status.ERROR,
+                    Status = Status.Failed,
                     Notes = "No view type settings were chosen."
                 };
                 CYROREXLogger.Log(logItem);
-                throw new CYROREXException(Status.ERROR, "No view type settings were chosen.");
+                throw new CYROREXException(Status.Failed, "No view type settings were chosen.");
             }
 
             // Levels and scope boxes arrive mixed in one id list. Distinct stops an element chosen
@@ -79,11 +79,11 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
             {
                 var logItem = new TaskLog
                 {
-                    Status = Status.ERROR,
+                    Status = Status.Failed,
                     Notes = "No levels or scope boxes were selected."
                 };
                 CYROREXLogger.Log(logItem);
-                throw new CYROREXException(Status.ERROR, "No levels or scope boxes were selected.");
+                throw new CYROREXException(Status.Failed, "No levels or scope boxes were selected.");
             }
 
             var levels = new List<Level>();
@@ -116,27 +116,27 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
             {
                 var logItem = new TaskLog
                 {
-                    Status = Status.FAIL,
+                    Status = Status.Failed,
                     Notes = "No levels selected are valid."
                 };
                 CYROREXLogger.Log(logItem);
-                throw new CYROREXException(Status.FAIL, "No levels selected are valid.");
+                throw new CYROREXException(Status.Failed, "No levels selected are valid.");
             }
 
             if (!scopeBoxes.Any())
             {
                 var logItem = new TaskLog
                 {
-                    Status = Status.FAIL,
+                    Status = Status.Failed,
                     Notes = "No scopeboxes selected are valid."
                 };
                 CYROREXLogger.Log(logItem);
-                throw new CYROREXException(Status.FAIL, "No scopeboxes selected are valid.");
+                throw new CYROREXException(Status.Failed, "No scopeboxes selected are valid.");
             }
 
             // Floor plan settings
             (ViewCreationSetting v, ViewFamilyType vf, View parentView, View viewTemplate) planViewSettings = default;
-            var planSetting = settings.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.FloorPlanView);
+            var planSetting = settings.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.Plan);
             if (planSetting != null)
             {
                 ViewFamilyType planViewFamilyType = null;
@@ -148,11 +148,11 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                 {
                     var logItem = new TaskLog
                     {
-                        Status = Status.FAIL,
+                        Status = Status.Failed,
                         Notes = "Plan view family type selected is invalid."
                     };
                     CYROREXLogger.Log(logItem);
-                    throw new CYROREXException(Status.FAIL, "Plan view family type selected is invalid.");
+                    throw new CYROREXException(Status.Failed, "Plan view family type selected is invalid.");
                 }
                 // The chosen type's family name must match the family this view kind needs, for
                 // example a ceiling-plan type for CeilingPlan. Otherwise Revit would reject
@@ -161,12 +161,12 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                 {
                     var logItem = new TaskLog
                     {
-                        ElementAction = ElementAction.CREATE_VIEW_PLAN_LEVEL,
-                        Status = Status.FAIL,
+                        ElementAction = ElementAction.CreatePlanView,
+                        Status = Status.Failed,
                         Notes = "View family type is not valid to create " + planSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s"
                     };
                     CYROREXLogger.Log(logItem);
-                    throw new CYROREXException(Status.FAIL, "View family type is not valid to create " + planSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
+                    throw new CYROREXException(Status.Failed, "View family type is not valid to create " + planSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
                 }
 
                 // NewView carries no parent, so the tuple's parentView is null and MakePlanViews
@@ -175,8 +175,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                 {
                     planViewSettings = (planSetting, planViewFamilyType, null, doc.GetElement(planSetting.ViewTemplate) as View);
                 }
-                if (planSetting.CreationModeSelected == ViewCreationMode.Duplicate ||
-                     planSetting.CreationModeSelected == ViewCreationMode.DuplicateAsDependent)
+                if (planSetting.CreationModeSelected == ViewCreationMode.DuplicateView ||
+                     planSetting.CreationModeSelected == ViewCreationMode.Dependent)
                 {
                     var parentView = doc.GetElement(planSetting.ParentViewIdSelected) as View;
                     // Duplicate and DuplicateAsDependent both need a parent that can be duplicated
@@ -185,11 +185,11 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                     {
                         var logItem = new TaskLog
                         {
-                            Status = Status.FAIL,
+                            Status = Status.Failed,
                             Notes = "Parent view selected is invalid."
                         };
                         CYROREXLogger.Log(logItem);
-                        throw new CYROREXException(Status.FAIL, "Parent view selected is invalid.");
+                        throw new CYROREXException(Status.Failed, "Parent view selected is invalid.");
                     }
                     planViewSettings = (planSetting, planViewFamilyType, parentView, doc.GetElement(planSetting.ViewTemplate) as View);
                 }
@@ -197,7 +197,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
 
             // Reflected ceiling plan settings
             (ViewCreationSetting v, ViewFamilyType vf, View parentView, View viewTemplate) rcpViewSettings = default;
-            var rcpSetting = settings.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.CeilingPlan);
+            var rcpSetting = settings.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == ViewType.ReflectedCeilingPlan);
             if (rcpSetting != null)
             {
                 ViewFamilyType rcpViewFamilyType = null;
@@ -210,41 +210,41 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                 {
                     var logItem = new TaskLog
                     {
-                        Status = Status.FAIL,
+                        Status = Status.Failed,
                         Notes = "RCP view family type selected is invalid."
                     };
                     CYROREXLogger.Log(logItem);
-                    throw new CYROREXException(Status.FAIL, "RCP view family type selected is invalid.");
+                    throw new CYROREXException(Status.Failed, "RCP view family type selected is invalid.");
                 }
                 if (!rcpViewFamilyType.FamilyName.Equals(rcpSetting.ViewType.ViewTypeToRevitViewFamilyName()))
                 {
                     var logItem = new TaskLog
                     {
-                        ElementAction = ElementAction.CREATE_VIEW_PLAN_LEVEL,
-                        Status = Status.FAIL,
+                        ElementAction = ElementAction.CreatePlanView,
+                        Status = Status.Failed,
                         Notes = "View family type is not valid to create " + rcpSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s"
                     };
                     CYROREXLogger.Log(logItem);
-                    throw new CYROREXException(Status.FAIL, "View family type is not valid to create " + rcpSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
+                    throw new CYROREXException(Status.Failed, "View family type is not valid to create " + rcpSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
                 }
 
                 if (rcpSetting.CreationModeSelected == ViewCreationMode.NewView)
                 {
                     rcpViewSettings = (rcpSetting, rcpViewFamilyType, null, doc.GetElement(rcpSetting.ViewTemplate) as View);
                 }
-                if (rcpSetting.CreationModeSelected == ViewCreationMode.Duplicate ||
-                    rcpSetting.CreationModeSelected == ViewCreationMode.DuplicateAsDependent)
+                if (rcpSetting.CreationModeSelected == ViewCreationMode.DuplicateView ||
+                    rcpSetting.CreationModeSelected == ViewCreationMode.Dependent)
                 {
                     var parentView = doc.GetElement(rcpSetting.ParentViewIdSelected) as View;
                     if (parentView == null || !parentView.CanViewBeDuplicated(ViewDuplicateOption.AsDependent))
                     {
                         var logItem = new TaskLog
                         {
-                            Status = Status.FAIL,
+                            Status = Status.Failed,
                             Notes = "Parent view selected is invalid."
                         };
                         CYROREXLogger.Log(logItem);
-                        throw new CYROREXException(Status.FAIL, "Parent view selected is invalid.");
+                        throw new CYROREXException(Status.Failed, "Parent view selected is invalid.");
                     }
                     rcpViewSettings = (rcpSetting, rcpViewFamilyType, parentView, doc.GetElement(rcpSetting.ViewTemplate) as View);
                 }
@@ -265,22 +265,22 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                 {
                     var logItem = new TaskLog
                     {
-                        Status = Status.FAIL,
+                        Status = Status.Failed,
                         Notes = "Elevation view family type selected is invalid."
                     };
                     CYROREXLogger.Log(logItem);
-                    throw new CYROREXException(Status.FAIL, "Elevation view family type selected is invalid.");
+                    throw new CYROREXException(Status.Failed, "Elevation view family type selected is invalid.");
                 }
                 if (!elevationViewFamilyType.FamilyName.Equals(elevationSetting.ViewType.ViewTypeToRevitViewFamilyName()))
                 {
                     var logItem = new TaskLog
                     {
-                        ElementAction = ElementAction.CREATE_VIEW_ELEVATION_SCOPE_BOX,
-                        Status = Status.FAIL,
+                        ElementAction = ElementAction.CreateElevationView,
+                        Status = Status.Failed,
                         Notes = "View family type is not valid to create " + elevationSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s"
                     };
                     CYROREXLogger.Log(logItem);
-                    throw new CYROREXException(Status.FAIL, "View family type is not valid to create " + elevationSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
+                    throw new CYROREXException(Status.Failed, "View family type is not valid to create " + elevationSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
                 }
                 elevationViewSettings = (elevationSetting, elevationViewFamilyType, doc.GetElement(elevationSetting.ViewTemplate) as View);
             }
@@ -300,22 +300,22 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                 {
                     var logItem = new TaskLog
                     {
-                        Status = Status.FAIL,
+                        Status = Status.Failed,
                         Notes = "Section view family type selected is invalid."
                     };
                     CYROREXLogger.Log(logItem);
-                    throw new CYROREXException(Status.FAIL, "Section view family type selected is invalid.");
+                    throw new CYROREXException(Status.Failed, "Section view family type selected is invalid.");
                 }
                 if (!sectionViewFamilyType.FamilyName.Equals(sectionSetting.ViewType.ViewTypeToRevitViewFamilyName()))
                 {
                     var logItem = new TaskLog
                     {
-                        ElementAction = ElementAction.CREATE_VIEW_SECTION_SCOPE_BOX,
-                        Status = Status.FAIL,
+                        ElementAction = ElementAction.CreateSectionView,
+                        Status = Status.Failed,
                         Notes = "View family type is not valid to create " + sectionSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s"
                     };
                     CYROREXLogger.Log(logItem);
-                    throw new CYROREXException(Status.FAIL, "View family type is not valid to create " + sectionSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
+                    throw new CYROREXException(Status.Failed, "View family type is not valid to create " + sectionSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
                 }
                 sectionViewSettings = (sectionSetting, sectionViewFamilyType, doc.GetElement(sectionSetting.ViewTemplate) as View);
             }
@@ -334,22 +334,22 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                 {
                     var logItem = new TaskLog
                     {
-                        Status = Status.FAIL,
+                        Status = Status.Failed,
                         Notes = "ThreeD view family type selected is invalid."
                     };
                     CYROREXLogger.Log(logItem);
-                    throw new CYROREXException(Status.FAIL, "ThreeD view family type selected is invalid.");
+                    throw new CYROREXException(Status.Failed, "ThreeD view family type selected is invalid.");
                 }
                 if (!threeDViewFamilyType.FamilyName.Equals(threeDSetting.ViewType.ViewTypeToRevitViewFamilyName()))
                 {
                     var logItem = new TaskLog
                     {
-                        ElementAction = ElementAction.CREATE_VIEW_3D_SCOPE_BOX,
-                        Status = Status.FAIL,
+                        ElementAction = ElementAction.Create3DView,
+                        Status = Status.Failed,
                         Notes = "View family type is not valid to create " + threeDSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s"
                     };
                     CYROREXLogger.Log(logItem);
-                    throw new CYROREXException(Status.FAIL, "View family type is not valid to create " + threeDSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
+                    throw new CYROREXException(Status.Failed, "View family type is not valid to create " + threeDSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
                 }
                 threeDViewSettings = (threeDSetting, threeDViewFamilyType, doc.GetElement(threeDSetting.ViewTemplate) as View);
             }
@@ -368,41 +368,41 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                 {
                     var logItem = new TaskLog
                     {
-                        Status = Status.FAIL,
+                        Status = Status.Failed,
                         Notes = "Plan view family type selected is invalid."
                     };
                     CYROREXLogger.Log(logItem);
-                    throw new CYROREXException(Status.FAIL, "Plan view family type selected is invalid.");
+                    throw new CYROREXException(Status.Failed, "Plan view family type selected is invalid.");
                 }
                 if (!structuralPlanViewFamilyType.FamilyName.Equals(structuralPlanSetting.ViewType.ViewTypeToRevitViewFamilyName()))
                 {
                     var logItem = new TaskLog
                     {
-                        ElementAction = ElementAction.CREATE_VIEW_PLAN_LEVEL,
-                        Status = Status.FAIL,
+                        ElementAction = ElementAction.CreatePlanView,
+                        Status = Status.Failed,
                         Notes = "View family type is not valid to create " + structuralPlanSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s"
                     };
                     CYROREXLogger.Log(logItem);
-                    throw new CYROREXException(Status.FAIL, "View family type is not valid to create " + structuralPlanSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
+                    throw new CYROREXException(Status.Failed, "View family type is not valid to create " + structuralPlanSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
                 }
 
                 if (structuralPlanSetting.CreationModeSelected == ViewCreationMode.NewView)
                 {
                     structuralPlanViewSettings = (structuralPlanSetting, structuralPlanViewFamilyType, null, doc.GetElement(structuralPlanSetting.ViewTemplate) as View);
                 }
-                if (structuralPlanSetting.CreationModeSelected == ViewCreationMode.Duplicate ||
-                    structuralPlanSetting.CreationModeSelected == ViewCreationMode.DuplicateAsDependent)
+                if (structuralPlanSetting.CreationModeSelected == ViewCreationMode.DuplicateView ||
+                    structuralPlanSetting.CreationModeSelected == ViewCreationMode.Dependent)
                 {
                     var parentView = doc.GetElement(structuralPlanSetting.ParentViewIdSelected) as View;
                     if (parentView == null || !parentView.CanViewBeDuplicated(ViewDuplicateOption.AsDependent))
                     {
                         var logItem = new TaskLog
                         {
-                            Status = Status.FAIL,
+                            Status = Status.Failed,
                             Notes = "Parent view selected is invalid."
                         };
                         CYROREXLogger.Log(logItem);
-                        throw new CYROREXException(Status.FAIL, "Parent view selected is invalid.");
+                        throw new CYROREXException(Status.Failed, "Parent view selected is invalid.");
                     }
                     structuralPlanViewSettings = (structuralPlanSetting, structuralPlanViewFamilyType, parentView, doc.GetElement(structuralPlanSetting.ViewTemplate) as View);
                 }
@@ -422,22 +422,22 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                 {
                     var logItem = new TaskLog
                     {
-                        Status = Status.FAIL,
+                        Status = Status.Failed,
                         Notes = "Plan view family type selected is invalid."
                     };
                     CYROREXLogger.Log(logItem);
-                    throw new CYROREXException(Status.FAIL, "Plan view family type selected is invalid.");
+                    throw new CYROREXException(Status.Failed, "Plan view family type selected is invalid.");
                 }
                 if (!areaPlanViewFamilyType.FamilyName.Equals(areaPlanSetting.ViewType.ViewTypeToRevitViewFamilyName()))
                 {
                     var logItem = new TaskLog
                     {
-                        ElementAction = ElementAction.CREATE_VIEW_PLAN_LEVEL,
-                        Status = Status.FAIL,
+                        ElementAction = ElementAction.CreatePlanView,
+                        Status = Status.Failed,
                         Notes = "View family type is not valid to create " + areaPlanSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s"
                     };
                     CYROREXLogger.Log(logItem);
-                    throw new CYROREXException(Status.FAIL, "View family type is not valid to create " + areaPlanSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
+                    throw new CYROREXException(Status.Failed, "View family type is not valid to create " + areaPlanSetting.ViewType.ViewTypeToRevitViewFamilyName().ToLower() + "s");
                 }
 
                 if (areaPlanSetting.CreationModeSelected == ViewCreationMode.NewView)
@@ -446,18 +446,18 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                 }
                 // Area plans accept only Duplicate here. DuplicateAsDependent leaves the tuple at
                 // default, so no area plans are made.
-                if (areaPlanSetting.CreationModeSelected == ViewCreationMode.Duplicate)
+                if (areaPlanSetting.CreationModeSelected == ViewCreationMode.DuplicateView)
                 {
                     var parentView = doc.GetElement(areaPlanSetting.ParentViewIdSelected) as View;
                     if (parentView == null || !parentView.CanViewBeDuplicated(ViewDuplicateOption.AsDependent))
                     {
                         var logItem = new TaskLog
                         {
-                            Status = Status.FAIL,
+                            Status = Status.Failed,
                             Notes = "Parent view selected is invalid."
                         };
                         CYROREXLogger.Log(logItem);
-                        throw new CYROREXException(Status.FAIL, "Parent view selected is invalid.");
+                        throw new CYROREXException(Status.Failed, "Parent view selected is invalid.");
                     }
                     areaPlanViewSettings = (areaPlanSetting, areaPlanViewFamilyType, parentView, doc.GetElement(areaPlanSetting.ViewTemplate) as View);
                 }
@@ -496,13 +496,13 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
             {
                 // CYROREXExceptions already logged are rethrown with FAIL status and only their
                 // message.
-                throw new CYROREXException(Status.FAIL, e.Message);
+                throw new CYROREXException(Status.Failed, e.Message);
             }
             catch (Exception e)
             {
                 var log = new TaskLog
                 {
-                    Status = Status.FAIL,
+                    Status = Status.Failed,
                     Notes = e.ToString()
                 };
                 CYROREXLogger.Log(log);
@@ -580,8 +580,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                                     {
                                         ElementId = level.Id + " - " + scopeBox.Id,
                                         ElementName = level.Name + " - " + scopeBox.Name,
-                                        ElementAction = ElementAction.CREATE_VIEW_PLAN_LEVEL,
-                                        Status = Status.FAIL,
+                                        ElementAction = ElementAction.CreatePlanView,
+                                        Status = Status.Failed,
                                         Notes = e.Message,
                                     };
                                     CYROREXLogger.Log(taskLog);
@@ -592,8 +592,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                                     {
                                         ElementId = level.Id + " - " + scopeBox.Id,
                                         ElementName = level.Name + " - " + scopeBox.Name,
-                                        ElementAction = ElementAction.CREATE_VIEW_PLAN_LEVEL,
-                                        Status = Status.FAIL,
+                                        ElementAction = ElementAction.CreatePlanView,
+                                        Status = Status.Failed,
                                         Notes = e.ToString(),
                                     };
                                     CYROREXLogger.Log(taskLog);
@@ -618,8 +618,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                                     {
                                         ElementId = level.Id + " - " + scopeBox.Id,
                                         ElementName = level.Name + " - " + scopeBox.Name,
-                                        ElementAction = ElementAction.CREATE_VIEW_RCP_LEVEL,
-                                        Status = Status.FAIL,
+                                        ElementAction = ElementAction.CreateRCPView,
+                                        Status = Status.Failed,
                                         Notes = e.Message,
                                     };
                                     CYROREXLogger.Log(taskLog);
@@ -630,8 +630,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                                     {
                                         ElementId = level.Id + " - " + scopeBox.Id,
                                         ElementName = level.Name + " - " + scopeBox.Name,
-                                        ElementAction = ElementAction.CREATE_VIEW_RCP_LEVEL,
-                                        Status = Status.FAIL,
+                                        ElementAction = ElementAction.CreateRCPView,
+                                        Status = Status.Failed,
                                         Notes = e.ToString(),
                                     };
                                     CYROREXLogger.Log(taskLog);
@@ -712,8 +712,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                                     {
                                         ElementId = level.Id + " - " + scopeBox.Id,
                                         ElementName = level.Name + " - " + scopeBox.Name,
-                                        ElementAction = ElementAction.CREATE_VIEW_ELEVATION_SCOPE_BOX,
-                                        Status = Status.FAIL,
+                                        ElementAction = ElementAction.CreateElevationView,
+                                        Status = Status.Failed,
                                         Notes = e.Message,
                                     };
                                     CYROREXLogger.Log(taskLog);
@@ -724,8 +724,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                                     {
                                         ElementId = level.Id + " - " + scopeBox.Id,
                                         ElementName = level.Name + " - " + scopeBox.Name,
-                                        ElementAction = ElementAction.CREATE_VIEW_ELEVATION_SCOPE_BOX,
-                                        Status = Status.FAIL,
+                                        ElementAction = ElementAction.CreateElevationView,
+                                        Status = Status.Failed,
                                         Notes = e.ToString(),
                                     };
                                     CYROREXLogger.Log(taskLog);
@@ -787,8 +787,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                                     {
                                         ElementId = level.Id + " - " + scopeBox.Id,
                                         ElementName = level.Name + " - " + scopeBox.Name,
-                                        ElementAction = ElementAction.CREATE_VIEW_SECTION_SCOPE_BOX,
-                                        Status = Status.FAIL,
+                                        ElementAction = ElementAction.CreateSectionView,
+                                        Status = Status.Failed,
                                         Notes = e.Message,
                                     };
                                     CYROREXLogger.Log(taskLog);
@@ -799,8 +799,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                                     {
                                         ElementId = level.Id + " - " + scopeBox.Id,
                                         ElementName = level.Name + " - " + scopeBox.Name,
-                                        ElementAction = ElementAction.CREATE_VIEW_SECTION_SCOPE_BOX,
-                                        Status = Status.FAIL,
+                                        ElementAction = ElementAction.CreateSectionView,
+                                        Status = Status.Failed,
                                         Notes = e.ToString(),
                                     };
                                     CYROREXLogger.Log(taskLog);
@@ -830,8 +830,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                                     {
                                         ElementId = level.Id + " - " + scopeBox.Id,
                                         ElementName = level.Name + " - " + scopeBox.Name,
-                                        ElementAction = ElementAction.CREATE_VIEW_3D_SCOPE_BOX,
-                                        Status = Status.FAIL,
+                                        ElementAction = ElementAction.Create3DView,
+                                        Status = Status.Failed,
                                         Notes = e.Message,
                                     };
                                     CYROREXLogger.Log(taskLog);
@@ -842,8 +842,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                                     {
                                         ElementId = level.Id + " - " + scopeBox.Id,
                                         ElementName = level.Name + " - " + scopeBox.Name,
-                                        ElementAction = ElementAction.CREATE_VIEW_3D_SCOPE_BOX,
-                                        Status = Status.FAIL,
+                                        ElementAction = ElementAction.Create3DView,
+                                        Status = Status.Failed,
                                         Notes = e.ToString(),
                                     };
                                     CYROREXLogger.Log(taskLog);
@@ -876,8 +876,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                                     {
                                         ElementId = level.Id + " - " + scopeBox.Id,
                                         ElementName = level.Name + " - " + scopeBox.Name,
-                                        ElementAction = ElementAction.CREATE_VIEW_PLAN_LEVEL,
-                                        Status = Status.FAIL,
+                                        ElementAction = ElementAction.CreatePlanView,
+                                        Status = Status.Failed,
                                         Notes = e.Message,
                                     };
                                     CYROREXLogger.Log(taskLog);
@@ -888,8 +888,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                                     {
                                         ElementId = level.Id + " - " + scopeBox.Id,
                                         ElementName = level.Name + " - " + scopeBox.Name,
-                                        ElementAction = ElementAction.CREATE_VIEW_PLAN_LEVEL,
-                                        Status = Status.FAIL,
+                                        ElementAction = ElementAction.CreatePlanView,
+                                        Status = Status.Failed,
                                         Notes = e.ToString(),
                                     };
                                     CYROREXLogger.Log(taskLog);
@@ -924,8 +924,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                                     {
                                         ElementId = level.Id + " - " + scopeBox.Id,
                                         ElementName = level.Name + " - " + scopeBox.Name,
-                                        ElementAction = ElementAction.CREATE_VIEW_PLAN_LEVEL,
-                                        Status = Status.FAIL,
+                                        ElementAction = ElementAction.CreatePlanView,
+                                        Status = Status.Failed,
                                         Notes = e.Message,
                                     };
                                     CYROREXLogger.Log(taskLog);
@@ -936,8 +936,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                                     {
                                         ElementId = level.Id + " - " + scopeBox.Id,
                                         ElementName = level.Name + " - " + scopeBox.Name,
-                                        ElementAction = ElementAction.CREATE_VIEW_PLAN_LEVEL,
-                                        Status = Status.FAIL,
+                                        ElementAction = ElementAction.CreatePlanView,
+                                        Status = Status.Failed,
                                         Notes = e.ToString(),
                                     };
                                     CYROREXLogger.Log(taskLog);
@@ -1029,8 +1029,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                         {
                             ElementId = newView.Id.ToString(),
                             ElementName = newView.Name,
-                            ElementAction = ElementAction.CREATE_VIEW_RCP_LEVEL,
-                            Status = Status.SUCCEED,
+                            ElementAction = ElementAction.CreateRCPView,
+                            Status = Status.Success,
                         };
                         CYROREXLogger.Log(logItemCeiling);
                     }
@@ -1040,8 +1040,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                         {
                             ElementId = newView.Id.ToString(),
                             ElementName = newView.Name,
-                            ElementAction = ElementAction.CREATE_VIEW_PLAN_LEVEL,
-                            Status = Status.SUCCEED,
+                            ElementAction = ElementAction.CreatePlanView,
+                            Status = Status.Success,
                         };
                         CYROREXLogger.Log(logItemPlan);
                     }
@@ -1049,8 +1049,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                     {
                         ElementId = newView.Id.ToString(),
                         ElementName = newView.Name,
-                        ElementAction = ElementAction.DEFAULT,
-                        Status = Status.SUCCEED,
+                        ElementAction = ElementAction.Empty,
+                        Status = Status.Success,
                     };
                     CYROREXLogger.Log(logItemFloorPlan);
                     if (viewTemplate != null && viewTemplate.IsTemplate)
@@ -1062,8 +1062,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                     {
                         ElementId = newView.Id.ToString(),
                         ElementName = newView.Name,
-                        ElementAction = ElementAction.SET_VIEW_TEMPLATE,
-                        Status = Status.SUCCEED,
+                        ElementAction = ElementAction.ViewTemplateApplied,
+                        Status = Status.Success,
                     };
                     CYROREXLogger.Log(logItemTemplate);
                     // The template is committed before the scope box is set, so the scope box is
@@ -1080,8 +1080,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                         {
                             ElementId = newView.Id.ToString(),
                             ElementName = newView.Name,
-                            ElementAction = ElementAction.SET_VIEW_SCOPE_BOX,
-                            Status = Status.SUCCEED,
+                            ElementAction = ElementAction.UpdateScopeBoxParameter,
+                            Status = Status.Success,
                         };
                         CYROREXLogger.Log(logItem);
                     }
@@ -1091,8 +1091,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                         {
                             ElementId = newView.Id.ToString(),
                             ElementName = newView.Name,
-                            ElementAction = ElementAction.SET_VIEW_SCOPE_BOX,
-                            Status = Status.FAIL
+                            ElementAction = ElementAction.UpdateScopeBoxParameter,
+                            Status = Status.Failed
                         };
                         CYROREXLogger.Log(logItem);
                     }
@@ -1118,8 +1118,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                             {
                                 ElementId = level.Id.ToString(),
                                 ElementName = level.Name,
-                                Status = result ? Status.SUCCEED : Status.FAIL,
-                                ElementAction = ElementAction.SET_VIEW_UNIQUE_PARAM,
+                                Status = result ? Status.Success : Status.Failed,
+                                ElementAction = ElementAction.SetParameter,
                                 Notes = "Parameter Name:" + filter.ParameterName + ". " + paramTaskLogNotes
                             };
 
@@ -1204,8 +1204,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                         {
                             ElementId = floorPlan.Id.ToString(),
                             ElementName = floorPlan.Name,
-                            ElementAction = ElementAction.CREATE_VIEW_ELEVATION_SCOPE_BOX,
-                            Status = Status.ERROR,
+                            ElementAction = ElementAction.CreateElevationView,
+                            Status = Status.Failed,
                             Notes =
                                 $"To place elevations, CYROREX had to create a floor plan called \"{floorPlan.Title}\", since there was no existing floor plan using the level \"{levelOfEquivalentName.Name}\"."
                         };
@@ -1219,8 +1219,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                     {
                         ElementId = scopeBox.Id.ToString(),
                         ElementName = scopeBox.Name,
-                        ElementAction = ElementAction.CREATE_VIEW_ELEVATION_SCOPE_BOX,
-                        Status = Status.ERROR,
+                        ElementAction = ElementAction.CreateElevationView,
+                        Status = Status.Failed,
                         Notes = "Linked scopeboxes associated level not found. The level associated with the linked scope box must match a level in your current document by name."
                     };
                     CYROREXLogger.Log(taskLog);
@@ -1260,8 +1260,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                             {
                                 ElementId = viewSection.Id.ToString(),
                                 ElementName = viewSection.Name,
-                                ElementAction = ElementAction.CREATE_VIEW_ELEVATION_SCOPE_BOX,
-                                Status = Status.SUCCEED,
+                                ElementAction = ElementAction.CreateElevationView,
+                                Status = Status.Success,
                             };
                             CYROREXLogger.Log(logItemElevation);
 
@@ -1269,8 +1269,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                             {
                                 ElementId = viewSection.Id.ToString(),
                                 ElementName = viewSection.Name,
-                                ElementAction = ElementAction.DEFAULT,
-                                Status = Status.SUCCEED,
+                                ElementAction = ElementAction.Empty,
+                                Status = Status.Success,
                             };
                             CYROREXLogger.Log(logItemDefault);
                             
@@ -1283,8 +1283,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                             {
                                 ElementId = viewSection.Id.ToString(),
                                 ElementName = viewSection.Name,
-                                ElementAction = ElementAction.SET_VIEW_TEMPLATE,
-                                Status = Status.SUCCEED,
+                                ElementAction = ElementAction.ViewTemplateApplied,
+                                Status = Status.Success,
                             };
                             CYROREXLogger.Log(logItemTemplate);
 
@@ -1301,8 +1301,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                                 {
                                     ElementId = viewSection.Id.ToString(),
                                     ElementName = viewSection.Name,
-                                    ElementAction = ElementAction.SET_VIEW_SCOPE_BOX,
-                                    Status = Status.SUCCEED,
+                                    ElementAction = ElementAction.UpdateScopeBoxParameter,
+                                    Status = Status.Success,
                                 };
                                 CYROREXLogger.Log(logItem);
                             }
@@ -1312,8 +1312,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                                 {
                                     ElementId = viewSection.Id.ToString(),
                                     ElementName = viewSection.Name,
-                                    ElementAction = ElementAction.SET_VIEW_SCOPE_BOX,
-                                    Status = Status.FAIL,
+                                    ElementAction = ElementAction.UpdateScopeBoxParameter,
+                                    Status = Status.Failed,
                                     Notes = "ScopeBox parameter is set to ReadOnly"
                                 };
                                 CYROREXLogger.Log(logItem);
@@ -1337,8 +1337,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                                     {
                                         Name = scopeBox.Name,
                                         ElementId = newView.Id.ToString(),
-                                        Status = result ? Status.SUCCEED : Status.FAIL,
-                                        ElementAction = ElementAction.SET_VIEW_UNIQUE_PARAM,
+                                        Status = result ? Status.Success : Status.Failed,
+                                        ElementAction = ElementAction.SetParameter,
                                         Notes = "Parameter Name:" + filter.ParameterName + ". " + paramTaskLogNotes
                                     };
 
@@ -1418,8 +1418,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                             {
                                 ElementId = viewSection.Id.ToString(),
                                 ElementName = viewSection.Name,
-                                ElementAction = ElementAction.CREATE_VIEW_SECTION_SCOPE_BOX,
-                                Status = Status.SUCCEED,
+                                ElementAction = ElementAction.CreateSectionView,
+                                Status = Status.Success,
                             };
                             CYROREXLogger.Log(logItemSection);
 
@@ -1427,8 +1427,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                             {
                                 ElementId = viewSection.Id.ToString(),
                                 ElementName = viewSection.Name,
-                                ElementAction = ElementAction.DEFAULT,
-                                Status = Status.SUCCEED,
+                                ElementAction = ElementAction.Empty,
+                                Status = Status.Success,
                             };
                             CYROREXLogger.Log(logItemDefault);
                             index++;
@@ -1442,8 +1442,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                             {
                                 ElementId = viewSection.Id.ToString(),
                                 ElementName = viewSection.Name,
-                                ElementAction = ElementAction.CREATE_VIEW_SECTION_SCOPE_BOX,
-                                Status = Status.SUCCEED,
+                                ElementAction = ElementAction.CreateSectionView,
+                                Status = Status.Success,
                             };
                             CYROREXLogger.Log(logItemSection);
 
@@ -1451,8 +1451,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                             {
                                 ElementId = viewSection.Id.ToString(),
                                 ElementName = viewSection.Name,
-                                ElementAction = ElementAction.DEFAULT,
-                                Status = Status.FAIL,
+                                ElementAction = ElementAction.Empty,
+                                Status = Status.Failed,
                             };
                             CYROREXLogger.Log(logItemDefault);
                         }
@@ -1468,8 +1468,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                         {
                             ElementId = viewSection.Id.ToString(),
                             ElementName = viewSection.Name,
-                            ElementAction = ElementAction.SET_VIEW_TEMPLATE,
-                            Status = Status.SUCCEED,
+                            ElementAction = ElementAction.ViewTemplateApplied,
+                            Status = Status.Success,
                         };
                         CYROREXLogger.Log(logItemTemplate);
                     }
@@ -1488,8 +1488,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                         {
                             ElementId = view.Id.ToString(),
                             ElementName = view.Name,
-                            ElementAction = ElementAction.SET_VIEW_SCOPE_BOX,
-                            Status = Status.SUCCEED,
+                            ElementAction = ElementAction.UpdateScopeBoxParameter,
+                            Status = Status.Success,
                         };
                         CYROREXLogger.Log(logItem);
                     }
@@ -1508,8 +1508,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                                 {
                                     Name = scopeBox.Name,
                                     ElementId = newView.Id.ToString(),
-                                    Status = result ? Status.SUCCEED : Status.FAIL,
-                                    ElementAction = ElementAction.SET_VIEW_UNIQUE_PARAM,
+                                    Status = result ? Status.Success : Status.Failed,
+                                    ElementAction = ElementAction.SetParameter,
                                     Notes = "Parameter Name:" + filter.ParameterName + ". " + paramTaskLogNotes
                                 };
 
@@ -1565,8 +1565,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                     {
                         ElementId = newView.Id.GetElementIdInteger().ToString(),
                         ElementName = newView.Name,
-                        ElementAction = ElementAction.CREATE_VIEW_3D_SCOPE_BOX,
-                        Status = Status.SUCCEED,
+                        ElementAction = ElementAction.Create3DView,
+                        Status = Status.Success,
                     };
                     CYROREXLogger.Log(logItemStandard3D);
 
@@ -1574,8 +1574,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                     {
                         ElementId = newView.Id.GetElementIdInteger().ToString(),
                         ElementName = newView.Name,
-                        ElementAction = ElementAction.DEFAULT,
-                        Status = Status.SUCCEED,
+                        ElementAction = ElementAction.Empty,
+                        Status = Status.Success,
                     };
                     CYROREXLogger.Log(logItemDefault);
 
@@ -1588,8 +1588,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                     {
                         ElementId = newView.Id.GetElementIdInteger().ToString(),
                         ElementName = newView.Name,
-                        ElementAction = ElementAction.SET_VIEW_TEMPLATE,
-                        Status = Status.SUCCEED,
+                        ElementAction = ElementAction.ViewTemplateApplied,
+                        Status = Status.Success,
                     };
                     CYROREXLogger.Log(logItemTemplate);
 
@@ -1607,8 +1607,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                         {
                             ElementId = newView.Id.GetElementIdInteger().ToString(),
                             ElementName = newView.Name,
-                            ElementAction = ElementAction.SET_VIEW_SCOPE_BOX,
-                            Status = Status.SUCCEED,
+                            ElementAction = ElementAction.UpdateScopeBoxParameter,
+                            Status = Status.Success,
                         };
                         CYROREXLogger.Log(logItem);
                     }
@@ -1618,8 +1618,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                         {
                             ElementId = newView.Id.GetElementIdInteger().ToString(),
                             ElementName = newView.Name,
-                            ElementAction = ElementAction.SET_VIEW_SCOPE_BOX,
-                            Status = Status.FAIL
+                            ElementAction = ElementAction.UpdateScopeBoxParameter,
+                            Status = Status.Failed
                         };
                         CYROREXLogger.Log(logItem);
                     }
@@ -1636,8 +1636,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                             {
                                 ElementId = scopeBox.Id.ToString(),
                                 ElementName = scopeBox.Name,
-                                Status = result ? Status.SUCCEED : Status.FAIL,
-                                ElementAction = ElementAction.SET_VIEW_UNIQUE_PARAM,
+                                Status = result ? Status.Success : Status.Failed,
+                                ElementAction = ElementAction.SetParameter,
                                 Notes = "Parameter Name:" + filter.ParameterName + ". " + paramTaskLogNotes
                             };
 

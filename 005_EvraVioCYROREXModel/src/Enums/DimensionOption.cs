@@ -178,5 +178,7 @@ namespace EvraVio.CYROREX.Model.Enums
         LocationCenterline = 50,
         [Description("Along")]
         Along = 51,
+        [Description("Elevation: Level Spot Elevations"), ElementType(-2000240)]
+        SpotElevation = 52,
     }
 }

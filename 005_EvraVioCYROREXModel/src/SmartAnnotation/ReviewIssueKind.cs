@@ -10,5 +10,6 @@ namespace EvraVio.CYROREX.Model.SmartAnnotation
         UndefinedFlow = 2,
         SlopeMismatch = 3,
         ElevationAnomaly = 4,
+        FlatOrPonding = 5,
     }
 }

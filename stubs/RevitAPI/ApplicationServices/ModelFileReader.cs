@@ -255,6 +255,10 @@ namespace Autodesk.Revit.ApplicationServices
                     {
                         vft.ViewFamily = (ViewFamily)Enum.Parse(typeof(ViewFamily), (string)e["viewFamily"], true);
                     }
+                    if (e["familyName"] != null)
+                    {
+                        vft.FamilyName = (string)e["familyName"];
+                    }
                     break;
                 case DimensionType dimType:
                     if (e["styleType"] != null)

@@ -129,7 +129,7 @@ namespace Autodesk.Revit.Creation
             {
                 OwnerViewId = viewId ?? ElementId.InvalidElementId,
                 TaggedLocalRoomId = roomId.HostElementId,
-                TaggedRoomId = roomId.HostElementId != ElementId.InvalidElementId ? roomId.HostElementId : roomId.LinkedElementId,
+                TaggedRoomId = roomId,
                 LinkInstanceId = roomId.LinkInstanceId,
                 TagHeadPosition = new XYZ(point.U, point.V, 0),
                 Location = new LocationPoint(new XYZ(point.U, point.V, 0)),

@@ -199,7 +199,7 @@ namespace Autodesk.Revit.DB.Architecture
 
     public class RoomTag : SpatialElementTag
     {
-        public ElementId TaggedRoomId { get; internal set; } = ElementId.InvalidElementId;
+        public LinkElementId TaggedRoomId { get; internal set; } = new LinkElementId(ElementId.InvalidElementId);
 
         public ElementId TaggedLocalRoomId { get; internal set; } = ElementId.InvalidElementId;
 

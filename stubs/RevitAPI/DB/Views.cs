@@ -314,6 +314,13 @@ namespace Autodesk.Revit.DB
             document.AddNew(view);
             view.Name = UniqueName(document, baseName);
             view.EnsureBuiltIn(BuiltInParameter.VIEW_SCALE, "View Scale", StorageType.Integer, 100);
+            if (viewType != ViewType.DrawingSheet && viewType != ViewType.Schedule)
+            {
+                // The viewer parameters of a graphical view: its scope box, annotation crop and far clip.
+                view.EnsureBuiltIn(BuiltInParameter.VIEWER_VOLUME_OF_INTEREST_CROP, "Scope Box", StorageType.ElementId, ElementId.InvalidElementId);
+                view.EnsureBuiltIn(BuiltInParameter.VIEWER_ANNOTATION_CROP_ACTIVE, "Annotation Crop", StorageType.Integer, 0);
+                view.EnsureBuiltIn(BuiltInParameter.VIEWER_BOUND_OFFSET_FAR, "Far Clip Offset", StorageType.Double, 30.0);
+            }
             return view;
         }
     }

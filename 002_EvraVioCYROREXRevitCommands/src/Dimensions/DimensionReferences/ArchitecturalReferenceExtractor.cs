@@ -4,7 +4,6 @@ using System.Linq;
 using EvraVio.CYROREX.Core.Elements;
 using EvraVio.CYROREX.Core.Helpers;
 using EvraVio.CYROREX.Core.Helpers.Extensions;
-using EvraVio.CYROREX.Core.Managers;
 using EvraVio.CYROREX.Core.State;
 using EvraVio.CYROREX.Revit.Commands.Dimensions.Helpers;
 using EvraVio.CYROREX.Revit.Commands.Dimensions.ModelBeingDimensioned.Dimensions;
@@ -1251,7 +1250,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
 
                 if (fi.Host is Wall hostWallOpt3)
                 {
-                    hostWallOpt3.GetWallEdges(out var horizontalEdges, out _);
+                    WallUtil.GetWallEdges(hostWallOpt3, out var horizontalEdges, out _);
 
                     var bbox = fi.get_BoundingBox(view);
                     if (bbox != null && horizontalEdges.Any())
@@ -1362,7 +1361,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
                 return refs;
             }
 
-            hostWall.GetWallEdges(out var exteriorEdges, out var interiorEdges);
+            WallUtil.GetWallEdges(hostWall, out var exteriorEdges, out var interiorEdges);
 
             WallUtil.GetWallFaces(hostWall, out _, out _, out var faces);
 

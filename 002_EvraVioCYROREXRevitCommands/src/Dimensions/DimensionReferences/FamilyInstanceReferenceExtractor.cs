@@ -8,6 +8,7 @@ using EvraVio.CYROREX.Model.Enums;
 using EvraVio.CYROREX.Model.Logger;
 using EvraVio.CYROREX.Revit.Commands.Dimensions.Helpers;
 using EvraVio.CYROREX.Revit.Commands.Helpers;
+using ViewType = Autodesk.Revit.DB.ViewType;
 
 namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences;
 public static class FamilyInstanceReferenceExtractor
@@ -243,7 +244,7 @@ public static class FamilyInstanceReferenceExtractor
         bool isElevation = isElevationOrSection &&
                           Math.Abs(dimensionRefinery.Line.Direction.Normalize().Z) < 0.01;
 
-        if (referenceType == DimensionReferenceType.Visible && (isPlanView || isElevation))
+        if (referenceType == DimensionReferenceType.ByFaces && (isPlanView || isElevation))
         {
             var dimLineDirection = dimensionRefinery.Line.Direction.Normalize();
             // Two instances can share a face reference, so stable strings in the host document are
@@ -290,8 +291,8 @@ public static class FamilyInstanceReferenceExtractor
                 {
                     ElementId = FamilyElementUtil.GetElementIdInteger(view.Id).ToString(),
                     ElementName = $"{view.Title} - {categoryId}",
-                    ElementAction = Model.Logger.ElementAction.CreateDimension,
-                    Status = Model.Logger.Status.Error,
+                    ElementAction = Model.Logger.ElementAction.FamilyReference,
+                    Status = Model.Logger.Status.Failed,
                     Notes = "Some References selected are not visible in the view",
                 };
                 CYROREXLogger.Log(log);

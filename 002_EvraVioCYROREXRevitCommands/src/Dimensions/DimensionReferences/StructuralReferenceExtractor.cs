@@ -4,6 +4,7 @@ using Autodesk.Revit.DB;
 using EvraVio.CYROREX.Core.State;
 using EvraVio.CYROREX.Model.Enums;
 using EvraVio.CYROREX.Revit.Commands.Dimensions.Helpers;
+using ViewType = Autodesk.Revit.DB.ViewType;
 
 namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
 {
@@ -17,7 +18,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
         /// empty array.
         /// </summary>
         public static ReferenceArray GetFloorsOrCeilingsReferences(View view, int categoryId, DimensionRefinery dimensionRefinery,
-            List<int> referenceIndexesSelected, DimensionReferenceType referenceType = DimensionReferenceType.None)
+            List<int> referenceIndexesSelected, DimensionReferenceType referenceType = DimensionReferenceType.ByReferencePlanes)
         {
             var referenceArray = new ReferenceArray();
             if (dimensionRefinery.ElementsBeingDimensioned == null || !dimensionRefinery.ElementsBeingDimensioned.Any())
@@ -51,7 +52,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
                 }
                 else
                 {
-                    if (referenceType == DimensionReferenceType.CentrelineReferences && isViewValid
+                    if (referenceType == DimensionReferenceType.Centerlines && isViewValid
                         && dimElement.ModelElement != null 
                         && !dimElement.ModelElement.IsLinkedElement && dimElement.ModelElement.Element is FamilyInstance fi)
                     {

@@ -9,6 +9,7 @@ using EvraVio.CYROREX.Revit.Commands.Dimensions.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ViewType = Autodesk.Revit.DB.ViewType;
 
 namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
 {
@@ -40,9 +41,9 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
             var gridDimElementsOnLine = grids.Where(x => x.ElementCurve.Direction().IsPerpendicular(dimensionRefinery.Line.Direction)).ToList();
             // For the grid-joining conditions an empty perpendicular list means there is nothing
             // to tie to, and the Min calls further down would throw on an empty sequence.
-            if ((gridDimElementsOnLine.Count == 0 && tieCondition == DimStringTieCondition.JoinDiscontinuousGrids)
-            || (gridDimElementsOnLine.Count == 0 && tieCondition == DimStringTieCondition.JoinDiscontinuousGridsAndLinkToStructuralElements)
-            || (gridDimElementsOnLine.Count == 0 && tieCondition == DimStringTieCondition.JoinDiscontinuousGridsAndLinkToArchitecturalElements))
+            if ((gridDimElementsOnLine.Count == 0 && tieCondition == DimStringTieCondition.ClosestGridEnd)
+            || (gridDimElementsOnLine.Count == 0 && tieCondition == DimStringTieCondition.AllGrids)
+            || (gridDimElementsOnLine.Count == 0 && tieCondition == DimStringTieCondition.TieToNearestWallAndGrid))
             {
                 return resultingReferenceArray;
             }
@@ -75,7 +76,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
             switch (tieCondition)
             {
                 //Tie to the nearest joined wall
-                case DimStringTieCondition.HostedCategoryWithNearestJoinedWall:
+                case DimStringTieCondition.TieToNearestWall:
                     // A null grid makes GetClosestWallReference take the first perpendicular
                     // joined wall rather than the one nearest a grid.
                     var nearestWallToDoorWindowRef = GetClosestWallReference(view, dimensionRefinery, null, wallLocationReference);
@@ -88,8 +89,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
                     return resultingReferenceArray;
 
                 //Join to closest grid (and nearest wall when linking to architectural elements)
-                case DimStringTieCondition.JoinDiscontinuousGrids:
-                case DimStringTieCondition.JoinDiscontinuousGridsAndLinkToArchitecturalElements:
+                case DimStringTieCondition.ClosestGridEnd:
+                case DimStringTieCondition.TieToNearestWallAndGrid:
                     var lineStartPoint = dimensionRefinery.Line.GetEndPoint(0);
                     var lineStartEnd = dimensionRefinery.Line.GetEndPoint(1);
 
@@ -122,7 +123,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
 
                     // Plain JoinDiscontinuousGrids stops after the grid; only the architectural
                     // variant also ties a wall.
-                    if (tieCondition != DimStringTieCondition.JoinDiscontinuousGridsAndLinkToArchitecturalElements)
+                    if (tieCondition != DimStringTieCondition.TieToNearestWallAndGrid)
                     {
                         return resultingReferenceArray;
                     }
@@ -142,7 +143,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
             // These cases are not in the switch above, so control falls through to here. This
             // branch adds every grid the string crosses, not just the nearest one, and it iterates
             // all grids, including the ones that are not perpendicular.
-            if (tieCondition == DimStringTieCondition.JoinDiscontinuousGridsAndLinkToStructuralElements || tieCondition == DimStringTieCondition.JoinDiscontinuousLevelsAndLinkToStructuralElements)
+            if (tieCondition == DimStringTieCondition.AllGrids || tieCondition == DimStringTieCondition.AllGridsAndLevels)
             {
                 foreach (var gridDimElement in grids)
                 {
@@ -173,8 +174,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
                 }
             }
 
-            if (tieCondition == DimStringTieCondition.JoinDiscontinuousLevels || tieCondition == DimStringTieCondition.JoinDiscontinuousLevelsAndLinkToStructuralElements
-              || tieCondition == DimStringTieCondition.JoinDiscontinuousLevelsAndLinkToArchitecturalElements)
+            if (tieCondition == DimStringTieCondition.AllLevels || tieCondition == DimStringTieCondition.AllGridsAndLevels
+              || tieCondition == DimStringTieCondition.HostedLevel)
             {
                 // In sections, a dimension line running along the view's right direction is
                 // horizontal and cannot cross a level, so levels are skipped.
@@ -184,7 +185,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
                     // level list.
                     if (levels.Count != 0 && view.ViewType != ViewType.Elevation && view.ViewType != ViewType.FloorPlan && view.ViewType != ViewType.CeilingPlan && view.ViewType != ViewType.EngineeringPlan)
                     {
-                        if (tieCondition == DimStringTieCondition.JoinDiscontinuousLevelsAndLinkToArchitecturalElements)
+                        if (tieCondition == DimStringTieCondition.HostedLevel)
                         {
                             var hostedLevelReference = GetHostedLevelReference(view, categoryId, dimensionRefinery, levels);
                             if (hostedLevelReference is not null)
@@ -236,8 +237,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
                 {
                     ElementId = $"{view.Id}",
                     ElementName = view.Title ?? "",
-                    ElementAction = ElementAction.DimensionViewAddFailed,
-                    Status = Status.Error,
+                    ElementAction = ElementAction.DimensionTieCondition,
+                    Status = Status.Failed,
                     Notes = "Only wall hosted categories can use the \"Tie To the Nearest Joined Wall\" option"
                 }.Log();
 
@@ -252,8 +253,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
                 {
                     ElementId = $"{view.Id} - Door or Window",
                     ElementName = view.Title + " - Door or Window",
-                    ElementAction = ElementAction.DimensionViewAddFailed,
-                    Status = Status.Error,
+                    ElementAction = ElementAction.DimensionTieCondition,
+                    Status = Status.Failed,
                     Notes = "No Walls are joined to the hosted wall of the doors/windows"
                 }.Log();
 
@@ -270,8 +271,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
                 {
                     ElementId = $"{view.Id} - Door or Window",
                     ElementName = view.Title + " - Door or Window",
-                    ElementAction = ElementAction.DimensionViewAddFailed,
-                    Status = Status.Error,
+                    ElementAction = ElementAction.DimensionTieCondition,
+                    Status = Status.Failed,
                     Notes = "No Walls are perpendicular to the hosted wall of the doors/windows"
                 }.Log();
 
@@ -308,7 +309,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
 
             if (firstElementBeingDimensioned is null)
             {
-                throw new CYROREXException(Status.Error, "Hosted Level could not be found.");
+                throw new CYROREXException(Status.Failed, "Hosted Level could not be found.");
             }
 
             Wall doorOrWindowHostedWall = null;
@@ -323,7 +324,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
 
                 if (levelId == ElementId.InvalidElementId)
                 {
-                    throw new CYROREXException(Status.Error, "Hosted Level could not be found.");
+                    throw new CYROREXException(Status.Failed, "Hosted Level could not be found.");
                 }
 
                 levelElement = view.Document.GetElement(levelId) as Level;

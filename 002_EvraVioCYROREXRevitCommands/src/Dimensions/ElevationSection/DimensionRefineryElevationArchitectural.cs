@@ -27,15 +27,15 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.ElevationSection
             List<DimensionRefinery> levelsDimensionRefinery = new();
 
             // A null option list means both linear and spot elevation dimensions.
-            options ??= [DimensionOption.Linear, DimensionOption.SpotElevation];
-            bool isLinear = options.Contains(DimensionOption.Linear);
+            options ??= [DimensionOption.LevelIndividual, DimensionOption.SpotElevation];
+            bool isLinear = options.Contains(DimensionOption.LevelIndividual);
             bool isSpotElevation = options.Contains(DimensionOption.SpotElevation);
 
             if (!isLinear && !isSpotElevation)
             {
                 // The element id text joins the view id with the built-in category number used for
                 // levels in the log entry.
-                CYROREXLogger.Log(new TaskLog() { ElementId = $"{view.Id} - {-2000240}", ElementName = $"{view.Title} - Levels", ElementAction = ElementAction.Created, Status = Model.Logger.Status.Warning, Notes = "No dimension option was selected." });
+                CYROREXLogger.Log(new TaskLog() { ElementId = $"{view.Id} - {-2000240}", ElementName = $"{view.Title} - Levels", ElementAction = ElementAction.DimensionsCreated, Status = Model.Logger.Status.Warning, Notes = "No dimension option was selected." });
                 return levelsDimensionRefinery;
             }
 
@@ -82,7 +82,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.ElevationSection
                 // The option listed first keeps the base offset and the later one is stacked
                 // outside it, so list order in options decides which line sits closer to the
                 // levels.
-                if (options.IndexOf(DimensionOption.Linear) < options.IndexOf(DimensionOption.SpotElevation))
+                if (options.IndexOf(DimensionOption.LevelIndividual) < options.IndexOf(DimensionOption.SpotElevation))
                 {
                     offsetThree = sumOffset + diff;
                 }
@@ -447,7 +447,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.ElevationSection
 
                 DimensionRefinery overallRefinery = new DimensionRefinery(dim_overall, dmi)
                 {
-                    Settings = { DimensionOption = DimensionOption.TotalHeight }
+                    Settings = { DimensionOption = DimensionOption.SectionWallOpenings }
                 };
 
                 wallDimensionRefinery.Add(overallRefinery);
@@ -492,7 +492,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.ElevationSection
 
                 if (cwDim != null)
                 {
-                    if (wallReference == WallLocationReference.Mullions)
+                    if (wallReference == WallLocationReference.ElevationMullionWidths)
                     {
                         wallDimensionRefinery.AddRange(CreateWallElevationMullionWidthRefineries(cwDim, offset, offset));
                     }
@@ -574,7 +574,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.ElevationSection
                     [new DimElement(new ModelElement(curtainWallDimElement.FinalHorizontalMullions.FirstOrDefault(x => x.MullionPoint.Z.Equals(curtainWallDimElement.FinalHorizontalMullions.Select(j => j.MullionPoint.Z).Max())).Mullion), false),
                     new DimElement(new ModelElement(curtainWallDimElement.FinalHorizontalMullions.FirstOrDefault(x => x.MullionPoint.Z.Equals(curtainWallDimElement.FinalHorizontalMullions.Select(j => j.MullionPoint.Z).Min())).Mullion), false)])
                 {
-                    Settings = { DimensionOption = DimensionOption.TotalWidth }
+                    Settings = { DimensionOption = DimensionOption.CurtainWallDimension }
                 };
                 dimensionRefineries.Add(curtainGridHorOverallDimRefinery);
             }
@@ -600,8 +600,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.ElevationSection
 
             var gridFaces = DimensionRefineryHelper.GetOverallCurtainWallFaces(curtainWallDimElement.ModelElement.Element);
 
-            List<Face> verticalCurWallFaces = gridFaces.Top;
-            List<Face> horizontalCurWallFaces = gridFaces.Right;
+            List<Face> verticalCurWallFaces = gridFaces.outer;
+            List<Face> horizontalCurWallFaces = gridFaces.inner;
 
             #region Vertical Dimension One
 
@@ -626,7 +626,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.ElevationSection
 
                 DimensionRefinery curtainGridVerOverallDimRefinery = new DimensionRefinery(curtainGridVerOverallLine, verCurWallFaces)
                 {
-                    Settings = { DimensionOption = DimensionOption.TotalWidth }
+                    Settings = { DimensionOption = DimensionOption.CurtainWallDimension }
                 };
                 dimensionRefineries.Add(curtainGridVerOverallDimRefinery);
             }
@@ -654,7 +654,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.ElevationSection
 
                 DimensionRefinery curtainGridHorOverallDimRefinery = new DimensionRefinery(curtainGridHorOverallLine, horCurWallFaces)
                 {
-                    Settings = { DimensionOption = DimensionOption.TotalWidth }
+                    Settings = { DimensionOption = DimensionOption.CurtainWallDimension }
                 };
                 dimensionRefineries.Add(curtainGridHorOverallDimRefinery);
             }

@@ -4,8 +4,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using Core.Helpers;
-using Core.Helpers.Extensions;
+using EvraVio.CYROREX.Core.Helpers;
+using EvraVio.CYROREX.Core.Helpers.Extensions;
 using Shared;
 using Helpers;
 

@@ -5,12 +5,13 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 
-using Core.Helpers;
-using Core.Helpers.Extensions;
+using EvraVio.CYROREX.Core.Helpers;
+using EvraVio.CYROREX.Core.Helpers.Extensions;
 using Model.Enums;
 using Shared;
 using DimensionReferences;
 using Helpers;
+using ViewType = Autodesk.Revit.DB.ViewType;
 
 
 public class DimensionRefineryElevationUtilities : DimensionRefinery
@@ -20,11 +21,11 @@ public class DimensionRefineryElevationUtilities : DimensionRefinery
         double groupProximityDistance, double groupedDirectionToleranceDistance, List<string> customReferences)
     {
         // The ungrouped option goes to the per-element path and skips the grouping.
-        if (groupDimOption == DimensionGroupOption.Ungrouped)
+        if (groupDimOption == DimensionGroupOption.None)
             return CreateSingleElementFamilyInstanceDimensionRefineries(view, columnModelElements, references, dimensionOffset, customReferences);
         
         var dimensionRefineries = new List<DimensionRefinery>();
-        List<List<DimElement>> dimElemsGroup = DimensionRefineryGrouping.GroupFamilyInstancesInPlanView(view, columnModelElements, groupDimOption, references, 
+        IList<List<DimElement>> dimElemsGroup = DimensionRefineryGrouping.GroupFamilyInstancesInPlanView(view, columnModelElements, groupDimOption, references, 
             groupProximityDistance, groupedDirectionToleranceDistance, customReferences);
         foreach (var dimElements in dimElemsGroup) {
             // Empty groups are skipped because they have no location to average or curve to

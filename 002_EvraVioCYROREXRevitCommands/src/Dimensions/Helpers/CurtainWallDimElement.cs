@@ -107,7 +107,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.Helpers
 
             foreach (var groupedMullions in topMullions)
             {
-                var mullionsToDimension = groupedMullions.ToObservableCollection().ToList();
+                var mullionsToDimension = groupedMullions.ToList();
                 var maxDistance = mullionsToDimension.Select(j => j.MullionPoint.Z).Max();
                 // Rounding to one decimal groups mullions whose positions differ slightly; within
                 // a group the exact maximum Z is then matched, so the first mullion at that height
@@ -120,7 +120,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.Helpers
             rightMullions = AllHorizontalMullions.GroupBy(x => Math.Round(x.MullionPoint.Z, 1)).ToList();
             foreach (var groupedMullions in rightMullions)
             {
-                var mullionsToDimension = groupedMullions.ToObservableCollection().ToList();
+                var mullionsToDimension = groupedMullions.ToList();
                 var maxDistance = mullionsToDimension.Select(x => x.MullionPoint.DistanceTo(ElementCurve.GetEndPoint(0))).Max();
                 FinalHorizontalMullions.Add(mullionsToDimension.FirstOrDefault(x => x.MullionPoint.DistanceTo(ElementCurve.GetEndPoint(0)).Equals(maxDistance)));
             }

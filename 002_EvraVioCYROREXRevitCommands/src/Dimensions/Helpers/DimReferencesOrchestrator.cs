@@ -16,7 +16,7 @@ public static class DimReferencesOrchestrator
     /// Null settings or AddGridLevelReference set to false give only the category references. A
     /// grid category is never tied to grids or levels.
     /// </summary>
-    public static ReferenceArray GetDimElementReferences(View view, DimensionRefinery dimensionRefinery, List<int> references, List<string> customReferences, DimStringTieCondition dimStringTieCondition, WallLocationReference wallLocationReference, int categoryId, AnnotationCollision.AnnotationCollision annotationCollision, DimensionReferenceType referenceType = DimensionReferenceType.Normal)
+    public static ReferenceArray GetDimElementReferences(View view, DimensionRefinery dimensionRefinery, List<int> references, List<string> customReferences, DimStringTieCondition dimStringTieCondition, WallLocationReference wallLocationReference, int categoryId, AnnotationCollision.AnnotationCollision annotationCollision, DimensionReferenceType referenceType = DimensionReferenceType.ByReferencePlanes)
     {
         var referencePicker = GetDimensionReferenceBasedOnSettings(view, dimensionRefinery, categoryId, references, customReferences, referenceType);
         if (dimStringTieCondition == DimStringTieCondition.None || categoryId == (int)BuiltInCategory.OST_Grids)
@@ -93,7 +93,7 @@ public static class DimReferencesOrchestrator
         return DimensionReferences.TieConditionHandler.AddGridOrLevelsReferences(view, categoryId, dimStringTieCondition, wallLocationReference, dimensionRefinery, referencePicker, gridCurves, levelCurves);
     }
 
-    public static ReferenceArray GetDimensionReferenceBasedOnSettings(View view, DimensionRefinery dimensionRefinery, int categoryId, List<int> references, List<string> customReferences, DimensionReferenceType referenceType = DimensionReferenceType.Normal)
+    public static ReferenceArray GetDimensionReferenceBasedOnSettings(View view, DimensionRefinery dimensionRefinery, int categoryId, List<int> references, List<string> customReferences, DimensionReferenceType referenceType = DimensionReferenceType.ByReferencePlanes)
     {
         var elementBeingDimensions = dimensionRefinery.ElementsBeingDimensioned;
         var finalReferenceArray = new ReferenceArray();
@@ -182,7 +182,7 @@ public static class DimReferencesOrchestrator
     /// <param name="customReferences"></param>
     /// <param name="referenceType"></param>
     /// <returns></returns>
-    private static ReferenceArray GetDimensionReferenceForSingleCategory(View view, DimensionRefinery dimensionRefinery, int categoryId, List<int> references, List<string> customReferences, DimensionReferenceType referenceType = DimensionReferenceType.Normal)
+    private static ReferenceArray GetDimensionReferenceForSingleCategory(View view, DimensionRefinery dimensionRefinery, int categoryId, List<int> references, List<string> customReferences, DimensionReferenceType referenceType = DimensionReferenceType.ByReferencePlanes)
     {
         var dimensionableElements = dimensionRefinery.ElementsBeingDimensioned;
 
@@ -221,7 +221,7 @@ public static class DimReferencesOrchestrator
             case BuiltInCategory.OST_StructuralFraming:
                 // Framing uses face references only in FamilyMullion mode. Any other mode uses the
                 // generic element references.
-                if (referenceType == DimensionReferenceType.FamilyMullion)
+                if (referenceType == DimensionReferenceType.ByFaces)
                     return FamilyInstanceReferenceExtractor.GetFramingFaceReferences(view, dimensionRefinery);
 
                 return ReferenceExtractorUtil.GetElementReferences(dimensionableElements, view);
@@ -298,7 +298,7 @@ public static class DimReferencesOrchestrator
                 var taskLog = new TaskLog
                 {
                     ElementId = categoryId.ToString(),
-                    ElementAction = ElementAction.DimensionAdd,
+                    ElementAction = ElementAction.FamilyReference,
                     Status = Status.Warning,
                     Notes = $"Category {(BuiltInCategory)categoryId} reference is not set"
                 };

@@ -44,11 +44,11 @@ public class DimensionRefineryHelper
         // gives Y and 10° gives X.
         if ((!(angle < 67) && !(angle > 113)))
         {
-            return Line.CreateBound(line.GetEndPoint(sPIndex), XYZUtil.MovePointByVectorAndDistance(line.GetEndPoint(sPIndex), XYZ.BasisY));
+            return Line.CreateBound(line.GetEndPoint(sPIndex), XYZUtil.MovePointByVectorAndDistance(line.GetEndPoint(sPIndex), XYZ.BasisY, 1));
         }
         else
         {
-            return Line.CreateBound(line.GetEndPoint(sPIndex), XYZUtil.MovePointByVectorAndDistance(line.GetEndPoint(sPIndex), XYZ.BasisX));
+            return Line.CreateBound(line.GetEndPoint(sPIndex), XYZUtil.MovePointByVectorAndDistance(line.GetEndPoint(sPIndex), XYZ.BasisX, 1));
         }
     }
 
@@ -463,8 +463,8 @@ public class DimensionRefineryHelper
 
         var plane = Plane.CreateByThreePoints(
             point,
-            XYZUtil.MovePointByVectorAndDistance(point, view.RightDirection),
-            XYZUtil.MovePointByVectorAndDistance(point, view.UpDirection));
+            XYZUtil.MovePointByVectorAndDistance(point, view.RightDirection, 1),
+            XYZUtil.MovePointByVectorAndDistance(point, view.UpDirection, 1));
 
         var filteredEdges = new List<Edge>();
 
@@ -493,8 +493,8 @@ public class DimensionRefineryHelper
 
         var plane = Plane.CreateByThreePoints(
             point,
-            XYZUtil.MovePointByVectorAndDistance(point, view.RightDirection),
-            XYZUtil.MovePointByVectorAndDistance(point, view.UpDirection));
+            XYZUtil.MovePointByVectorAndDistance(point, view.RightDirection, 1),
+            XYZUtil.MovePointByVectorAndDistance(point, view.UpDirection, 1));
 
         var filteredFaces = new List<Face>();
 
@@ -708,7 +708,7 @@ public class DimensionRefineryHelper
             {
                 ElementId = $"{view.Id} - {categoryId}",
                 ElementName = $"{view.Title} - {andKindOfElement}",
-                ElementAction = ElementAction.Create,
+                ElementAction = ElementAction.ElementsBeingDimensioned,
                 Status = Status.Warning,
                 Notes = $"There are no grid elements in this view. To create a dimension, at least two elements are required—one {andKindOfElement} and one grid."
             };
@@ -742,7 +742,7 @@ public class DimensionRefineryHelper
                 {
                     ElementId = $"{view.Id} - {categoryId}",
                     ElementName = $"{view.Title} - {andKindOfElement}",
-                    ElementAction = ElementAction.Create,
+                    ElementAction = ElementAction.ElementsBeingDimensioned,
                     Status = Status.Warning,
                     Notes = $"There are no grids in the view that match the custom datum grids added."
                 };
@@ -763,7 +763,7 @@ public class DimensionRefineryHelper
                     {
                         ElementId = $"{view.Id} - {categoryId}",
                         ElementName = $"{view.Title} - {andKindOfElement}",
-                        ElementAction = ElementAction.Create,
+                        ElementAction = ElementAction.ElementsBeingDimensioned,
                         Status = Status.Warning,
                         Notes = $"One or more datum grids added are null or empty."
                     };
@@ -778,7 +778,7 @@ public class DimensionRefineryHelper
                     {
                         ElementId = $"{view.Id} - {categoryId}",
                         ElementName = $"{view.Title} - {andKindOfElement}",
-                        ElementAction = ElementAction.Create,
+                        ElementAction = ElementAction.ElementsBeingDimensioned,
                         Status = Status.Warning,
                         Notes = $"One or more datum grids added are not visible in the selected view."
                     };

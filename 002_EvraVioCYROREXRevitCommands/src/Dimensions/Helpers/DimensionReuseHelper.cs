@@ -35,7 +35,7 @@ public static class DimensionReuseHelper
             // option takes the grid-conversion path.
             if (dimensionCategorySetting.CategoryId == -2000220)
             {
-                if (dimRefinery?.Settings != null && dimRefinery.Settings.DimensionOption == DimensionOption.Overall)
+                if (dimRefinery?.Settings != null && dimRefinery.Settings.DimensionOption == DimensionOption.GridOverall)
                 {
                     return TryReuseOverallGridDimension(doc, view, dimRefinery, dimensionsInView);
                 }
@@ -75,7 +75,7 @@ public static class DimensionReuseHelper
             {
                 ElementId = view?.Id?.ToString() ?? "Unknown",
                 ElementName = "Dimension Reuse Helper",
-                ElementAction = ElementAction.ViewNameSet,
+                ElementAction = ElementAction.DimensionsCreated,
                 Status = Status.Failed,
                 Notes = $"Failed to reuse existing dimension: {e.Message}"
             };
@@ -113,11 +113,11 @@ public static class DimensionReuseHelper
                     // The curtain-wall and double-overall options also demand that the existing
                     // dimension look like an overall one, so a candidate chain with many segments
                     // is not merged with an overall request.
-                    if (dimRefinery.Settings != null && dimRefinery.Settings.DimensionOption == DimensionOption.CurtainWallOverall ||
-                        dimRefinery.Settings != null && dimRefinery.Settings.DimensionOption == DimensionOption.OverallDouble)
+                    if (dimRefinery.Settings != null && dimRefinery.Settings.DimensionOption == DimensionOption.CurtainWallDimension ||
+                        dimRefinery.Settings != null && dimRefinery.Settings.DimensionOption == DimensionOption.SectionWallOpenings)
                     {
-                        var isCurtainWallOverall = dimRefinery.Settings.DimensionOption == DimensionOption.CurtainWallOverall;
-                        var isSectionOverall = dimRefinery.Settings.DimensionOption == DimensionOption.OverallDouble;
+                        var isCurtainWallOverall = dimRefinery.Settings.DimensionOption == DimensionOption.CurtainWallDimension;
+                        var isSectionOverall = dimRefinery.Settings.DimensionOption == DimensionOption.SectionWallOpenings;
                         if (IsOverallDimension(newElementIds, existingElementIds, isCurtainWallOverall, isSectionOverall))
                             existingDimensions.Add(dimension);
                     }
@@ -134,7 +134,7 @@ public static class DimensionReuseHelper
             {
                 ElementId = view?.Id?.ToString() ?? "Unknown",
                 ElementName = view?.Title ?? "Unknown View",
-                ElementAction = ElementAction.ViewNameSet,
+                ElementAction = ElementAction.DimensionsCreated,
                 Status = Status.Failed,
                 Notes = $"Error finding existing dimensions for element reuse: {e.Message}"
             };
@@ -369,7 +369,7 @@ public static class DimensionReuseHelper
             {
                 if (isRvtLink && isInstance && parts.Length == 8)
                 {
-                    if (int.TryParse(parts[^1], out var num))
+                    if (int.TryParse(parts[parts.Length - 1], out var num))
                         return num;
                 }
                 else if (isInstance && parts.Length == 6)
@@ -658,7 +658,7 @@ public static class DimensionReuseHelper
             // When merging adds nothing beyond the existing count, the existing dimension is kept
             // as is, except for the Overall option, which always rebuilds.
             if (combinedReferences.Size <= existingReferences.Size && dimRefinery.Settings != null &&
-                dimRefinery.Settings.DimensionOption != DimensionOption.Overall)
+                dimRefinery.Settings.DimensionOption != DimensionOption.GridOverall)
                 return existingDimension;
 
             var optimalLine =
@@ -688,7 +688,7 @@ public static class DimensionReuseHelper
             {
                 ElementId = existingDimension?.Id?.ToString() ?? "Unknown",
                 ElementName = "Element-based Dimension Modification",
-                ElementAction = ElementAction.ViewNameSet,
+                ElementAction = ElementAction.DimensionsCreated,
                 Status = Status.Failed,
                 Notes = $"Failed to modify existing dimension with element analysis: {e.Message}"
             };
@@ -943,7 +943,7 @@ public static class DimensionReuseHelper
             {
                 ElementId = view?.Id?.ToString() ?? "Unknown",
                 ElementName = view?.Title ?? "Unknown View",
-                ElementAction = ElementAction.ViewNameSet,
+                ElementAction = ElementAction.DimensionsCreated,
                 Status = Status.Failed,
                 Notes = "CYROREX tried to modify an existing dimension, but it was pinned."
             };
@@ -988,7 +988,7 @@ public static class DimensionReuseHelper
             {
                 ElementId = view?.Id?.ToString() ?? "Unknown",
                 ElementName = view?.Title ?? "Unknown View",
-                ElementAction = ElementAction.ViewNameSet,
+                ElementAction = ElementAction.DimensionsCreated,
                 Status = Status.Failed,
                 Notes = $"Error finding existing grid dimensions for overall conversion: {e.Message}"
             };

@@ -14,7 +14,7 @@ public class ElementRefinerySettings
     /// </summary>
     public int CategoryId { get; set; } = -1;
     public bool UseStoredFamilyReferences { get; set; }
-    public DimensionOption DimensionOption { get; set; } = DimensionOption.Refine;
+    public DimensionOption DimensionOption { get; set; } = DimensionOption.None;
     public DimensionReferenceType DimensionReferenceType { get; set; }
     /// <summary>
     /// Defaults to true, so grid and level tying is on unless it is turned off explicitly.
@@ -40,9 +40,9 @@ public class ElementRefinerySettings
         var settings = new ElementRefinerySettings
         {
             CategoryId = -1,
-            DimensionOption = DimensionOption.Refine,
+            DimensionOption = DimensionOption.None,
             UseStoredFamilyReferences = sourceRefinery.Settings?.UseStoredFamilyReferences ?? false,
-            DimensionReferenceType = sourceRefinery.Settings?.DimensionReferenceType ?? DimensionReferenceType.Normal,
+            DimensionReferenceType = sourceRefinery.Settings?.DimensionReferenceType ?? DimensionReferenceType.ByReferencePlanes,
             AddGridLevelReference = sourceRefinery.Settings?.AddGridLevelReference ?? true,
             PointsToReviseWallReferences = sourceRefinery.Settings?.PointsToReviseWallReferences?.ToList() ?? new List<XYZ>(),
             CustomReferencePlaneNames = sourceRefinery.Settings?.CustomReferencePlaneNames?.ToList() ?? new List<string>()
@@ -63,7 +63,7 @@ public class ElementRefinerySettings
         var settings = new ElementRefinerySettings
         {
             CategoryId = categoryId,
-            DimensionOption = DimensionOption.Refine,
+            DimensionOption = DimensionOption.None,
             UseStoredFamilyReferences = sourceRefinery.Settings?.UseStoredFamilyReferences ?? false,
             DimensionReferenceType = categorySettings.DimensionReferenceTypeSelected,
             AddGridLevelReference = sourceRefinery.Settings?.AddGridLevelReference ?? true,

@@ -16,6 +16,12 @@ public class ViewDimensionData
         DimensionData = new List<DimensionElementData>();
     }
 
+    public void Deconstruct(out View view, out List<DimensionElementData> dimensionData)
+    {
+        view = View;
+        dimensionData = DimensionData;
+    }
+
     public void AddDimensionData(DimensionElementData data)
     {
         DimensionData.Add(data);

@@ -9,6 +9,7 @@ using EvraVio.CYROREX.Model.Enums;
 using EvraVio.CYROREX.Model.Logger;
 using EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences;
 using EvraVio.CYROREX.Revit.Commands.Dimensions.Helpers;
+using EvraVio.CYROREX.Revit.Commands.Dimensions.ModelBeingDimensioned.Dimensions;
 
 namespace EvraVio.CYROREX.Revit.Commands.Dimensions.Plan
 {
@@ -68,7 +69,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.Plan
                         {
                             ElementId = FamilyElementUtil.GetElementIdInteger(wall.Id).ToString(),
                             ElementName = "Arc Wall - " + wall.Name,
-                            ElementAction = ElementAction.NoElementFound,
+                            ElementAction = ElementAction.DimensionsCreated,
                             Status = Status.Warning,
                             Notes = "Could not extract valid references for arc wall dimension."
                         };
@@ -83,8 +84,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.Plan
                     {
                         ElementId = FamilyElementUtil.GetElementIdInteger(wall.Id).ToString(),
                         ElementName = "Arc Wall - " + wall.Name,
-                        ElementAction = ElementAction.NoElementFound,
-                        Status = Status.Error,
+                        ElementAction = ElementAction.DimensionsCreated,
+                        Status = Status.Failed,
                         Notes = "Error creating arc dimension refinery: " + ex.Message
                     };
                     CYROREXLogger.Log(tskLog);
@@ -109,20 +110,23 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.Plan
                 Reference faceReference;
                 switch (wallLocationReference)
                 {
-                    case WallLocationReference.WallCenterline:
-                    case WallLocationReference.WallMiddle:
+                    case WallLocationReference.PlanCenterline:
+                    case WallLocationReference.PlanCoreCenterline:
                         // Centerline and middle take their reference from a stable representation
                         // string resolved against the active document.
-                        faceReference = Reference.ParseFromStableRepresentation(RevitState.Document, ReferenceExtractorUtil.GetStableRepresentationString(modelElement));
+                        faceReference = Reference.ParseFromStableRepresentation(RevitState.Document, ReferenceExtractorUtil.GetStableRepresentationString(modelElement,
+                            wallLocationReference == WallLocationReference.PlanCoreCenterline
+                                ? (int)WallSurfaceTypes.WallCoreCenterLine
+                                : (int)WallSurfaceTypes.WallReferenceLine));
                         break;
 
-                    case WallLocationReference.WallLocationLine:
-                    case WallLocationReference.WallOuterFace:
+                    case WallLocationReference.PlanCoreExterior:
+                    case WallLocationReference.PlanFinishFaceExterior:
                         faceReference = HostObjectUtils.GetSideFaces(wall, ShellLayerType.Exterior).FirstOrDefault();
                         break;
 
-                    case WallLocationReference.WallInnerFace:
-                    case WallLocationReference.WallFaceFinish:
+                    case WallLocationReference.PlanFinishFaceInterior:
+                    case WallLocationReference.PlanCoreInterior:
                         faceReference = HostObjectUtils.GetSideFaces(wall, ShellLayerType.Interior).FirstOrDefault();
                         break;
 
@@ -342,7 +346,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.Plan
                         {
                             ElementId = FamilyElementUtil.GetElementIdInteger(view.Id).ToString(),
                             ElementName = view.Title + " - Wall",
-                            ElementAction = ElementAction.NoElementFound,
+                            ElementAction = ElementAction.DimensionsCreated,
                             Status = Status.Warning,
                             Notes = "Failed to create radial dimension for arc wall: " + ex.Message
                         };
@@ -401,7 +405,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.Plan
                         {
                             ElementId = FamilyElementUtil.GetElementIdInteger(view.Id).ToString(),
                             ElementName = view.Title + " - Walls",
-                            ElementAction = ElementAction.NoElementFound,
+                            ElementAction = ElementAction.DimensionsCreated,
                             Status = Status.Warning,
                             Notes = "Failed to create arc length dimension for arc wall: " + ex.Message
                         };
@@ -417,7 +421,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.Plan
                 {
                     ElementId = FamilyElementUtil.GetElementIdInteger(view.Id).ToString(),
                     ElementName = view.Title + " - Walls",
-                    ElementAction = ElementAction.NoElementFound,
+                    ElementAction = ElementAction.DimensionsCreated,
                     Status = Status.Success,
                     Notes = $"{createdDimensions.Count} arc wall dimensions created ({arcRefineries.Count} arc walls processed)"
                 };

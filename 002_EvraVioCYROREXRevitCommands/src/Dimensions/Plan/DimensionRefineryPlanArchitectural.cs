@@ -55,7 +55,7 @@ public class DimensionRefineryPlanArchitectural : DimensionRefinery
                         {
                             ElementId = element.Element.Id.ToString(),
                             ElementName = "Room",
-                            ElementAction = ElementAction.DimensioningWalls,
+                            ElementAction = ElementAction.ElementsBeingDimensioned,
                             Status = Status.Warning,
                             Notes = "Arc segments in room boundaries cannot be dimensioned."
                         };
@@ -167,12 +167,12 @@ public class DimensionRefineryPlanArchitectural : DimensionRefinery
                         var offsetpoint = XYZUtil.MovePointByVectorAndDistance(point, wall.Orientation, 0.5);
                         if (room.IsPointInRoom(offsetpoint))
                         {
-                            ((WallDimElement)curve).StoredReference = WallLocationReference.WallinsertInteriorSide;
+                            ((WallDimElement)curve).StoredReference = WallLocationReference.PlanFinishFaceInterior;
                             ((WallDimElement)curve).UseStoredReference = true; 
                         }
                         else
                         {
-                            ((WallDimElement)curve).StoredReference = WallLocationReference.WallinsertExteriorSide;
+                            ((WallDimElement)curve).StoredReference = WallLocationReference.PlanFinishFaceExterior;
                             ((WallDimElement)curve).UseStoredReference = true; 
                         }
                     }
@@ -258,7 +258,7 @@ public class DimensionRefineryPlanArchitectural : DimensionRefinery
         foreach (var dimensionOption in dimensionOptions)
         {
             var firstLocationBool = true;
-            if (dimensionOption == DimensionOption.LocationCurveFromAny)
+            if (dimensionOption == DimensionOption.AllElements)
             {
                 firstLocationBool = false;
             }
@@ -271,7 +271,7 @@ public class DimensionRefineryPlanArchitectural : DimensionRefinery
 
                 var dimElements = modelElements.Select(x => new DimElement(x, true)).ToList();
 
-                if (dimensionOption == DimensionOption.LocationCurveFromAny && builtInCategory == BuiltInCategory.OST_StructuralFraming)
+                if (dimensionOption == DimensionOption.AllElements && builtInCategory == BuiltInCategory.OST_StructuralFraming)
                 {
                     foreach (var x in dimElements)
                     {
@@ -599,9 +599,9 @@ public class DimensionRefineryPlanArchitectural : DimensionRefinery
         {
             try
             {
-                if (dimensionWall == DimensionOption.LocationCurveFromInterior)
+                if (dimensionWall == DimensionOption.InteriorDimensions)
                 {
-                    var _refinaries = CreateLocationCurveDimensionRefineries(view, builtInCategory, elements, offset, [DimensionOption.LocationCurve]);
+                    var _refinaries = CreateLocationCurveDimensionRefineries(view, builtInCategory, elements, offset, [DimensionOption.AlignedElementsOnly]);
 
                     foreach (var dr in _refinaries)
                     {
@@ -615,11 +615,11 @@ public class DimensionRefineryPlanArchitectural : DimensionRefinery
 
                     refineries.AddRange(_refinaries);
                 }
-                else if (dimensionWall == DimensionOption.RoughOpeningFromExterior)
+                else if (dimensionWall == DimensionOption.ExteriorRoughOpeningsDimensions)
                 {
 
                     var refinaries = DimensionRefineryPlanExteriorWalls.CreateExteriorRoughOpeningsDimensionRefineries(view, elements, offset * dimLineMultiplier,
-                        dimensionWallOptions.Contains(DimensionOption.WallLengthFromInside));
+                        dimensionWallOptions.Contains(DimensionOption.OverallExteriorWallDimension));
 
                     if (!refinaries.Any())
                     {
@@ -635,7 +635,7 @@ public class DimensionRefineryPlanArchitectural : DimensionRefinery
 
                     dimLineMultiplier++;
                 }
-                else if (dimensionWall == DimensionOption.WallLengthFromOutside)
+                else if (dimensionWall == DimensionOption.OverallExteriorWallAndCenterOpeningsDimension)
                 {
 
                     var refinaries = DimensionRefineryPlanExteriorWalls.CreateOverallExteriorWallAndCenterOpeningDimensionRefineries(view, elements, offset * dimLineMultiplier);
@@ -650,7 +650,7 @@ public class DimensionRefineryPlanArchitectural : DimensionRefinery
                         refinaries = DimensionRefineryGrouping.GroupDimensionRefineries(refinaries);
                     }
 
-                    if (dimensionWallOptions.Contains(DimensionOption.WallLengthFromInside))
+                    if (dimensionWallOptions.Contains(DimensionOption.OverallExteriorWallDimension))
                     {
                         var filteredRefinaries = new List<DimensionRefinery>();
 
@@ -669,7 +669,7 @@ public class DimensionRefineryPlanArchitectural : DimensionRefinery
 
                     dimLineMultiplier++;
                 }
-                else if (dimensionWall == DimensionOption.WallLengthFromInside)
+                else if (dimensionWall == DimensionOption.OverallExteriorWallDimension)
                 {
 
                     var refinaries = DimensionRefineryPlanExteriorWalls.CreateOverallExteriorWallDimensionRefineries(view, elements, offset * dimLineMultiplier);
@@ -688,7 +688,7 @@ public class DimensionRefineryPlanArchitectural : DimensionRefinery
 
                     dimLineMultiplier++;
                 }
-                else if (dimensionWall == DimensionOption.OverallBuildingWallDim)
+                else if (dimensionWall == DimensionOption.OverallBuildingDimension)
                 {
                     var refinaries = DimensionRefineryPlanExteriorWalls.CreateOverallBuildingWallDimensionRefineries(view, elements, offset * dimLineMultiplier);
 
@@ -701,7 +701,7 @@ public class DimensionRefineryPlanArchitectural : DimensionRefinery
 
                     dimLineMultiplier++;
                 }
-                else if (dimensionWall == DimensionOption.WallToDatumGrids)
+                else if (dimensionWall == DimensionOption.WallToDatumGrid)
                 {
                     var refinaries = CreateWallToDatumGridsDimensionRefineries(
                         view, elements, offset ,annotationCollision, useCustomDatumGrids, datumGridStringLabelsSelected
@@ -719,7 +719,7 @@ public class DimensionRefineryPlanArchitectural : DimensionRefinery
                 {
                     ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_Walls}",
                     ElementName =  view.Title + " - Walls",
-                    ElementAction = ElementAction.DimensioningWalls,
+                    ElementAction = ElementAction.ElementsBeingDimensioned,
                     Status = Status.Warning,
                     Notes =
                         $"\"{dimensionWall.GetDescription()}\":  {e.Message}"
@@ -732,7 +732,7 @@ public class DimensionRefineryPlanArchitectural : DimensionRefinery
                 {
                     ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_Walls}",
                     ElementName =  view.Title + " - Walls",
-                    ElementAction = ElementAction.DimensioningWalls,
+                    ElementAction = ElementAction.ElementsBeingDimensioned,
                     Status = Status.Failed,
                     Notes =
                         $"An error occurred while creating \"{dimensionWall.GetDescription()}\": {e.ToString()}."
@@ -755,7 +755,7 @@ public class DimensionRefineryPlanArchitectural : DimensionRefinery
             {
                 ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_Walls}",
                 ElementName = view.Title + " - Walls",
-                ElementAction = ElementAction.DimensioningWalls,
+                ElementAction = ElementAction.ElementsBeingDimensioned,
                 Status = Status.Warning,
                 Notes = "The 'Use Custom Datum Grids' option is checked, but no datum grid strings have been added.",
             };
@@ -769,7 +769,7 @@ public class DimensionRefineryPlanArchitectural : DimensionRefinery
             {
                 ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_Walls}",
                 ElementName = view.Title + " - Walls",
-                ElementAction = ElementAction.DimensioningWalls,
+                ElementAction = ElementAction.ElementsBeingDimensioned,
                 Status = Status.Warning,
                 Notes = $"There are no wall elements in the view.",
             };
@@ -786,7 +786,7 @@ public class DimensionRefineryPlanArchitectural : DimensionRefinery
             {
                 ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_Walls}",
                 ElementName = view.Title + " - Walls",
-                ElementAction = ElementAction.DimensioningWalls,
+                ElementAction = ElementAction.ElementsBeingDimensioned,
                 Status = Status.Warning,
                 Notes = "No datum grids are visible in the selected view.",
             };
@@ -950,7 +950,7 @@ public class DimensionRefineryPlanArchitectural : DimensionRefinery
             {
                 ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_Walls}",
                 ElementName = view.Title + " - Walls",
-                ElementAction = ElementAction.DimensioningWalls,
+                ElementAction = ElementAction.ElementsBeingDimensioned,
                 Status = Status.Warning,
                 Notes = countOfWallsNotDimensioned == 1
                     ? $"{countOfWallsNotDimensioned} wall was not dimensioned because there is no grid in the view that is parallel to the wall direction. Please add a grid to the view or modify the custom datum grid added."
@@ -978,12 +978,12 @@ public class DimensionRefineryPlanArchitectural : DimensionRefinery
 
         options ??= new List<DimensionOption>
         {
-            DimensionOption.GridToModelExtents,
-            DimensionOption.GridToGridExtents
+            DimensionOption.GridOverall,
+            DimensionOption.GridIndividual
         };
 
-        var gridToModelExtents = options.Contains(DimensionOption.GridToModelExtents);
-        var gridToGridExtents = options.Contains(DimensionOption.GridToGridExtents);
+        var gridToModelExtents = options.Contains(DimensionOption.GridOverall);
+        var gridToGridExtents = options.Contains(DimensionOption.GridIndividual);
 
         if (!gridToModelExtents && !gridToGridExtents)
         {
@@ -1042,8 +1042,8 @@ public class DimensionRefineryPlanArchitectural : DimensionRefinery
 
         if (gridToModelExtents && gridToGridExtents && dimElements.Count > 2)
         {
-            if (options.IndexOf(DimensionOption.GridToModelExtents) <
-                options.IndexOf(DimensionOption.GridToGridExtents))
+            if (options.IndexOf(DimensionOption.GridOverall) <
+                options.IndexOf(DimensionOption.GridIndividual))
             {
                 secondLocationOffset = secondGridX * 2;
             }
@@ -1062,7 +1062,7 @@ public class DimensionRefineryPlanArchitectural : DimensionRefinery
                 Settings =
                 {
                     CategoryId = (int)BuiltInCategory.OST_Grids,
-                    DimensionOption = DimensionOption.GridToModelExtents
+                    DimensionOption = DimensionOption.GridOverall
                 }
             });
         }
@@ -1139,7 +1139,7 @@ public class DimensionRefineryPlanArchitectural : DimensionRefinery
                 Settings =
                 {
                     CategoryId = (int)BuiltInCategory.OST_Grids,
-                    DimensionOption = DimensionOption.GridToGridExtents
+                    DimensionOption = DimensionOption.GridIndividual
                 }
             });
         }
@@ -1163,7 +1163,7 @@ public class DimensionRefineryPlanArchitectural : DimensionRefinery
             {
                 ElementId = "-1",
                 ElementName = "Grids",
-                ElementAction = ElementAction.DimensioningWalls,
+                ElementAction = ElementAction.ElementsBeingDimensioned,
                 Status = Status.Failed,
                 Notes = "Invalid view or empty grid collection"
             };
@@ -1200,7 +1200,7 @@ public class DimensionRefineryPlanArchitectural : DimensionRefinery
             {
                 ElementId = "-1",
                 ElementName = "",
-                ElementAction = ElementAction.DimensioningTopRail,
+                ElementAction = ElementAction.ElementsBeingDimensioned,
                 Status = Status.Warning,
                 Notes =
                     $"CYROREX does not support linked railing dimensions."
@@ -1228,7 +1228,7 @@ public class DimensionRefineryPlanArchitectural : DimensionRefinery
                 {
                     ElementId = "-1",
                     ElementName = "",
-                    ElementAction = ElementAction.DimensioningWalls,
+                    ElementAction = ElementAction.ElementsBeingDimensioned,
                     Status = Status.Warning,
                     Notes =
                         $"Top Rail needs to be turned on."

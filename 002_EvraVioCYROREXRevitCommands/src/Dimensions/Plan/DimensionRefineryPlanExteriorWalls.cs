@@ -3,7 +3,6 @@ using EvraVio.CYROREX.Core.Elements;
 using EvraVio.CYROREX.Core.Helpers;
 using EvraVio.CYROREX.Core.Helpers.Extensions;
 using EvraVio.CYROREX.Model.Exceptions;
-using EvraVio.CYROREX.Model.Helpers;
 using EvraVio.CYROREX.Revit.Commands.Dimensions.Helpers;
 using EvraVio.CYROREX.Revit.Commands.Dimensions.Shared;
 using System;

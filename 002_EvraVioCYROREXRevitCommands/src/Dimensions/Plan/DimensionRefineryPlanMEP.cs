@@ -12,6 +12,7 @@ using EvraVio.CYROREX.Revit.Commands.Dimensions.Shared;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ViewType = Autodesk.Revit.DB.ViewType;
 
 namespace EvraVio.CYROREX.Revit.Commands.Dimensions.Plan;
 
@@ -155,7 +156,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
             {
                 ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_DuctCurves}",
                 ElementName = view.Title + " - Ducts",
-                ElementAction = ElementAction.OverriddenElement,
+                ElementAction = ElementAction.ElementsBeingDimensioned,
                 Status = Status.Warning,
                 Notes = "No dimension options have been selected."
             });
@@ -165,14 +166,14 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
 
         // Each clause checks the flag first, so null labels are reported only when custom grids
         // are on; the second clause runs only after the first has ruled null out.
-        if (useCustomDatumGrids && datumGridStringLabelsSelected is null && dimensionOptions.Contains(DimensionOption.DuctToDatumGrid) ||
-            useCustomDatumGrids && datumGridStringLabelsSelected.Any() is false && dimensionOptions.Contains(DimensionOption.DuctToDatumGrid))
+        if (useCustomDatumGrids && datumGridStringLabelsSelected is null && dimensionOptions.Contains(DimensionOption.DuctsToDatumGrid) ||
+            useCustomDatumGrids && datumGridStringLabelsSelected.Any() is false && dimensionOptions.Contains(DimensionOption.DuctsToDatumGrid))
         {
             CYROREXLogger.Log(new TaskLog()
             {
                 ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_DuctCurves}",
                 ElementName = view.Title + " - Ducts",
-                ElementAction = ElementAction.OverriddenElement,
+                ElementAction = ElementAction.ElementsBeingDimensioned,
                 Status = Status.Warning,
                 Notes = $"The 'Use Custom Datum Grids' option is checked, but no datum grid strings have been added."
             });
@@ -186,7 +187,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
             {
                 ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_DuctCurves}",
                 ElementName = view.Title + " - Ducts",
-                ElementAction = ElementAction.OverriddenElement,
+                ElementAction = ElementAction.ElementsBeingDimensioned,
                 Status = Status.Warning,
                 Notes = "There are no duct elements in the view."
             });
@@ -199,12 +200,12 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
         {
             switch (dimensionOption)
             {
-                case DimensionOption.DuctToDatumGrid:
+                case DimensionOption.DuctsToDatumGrid:
                     dimensionRefineries.AddRange(
                         CreateDuctDimensionRefineriesDuctToDatumGrid(
                             view, modelElements, datumGridStringLabelsSelected, useCustomDatumGrids, offset, annotationCollision));
                     break;
-                case DimensionOption.DuctLength:
+                case DimensionOption.DuctsLength:
                     dimensionRefineries.AddRange(
                         CreateDuctDimensionRefineriesLength(view, modelElements, offset));
                     break;
@@ -226,7 +227,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
             {
                 ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_DuctCurves}",
                 ElementName = view.Title + " - Ducts",
-                ElementAction = ElementAction.OverriddenElement,
+                ElementAction = ElementAction.ElementsBeingDimensioned,
                 Status = Status.Warning,
                 Notes = "No dimension options have been selected."
             });
@@ -236,13 +237,13 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
 
         // The & evaluates Any before the custom-grid flag, so a null label list throws whether or
         // not custom grids are used.
-        if (datumGridStringLabelsSelected.Any() is false & useCustomDatumGrids && dimensionOptions.Contains(DimensionOption.PipeToDatumGrid))
+        if (datumGridStringLabelsSelected.Any() is false & useCustomDatumGrids && dimensionOptions.Contains(DimensionOption.PipesToDatumGrid))
         {
             CYROREXLogger.Log(new TaskLog()
             {
                 ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_DuctCurves}",
                 ElementName = view.Title + " - Ducts",
-                ElementAction = ElementAction.OverriddenElement,
+                ElementAction = ElementAction.ElementsBeingDimensioned,
                 Status = Status.Warning,
                 Notes = $"The 'Use Custom Datum Grids' option is checked, but no datum grid strings have been added."
             });
@@ -256,7 +257,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
             {
                 ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_DuctCurves}",
                 ElementName = view.Title + " - Ducts",
-                ElementAction = ElementAction.OverriddenElement,
+                ElementAction = ElementAction.ElementsBeingDimensioned,
                 Status = Status.Warning,
                 Notes = "There are no duct elements in the view."
             });
@@ -269,12 +270,12 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
         {
             switch (dimensionOption)
             {
-                case DimensionOption.PipeToDatumGrid:
+                case DimensionOption.PipesToDatumGrid:
                     dimensionRefineries.AddRange(
                         CreatePipeDimensionRefineriesDuctToDatumGrid(
                             view, modelElements, datumGridStringLabelsSelected, useCustomDatumGrids, offset, annotationCollision));
                     break;
-                case DimensionOption.PipeLength:
+                case DimensionOption.PipesLength:
                     dimensionRefineries.AddRange(
                         CreatePipeDimensionRefineriesLength(view, modelElements, offset));
                     break;
@@ -426,7 +427,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
             {
                 ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_DuctCurves}",
                 ElementName = view.Title + " - Ducts",
-                ElementAction = ElementAction.OverriddenElement,
+                ElementAction = ElementAction.ElementsBeingDimensioned,
                 Status = Status.Warning,
                 Notes = $"{notHorizontalElementsCount} pipes were not dimensioned because there is no grid in the view that is parallel to the direction of the pipes. Please add a grid to the view or modify the custom datum grid added."
             });
@@ -559,7 +560,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
         {
             ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_PipeCurves}",
             ElementName = view.Title + " - Pipes",
-            ElementAction = ElementAction.OverriddenElement,
+            ElementAction = ElementAction.ElementsBeingDimensioned,
             Status = Status.Warning,
             Notes = count == 1
                 ? $"{count} pipe was not dimensioned because it has a slope greater than 0."
@@ -683,7 +684,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
         {
             ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_DuctCurves}",
             ElementName = view.Title + " - Ducts",
-            ElementAction = ElementAction.OverriddenElement,
+            ElementAction = ElementAction.ElementsBeingDimensioned,
             Status = Status.Warning,
             Notes = notHorizontalElementsCount == 1
                 ? $"{notHorizontalElementsCount} duct was not dimensioned because there is no grid in the view that is parallel to the direction of the duct. Please add a grid to the view or modify the custom datum grid added."
@@ -791,7 +792,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
         {
             ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_PipeCurves}",
             ElementName = view.Title + " - Pipes",
-            ElementAction = ElementAction.OverriddenElement,
+            ElementAction = ElementAction.ElementsBeingDimensioned,
             Status = Status.Warning,
             Notes = count == 1
                 ? $"{count} duct was not dimensioned because it has a slope greater than 0."
@@ -814,7 +815,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
             {
                 ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_CableTray}",
                 ElementName = view.Title + " - Cable Tray",
-                ElementAction = ElementAction.OverriddenElement,
+                ElementAction = ElementAction.ElementsBeingDimensioned,
                 Status = Status.Warning,
                 Notes = "No dimension options have been selected."
             });
@@ -828,7 +829,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
             {
                 ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_CableTray}",
                 ElementName = view.Title + " - Cable Tray",
-                ElementAction = ElementAction.OverriddenElement,
+                ElementAction = ElementAction.ElementsBeingDimensioned,
                 Status = Status.Warning,
                 Notes = "There are no cable trays elements in the view."
             });
@@ -839,7 +840,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
         // get the options
         foreach (var dimensionOption in dimensionOptions)
         {
-            if (dimensionOption == DimensionOption.CableTrayLength)
+            if (dimensionOption == DimensionOption.CableTraysLength)
                 dimensionRefineries.AddRange(
                     CreateCableTrayDimensionRefineriesLength(view, modelElements, offset));
         }
@@ -945,7 +946,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
         {
             ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_CableTray}",
             ElementName = view.Title + " - Cable Tray",
-            ElementAction = ElementAction.OverriddenElement,
+            ElementAction = ElementAction.ElementsBeingDimensioned,
             Status = Status.Warning,
             Notes = count == 1
                 ? $"{count} cable tray was not dimensioned because it has a slope greater than 0."
@@ -972,7 +973,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
             {
                 ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_FabricationPipework}",
                 ElementName = view.Title + " - Fabrication Pipework",
-                ElementAction = ElementAction.OverriddenElement,
+                ElementAction = ElementAction.ElementsBeingDimensioned,
                 Status = Status.Warning,
                 Notes = "No dimension options have been selected."
             });
@@ -982,14 +983,14 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
 
         // The non-short-circuit & still calls Any on the labels list, so a null list throws here
         // even when custom grids are off.
-        if (datumGridStringLabelsSelected.Any() is false & useCustomDatumGrids && dimensionOptions.Contains(DimensionOption.FabricationPipeworkVerticalDuctToDatumGrid) ||
-            datumGridStringLabelsSelected.Any() is false & useCustomDatumGrids && dimensionOptions.Contains(DimensionOption.FabricationPipeworkHorizontalDuctToDatumGrid))
+        if (datumGridStringLabelsSelected.Any() is false & useCustomDatumGrids && dimensionOptions.Contains(DimensionOption.MEPFabricationPipeworkVerticalToDatumGrid) ||
+            datumGridStringLabelsSelected.Any() is false & useCustomDatumGrids && dimensionOptions.Contains(DimensionOption.MEPFabricationPipeworkHorizontalToDatumGrid))
         {
             CYROREXLogger.Log(new TaskLog()
             {
                 ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_FabricationPipework}",
                 ElementName = view.Title + " - Fabrication Pipework",
-                ElementAction = ElementAction.OverriddenElement,
+                ElementAction = ElementAction.ElementsBeingDimensioned,
                 Status = Status.Warning,
                 Notes = $"The 'Use Custom Datum Grids' option is checked, but no datum grid strings have been added."
             });
@@ -1003,7 +1004,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
             {
                 ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_FabricationPipework}",
                 ElementName = view.Title + " - Fabrication Pipework",
-                ElementAction = ElementAction.OverriddenElement,
+                ElementAction = ElementAction.ElementsBeingDimensioned,
                 Status = Status.Warning,
                 Notes = "There are no Fabrication Pipework elements in the view."
             });
@@ -1016,13 +1017,13 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
         {
             switch (dimensionOption)
             {
-                case DimensionOption.FabricationPipeworkVerticalDuctToDatumGrid:
+                case DimensionOption.MEPFabricationPipeworkVerticalToDatumGrid:
                     dimensionRefineries.AddRange(
                         CreateFabricationPipeworkVerticalDimensionRefineriesDuctToDatumGrid(
                             view, modelElements, dimensionGroupOption, groupProximityDistance, groupedDirectionToleranceDistance, 
                             datumGridStringLabelsSelected, useCustomDatumGrids, offset, annotationCollision));
                     break;
-                case DimensionOption.FabricationPipeworkHorizontalDuctToDatumGrid:
+                case DimensionOption.MEPFabricationPipeworkHorizontalToDatumGrid:
                     dimensionRefineries.AddRange(
                         CreateFabricationPipeworkHorizontalDimensionRefineriesDuctToDatumGrid(
                             view, modelElements, dimensionGroupOption, groupProximityDistance, groupedDirectionToleranceDistance, 
@@ -1070,14 +1071,14 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
         }
 
         // do not support grouping of lines in the vertical plane by direction
-        if (dimensionGroupOption == DimensionGroupOption.DirectionCategory30 || dimensionGroupOption == DimensionGroupOption.DirectionCategory15)
+        if (dimensionGroupOption == DimensionGroupOption.GroupByDirection || dimensionGroupOption == DimensionGroupOption.GroupByProximityAndDirection)
         {
-            dimensionGroupOption = DimensionGroupOption.All;
+            dimensionGroupOption = DimensionGroupOption.GroupByProximity;
             CYROREXLogger.Log(new TaskLog()
             {
                 ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_FabricationPipework}",
                 ElementName = view.Title + " - Ducts",
-                ElementAction = ElementAction.OverriddenElement,
+                ElementAction = ElementAction.ElementsBeingDimensioned,
                 Status = Status.Warning,
                 Notes = "Vertical fabrication pipes cannot be grouped by direction."
             });
@@ -1085,7 +1086,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
 
         var groupedElementToBeDimensioned =
             DimensionRefineryGrouping.GroupLinesBasedOnDimensionGroupOptionAndContinuity(
-                verticalFabricationElements, dimensionGroupOption, groupProximityDistance, groupedDirectionToleranceDistance, combineLinesAtSameStartPoint: false
+                verticalFabricationElements, dimensionGroupOption, groupProximityDistance, groupedDirectionToleranceDistance
                 );
 
         var notHorizontalElementsCount = 0;
@@ -1257,7 +1258,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
                 {
                     ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_FabricationPipework}",
                     ElementName = view.Title + " - Fabrication Pipework",
-                    ElementAction = ElementAction.OverriddenElement,
+                    ElementAction = ElementAction.ElementsBeingDimensioned,
                     Status = Status.Warning,
                     Notes = "One or more datum grids added are not visible in the selected view."
                 });
@@ -1269,7 +1270,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
         {
             ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_FabricationPipework}",
             ElementName = view.Title + " - Fabrication Pipework",
-            ElementAction = ElementAction.OverriddenElement,
+            ElementAction = ElementAction.ElementsBeingDimensioned,
             Status = Status.Warning,
             Notes = $"{notHorizontalElementsCount} fabrication pipework elements were not dimensioned because there is no grid in the view that is parallel to the direction of the pipework. Please add a grid to the view or modify the custom datum grid added."
         });
@@ -1330,7 +1331,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
 
         var groupedElementToBeDimensioned =
             DimensionRefineryGrouping.GroupLinesBasedOnDimensionGroupOptionAndContinuity(
-                horizontalFabricationElements, dimensionGroupOption, groupProximityDistance, groupedDirectionToleranceDistance, combineLinesAtSameStartPoint: false);
+                horizontalFabricationElements, dimensionGroupOption, groupProximityDistance, groupedDirectionToleranceDistance);
 
         var notHorizontalElementsCount = 0;
         foreach (var (ductCurveDirection, dimElements) in groupedElementToBeDimensioned)
@@ -1494,7 +1495,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
                 {
                     ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_FabricationPipework}",
                     ElementName = view.Title + " - Fabrication Pipework",
-                    ElementAction = ElementAction.OverriddenElement,
+                    ElementAction = ElementAction.ElementsBeingDimensioned,
                     Status = Status.Warning,
                     Notes = "One or more datum grids added are not visible in the selected view."
                 });
@@ -1506,7 +1507,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
         {
             ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_FabricationPipework}",
             ElementName = view.Title + " - Fabrication Pipework",
-            ElementAction = ElementAction.OverriddenElement,
+            ElementAction = ElementAction.ElementsBeingDimensioned,
             Status = Status.Warning,
             Notes = $"{notHorizontalElementsCount} fabrication pipework elements were not dimensioned because there is no grid in the view that is parallel to the direction of the pipework. Please add a grid to the view or modify the custom datum grid added."
         });
@@ -1801,7 +1802,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
                 {
                     ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_FabricationHangers}",
                     ElementName = view.Title + " - Fabrication Hangers",
-                    ElementAction = ElementAction.OverriddenElement,
+                    ElementAction = ElementAction.ElementsBeingDimensioned,
                     Status = Status.Warning,
                     Notes = "One or more datum grids added are not visible in the selected view."
                 });
@@ -1813,7 +1814,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
         {
             ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_FabricationHangers}",
             ElementName = view.Title + " - Fabrication Hangers",
-            ElementAction = ElementAction.OverriddenElement,
+            ElementAction = ElementAction.ElementsBeingDimensioned,
             Status = Status.Warning,
             Notes = $"{notHorizontalElementsCount} fabrication hangers were not dimensioned because there is no grid in the view that is parallel to the direction of the hangers. Please add a grid to the view or modify the custom datum grid added."
         });

@@ -30,7 +30,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.Plan
            List<int> references,
            double dimensionOffset, DimensionGroupOption groupDimOption,
            double groupProximityDistance,
-           double groupedDirectionToleranceDistance, List<string> customReferences, DimensionReferenceType referenceType = DimensionReferenceType.StrongReference)
+           double groupedDirectionToleranceDistance, List<string> customReferences, DimensionReferenceType referenceType = DimensionReferenceType.ByReferencePlanes)
         {
             var result = new List<DimensionRefinery>();
 
@@ -83,9 +83,9 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.Plan
                     {
                         ElementId = $"{modElement.Element.Category.Id}",
                         ElementName = modElement.Element.Category.Name,
-                        ElementAction = ElementAction.ConnectForFamily
+                        ElementAction = ElementAction.FamilyReference
                     };
-                    log.Status = Status.Error;
+                    log.Status = Status.Failed;
                     log.Notes = "Can't dimension family instances for this category. Please use native Revit families";
                     CYROREXLogger.Log(log);
                 }
@@ -243,8 +243,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.Plan
                 }
                 TaskLog log = new TaskLog() { ElementId = $"{view.Id}" };
                 log.ElementName = view.Title ?? "";
-                log.ElementAction = ElementAction.Other;
-                log.Status = Status.Error;
+                log.ElementAction = ElementAction.DimensionsCreated;
+                log.Status = Status.Failed;
                 var logNote = diagonalCounter != 1 ? $"{diagonalCounter} {categoryName}s were not dimensioned because they have a slope." : $"{diagonalCounter} {categoryName} was not dimensioned because it has a slope.";
                 log.Notes = logNote;
                 CYROREXLogger.Log(log);
@@ -337,9 +337,9 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.Plan
                 {
                     ElementId = $"{modElement.Element.Category.Id}",
                     ElementName = modElement.Element.Category.Name,
-                    ElementAction = ElementAction.ConnectForFamily
+                    ElementAction = ElementAction.FamilyReference
                 };
-                log.Status = Status.Error;
+                log.Status = Status.Failed;
                 log.Notes = "Arcs cannot be dimensioned directly through the Revit API due to current limitations.";
                 CYROREXLogger.Log(log);
             }

@@ -65,11 +65,11 @@ public class DimensionRefineryPlanUtilities : DimensionRefinery
         double groupProximityDistance,
         double groupedDirectionToleranceDistance,
         List<string> customReferences,
-        DimensionReferenceType referenceType = DimensionReferenceType.Center)
+        DimensionReferenceType referenceType = DimensionReferenceType.Centerlines)
     {
         if (groupDimOption == DimensionGroupOption.None)
         {
-            if (referenceType != DimensionReferenceType.Face)
+            if (referenceType != DimensionReferenceType.ByFaces)
                 return CreateSingleElementDimensionRefineries(view, columnModelElements, references, dimensionOffset,
                     customReferences);
 

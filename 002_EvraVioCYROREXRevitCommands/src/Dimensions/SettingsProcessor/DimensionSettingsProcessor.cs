@@ -53,8 +53,8 @@ public class DimensionSettingsProcessor
     // OutputUniqueIds, so a run with views but no input elements passes that step and stops here.
     if (!cyrorexElementUnits.SelectMany(u => u.InputUniqueIds).ToList().Any())
     {
-      CYROREXLogger.Log(new TaskLog { Status = Status.WARNING, Notes = "No elements were selected." });
-      throw new CYROREXException(Status.WARNING, "No elements were selected.");
+      CYROREXLogger.Log(new TaskLog { Status = Status.Warning, Notes = "No elements were selected." });
+      throw new CYROREXException(Status.Warning, "No elements were selected.");
     }
     // Category ids come from top-level settings and from settings nested in groups. Selected
     // elements whose category is in neither list are dropped during collection.
@@ -86,13 +86,13 @@ public class DimensionSettingsProcessor
   {
     if (cyrorexElementUnits == null || cyrorexElementUnits.Count == 0)
     {
-      CYROREXLogger.Log(new TaskLog { Status = Status.WARNING, Notes = "No views or elements were selected." });
-      throw new CYROREXException(Status.WARNING, "No views or elements were selectee4d.");
+      CYROREXLogger.Log(new TaskLog { Status = Status.Warning, Notes = "No views or elements were selected." });
+      throw new CYROREXException(Status.Warning, "No views or elements were selectee4d.");
     }
     if (taskSettings is not DimensionViewByCategorySettings)
     {
-      CYROREXLogger.Log(new TaskLog { Status = Status.ERROR, Notes = "Dimension settings were not found." });
-      throw new CYROREXException(Status.ERROR, "Dimension settings were not found.");
+      CYROREXLogger.Log(new TaskLog { Status = Status.Failed, Notes = "Dimension settings were not found." });
+      throw new CYROREXException(Status.Failed, "Dimension settings were not found.");
     }
   }
 
@@ -108,8 +108,8 @@ public class DimensionSettingsProcessor
       {
         if (doc.GetElement(baseCategorySetting.DimStyleTypeId) == null)
         {
-          CYROREXLogger.Log(new TaskLog { Status = Status.ERROR, Notes = $"A Dimension Style with ID {baseCategorySetting.DimStyleTypeId} could not be found in the Document." });
-          throw new CYROREXException(Status.ERROR,
+          CYROREXLogger.Log(new TaskLog { Status = Status.Failed, Notes = $"A Dimension Style with ID {baseCategorySetting.DimStyleTypeId} could not be found in the Document." });
+          throw new CYROREXException(Status.Failed,
             $"A Dimension Style with ID {baseCategorySetting.DimStyleTypeId} could not be found in the Document.");
         }
       }
@@ -118,8 +118,8 @@ public class DimensionSettingsProcessor
         foreach (DimensionCategorySetting setting in groupSetting.DimensionCategorySettingsInsideGroup)
           if (doc.GetElement(setting.DimStyleTypeId) == null)
           {
-            CYROREXLogger.Log(new TaskLog { Status = Status.ERROR, Notes = $"A Dimension Style with ID {setting.DimStyleTypeId} could not be found in the Document." });
-            throw new CYROREXException(Status.ERROR,
+            CYROREXLogger.Log(new TaskLog { Status = Status.Failed, Notes = $"A Dimension Style with ID {setting.DimStyleTypeId} could not be found in the Document." });
+            throw new CYROREXException(Status.Failed,
               $"A Dimension Style with ID {setting.DimStyleTypeId} could not be found in the Document.");
           }
       }
@@ -137,8 +137,8 @@ public class DimensionSettingsProcessor
     selectedViewsIds.AddRange(cyrorexElementUnits.SelectMany(u => u.OutputUniqueIds));
     if (!selectedViewsIds.Any())
     {
-      CYROREXLogger.Log(new TaskLog { Status = Status.WARNING, Notes = "No views or elements were selected." });
-      throw new CYROREXException(Status.WARNING, "No views or elements were selected.");
+      CYROREXLogger.Log(new TaskLog { Status = Status.Warning, Notes = "No views or elements were selected." });
+      throw new CYROREXException(Status.Warning, "No views or elements were selected.");
     }
     var viewsSelected = new List<View>();
     foreach (var eachSelectedViewIdStr in selectedViewsIds)
@@ -151,7 +151,7 @@ public class DimensionSettingsProcessor
       {
         // An id that does not resolve is logged and skipped, not treated as fatal.
         case null:
-          CYROREXLogger.Log(new TaskLog { ElementId = eachSelectedViewIdStr, ElementName = "", Status = Status.ERROR, Notes = "Element selected is invalid." });
+          CYROREXLogger.Log(new TaskLog { ElementId = eachSelectedViewIdStr, ElementName = "", Status = Status.Failed, Notes = "Element selected is invalid." });
           continue;
         case ViewSheet sheet:
         {
@@ -159,7 +159,7 @@ public class DimensionSettingsProcessor
             .Where(v => v != null && v.IsViewDimensionable()).ToList();
           if (!sheetsViews.Any())
           {
-            CYROREXLogger.Log(new TaskLog { ElementId = eachSelectedViewIdStr, ElementName = sheet.Title, Status = Status.ERROR, Notes = "Sheet selected doesn't contain any dimensionable views." });
+            CYROREXLogger.Log(new TaskLog { ElementId = eachSelectedViewIdStr, ElementName = sheet.Title, Status = Status.Failed, Notes = "Sheet selected doesn't contain any dimensionable views." });
             continue;
           }
           if (!viewsSelected.Any(x => x.UniqueId.Contains(sheet.UniqueId)))
@@ -168,7 +168,7 @@ public class DimensionSettingsProcessor
         }
         case View view:
           if (!view.IsViewDimensionable())
-            CYROREXLogger.Log(new TaskLog { ElementId = eachSelectedViewIdStr, ElementName = view.Title, Status = Status.ERROR, Notes = "View selected is not dimensionable." });
+            CYROREXLogger.Log(new TaskLog { ElementId = eachSelectedViewIdStr, ElementName = view.Title, Status = Status.Failed, Notes = "View selected is not dimensionable." });
           else if (!viewsSelected.Any(x => x.UniqueId.Contains(view.UniqueId)))
             viewsSelected.Add(view); 
           break;
@@ -176,8 +176,8 @@ public class DimensionSettingsProcessor
     }
     if (!viewsSelected.Any())
     {
-      CYROREXLogger.Log(new TaskLog { Status = Status.ERROR, Notes = "There were no views provided to dimension within." });
-      throw new CYROREXException(Status.WARNING, "There were no views provided to dimension within.");
+      CYROREXLogger.Log(new TaskLog { Status = Status.Failed, Notes = "There were no views provided to dimension within." });
+      throw new CYROREXException(Status.Warning, "There were no views provided to dimension within.");
     }
     return viewsSelected;
   }
@@ -232,10 +232,10 @@ public class DimensionSettingsProcessor
     {
       CYROREXLogger.Log(new TaskLog
       {
-        Status = Status.WARNING,
+        Status = Status.Warning,
         Notes = "Unable to create dimensions. Please ensure that the selected elements are visible in the chosen views and that appropriate dimension settings have been configured for their categories."
       });
-      throw new CYROREXException(Status.WARNING, "No elements available for dimensioning.");
+      throw new CYROREXException(Status.Warning, "No elements available for dimensioning.");
     }
     return viewsDimensionData;
   }
@@ -247,7 +247,7 @@ public class DimensionSettingsProcessor
   private static List<ViewDimensionData> ProcessByLineSelectionMode(Document doc, List<ViewDimensionData> viewDimensionData,
     SelectionModeEnum selectionMode)
   {
-    if (selectionMode == SelectionModeEnum.byLine)
+    if (selectionMode == SelectionModeEnum.ByLine)
     {
       var viewDimensionDataForByLine = viewDimensionData.FirstOrDefault();
       var target = viewDimensionDataForByLine?.View;
@@ -265,8 +265,8 @@ public class DimensionSettingsProcessor
       if (target is not null && target.UpDirection.IsParallel(XYZ.BasisZ))
       {
         const string errorMsg = "By Line dimensioning feature is not available for elevations or sections.";
-        CYROREXLogger.Log(new TaskLog { ElementAction = ElementAction.MODIFIED, Status = Status.ERROR, Notes = errorMsg });
-        throw new CYROREXException(Status.ERROR, errorMsg);
+        CYROREXLogger.Log(new TaskLog { ElementAction = ElementAction.DimensionsCreated, Status = Status.Failed, Notes = errorMsg });
+        throw new CYROREXException(Status.Failed, errorMsg);
       }
       // The list is trimmed so that at most one view is returned.
       if (viewDimensionData.Count > 1)
@@ -294,8 +294,8 @@ public class DimensionSettingsProcessor
     var allElementsIds = selectedElementsIds.Concat(groupElementsIds).Distinct().ToList();
     if (!allElementsIds.Any())
     {
-      CYROREXLogger.Log(new TaskLog { Status = Status.WARNING, Notes = "No elements were selected from either individual selections or grouped selections." });
-      throw new CYROREXException(Status.WARNING,
+      CYROREXLogger.Log(new TaskLog { Status = Status.Warning, Notes = "No elements were selected from either individual selections or grouped selections." });
+      throw new CYROREXException(Status.Warning,
         "No elements were selected from either individual selections or grouped selections.");
     }
     foreach (var eachSelectedElementIdStr in allElementsIds)
@@ -316,10 +316,10 @@ public class DimensionSettingsProcessor
     {
       CYROREXLogger.Log(new TaskLog
       {
-        Status = Status.WARNING,
+        Status = Status.Warning,
         Notes = "No elements from the selected categories are present in any view(s). Elements may have been found in individual or grouped selections, but none match the required categories."
       });
-      throw new CYROREXException(Status.WARNING, "No elements from selected categories found in views.");
+      throw new CYROREXException(Status.Warning, "No elements from selected categories found in views.");
     }
     return elementsByCategory;
   }
@@ -335,7 +335,7 @@ public class DimensionSettingsProcessor
       var linkedDocument = documentCollection.OfType<Document>().FirstOrDefault(x => x.Title.Equals(linkedModelName));
       if (linkedDocument == null)
       {
-        CYROREXLogger.Log(new TaskLog { Status = Status.ERROR, Notes = "Document selected is invalid." });
+        CYROREXLogger.Log(new TaskLog { Status = Status.Failed, Notes = "Document selected is invalid." });
         return null;
       }
       selectedElement = linkedDocument.GetElement(splitLink.FirstOrDefault());
@@ -366,15 +366,15 @@ public class DimensionSettingsProcessor
     if (!hasReferencesSelectedIndexes && !hasCustomReferencePlaneNames)
     {
       var categoryName = builtInCategory.ToString();
-      CYROREXLogger.Log(new TaskLog { Status = Status.ERROR, Notes = $"No references selected for category: {categoryName}, please select the reference in the settings tab." });
-      throw new CYROREXException(Status.ERROR,
+      CYROREXLogger.Log(new TaskLog { Status = Status.Failed, Notes = $"No references selected for category: {categoryName}, please select the reference in the settings tab." });
+      throw new CYROREXException(Status.Failed,
         $"No references selected for category: {categoryName}, please select the reference in the settings tab.");
     }
     if (dimensionCategorySetting.CategoryId.Equals((int)BuiltInCategory.OST_Walls) &&
         !dimensionCategorySetting.DimensionOptions.Any())
     {
-      CYROREXLogger.Log(new TaskLog { Status = Status.ERROR, Notes = "No dimension wall options were selected for wall/curtain wall dimensions." });
-      throw new CYROREXException(Status.ERROR,
+      CYROREXLogger.Log(new TaskLog { Status = Status.Failed, Notes = "No dimension wall options were selected for wall/curtain wall dimensions." });
+      throw new CYROREXException(Status.Failed,
         "No dimension wall options were selected for wall/curtain wall dimensions.");
     }
     var elementsForCategory = elementsByCategory.FirstOrDefault(x => x.Key.Equals(dimensionCategorySetting.CategoryId))
@@ -385,10 +385,10 @@ public class DimensionSettingsProcessor
         !elementsForCategory.Any(x => x.Document.Title != RevitState.Document.Title)) return;
     if (dimensionCategorySetting.CategoryId.Equals(-2000011) &&
         dimensionCategorySetting.DimensionOptions.Count == 1 &&
-        !dimensionCategorySetting.DimensionOptions.FirstOrDefault().Equals(DimensionOption.EXTERIOR))
+        !dimensionCategorySetting.DimensionOptions.FirstOrDefault().Equals(DimensionOption.InteriorDimensions))
     {
-      CYROREXLogger.Log(new TaskLog { Status = Status.WARNING, Notes = "Exterior wall dimensions are not supported for linked walls at this time" });
-      throw new CYROREXException(Status.WARNING,
+      CYROREXLogger.Log(new TaskLog { Status = Status.Warning, Notes = "Exterior wall dimensions are not supported for linked walls at this time" });
+      throw new CYROREXException(Status.Warning,
         "Exterior wall dimensions are not supported for linked walls at this time");
     }
     // Linked elements of these categories are rejected. Any other category returns here without
@@ -402,8 +402,8 @@ public class DimensionSettingsProcessor
     else if (dimensionCategorySetting.CategoryId.Equals((int)BuiltInCategory.OST_Doors)) typeName = "doors";
     else if (dimensionCategorySetting.CategoryId.Equals((int)BuiltInCategory.OST_Windows)) typeName = "windows";
 
-    CYROREXLogger.Log(new TaskLog { Status = Status.WARNING, Notes = $"The dimensioning of linked {typeName} is not currently supported." });
-    throw new CYROREXException(Status.WARNING,
+    CYROREXLogger.Log(new TaskLog { Status = Status.Warning, Notes = $"The dimensioning of linked {typeName} is not currently supported." });
+    throw new CYROREXException(Status.Warning,
       $"The dimensioning of linked {typeName} is not currently supported.");
   }
 
@@ -433,8 +433,8 @@ public class DimensionSettingsProcessor
       {
         ElementId = $"{view.Id} - {modelAndDimensionCategory.Key}",
         ElementName = $"{view.Title} - {categoryName}",
-        ElementAction = ElementAction.SKIPPED_INVALID,
-        Status = Status.WARNING,
+        ElementAction = ElementAction.ElementsBeingDimensioned,
+        Status = Status.Warning,
         Notes = "No elements are visible for category: " + categoryName
       });
       return new List<ModelElement>();
@@ -470,7 +470,7 @@ public class DimensionSettingsProcessor
           var hasCustomReferencePlaneNames = dimensionCategorySetting.CustomReferencePlaneNames is { } customNames && customNames.Any(name => !string.IsNullOrWhiteSpace(name));
           if (hasCustomReferencePlaneNames)
           {
-            var customNames = dimensionCategorySetting.CustomReferencePlaneNames;
+            customNames = dimensionCategorySetting.CustomReferencePlaneNames;
             for (var i = 0; i < customNames.Count; i++)
             {
               var customName = customNames[i];
@@ -497,8 +497,8 @@ public class DimensionSettingsProcessor
             {
               ElementId = $"{view.Id} - {modelAndDimensionCategory.Key}",
               ElementName = $"{view.Title} - {categoryName}",
-              ElementAction = ElementAction.SKIPPED_INVALID,
-              Status = Status.INFO,
+              ElementAction = ElementAction.ElementsBeingDimensioned,
+              Status = Status.SuccessSeeNotes,
               Notes =
                 $"Standard reference plane \"{missingReferenceName}\" not found in family type {familyTypeName} of category \"{categoryName}\"."
             });
@@ -507,8 +507,8 @@ public class DimensionSettingsProcessor
             {
               ElementId = $"{view.Id} - {modelAndDimensionCategory.Key}",
               ElementName = $"{view.Title} - {categoryName}",
-              ElementAction = ElementAction.SKIPPED_INVALID,
-              Status = Status.INFO,
+              ElementAction = ElementAction.ElementsBeingDimensioned,
+              Status = Status.SuccessSeeNotes,
               Notes =
                 $"Custom reference plane \"{midlleName}\" not found in family type {familyTypeName} of category \"{categoryName}\"."
             });
@@ -517,8 +517,8 @@ public class DimensionSettingsProcessor
             {
               ElementId = $"{view.Id} - {modelAndDimensionCategory.Key}",
               ElementName = $"{view.Title} - {categoryName}",
-              ElementAction = ElementAction.SKIPPED_INVALID,
-              Status = Status.INFO,
+              ElementAction = ElementAction.ElementsBeingDimensioned,
+              Status = Status.SuccessSeeNotes,
               Notes =
                 $"Family type {familyTypeName} of category \"{categoryName}\" has no valid references (0 out of {dimensionCategorySetting.ReferencesSelectedIndexes.Count + (hasCustomReferencePlaneNames ? dimensionCategorySetting.CustomReferencePlaneNames.Count(n => !string.IsNullOrWhiteSpace(n)) : 0)} checked). Elements of this type will be skipped."
             });
@@ -539,10 +539,10 @@ public class DimensionSettingsProcessor
       {
         ElementId = $"{view.Id} - {modelAndDimensionCategory.Key}",
         ElementName = $"{view.Title} - {categoryName}",
-        ElementAction = ElementAction.SKIPPED_INVALID,
-        Status = Status.WARNING
+        ElementAction = ElementAction.ElementsBeingDimensioned,
+        Status = Status.Warning
       };
-      if (dimensionCategorySetting.DimensionReferenceTypeSelected == DimensionReferenceType.BY_FACES)
+      if (dimensionCategorySetting.DimensionReferenceTypeSelected == DimensionReferenceType.ByFaces)
       {
         excludedLog.Notes = $"Family types of category \"{categoryName}\" have no matching named reference planes; dimensioning to their geometry faces/edges instead.";
         CYROREXLogger.Log(excludedLog);
@@ -570,8 +570,8 @@ public class DimensionSettingsProcessor
       {
         ElementId = $"{view.Id} - Group",
         ElementName = view.Title + " - " + groupSetting.GroupName,
-        ElementAction = ElementAction.SKIPPED_INVALID,
-        Status = Status.WARNING,
+        ElementAction = ElementAction.ElementsBeingDimensioned,
+        Status = Status.Warning,
         Notes = "No matching group found for: " + groupSetting.GroupName + ". Available group: " +
                 groupElementUnits?.GroupName
       });
@@ -579,7 +579,7 @@ public class DimensionSettingsProcessor
     }
     // In AsOneGroup the results are keyed by category id, so if one category appears twice in a
     // group, the later setting replaces the earlier one. InSeparateGroups keeps every entry.
-    if (groupSetting.CombineStrategy == DimensionGroupingStrategy.AsOneGroup)
+    if (groupSetting.CombineStrategy == DimensionGroupingStrategy.Combine)
     {
       var categoryDimensionsMap = new Dictionary<int, (List<ModelElement>, DimensionCategorySetting)>();
       foreach (var eachDimensionCategorySetting in groupSetting.DimensionCategorySettingsInsideGroup)
@@ -593,7 +593,7 @@ public class DimensionSettingsProcessor
         foreach (var categoryData in categoryDimensionsMap)
           groupedModelElements.Add((categoryData.Value.Item1, categoryData.Value.Item2));
     }
-    else if (groupSetting.CombineStrategy == DimensionGroupingStrategy.InSeparateGroups)
+    else if (groupSetting.CombineStrategy == DimensionGroupingStrategy.Composer)
     {
       foreach (var eachDimensionCategorySetting in groupSetting.DimensionCategorySettingsInsideGroup)
       {

@@ -12,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB.Architecture;
+using ViewType = Autodesk.Revit.DB.ViewType;
 
 namespace EvraVio.CYROREX.Revit.Commands.Dimensions.Shared;
 
@@ -139,13 +140,13 @@ public class DimensionRefineryGrouping : DimensionRefinery
 
         switch (groupDimOption)
         {
-            case DimensionGroupOption.ToReferences:
+            case DimensionGroupOption.GroupByProximity:
                 return GroupByProximityWithCustomReferences(view, columns, references, groupProximityDistance, customReferences);
 
-            case DimensionGroupOption.ToColumnsAlignment:
+            case DimensionGroupOption.GroupByDirection:
                 return GroupByDirectionWithCustomReferences(view, columns, references, groupedDirectionToleranceDistance, customReferences);
 
-            case DimensionGroupOption.LTRTTB:
+            case DimensionGroupOption.GroupByProximityAndDirection:
                 var finalCombinedGroups = new List<List<DimElement>>();
                 var proximityGroups = GroupByProximityWithCustomReferences(view, columns, references, groupProximityDistance, customReferences);
                 foreach (var group in proximityGroups)
@@ -176,7 +177,7 @@ public class DimensionRefineryGrouping : DimensionRefinery
                 }
                 return finalCombinedGroups;
 
-            case DimensionGroupOption.ToColumns:
+            case DimensionGroupOption.IndividualDimensionsWithGroupedReferences:
                 var result1 = new List<List<DimElement>>();
                 foreach (var column in columns)
                 {
@@ -873,7 +874,7 @@ public class DimensionRefineryGrouping : DimensionRefinery
             {
                 ElementId = $"{view.Id} - {logCategoryName}",
                 ElementName = view.Title + " - " + logCategoryName,
-                ElementAction = ElementAction.DimensionError,
+                ElementAction = ElementAction.ElementsBeingDimensioned,
                 Status = Status.Warning,
                 Notes = $"{logSlantedWallCount} Slanted walls cannot be dimensioned using CYROREX"
             };
@@ -905,7 +906,7 @@ public class DimensionRefineryGrouping : DimensionRefinery
                 .Normalize();
 
             var categoryId = 0;
-            var dimensionOption = DimensionOption.Associative;
+            var dimensionOption = DimensionOption.None;
             // Refineries missing from the map fall back to category id 0 and associative
             // dimensions.
             if (refinerySettingsMap.ContainsKey(dimensionRefinery))
@@ -1262,7 +1263,7 @@ public class DimensionRefineryGrouping : DimensionRefinery
 
         switch (groupOption)
         {
-            case DimensionGroupOption.ToElements:
+            case DimensionGroupOption.IndividualDimension:
                 // No grouping - each line is its own group
                 foreach (var element in elementsToProcess)
                 {
@@ -1271,17 +1272,17 @@ public class DimensionRefineryGrouping : DimensionRefinery
                 }
                 break;
 
-            case DimensionGroupOption.ToReferences:
+            case DimensionGroupOption.GroupByProximity:
                 // Group by proximity
                 groups = GroupDimElementsByProximity(elementsToProcess, groupProximityDistance);
                 break;
 
-            case DimensionGroupOption.ToColumnsAlignment:
+            case DimensionGroupOption.GroupByDirection:
                 // Group by direction within tolerance
                 groups = GroupDimElementsByDirection(elementsToProcess, groupedDirectionToleranceDistance);
                 break;
 
-            case DimensionGroupOption.LTRTTB:
+            case DimensionGroupOption.GroupByProximityAndDirection:
                 // Combine both proximity and direction grouping
                 var proximityGroups = GroupDimElementsByProximity(elementsToProcess, groupProximityDistance);
                 foreach (var (proximityDirection, proximityElements) in proximityGroups)
@@ -1300,7 +1301,7 @@ public class DimensionRefineryGrouping : DimensionRefinery
                 }
                 break;
 
-            case DimensionGroupOption.ToColumns:
+            case DimensionGroupOption.IndividualDimensionsWithGroupedReferences:
                 // Each element's references are grouped by direction separately
                 var elementsGroupedByFamily =
                     elementsToProcess

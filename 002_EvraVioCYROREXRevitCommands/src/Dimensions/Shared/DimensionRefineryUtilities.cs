@@ -35,7 +35,7 @@ public class DimensionRefineryUtilities : DimensionRefinery
         {
             point = CommandHelpers.TransformPointToCurrentDocumentCoordinates(
                 point,
-                Core.State.RevitState.Document,
+                EvraVio.CYROREX.Core.State.RevitState.Document,
                 (string) $"{modelElement.RevitLinkInstance!.GetLinkDocument().Title}@{modelElement.RevitLinkInstance.Id}"
             );
         }
@@ -312,10 +312,10 @@ public class DimensionRefineryUtilities : DimensionRefinery
         // Linked and current elements are told apart by document title, so a linked document with
         // the same title as the active one is treated as current.
         var allLinkedElements = elementsToCheck
-            .Where(x => !x.Document.Title.Equals(Core.State.RevitState.Document.Title)).ToList();
+            .Where(x => !x.Document.Title.Equals(EvraVio.CYROREX.Core.State.RevitState.Document.Title)).ToList();
 
         var allCurrentDocumentElements = elementsToCheck
-            .Where(x => x.Document.Title.Equals(Core.State.RevitState.Document.Title)).ToList();
+            .Where(x => x.Document.Title.Equals(EvraVio.CYROREX.Core.State.RevitState.Document.Title)).ToList();
 
         // When every element is a FamilyInstance, nested family members are excluded on the
         // current-document side by keeping only instances without a SuperComponent.
@@ -362,7 +362,7 @@ public class DimensionRefineryUtilities : DimensionRefinery
                 {
                     ElementId = "-1",
                     ElementName = "",
-                    ElementAction = ElementAction.Commands,
+                    ElementAction = ElementAction.LinkedSupport,
                     Status = Status.Warning,
                     Notes = "CYROREX does not support linked level dimensions.",
                 });

@@ -66,7 +66,7 @@ namespace EvraVio.CYROREX.Revit.Commands.DirectContext3D.Dimensions
                 default:
                     // Unsupported categories are logged as a failed selection and yield an empty
                     // list rather than an exception.
-                    var taskLog = new TaskLog { ElementId = category.Id.ToString(), ElementName = category.Name ?? "", ElementAction = ElementAction.SelectingPlanElements, Status = Status.Failed, Notes = "Category is not supported for byLine dimensioning" };
+                    var taskLog = new TaskLog { ElementId = category.Id.ToString(), ElementName = category.Name ?? "", ElementAction = ElementAction.ByLineDimensions, Status = Status.Failed, Notes = "Category is not supported for byLine dimensioning" };
                     CYROREXLogger.Log(taskLog);
                     return new List<ElementCurveDC3D>();
             }

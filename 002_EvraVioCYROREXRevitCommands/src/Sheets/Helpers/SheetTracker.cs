@@ -32,7 +32,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets.Helpers
         private ZoneSettings overflowZoneSettings = new ZoneSettings()
         {
             AnchorPoint = AnchorPoint.TopLeft,
-            ArrangeOrientation = ZoneArrangeOrientation.VerticalDownward,
+            ArrangeOrientation = ZoneArrangeOrientation.Columns,
             VerticalSpacing = 1,
             HorizontalSpacing = 0
         };
@@ -84,7 +84,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets.Helpers
                     {
                         var _viewNames = _worldSheetScheduleZones.Select(x => x.Item3).ToList();
 
-                        if (zone.Settings.ZonePackItemSettings.Any(x => x.Item1 == ZoneViewItemType.String && x.Item2 == EvraVio.CYROREX.Model.Enums.ViewType.Undefined) && _viewNames.Contains(_view.UniqueId))
+                        if (zone.Settings.ZonePackItemSettings.Any(x => x.Item1 == ZoneViewItemType.None && x.Item2 == EvraVio.CYROREX.Model.Enums.ViewType.None) && _viewNames.Contains(_view.UniqueId))
                             continue;
                     }
                 }

@@ -41,7 +41,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets.Helpers
             // uses U.
             return orientation switch
             {
-                ZoneArrangeOrientation.VerticalDownward => InPrimaryDirection ? _bb.Max.V - _bb.Min.V : _bb.Max.U - _bb.Min.U,
+                ZoneArrangeOrientation.Columns => InPrimaryDirection ? _bb.Max.V - _bb.Min.V : _bb.Max.U - _bb.Min.U,
                 _ => InPrimaryDirection ? _bb.Max.U - _bb.Min.U : _bb.Max.V - _bb.Min.V,
             };
         }

@@ -93,7 +93,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets.Helpers
 							{
 								// Layout cannot measure titles without such a type, so the error
 								// is logged below and rethrown to the caller.
-								throw new CYROREXException(Status.Error, "Please have at least one viewport type that has the title turned on and a title type selected");
+								throw new CYROREXException(Status.Failed, "Please have at least one viewport type that has the title turned on and a title type selected");
 							}
 
 							timeTrans.Start("Change Viewport Type");
@@ -108,7 +108,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets.Helpers
 								                     !x.get_Parameter(BuiltInParameter.VIEWPORT_ATTR_LABEL_LINE_LENGTH).AsElementId().Equals(ElementId.InvalidElementId));
 							if (validVpType == null)
 							{
-								throw new CYROREXException(Status.Error, "Please have at least one viewport type that has the title turned on and a title type selected");
+								throw new CYROREXException(Status.Failed, "Please have at least one viewport type that has the title turned on and a title type selected");
 							}
 
 							timeTrans.Start("Change Viewport Type");
@@ -144,7 +144,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets.Helpers
 						trans.RollBack();
 					}
 					var log = new TaskLog();
-					log.Status = Status.Error;
+					log.Status = Status.Failed;
 					log.Notes = e.Message;
 					CYROREXLogger.Log(log);
 					throw;

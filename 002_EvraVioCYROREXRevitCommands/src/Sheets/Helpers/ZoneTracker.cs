@@ -135,7 +135,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets.Helpers
 
                     // This check runs in item order, so an Any/All item rejects a legend outright,
                     // even if a later item is a Legend item.
-                    if (zoneViewItemType == ZoneViewItemType.Any && viewTypeFilterSelection == CYROREXViewType.All)
+                    if (zoneViewItemType == ZoneViewItemType.Views && viewTypeFilterSelection == CYROREXViewType.All)
                     {
                         // Special case. Do not pack legends for any view type
                         if (revitView.ViewType == Autodesk.Revit.DB.ViewType.Legend) return false;
@@ -212,7 +212,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets.Helpers
                     var logEntry = new TaskLog
                     {
                         Status =  Model.Logger.Status.Warning,
-                        ElementAction = ElementAction.ProcessSheet,
+                        ElementAction = ElementAction.PlacedView,
                         Notes = $"View was force-placed in zone (view area is {((areaRatio - 1.0) * 100):F0}% larger than zone)"
                     };
                     CYROREXLogger.Log(logEntry);
@@ -223,7 +223,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets.Helpers
                     var logEntry = new TaskLog
                     {
                         Status =  Model.Logger.Status.Warning,
-                        ElementAction = ElementAction.ProcessSheet,
+                        ElementAction = ElementAction.PlacedView,
                         Notes = $"View area is {((areaRatio - 1.0) * 100):F0}% larger than zone (exceeds 70% threshold), placing in overflow"
                     };
                     CYROREXLogger.Log(logEntry);
@@ -264,7 +264,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets.Helpers
             switch (Settings.AnchorPoint)
             {
                 case AnchorPoint.TopLeft:
-                    if (Settings.ArrangeOrientation == ZoneArrangeOrientation.VerticalLeftToRight)
+                    if (Settings.ArrangeOrientation == ZoneArrangeOrientation.Columns)
                     {
                         primaryViewArrayDir = downVector;
                         secondaryViewArrayDir = rightVector;
@@ -276,7 +276,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets.Helpers
                     }
                     break;
                 case AnchorPoint.TopRight:
-                    if (Settings.ArrangeOrientation == ZoneArrangeOrientation.VerticalLeftToRight)
+                    if (Settings.ArrangeOrientation == ZoneArrangeOrientation.Columns)
                     {
                         primaryViewArrayDir = downVector;
                         secondaryViewArrayDir = leftVector;
@@ -292,7 +292,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets.Helpers
                     secondaryViewArrayDir = UV.Zero;
                     break;
                 case AnchorPoint.BottomLeft:
-                    if (Settings.ArrangeOrientation == ZoneArrangeOrientation.VerticalLeftToRight)
+                    if (Settings.ArrangeOrientation == ZoneArrangeOrientation.Columns)
                     {
                         primaryViewArrayDir = upVector;
                         secondaryViewArrayDir = rightVector;
@@ -304,7 +304,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets.Helpers
                     }
                     break;
                 case AnchorPoint.BottomRight:
-                    if (Settings.ArrangeOrientation == ZoneArrangeOrientation.VerticalLeftToRight)
+                    if (Settings.ArrangeOrientation == ZoneArrangeOrientation.Columns)
                     {
                         primaryViewArrayDir = upVector;
                         secondaryViewArrayDir = leftVector;
@@ -411,21 +411,21 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets.Helpers
         {
             switch (viewType)
             {
-                case CYROREXViewType.FloorPlan:
+                case CYROREXViewType.Plan:
                     return new() { ViewType.FloorPlan };
                 case CYROREXViewType.Elevation:
                     return new() { ViewType.Elevation };
                 case CYROREXViewType.Section:
                     return new() { ViewType.Section };
-                case CYROREXViewType.CeilingPlan:
+                case CYROREXViewType.ReflectedCeilingPlan:
                     return new() { ViewType.CeilingPlan };
-                case CYROREXViewType.EngineeringPlan:
+                case CYROREXViewType.StructuralPlan:
                     return new() { ViewType.EngineeringPlan };
                 case CYROREXViewType.AreaPlan:
                     return new() { ViewType.AreaPlan };
                 case CYROREXViewType.Detail:
                     return new() { ViewType.Detail };
-                case CYROREXViewType.Drafting:
+                case CYROREXViewType.DraftingViews:
                     return new() { ViewType.DraftingView };
                 case CYROREXViewType.ThreeD:
                     return new() { ViewType.ThreeD };
@@ -444,7 +444,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets.Helpers
         {
             switch (zoneViewItemType)
             {
-                case ZoneViewItemType.Any:
+                case ZoneViewItemType.Views:
                     return revitViewViewTypes.Contains(view.ViewType);
                 case ZoneViewItemType.Legend:
                     return revitLegendViewTypes.Contains(view.ViewType);
@@ -582,7 +582,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets.Helpers
             var logEntry = new TaskLog
             {
                 Status =  Model.Logger.Status.Warning,
-                ElementAction = ElementAction.ProcessSheet,
+                ElementAction = ElementAction.PlacedView,
                 Notes = $"Viewport overlapped schema boundary within tolerance"
             };
             CYROREXLogger.Log(logEntry);

@@ -4,6 +4,7 @@ using Autodesk.Revit.DB.Architecture;
 using EvraVio.CYROREX.Core.Helpers;
 using EvraVio.CYROREX.Core.Helpers.Extensions;
 using EvraVio.CYROREX.Model.Enums;
+using TagOrientation = Autodesk.Revit.DB.TagOrientation;
 
 #pragma warning disable CS8625
 

@@ -37,7 +37,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.Helpers
 			BuiltInCategory tagCategory,
 			BuiltInCategory categoryBeingTagged,
 			TagCreationSetting settings,
-			bool isLinkedElement, string linkedName = "")
+			bool isLinkedElement = false, string linkedName = "")
 		{
 			ElementBeingTagged = element;
 			// Only rebar gets a stored sub-element reference, so that a tag can be hosted on a

@@ -1,3 +1,4 @@
+using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB.Mechanical;
@@ -10,6 +11,7 @@ using System.Linq;
 using Category = Autodesk.Revit.DB.Category;
 using CommandSettings_Tags = EvraVio.CYROREX.Model.CommandSettings.Tags;
 using Room = Autodesk.Revit.DB.Architecture.Room;
+using TagOrientation = Autodesk.Revit.DB.TagOrientation;
 
 namespace EvraVio.CYROREX.Revit.Commands.Tags.Helpers
 {

@@ -3,6 +3,7 @@ using EvraVio.CYROREX.Core.Elements;
 using EvraVio.CYROREX.Core.Helpers;
 using EvraVio.CYROREX.Core.Helpers.Extensions;
 using EvraVio.CYROREX.Model.Enums;
+using TagOrientation = Autodesk.Revit.DB.TagOrientation;
 
 namespace EvraVio.CYROREX.Revit.Commands.Tags.Helpers
 {
@@ -86,12 +87,12 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.Helpers
                         if (!testElementToTag.IsLinkedElement)
                         {
                             myTag = TagCreation.RoomTagCreate(view, tagType, testElementToTag.ElementBeingTagged, testPoint,
-                                false, TagOrientation.Horizontal, false, TagElbowOrientationEnum.None, 0, null);
+                                false, TagOrientation.Horizontal, false, TagElbowOrientationEnum.Horizontal, 0, null);
                         }
                         else
                         {
                             myTag = TagCreation.RoomTagCreate(view, tagType, testElementToTag.ElementBeingTagged, testPoint,
-                                false, TagOrientation.Horizontal, false, TagElbowOrientationEnum.None, 0,
+                                false, TagOrientation.Horizontal, false, TagElbowOrientationEnum.Horizontal, 0,
                                 LinkUtil.GetLinkInstanceFromString(view.Document, testElementToTag.LinkedModelName).Id);
                         }
                     }
@@ -104,13 +105,13 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.Helpers
                         
                         myTag = TagCreation.TagCreate(view, tagType, testElementToTag.ElementBeingTagged,
                             false, TagOrientation.Horizontal, LeaderEndCondition.Free, testPoint, testPoint,
-                            false, TagElbowOrientationEnum.None, 0, null, linkReference);
+                            false, TagElbowOrientationEnum.Horizontal, 0, null, linkReference);
                     }
                     else
                     {
                         myTag = TagCreation.TagCreate(view, tagType, testElementToTag.ElementBeingTagged,
                             false, TagOrientation.Horizontal, LeaderEndCondition.Free, testPoint, testPoint,
-                            false, TagElbowOrientationEnum.None, 0, null, testElementToTag.StoredReference);
+                            false, TagElbowOrientationEnum.Horizontal, 0, null, testElementToTag.StoredReference);
                     }
 
                     if (myTag != null)

@@ -54,11 +54,11 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.SettingsProcessor
             {
                 var log = new TaskLog
                 {
-                    Status = Status.Failure,
+                    Status = Status.Failed,
                     Notes = "No views or elements were selected."
                 };
                 CYROREXLogger.Log(log);
-                throw new CYROREXException(Status.Failure, "No views or elements were selected.");
+                throw new CYROREXException(Status.Failed, "No views or elements were selected.");
             }
 
             if(taskSettings is not TagCreationSettings tagSettings)
@@ -81,11 +81,11 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.SettingsProcessor
                     {
                         var log = new TaskLog
                         {
-                            Status = Status.Error,
+                            Status = Status.Failed,
                             Notes = $"A Tag Symbol with ID {tagCategorySetting.TagSymbolSelected} could not be found in the Document."
                         };
                         CYROREXLogger.Log(log);
-                        throw new CYROREXException(Status.Error, "A Tag Symbol with ID " + tagCategorySetting.TagSymbolSelected + " could not be found in the Document.");
+                        throw new CYROREXException(Status.Failed, "A Tag Symbol with ID " + tagCategorySetting.TagSymbolSelected + " could not be found in the Document.");
                     }
                 }
             }
@@ -127,7 +127,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.SettingsProcessor
                     var log = new TaskLog
                     {
                         ElementId = inputUniqueId,
-                        Status = Status.Error,
+                        Status = Status.Failed,
                         Notes = "View/Element Selected is invalid."
                     };
                     CYROREXLogger.Log(log);
@@ -148,7 +148,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.SettingsProcessor
                         {
                             ElementId = inputUniqueId,
                             ElementName = viewSheet.Title,
-                            Status = Status.Error,
+                            Status = Status.Failed,
                             Notes = "Sheet selected doesn't contain any tagable views."
                         };
                         CYROREXLogger.Log(log);
@@ -241,8 +241,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.SettingsProcessor
                 {
                     ElementId = "",
                     ElementName = "",
-                    ElementAction = ElementAction.Skipped,
-                    Status = Status.Failure,
+                    ElementAction = ElementAction.TagsCreated,
+                    Status = Status.Failed,
                     Notes = "No elements were found on view and category selected."
                 };
                 CYROREXLogger.Log(log);
@@ -274,8 +274,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.SettingsProcessor
                         {
                             ElementId = view.Id.GetElementIdInteger().ToString(),
                             ElementName = view.Title,
-                            ElementAction = ElementAction.Skipped,
-                            Status = Status.Failure,
+                            ElementAction = ElementAction.TagsCreated,
+                            Status = Status.Failed,
                             Notes = "No elements were found on view and category selected."
                         };
                         CYROREXLogger.Log(log);
@@ -287,7 +287,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.SettingsProcessor
                     {
                         var log = new TaskLog
                         {
-                            Status = Status.Error,
+                            Status = Status.Failed,
                             Notes = "All elements of category are invalid."
                         };
                         CYROREXLogger.Log(log);
@@ -304,7 +304,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.SettingsProcessor
                         {
                             ElementId = view.Id.GetElementIdInteger().ToString(),
                             ElementName = view.Title + " - " + category.Name,
-                            Status = Status.Error,
+                            Status = Status.Failed,
                             Notes = $"{category.Name} doesn't contain any tag categories."
                         };
                         CYROREXLogger.Log(log);
@@ -318,7 +318,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.SettingsProcessor
                         {
                             ElementId = view.Id.GetElementIdInteger().ToString(),
                             ElementName = view.Title + " - " + category.Name,
-                            Status = Status.Error,
+                            Status = Status.Failed,
                             Notes = "No family symbols found for the category Selected."
                         };
                         CYROREXLogger.Log(log);
@@ -332,8 +332,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.SettingsProcessor
                         {
                             ElementId = view.Id.GetElementIdInteger().ToString(),
                             ElementName = view.Title + " - " + category.Name,
-                            ElementAction = ElementAction.Skipped,
-                            Status = Status.Failure,
+                            ElementAction = ElementAction.TagsCreated,
+                            Status = Status.Failed,
                             Notes = "All elements are tagged in the view or no elements selected are visible in the view."
                         };
                         CYROREXLogger.Log(log);
@@ -354,8 +354,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.SettingsProcessor
                         {
                             ElementId = view.Id.GetElementIdInteger().ToString(),
                             ElementName = view.Title + " - " + category.Name,
-                            ElementAction = ElementAction.Skipped,
-                            Status = Status.Failure,
+                            ElementAction = ElementAction.TagsCreated,
+                            Status = Status.Failed,
                             Notes = "No elements to tag were found in the selected categories and views."
                         };
                         CYROREXLogger.Log(log);
@@ -406,8 +406,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.SettingsProcessor
                     {
                         ElementId = view.Id.GetElementIdInteger().ToString(),
                         ElementName = view.Title + " - " + elementsOfCategory.Item1.First().Element.Category.Name,
-                        ElementAction = ElementAction.Skipped,
-                        Status = Status.Failure,
+                        ElementAction = ElementAction.TagsCreated,
+                        Status = Status.Failed,
                         Notes = "No elements are visible."
                     };
                     CYROREXLogger.Log(log);
@@ -448,7 +448,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.SettingsProcessor
                 TagElement? tagElement = null;
                 if(modelElement.IsLinkedElement)
                 {
-                    tagElement = new TagElement(modelElement.Element, tagType, view, tagCategory, categoryBeingTagged, tagCreationSetting, isLinkedElement: true, linkedModelName: $"{modelElement.RevitLinkInstance.GetLinkDocument().Title}@{modelElement.RevitLinkInstance.Id}");
+                    tagElement = new TagElement(modelElement.Element, tagType, view, tagCategory, categoryBeingTagged, tagCreationSetting, isLinkedElement: true, linkedName: $"{modelElement.RevitLinkInstance.GetLinkDocument().Title}@{modelElement.RevitLinkInstance.Id}");
                 }
                 else
                 {

@@ -5,7 +5,6 @@ using EvraVio.CYROREX.Core.Helpers;
 using EvraVio.CYROREX.Core.Helpers.Extensions;
 using EvraVio.CYROREX.Core.State;
 using EvraVio.CYROREX.Revit.Commands.Dimensions.Helpers;
-using RemnantSolidTool.Classes;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -67,7 +66,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views.Helpers
 
             // Taken from the bottom profile rather than the base curve, so it includes the base
             // offset.
-            LineMidpoint = BottomProfileCurve.GetEndPoint(0).Midpoint(BottomProfileCurve.GetEndPoint(1));
+            LineMidpoint = XYZMath.FindMidPoint(BottomProfileCurve.GetEndPoint(0), BottomProfileCurve.GetEndPoint(1));
         }
 
         public static BoundingBoxXYZ GetElementBoundingBox(Element el)

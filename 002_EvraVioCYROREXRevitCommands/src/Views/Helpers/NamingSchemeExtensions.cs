@@ -29,9 +29,9 @@ namespace EvraVio.CYROREX.Revit.Commands.Views.Helpers
                     {
                         TaskLog log = new TaskLog
                         {
-                            ElementAction = ElementAction.View,
+                            ElementAction = ElementAction.NameChanged,
                             Notes = $"Could not find parameter '{pvm.ParameterName}' for naming view.",
-                            Status = Status.Error
+                            Status = Status.Failed
                         };
                         CYROREXLogger.Log(log);
                         throw new CYROREXException($"Could not find parameter '{pvm.ParameterName}' for naming view.");

@@ -320,7 +320,7 @@ bool suppressIndividualLogging = false)
                         {
                             var dims = DimensionViewsByCategoryCommand.ProcessDimensionRefineries(doc,
                                      view, [repositionedRefinery], setting.Settings, annotationCollision,
-                                     suppressIndividualLogging: suppressIndividualLogging)
+                                     suppressLogging: suppressIndividualLogging)
                                      .Item1;
                             allCreatedDimensions.AddRange(dims);
 
@@ -344,7 +344,7 @@ bool suppressIndividualLogging = false)
         private static bool IsGridDimensionOption(DimensionOption dimensionOption)
         {
             // Only GridX and GridY count as grid options. Every other option stacks in reverse.
-            return dimensionOption == DimensionOption.GridX || dimensionOption == DimensionOption.GridY;
+            return dimensionOption == DimensionOption.GridOverall || dimensionOption == DimensionOption.GridIndividual;
         }
 
         /// <summary>

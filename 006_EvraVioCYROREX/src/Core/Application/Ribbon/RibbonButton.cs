@@ -45,20 +45,41 @@ namespace EvraVio.CYROREX.Core.Application.Ribbon
             {
                 LongDescription = "",
                 ToolTip = item.Tooltip,
-                Image = item.Icon == null
-                            ? null : ImageUtil.ConvertFromImage(RenderHighDpi(item.Icon, 16)),
-                LargeImage = item.Icon == null
-                            ? null : ImageUtil.ConvertFromImage(RenderHighDpi(item.Icon, 32)),
-                ToolTipImage = item.TooltipIcon == null
-                            ? null : ImageUtil.ConvertFromImage(new Bitmap(item.TooltipIcon, 192, 192)),
                 AvailabilityClassName = item.AvailabilityClassName,
             };
+            SetImages(retVal, item);
             // Help is attached only when HelpUrl is neither null nor empty.
             if (item.HelpUrl != null && item.HelpUrl != "")
             {
                 retVal.SetContextualHelp(new ContextualHelp(ContextualHelpType.Url, item.HelpUrl));
             }
             return retVal;
+        }
+
+        /// <summary>
+        /// The button images are WPF images; where the WPF assemblies are absent (Mono) the button
+        /// goes without them.
+        /// </summary>
+        private static void SetImages(PushButtonData data, RibbonButton item)
+        {
+            try
+            {
+                SetWpfImages(data, item);
+            }
+            catch (Exception ex) when (ex is System.IO.FileNotFoundException || ex is TypeLoadException)
+            {
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void SetWpfImages(PushButtonData data, RibbonButton item)
+        {
+            data.Image = item.Icon == null
+                ? null : ImageUtil.ConvertFromImage(RenderHighDpi(item.Icon, 16));
+            data.LargeImage = item.Icon == null
+                ? null : ImageUtil.ConvertFromImage(RenderHighDpi(item.Icon, 32));
+            data.ToolTipImage = item.TooltipIcon == null
+                ? null : ImageUtil.ConvertFromImage(new Bitmap(item.TooltipIcon, 192, 192));
         }
     }
 }

@@ -21,7 +21,7 @@ namespace EvraVio.CYROREX.Core.Helpers.Math
             return inches / 12;
         }
 
-        public static bool IsAlmostEqual(double a, double b, double tolerance = 0.000001)
+        public static bool IsAlmostEqual(this double a, double b, double tolerance = 0.000001)
         {
             return System.Math.Abs(a - b) < tolerance;
         }

@@ -232,7 +232,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Helpers
             return angles[sortedListIndex];
         }
 
-        public static bool IsViewDimensionable(View v)
+        public static bool IsViewDimensionable(this View v)
         {
             return v.ViewType == ViewType.AreaPlan || v.ViewType == ViewType.CeilingPlan ||
                    v.ViewType == ViewType.Elevation || v.ViewType == ViewType.FloorPlan ||

@@ -1,0 +1,125 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+
+using EvraVio.CYROREX.Model.CommandSettings.Views;
+using EvraVio.CYROREX.Model.Enums;
+using EvraVio.CYROREX.Revit.Commands.Views;
+
+using Xunit;
+
+using RevitViewType = Autodesk.Revit.DB.ViewType;
+using ViewType = EvraVio.CYROREX.Model.Enums.ViewType;
+
+namespace EvraVio.CYROREX.Tests.Commands
+{
+    [Collection(CommandTestDocument.Collection)]
+    public class ViewsCommandTests
+    {
+        internal const string Levels = @"
+            { ""id"": 311, ""class"": ""Level"", ""name"": ""Level 1"", ""elevation"": 0, ""parameters"": { ""Code"": ""L1"" } },
+            { ""id"": 312, ""class"": ""Level"", ""name"": ""Level 2"", ""elevation"": 12, ""parameters"": { ""Code"": ""L2"" } },
+            { ""id"": 400, ""class"": ""ViewFamilyType"", ""name"": ""Floor Plan"", ""familyName"": ""Floor Plan"", ""viewFamily"": ""FloorPlan"" },
+            { ""id"": 401, ""class"": ""ViewFamilyType"", ""name"": ""Ceiling Plan"", ""familyName"": ""Reflected Ceiling Plan"", ""viewFamily"": ""CeilingPlan"" },
+            { ""id"": 402, ""class"": ""ViewFamilyType"", ""name"": ""Interior Elevation"", ""familyName"": ""Elevation"", ""viewFamily"": ""Elevation"" },
+            { ""id"": 403, ""class"": ""ViewFamilyType"", ""name"": ""3D View"", ""familyName"": ""3D View"", ""viewFamily"": ""ThreeDimensional"" },
+            { ""id"": 500, ""class"": ""ViewPlan"", ""name"": ""Level 1"", ""level"": 311, ""type"": 400, ""scale"": 48 }";
+
+        internal static ViewCreationSetting Setting(ViewType viewType, Element viewFamilyType, object[] naming) => new ViewCreationSetting(viewType)
+        {
+            MakeView = true,
+            ViewFamilyTypeId = viewFamilyType?.UniqueId,
+            ViewTemplate = "-1",
+            CreationModeSelected = ViewCreationMode.NewView,
+            ViewNaming = CommandTestDocument.Naming(naming),
+            ViewCropOffset = 1,
+        };
+
+        [Fact]
+        public void ViewsByLevel_MakeAPlanPerSelectedLevel_NamedByTheScheme()
+        {
+            var doc = CommandTestDocument.Open(Levels);
+            var level1 = doc.Get<Level>(311);
+            var level2 = doc.Get<Level>(312);
+            var settings = new ViewCreationSettings().AddSetting(Setting(ViewType.Plan, doc.Get<Element>(400), new object[] { level1.ParameterId("Code"), " - Floor Plan" }));
+
+            var units = CommandTestDocument.Run(new CreateViewsByLevelCommand(), settings, level1, level2);
+
+            Assert.Equal(2, units.Count);
+            var plans = units.Select(u => (ViewPlan)doc.GetElement(Assert.Single(u.OutputUniqueIds))).ToList();
+            Assert.Equal(new[] { "L1 - Floor Plan", "L2 - Floor Plan" }, plans.Select(p => p.Name));
+            Assert.Equal(new[] { level1.Id, level2.Id }, plans.Select(p => p.GenLevelId));
+            Assert.All(plans, p => Assert.Equal(RevitViewType.FloorPlan, p.ViewType));
+        }
+
+        [Fact]
+        public void ViewsByScopeBox_MakeAPlanPerLevelAndScopeBox_WithTheScopeBoxSet()
+        {
+            var doc = CommandTestDocument.Open(Levels,
+                @"{ ""id"": 800, ""class"": ""Element"", ""category"": ""OST_VolumeOfInterest"", ""name"": ""Zone A"",
+                    ""parameters"": { ""Code"": ""ZA"" }, ""boundingBox"": { ""min"": [0,0,0], ""max"": [30,20,20] } }");
+            var level1 = doc.Get<Level>(311);
+            var scopeBox = doc.Get<Element>(800);
+            var settings = new ViewCreationSettings().AddSetting(Setting(ViewType.Plan, doc.Get<Element>(400), new object[] { level1.ParameterId("Code"), " ", scopeBox.ParameterId("Code") }));
+
+            var units = CommandTestDocument.Run(new CreateViewsByScopeBoxCommand(), settings, level1, scopeBox);
+
+            var unit = Assert.Single(units);
+            Assert.Equal(new[] { level1.UniqueId, scopeBox.UniqueId }, unit.InputUniqueIds);
+            var plan = (ViewPlan)doc.GetElement(Assert.Single(unit.OutputUniqueIds));
+            Assert.Equal(level1.Id, plan.GenLevelId);
+            Assert.Equal(scopeBox.Id, plan.get_Parameter(BuiltInParameter.VIEWER_VOLUME_OF_INTEREST_CROP).AsElementId());
+        }
+
+        internal const string Room = @"
+            { ""id"": 700, ""class"": ""Room"", ""name"": ""Office"", ""number"": ""101"", ""level"": 311,
+              ""location"": { ""point"": [5,5,0] }, ""area"": 100, ""unboundedHeight"": 9,
+              ""boundingBox"": { ""min"": [0,0,0], ""max"": [10,10,9] },
+              ""boundary"": [[ { ""line"": [[0,0,0],[10,0,0]] }, { ""line"": [[10,0,0],[10,10,0]] }, { ""line"": [[10,10,0],[0,10,0]] }, { ""line"": [[0,10,0],[0,0,0]] } ]] }";
+
+        [Fact]
+        public void ViewsByRoom_MakeACroppedPlanAndFourInteriorElevationsPerRoom()
+        {
+            var doc = CommandTestDocument.Open(Levels, Room);
+            var room = doc.Get<Room>(700);
+            int number = room.ParameterId("Number");
+            var plan = Setting(ViewType.Plan, doc.Get<Element>(400), new object[] { number, " Enlarged Plan" });
+            var elevation = Setting(ViewType.Elevation, doc.Get<Element>(402), new object[] { number, " Elevation" });
+            elevation.RoomElevationHeight = RoomElevationHeight.RoomHeight;
+            var settings = new ViewCreationSettings().AddSetting(plan).AddSetting(elevation);
+
+            var unit = Assert.Single(CommandTestDocument.Run(new CreateViewsByRoomCommand(), settings, room));
+
+            var views = unit.OutputUniqueIds.Select(id => (View)doc.GetElement(id)).ToList();
+            Assert.Equal(new[] { "101 Enlarged Plan", "101 Elevation - North", "101 Elevation - East", "101 Elevation - South", "101 Elevation - West" }, views.Select(v => v.Name));
+            var roomPlan = (ViewPlan)views[0];
+            Assert.True(roomPlan.CropBoxActive);
+            var crop = roomPlan.GetCropRegionShapeManager().GetCropShape().Single().SelectMany(c => new[] { c.GetEndPoint(0), c.GetEndPoint(1) }).ToList();
+            Assert.Equal(-1, crop.Min(p => p.X), 6);
+            Assert.Equal(11, crop.Max(p => p.Y), 6);
+            // Each elevation looks at its wall and is cropped to the room's height plus the offsets.
+            var north = (ViewSection)views[1];
+            Assert.True(north.ViewDirection.Negate().IsAlmostEqualTo(XYZ.BasisY));
+            var shape = north.GetCropRegionShapeManager().GetCropShape().Single().SelectMany(c => new[] { c.GetEndPoint(0), c.GetEndPoint(1) }).ToList();
+            Assert.Equal(10, shape.Max(p => p.Z), 6);
+            Assert.Equal(-1, shape.Min(p => p.Z), 6);
+            Assert.Single(doc.All<ElevationMarker>());
+        }
+
+        [Fact]
+        public void ViewsByRoom_AsCallouts_AreCalloutsOfTheLevelPlan()
+        {
+            var doc = CommandTestDocument.Open(Levels, Room);
+            var room = doc.Get<Room>(700);
+            var callout = Setting(ViewType.Plan, doc.Get<Element>(400), new object[] { room.ParameterId("Number"), " Callout" });
+            callout.CreationModeSelected = ViewCreationMode.Callout;
+
+            var unit = Assert.Single(CommandTestDocument.Run(new CreateViewsByRoomCommand(), new ViewCreationSettings().AddSetting(callout), room));
+
+            var view = (ViewPlan)doc.GetElement(Assert.Single(unit.OutputUniqueIds));
+            Assert.Equal("101 Callout", view.Name);
+            Assert.Equal(new ElementId(311L), view.GenLevelId);
+            Assert.True(view.CropBox.Min.IsAlmostEqualTo(new XYZ(-1, -1, 0)));
+            Assert.True(view.CropBox.Max.IsAlmostEqualTo(new XYZ(11, 11, 0)));
+        }
+    }
+}
