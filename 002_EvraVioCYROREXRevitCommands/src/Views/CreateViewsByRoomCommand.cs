@@ -560,7 +560,7 @@ public class CreateViewsByRoomCommand : CYROREXExternalCommand
                     var roomFilter = setting.RoomScheduleFilters?.FirstOrDefault(f => f.ParameterName == fieldName);
                     if (roomFilter is null || roomFilter.IsReadOnly) continue;
 
-                    var parameter = room.LookupParameter(roomFilter.Evaluator?.ParameterName ?? roomFilter.ParameterName);
+                    var parameter = room.LookupParameter(roomFilter.Filter?.ParameterName ?? roomFilter.ParameterName);
                     string value = parameter == null ? null : parameter.StorageType == StorageType.String ? parameter.AsString() : parameter.AsValueString();
                     if (value is null) continue;
                     ViewUtil.SetScheduleFilterValue(definition, i, filter, value);

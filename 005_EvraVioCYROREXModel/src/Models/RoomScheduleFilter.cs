@@ -18,19 +18,24 @@ namespace EvraVio.CYROREX.Model.Models
         /// </summary>
         public bool IsReadOnly { get; set; }
 
-        public CYROREXFilter Evaluator { get; set; }
+        /// <summary>
+        /// The schedule filter's comparison, as the schedule names it (e.g. Equal).
+        /// </summary>
+        public string Evaluator { get; set; }
+
+        public CYROREXFilter Filter { get; set; }
 
         [JsonConstructor]
         public RoomScheduleFilter()
         {
         }
 
-        public RoomScheduleFilter(string parameterName, string value, bool isReadOnly, CYROREXFilter evaluator)
+        public RoomScheduleFilter(string parameterName, string value, bool isReadOnly, CYROREXFilter filter)
         {
             ParameterName = parameterName;
             Value = value;
             IsReadOnly = isReadOnly;
-            Evaluator = evaluator;
+            Filter = filter;
         }
     }
 }

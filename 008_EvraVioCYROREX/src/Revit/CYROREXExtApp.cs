@@ -347,8 +347,8 @@ namespace EvraVio.CYROREX.Revit
                 // log entry records that they were overwritten.
                 RevitBlazorRevitSide.AddCYROREXLog(new AppLog()
                 {
-                    Status = Status.Fail,
-                    AppAction = AppAction.RecordFailed,
+                    Status = Status.Failed,
+                    AppAction = AppAction.LoadingItems,
                     Notes = "Bundles / Tasks overwritten due to serialization failure."
                 });
 
@@ -468,7 +468,7 @@ namespace EvraVio.CYROREX.Revit
                 }
 
                 // if the Id is different than CYROREX task. We are not interested.
-                if (!e.Item.Id.Contains("%SDW%cmdTask"))
+                if (!e.Item.Id.Contains("%EvraVio%cmdTask"))
                 {
                     return;
                 }
@@ -676,7 +676,7 @@ namespace EvraVio.CYROREX.Revit
             var ribbonButtons = new List<RibbonButton>();
 
             var button =
-                new RibbonButton<OpenUICommand>
+                new CYROREXRibbonButton<OpenUICommand>
                 {
                     Text = "Start",
                     Tooltip = $"EvraVio is a Revit® plugin that automates and standardizes multiple documentation tasks like view and sheet creation, tagging, dimensioning, and sheet packing.\n EvraVio also provides customizable bundles that combine multiple tasks together and synchronizes custom tasks among multiple projects. ",

@@ -11,7 +11,6 @@ using EvraVio.CYROREX.Core.CommandQueue;
 using EvraVio.CYROREX.Core.RibbonManagement;
 using EvraVio.CYROREX.Core.State;
 using EvraVio.CYROREX.Model;
-using EvraVio.CYROREX.Model.CategoryManagement.ElementCategories;
 using EvraVio.CYROREX.Model.Converters;
 using EvraVio.CYROREX.Model.Enums;
 using EvraVio.CYROREX.Model.LanguageConverter;
@@ -26,8 +25,6 @@ using EvraVio.CYROREX.Revit.Commands;
 using EvraVio.CYROREX.Revit.Commands.Helpers;
 using EvraVio.CYROREX.Revit.Convert.UI;
 using EvraVio.CYROREX.Revit.Core.Commands;
-using EvraVio.CYROREX.Revit.Core.Revit;
-using EvraVio.CYROREX.Revit.Core.Revit.Builders;
 using EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors;
 using EvraVio.CYROREX.Revit.State;
 using EvraVio.CYROREX.UI.ViewModel;
@@ -38,16 +35,8 @@ using EvraVio.CYROREX.UI.Web2.Pages;
 using Newtonsoft.Json;
 using EvraVio.CYROREX.Analytics.Helper;
 using EvraVio.CYROREX.Analytics;
-using EvraVio.CYROREX.Revit.Convert.Systems.Electrical;
-using EvraVio.CYROREX.Revit.Convert.Systems.Mechanical;
-using EvraVio.CYROREX.Revit.Convert.Systems.Piping;
 using EvraVio.CYROREX.Core.Elements;
-using EvraVio.CYROREX.UI.ViewModel.Revit.ParameterRelated;
 using EvraVio.CYROREX.Revit.Convert.Units;
-using EvraVio.CYROREX.UI.ViewModel.Models;
-using EvraVio.CYROREX.UI.ViewModel.FamilyLoadingAndSaving;
-using EvraVio.CYROREX.Revit.Convert.Parameters;
-using EvraVio.CYROREX.Model.ItemAndParameterMapping;
 using EvraVio.CYROREX.Model.Utilities;
 
 namespace EvraVio.CYROREX.Revit
@@ -445,9 +434,9 @@ namespace EvraVio.CYROREX.Revit
         else
         {
           // Check if the task cannot be used
-          if (cyrorexTask.Action == ItemAction.UseCYROREXTaskBasedOnTask)
+          if (cyrorexTask.Action == ItemAction.Bundle)
           {
-            OpenSnackBar("Task cannot be added to ribbon.", ReportType.Error);
+            OpenSnackBar("Task cannot be added to ribbon.", ReportType.Fail);
             CYROREXPage.SendMessage(new(RevitToBlazorFunctions.TaskAddedSuccessfullyToTheRibbon.ToString(), $"{cyrorexTask.CYROREXItemId.ToString()}///{false}"));
             return;
           }
@@ -458,7 +447,7 @@ namespace EvraVio.CYROREX.Revit
           // No free task button is left, so the request is refused.
           if (ribbonButtonWrapper == null)
           {
-            OpenSnackBar("There are no more CYROREX Task Buttons available", ReportType.Error);
+            OpenSnackBar("There are no more CYROREX Task Buttons available", ReportType.Fail);
             CYROREXPage.SendMessage(new(RevitToBlazorFunctions.TaskAddedSuccessfullyToTheRibbon.ToString(), $"{cyrorexTask.CYROREXItemId.ToString()}///{false}"));
             return;
           }
@@ -480,7 +469,7 @@ namespace EvraVio.CYROREX.Revit
         CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.RevitWarningError.ToString(), AnalyticsEventStatus.Failed,
           [new AnalyticsEventParam($"{EventProperty.Message}", AnalyticsHelper.TrimErrorAndGetLine($"fa86z:" + e.Message + e.StackTrace))], true, false);
 
-        OpenSnackBar("Adding to Ribbon Failed", ReportType.Error);
+        OpenSnackBar("Adding to Ribbon Failed", ReportType.Fail);
       }
     }
 
@@ -509,7 +498,7 @@ namespace EvraVio.CYROREX.Revit
 #pragma warning restore CA1031
 #pragma warning restore IDE0079
       {
-        OpenSnackBar("Something went wrong with the button click. Please try again.", ReportType.Error);
+        OpenSnackBar("Something went wrong with the button click. Please try again.", ReportType.Fail);
       }
     }
 

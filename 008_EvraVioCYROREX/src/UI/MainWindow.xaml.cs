@@ -31,7 +31,7 @@ namespace EvraVio.CYROREX.UI
         /// False while the window exists but is hidden.
         /// </summary>
         public static bool IsOpen => instance != null && instance.Visibility == Visibility.Visible;
-        public static bool TrialVersionVisible => CYROREXState.Instance.LicenseStatus == LicenseCYROREXStatus.Trial;
+        public static bool TrialVersionVisible => CYROREXState.Instance.LicenseStatus == LicenseCYROREXStatus.Trialing;
 
         public static bool IsWindowClosing { get; set; }
 

@@ -64,7 +64,7 @@ namespace EvraVio.CYROREX.UI
             {
                 // Failures are logged and reported to analytics, not rethrown, so a close request
                 // never propagates an exception to the caller.
-                RevitBlazorRevitSide.AddCYROREXLog(new AppLog { Status = Status.Error, AppAction = AppAction.Hide, Notes = ex.ToString() });
+                RevitBlazorRevitSide.AddCYROREXLog(new AppLog { Status = Status.Failed, AppAction = AppAction.MainWindowClose, Notes = ex.ToString() });
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.analytics.ToString(), AnalyticsEventStatus.Failed, new List<AnalyticsEventParam> { new AnalyticsEventParam(EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine("fcc8:" + ex.Message + ex.StackTrace)) }, true, false);
             }
         }

@@ -478,6 +478,12 @@ namespace Autodesk.Revit.DB
     {
         private readonly HashSet<string> bubbles = new HashSet<string>();
 
+        /// <summary>A datum's Location is a plain Location, neither a curve nor a point: its line is its curve.</summary>
+        public DatumPlane()
+        {
+            Location = new Location();
+        }
+
         /// <summary>Stand-in host hook: the datum's model curve, also answered in every view.</summary>
         public Curve DatumCurve { get; set; }
 

@@ -41,7 +41,7 @@ namespace Autodesk.Revit.UI
         public string LongDescription { get; set; } = string.Empty;
 
         // Kept as object so that the type loads where the WPF assemblies are absent (Mono).
-        private object _toolTipImage;
+        internal object _toolTipImage;
 
         public ImageSource ToolTipImage { get => (ImageSource)_toolTipImage; set => _toolTipImage = value; }
 
@@ -63,12 +63,12 @@ namespace Autodesk.Revit.UI
         public string Text { get; set; }
 
         // Kept as object so that the type loads where the WPF assemblies are absent (Mono).
-        private object _image;
+        internal object _image;
 
         public ImageSource Image { get => (ImageSource)_image; set => _image = value; }
 
         // Kept as object so that the type loads where the WPF assemblies are absent (Mono).
-        private object _largeImage;
+        internal object _largeImage;
 
         public ImageSource LargeImage { get => (ImageSource)_largeImage; set => _largeImage = value; }
     }
@@ -109,7 +109,7 @@ namespace Autodesk.Revit.UI
         public string LongDescription { get; set; } = string.Empty;
 
         // Kept as object so that the type loads where the WPF assemblies are absent (Mono).
-        private object _toolTipImage;
+        internal object _toolTipImage;
 
         public ImageSource ToolTipImage { get => (ImageSource)_toolTipImage; set => _toolTipImage = value; }
 
@@ -149,9 +149,9 @@ namespace Autodesk.Revit.UI
             ItemText = data.Text;
             ToolTip = data.ToolTip;
             LongDescription = data.LongDescription;
-            ToolTipImage = data.ToolTipImage;
-            Image = data.Image;
-            LargeImage = data.LargeImage;
+            _toolTipImage = data._toolTipImage;
+            _image = data._image;
+            _largeImage = data._largeImage;
             AssemblyName = data.AssemblyName;
             ClassName = data.ClassName;
             AvailabilityClassName = data.AvailabilityClassName;
@@ -162,12 +162,12 @@ namespace Autodesk.Revit.UI
         }
 
         // Kept as object so that the type loads where the WPF assemblies are absent (Mono).
-        private object _image;
+        internal object _image;
 
         public ImageSource Image { get => (ImageSource)_image; set => _image = value; }
 
         // Kept as object so that the type loads where the WPF assemblies are absent (Mono).
-        private object _largeImage;
+        internal object _largeImage;
 
         public ImageSource LargeImage { get => (ImageSource)_largeImage; set => _largeImage = value; }
 

@@ -18,6 +18,7 @@ namespace EvraVio.CYROREX.Core.JSON
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
+            if (reader.TokenType == JsonToken.Null) return null;
             JObject jo = JObject.Load(reader);
             string typeName = jo["$type"]?.ToString();
 

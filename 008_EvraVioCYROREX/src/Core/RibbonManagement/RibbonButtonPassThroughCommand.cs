@@ -43,6 +43,7 @@ using EvraVio.CYROREX.Revit.Core;
 using EvraVio.CYROREX.Revit.Convert.UI;
 using EvraVio.CYROREX.Model.Converters;
 using View = Autodesk.Revit.DB.View;
+using ViewType = Autodesk.Revit.DB.ViewType;
 using EvraVio.CYROREX.Model.CommandSettings.Views;
 using EvraVio.CYROREX.Model.CommandSettings.Dimensions;
 using EvraVio.CYROREX.Core.CommandQueue;
@@ -83,7 +84,7 @@ namespace EvraVio.CYROREX.Core.RibbonManagement
                 if (EvraVio.CYROREX.UI.MainWindow.IsOpen && RevitState.Document != null && RevitState.Document.IsFamilyDocument)
                 {
                     RevitBlazorRevitSide.OpenSnackBar("CYROREX cannot be used in a family document.",
-                        ReportType.ERROR);
+                        ReportType.Fail);
                     return Autodesk.Revit.UI.Result.Succeeded;
                 }
                 
@@ -212,7 +213,7 @@ namespace EvraVio.CYROREX.Core.RibbonManagement
 
                 // Dimension and tag tasks run straight on the active view with no window. Every
                 // other action goes through the selection window.
-                if (cyrorexTask.Action == ItemAction.DIMENSION || cyrorexTask.Action == ItemAction.TAG)
+                if (cyrorexTask.Action == ItemAction.Dimension || cyrorexTask.Action == ItemAction.Tag)
                 {
                     var activeView = RevitState.Document.ActiveView;
                     
@@ -238,7 +239,7 @@ namespace EvraVio.CYROREX.Core.RibbonManagement
                         // ids. Lists that don't are left out of the run.
                         if (elementSelectionList.AllowCategoryChange)
                         {
-                            elementSelectionListUnits.Add(new CYROREXElementUnit() { InputUniqueIds = elementSelectionList.GetElementsBasedOnCYROREXFilterSet() });
+                            elementSelectionListUnits.Add(new CYROREXElementUnit() { InputUniqueIds = RibbonButtonTaskHelper.GetElementsBasedOnCYROREXFilterSet(elementSelectionList) });
                         }
                     }
 
@@ -246,12 +247,12 @@ namespace EvraVio.CYROREX.Core.RibbonManagement
                     // selection list to run. For example, the active view plus no
                     // category-changing lists gives a count of 1 and returns; one such list gives
                     // 2 and the run proceeds.
-                    if (cyrorexTask.Action == ItemAction.TAG && elementSelectionListUnits.Count < 2)
+                    if (cyrorexTask.Action == ItemAction.Tag && elementSelectionListUnits.Count < 2)
                     {
                         return;
                     }
 
-                    var cyrorexDimGroupUnits = cyrorexTask.GetCYROREXElementUnitsFromDimensionGroupLists();
+                    var cyrorexDimGroupUnits = TaskBundleExecuteHelper.GetCYROREXElementUnitsFromDimensionGroupLists(cyrorexTask);
                     // The selection mode picked in the task view model is written onto the task's
                     // own settings object before the run. With SELECT, auto collision is turned
                     // off on the first dimension category setting. Both changes stay on the task
@@ -259,7 +260,7 @@ namespace EvraVio.CYROREX.Core.RibbonManagement
                     if (cyrorexTask.Settings is DimensionViewByCategorySettings dimensionViewByCategorySettings)
                     {
                         dimensionViewByCategorySettings.SelectionMode = cyrorexTaskViewModel.SelectionModeSelected;
-                        if (cyrorexTaskViewModel.SelectionModeSelected == SelectionModeEnum.SELECT)
+                        if (cyrorexTaskViewModel.SelectionModeSelected == SelectionModeEnum.ByLine)
                         {
                             var dimensionCategorySetting = dimensionViewByCategorySettings.DimensionCategoryOrGroupSettings.OfType<DimensionCategorySetting>().FirstOrDefault();
                             dimensionCategorySetting.AutoCollisionSelected = false;
@@ -269,7 +270,7 @@ namespace EvraVio.CYROREX.Core.RibbonManagement
                     // The run gets the task's settings, the active view plus the selection units,
                     // and the dimension group units. Progress updates go to a handler that does
                     // nothing.
-                    cyrorexTask.ExecuteCommandBasedOnCYROREXTask(cyrorexTask.Settings, elementSelectionListUnits, cyrorexDimGroupUnits, UpdateProgressBar);
+                    TaskBundleExecuteHelper.ExecuteCommandBasedOnCYROREXTask(cyrorexTask, cyrorexTask.Settings, elementSelectionListUnits, cyrorexDimGroupUnits, UpdateProgressBar);
 
                     var taskCompletedMessage =
                         new RibbonButtonWindowViewModel("TASK COMPLETED", "Task Ran Successfully.");
@@ -283,7 +284,7 @@ namespace EvraVio.CYROREX.Core.RibbonManagement
                     {
                         RevitBlazorRevitSide.OpenSnackBar(
                             "Please close the main CYROREX UI before running this task.",
-                            ReportType.ERROR);
+                            ReportType.Fail);
                     }
                     else
                         OpenSelectionWindowUI(document, cyrorexTaskViewModel);
@@ -392,26 +393,26 @@ namespace EvraVio.CYROREX.Core.RibbonManagement
         {
             var projectElement = cyrorexTask.ProjectElement;
 
-            if (projectElement.Equals(TaskObject.LEVEL))
+            if (projectElement.Equals(TaskObject.Level))
             {
                 if (!RevitStateViewModel.Instance.Categories.Any(x => x.ElementId.Equals(-2000240)))
                     RevitStateViewModel.Instance.Categories.Add(new CategoryViewModel("Level", -2000240));
 
                 RevitStateViewModel.Instance.Levels.Clear();
-                var levelElements = RevitViewModelBuilder.BuildViewModelsFromCurrentDocument<Elements.LevelViewModel>();
+                var levelElements = RevitViewModelBuilder.BuildViewModelsFromCurrentDocument<LevelViewModel>();
                 foreach (var element in levelElements)
                 {
                     CYROREXRegistry.Instance.AddElementToListAndRegistry(element, RevitStateViewModel.Instance.Levels);
                 }
             }
-            else if (cyrorexTask.ProjectElement.Equals(TaskObject.SCOPEBOX))
+            else if (cyrorexTask.ProjectElement.Equals(TaskObject.ScopeBox))
             {
                 // Scope box tasks also need the level list, so levels are loaded here too.
                 if (!RevitStateViewModel.Instance.Categories.Any(x => x.ElementId.Equals(-2000240)))
                     RevitStateViewModel.Instance.Categories.Add(new CategoryViewModel("Level", -2000240));
 
                 RevitStateViewModel.Instance.Levels.Clear();
-                var levelElements = RevitViewModelBuilder.BuildViewModelsFromCurrentDocument<Elements.LevelViewModel>();
+                var levelElements = RevitViewModelBuilder.BuildViewModelsFromCurrentDocument<LevelViewModel>();
                 foreach (var element in levelElements)
                 {
                     CYROREXRegistry.Instance.AddElementToListAndRegistry(element, RevitStateViewModel.Instance.Levels);
@@ -427,23 +428,23 @@ namespace EvraVio.CYROREX.Core.RibbonManagement
                     CYROREXRegistry.Instance.AddElementToListAndRegistry(element, RevitStateViewModel.Instance.ScopeBoxes);
                 }
             }
-            else if (cyrorexTask.ProjectElement.Equals(TaskObject.ROOM))
+            else if (cyrorexTask.ProjectElement.Equals(TaskObject.Room))
             {
                 if (!RevitStateViewModel.Instance.Categories.Any(x => x.ElementId.Equals(EnumToIntConverter.RoomCategoryEnum)))
                     RevitStateViewModel.Instance.Categories.Add(new CategoryViewModel("Rooms", EnumToIntConverter.RoomCategoryEnum));
 
                 RevitStateViewModel.Instance.Rooms.Clear();
-                var roomElements = RevitViewModelBuilder.BuildViewModelsFromCurrentDocument<Elements.RoomViewModel>();
+                var roomElements = RevitViewModelBuilder.BuildViewModelsFromCurrentDocument<RoomViewModel>();
                 foreach (var element in roomElements)
                 {
                     CYROREXRegistry.Instance.AddElementToListAndRegistry(element, RevitStateViewModel.Instance.Rooms);
                 }
             }
-            else if (cyrorexTask.Action == ItemAction.DIMENSION || cyrorexTask.Action == ItemAction.TAG)
+            else if (cyrorexTask.Action == ItemAction.Dimension || cyrorexTask.Action == ItemAction.Tag)
             {
                 // VIEW targets load the view list, and any other dimension or tag target loads
                 // sheets.
-                if (cyrorexTask.ActionObject == TaskObject.VIEW)
+                if (cyrorexTask.ActionObject == TaskObject.View)
                 {
                     if (!RevitStateViewModel.Instance.Categories.Any(x => x.ElementId.Equals(-2000279)))
                         RevitStateViewModel.Instance.Categories.Add(new CategoryViewModel("Views", -2000279));
@@ -471,7 +472,7 @@ namespace EvraVio.CYROREX.Core.RibbonManagement
                 }
 
             }
-            else if (cyrorexTask.Action == ItemAction.UPDATE)
+            else if (cyrorexTask.Action == ItemAction.Place)
             {
                 if (!RevitStateViewModel.Instance.Categories.Any(x => x.ElementId.Equals(-2000279)))
                     RevitStateViewModel.Instance.Categories.Add(new CategoryViewModel("Views", -2000279));
@@ -501,10 +502,10 @@ namespace EvraVio.CYROREX.Core.RibbonManagement
         /// </summary>
         private void CreateElementViewModelsBasedOnCYROREXTaskForSettings(Document doc, CYROREXTask cyrorexTask)
         {
-            if (cyrorexTask.Action == ItemAction.CREATE && cyrorexTask.ActionObject == TaskObject.VIEW)
+            if (cyrorexTask.Action == ItemAction.Create && cyrorexTask.ActionObject == TaskObject.View)
             {
                 RevitStateViewModel.Instance.ViewFamilyTypes.Clear();
-                var viewFamilyTypeElements = RevitViewModelBuilder.BuildViewModelsFromCurrentDocument<Elements.ViewFamilyTypeViewModel>();
+                var viewFamilyTypeElements = RevitViewModelBuilder.BuildViewModelsFromCurrentDocument<ViewFamilyTypeViewModel>();
                 
                 foreach (var element in viewFamilyTypeElements)
                 {
@@ -518,7 +519,7 @@ namespace EvraVio.CYROREX.Core.RibbonManagement
                     CYROREXRegistry.Instance.AddElementToListAndRegistry(element, RevitStateViewModel.Instance.ViewTemplates);
                 }
 
-                if (cyrorexTask.ProjectElement == TaskObject.WALL)
+                if (cyrorexTask.ProjectElement == TaskObject.Category)
                 {
                     if (!RevitStateViewModel.Instance.Categories.Any(x => x.ElementId.Equals(-2000011)))
                         RevitStateViewModel.Instance.Categories.Add(new CategoryViewModel("Walls", -2000011));
@@ -528,7 +529,7 @@ namespace EvraVio.CYROREX.Core.RibbonManagement
                 // For room-based view creation, each setting that makes a view in a mode other
                 // than CREATE_NEW_VIEW gets the active view as its parent. A ribbon run therefore
                 // always uses the view active at the moment of the click.
-                if (cyrorexTask.ProjectElement == TaskObject.ROOM)
+                if (cyrorexTask.ProjectElement == TaskObject.Room)
                 {
                     viewCreationSettings = cyrorexTask.Settings as ViewCreationSettings;
                     if (viewCreationSettings == null)
@@ -540,50 +541,50 @@ namespace EvraVio.CYROREX.Core.RibbonManagement
                     
                     foreach (var viewCreationSetting in viewCreationSettings.AllViewCreationSettings)
                     {
-                        if(viewCreationSetting.MakeView && viewCreationSetting.CreationModeSelected != ViewCreationMode.CREATE_NEW_VIEW)
+                        if(viewCreationSetting.MakeView && viewCreationSetting.CreationModeSelected != ViewCreationMode.NewView)
                             viewCreationSetting.ParentViewIdSelected = doc.ActiveView.UniqueId;
                     }
                 }
             }
-            else if (cyrorexTask.Action == ItemAction.CREATE && cyrorexTask.ActionObject == TaskObject.SHEET)
+            else if (cyrorexTask.Action == ItemAction.Create && cyrorexTask.ActionObject == TaskObject.Sheet)
             {
                 RevitStateViewModel.Instance.TitleBlocks.Clear();
-                var titleBlockTypeElements = RevitViewModelBuilder.BuildViewModelsFromCurrentDocument<Elements.TitleBlockTypeViewModel>();
+                var titleBlockTypeElements = RevitViewModelBuilder.BuildViewModelsFromCurrentDocument<TitleBlockTypeViewModel>();
                 foreach (var element in titleBlockTypeElements)
                 {
                     CYROREXRegistry.Instance.AddElementToListAndRegistry(element, RevitStateViewModel.Instance.TitleBlocks);
                 }
                 
-                if (cyrorexTask.ProjectElement == TaskObject.WALL && !RevitStateViewModel.Instance.Categories.Any(x => x.ElementId.Equals(-2000011)))
+                if (cyrorexTask.ProjectElement == TaskObject.Category && !RevitStateViewModel.Instance.Categories.Any(x => x.ElementId.Equals(-2000011)))
                 {
                     RevitStateViewModel.Instance.Categories.Add(new CategoryViewModel("Walls", -2000011));
                 }
             }
-            else if (cyrorexTask.Action == ItemAction.UPDATE)
+            else if (cyrorexTask.Action == ItemAction.Place)
             {
                 RevitStateViewModel.Instance.ViewportTypes.Clear();
-                var viewportTypeElements = RevitViewModelBuilder.BuildViewModelsFromCurrentDocument<Elements.ViewportTypeViewModel>();
+                var viewportTypeElements = RevitViewModelBuilder.BuildViewModelsFromCurrentDocument<ViewportTypeViewModel>();
                 foreach (var element in viewportTypeElements)
                 {
                     CYROREXRegistry.Instance.AddElementToListAndRegistry(element, RevitStateViewModel.Instance.ViewportTypes);
                 }
             }
-            else if (cyrorexTask.Action == ItemAction.DIMENSION)
+            else if (cyrorexTask.Action == ItemAction.Dimension)
             {
                 RevitStateViewModel.Instance.DimensionTypes.Clear();
-                var dimensionTypeElements = RevitViewModelBuilder.BuildViewModelsFromCurrentDocument<Elements.DimensionTypeViewModel>();
+                var dimensionTypeElements = RevitViewModelBuilder.BuildViewModelsFromCurrentDocument<DimensionTypeViewModel>();
                 foreach (var element in dimensionTypeElements)
                 {
                     CYROREXRegistry.Instance.AddElementToListAndRegistry(element, RevitStateViewModel.Instance.DimensionTypes);
                 }
             }
-            else if (cyrorexTask.Action == ItemAction.TAG)
+            else if (cyrorexTask.Action == ItemAction.Tag)
             {
                 CreateRevitStateCYROREXTaskSettingsForTagTask(cyrorexTask);
             }
-            else if (cyrorexTask.ActionObject == TaskObject.CALLOUT)
+            else if (cyrorexTask.ActionObject == TaskObject.Callout)
             {
-                if (cyrorexTask.ProjectElement == TaskObject.WALL)
+                if (cyrorexTask.ProjectElement == TaskObject.Category)
                 {
                     if (!RevitStateViewModel.Instance.Categories.Any(x => x.ElementId.Equals(-2000023)))
                         RevitStateViewModel.Instance.Categories.Add(new CategoryViewModel("Doors", -2000023));
@@ -598,7 +599,7 @@ namespace EvraVio.CYROREX.Core.RibbonManagement
             if(cyrorexTask == null || !(cyrorexTask.Settings is TagCreationSettings))
                 return;
 
-            var tagCategoryViewModels = RevitViewModelBuilder.BuildViewModelsFromCurrentDocument<Elements.TagCategoryViewModel>().ToList();
+            var tagCategoryViewModels = RevitViewModelBuilder.BuildViewModelsFromCurrentDocument<TagCategoryViewModel>().ToList();
         }
     }
 }

@@ -332,7 +332,7 @@ namespace EvraVio.CYROREX.Revit.CYROREXCopilot
                         // Exceptions thrown here happen later, on the UI thread, so the catch
                         // blocks in the outer method cannot see them. This inner catch is the only
                         // place that reports them.
-                        TaskBundleExecuteHelper.ExecuteCopilotTask(cyrorexTask, taskResponse.SanitizedQuery, CYROREXCopilotPage.AIAssistant);
+                        TaskBundleExecuteHelper.ExecuteCopilotTask(cyrorexTask, taskResponse.SanitizedQuery, CYROREXCopilotPage.Explore);
                     }
                     catch (Exception)
                     {

@@ -83,7 +83,7 @@ namespace EvraVio.CYROREX.Revit.CYROREXCopilot
                 var changesApplied = false;
                 if (preSelectedElements == null || !preSelectedElements.Any())
                 {
-                    if (cyrorexTask.Action == ItemAction.Shared || cyrorexTask.Action == ItemAction.LocalExport)
+                    if (cyrorexTask.Action == ItemAction.Transfer || cyrorexTask.Action == ItemAction.Archive)
                     {
                         changesApplied = AddActiveViewToList(cyrorexTask);
                     }
@@ -91,14 +91,14 @@ namespace EvraVio.CYROREX.Revit.CYROREXCopilot
                     // With no names, these task kinds still report success, because they are
                     // usable without an explicit pick.
                     return (cyrorexTask.ActionObject == TaskObject.Category ||
-                            (cyrorexTask.ActionObject == TaskObject.Filter && cyrorexTask.ProjectElement == TaskObject.Views) ||
-                            (cyrorexTask.ActionObject == TaskObject.Element && cyrorexTask.ProjectElement == TaskObject.Views) ||
-                            (cyrorexTask.ActionObject == TaskObject.Element && cyrorexTask.ProjectElement == TaskObject.Sheets) ||
-                            (cyrorexTask.ActionObject == TaskObject.Filter && cyrorexTask.ProjectElement == TaskObject.Sheets) ||
+                            (cyrorexTask.ActionObject == TaskObject.Selection && cyrorexTask.ProjectElement == TaskObject.View) ||
+                            (cyrorexTask.ActionObject == TaskObject.Element && cyrorexTask.ProjectElement == TaskObject.View) ||
+                            (cyrorexTask.ActionObject == TaskObject.Element && cyrorexTask.ProjectElement == TaskObject.Sheet) ||
+                            (cyrorexTask.ActionObject == TaskObject.Selection && cyrorexTask.ProjectElement == TaskObject.Sheet) ||
                             changesApplied);
                 }
                 // Handle Shared/LocalExport tasks with element names mixed together
-                if (cyrorexTask.Action == ItemAction.Shared || cyrorexTask.Action == ItemAction.LocalExport)
+                if (cyrorexTask.Action == ItemAction.Transfer || cyrorexTask.Action == ItemAction.Archive)
                 {
                     // Words such as "current" or "active" stand for the active view rather than an
                     // element name. The test is a substring check on the upper-cased entry, so
@@ -147,7 +147,7 @@ namespace EvraVio.CYROREX.Revit.CYROREXCopilot
                 // therefore select an element in another if it scores 85 or higher there.
                 foreach (ElementSelectionList selectionList in cyrorexTask.ElementSelectionLists)
                 {
-                    selectionList.ElementSelectionOptionSelected = ElementSelectionOption.OnlyAllowListedItems;
+                    selectionList.ElementSelectionOptionSelected = ElementSelectionOption.SelectByPicker;
                     List<string> matchedElements = SelectElementsUsingFuzzyMatching(selectionList, preSelectedElements);
                     if (matchedElements.Any())
                     {
@@ -159,7 +159,7 @@ namespace EvraVio.CYROREX.Revit.CYROREXCopilot
                 {
                     foreach (ElementSelectionList nestedList in groupedList.ElementSelectionListInsideGroup ?? new List<ElementSelectionList>())
                     {
-                        nestedList.ElementSelectionOptionSelected = ElementSelectionOption.OnlyAllowListedItems;
+                        nestedList.ElementSelectionOptionSelected = ElementSelectionOption.SelectByPicker;
                         List<string> matchedElements = SelectElementsUsingFuzzyMatching(nestedList, preSelectedElements);
                         if (matchedElements.Any())
                         {
@@ -170,7 +170,7 @@ namespace EvraVio.CYROREX.Revit.CYROREXCopilot
                 }
                 // For share and export tasks, when no name matched anything, the active view
                 // becomes the default target.
-                if (!changesApplied && (cyrorexTask.Action == ItemAction.Shared || cyrorexTask.Action == ItemAction.LocalExport))
+                if (!changesApplied && (cyrorexTask.Action == ItemAction.Transfer || cyrorexTask.Action == ItemAction.Archive))
                 {
                     changesApplied = AddActiveViewToList(cyrorexTask);
                 }
@@ -189,7 +189,7 @@ namespace EvraVio.CYROREX.Revit.CYROREXCopilot
         private static bool AddActiveViewToList(CYROREXTask cyrorexTask)
         {
             ElementSelectionList viewList = null;
-            if (cyrorexTask.ActionObject == TaskObject.Filter)
+            if (cyrorexTask.ActionObject == TaskObject.Selection)
             {
                 viewList = cyrorexTask.ElementSelectionLists.FirstOrDefault(x => x.CategoryId == -2000279);
 
@@ -199,7 +199,7 @@ namespace EvraVio.CYROREX.Revit.CYROREXCopilot
                 viewList = cyrorexTask.ElementSelectionLists.FirstOrDefault(x => x.CategoryId == EnumToIntConverter.SheetCategoryEnum);
             }
             if (viewList == null) return false;
-            viewList.ElementSelectionOptionSelected = ElementSelectionOption.OnlyAllowListedItems;
+            viewList.ElementSelectionOptionSelected = ElementSelectionOption.SelectByPicker;
             View currentView = RevitState.Document.ActiveView;
             // When the UI application is available, its active graphical view is preferred over
             // the document's active view.

@@ -249,7 +249,7 @@ namespace EvraVio.CYROREX.Revit.CYROREXCopilot
                     {
                         // Bundles are added after standalone tasks, so the preview lists every
                         // task before any bundle.
-                        generatedViewModels.Add(ItemInventoryControlViewModel.Instance.AddCYROREXBundle(bundle, isImported: false));
+                        generatedViewModels.Add(ItemInventoryControlViewModel.Instance.AddCYROREXBundle(bundle, addToList: false));
                     }
                 }
 
@@ -300,13 +300,13 @@ namespace EvraVio.CYROREX.Revit.CYROREXCopilot
             foreach (var task in allTasks)
             {
                 // Ensure project-level tasks have the correct object type
-                if (task.Action == ItemAction.Modify || task.Action == ItemAction.Update)
+                if (task.Action == ItemAction.Evaluate || task.Action == ItemAction.Filter)
                 {
                     // Modify and Update tasks always act at project level, whatever the reply
                     // said.
-                    if (task.ProjectElement != TaskObject.Settings)
+                    if (task.ProjectElement != TaskObject.Parameter)
                     {
-                         task.ProjectElement = TaskObject.Settings;
+                         task.ProjectElement = TaskObject.Parameter;
                     }
 
                     if (task.ActionObject == TaskObject.View)
@@ -328,7 +328,7 @@ namespace EvraVio.CYROREX.Revit.CYROREXCopilot
                                     Category = (int)BuiltInCategory.OST_Views
                                 },
                                 IndexOrderList = "1",
-                                ElementSelectionOptionSelected = ElementSelectionOption.All
+                                ElementSelectionOptionSelected = ElementSelectionOption.ExistingElements
                             });
                         }
                     }
@@ -351,7 +351,7 @@ namespace EvraVio.CYROREX.Revit.CYROREXCopilot
                                     Category = EnumToIntConverter.SheetCategoryEnum
                                 },
                                 IndexOrderList = "1",
-                                ElementSelectionOptionSelected = ElementSelectionOption.All
+                                ElementSelectionOptionSelected = ElementSelectionOption.ExistingElements
                             });
                         }
                     }
@@ -359,7 +359,7 @@ namespace EvraVio.CYROREX.Revit.CYROREXCopilot
                 
                 // For wall updates, the last filter whose parameter name contains "Function" is
                 // removed, and only that one; a null ParameterName would throw here.
-                if (task.Action == ItemAction.Update)
+                if (task.Action == ItemAction.Filter)
                 {
                     foreach (var currentSelectedList in task.ElementSelectionLists)
                     {
@@ -390,7 +390,7 @@ namespace EvraVio.CYROREX.Revit.CYROREXCopilot
                 foreach (var tmpList in task.ElementSelectionLists)
                 {
                     // For project-level tasks the category can be changed, except for Views and Sheets
-                    if (task.ProjectElement == TaskObject.Settings || task.ProjectElement == TaskObject.SheetIndex)
+                    if (task.ProjectElement == TaskObject.Parameter || task.ProjectElement == TaskObject.Schedule)
                     {
                         bool isViewOrSheet = (tmpList.CategoryId == (int)BuiltInCategory.OST_Views) ||
                                             (tmpList.CategoryId == EnumToIntConverter.SheetCategoryEnum);

@@ -38,12 +38,12 @@ public class OpenCYROREXCopilotCommand : EvraVioRevitCommand
                 if (RevitState.Document != null && RevitState.Document.IsFamilyDocument)
                 {
                     RevitBlazorRevitSide.OpenSnackBar("EvraVio AI cannot be opened in a family document."
-                        , ReportType.Error);
+                        , ReportType.Fail);
                 }
                 else
                 {
                     RevitBlazorRevitSide.OpenSnackBar("Please use the tab on the left to open EvraVio AI UI."
-                        , ReportType.Error);
+                        , ReportType.Fail);
                 }
                 // Succeeded, not Cancelled, so the click is not treated as a failed command.
                 return Autodesk.Revit.UI.Result.Succeeded;
@@ -148,7 +148,7 @@ public class OpenCYROREXCopilotCommand : EvraVioRevitCommand
                 CopilotUIWindow.OpenUI(Process.GetCurrentProcess().MainWindowHandle, OnSDWUICloseButton);
 
                 //Posting analytics event for UI Opening.
-                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.UIOpen.ToString(),
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.open_copilot.ToString(),
                     AnalyticsEventStatus.Succeeded,
                     new List<AnalyticsEventParam>()
                     {
@@ -159,7 +159,7 @@ public class OpenCYROREXCopilotCommand : EvraVioRevitCommand
             {
                 // A failure opening the window is reported here, so the outer catch does not also
                 // post it.
-                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.UIOpen.ToString(),
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.open_copilot.ToString(),
                     AnalyticsEventStatus.Failed,
                     new List<AnalyticsEventParam>()
                     {
@@ -174,7 +174,7 @@ public class OpenCYROREXCopilotCommand : EvraVioRevitCommand
         catch (Exception e)
         {
             // If the poster was never created, this call itself throws inside the catch.
-            CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.UIOpen.ToString(), AnalyticsEventStatus.Failed,
+            CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(EventName.open_copilot.ToString(), AnalyticsEventStatus.Failed,
                 new List<AnalyticsEventParam>()
                 {
                     new AnalyticsEventParam(EventProperty.UIStatus.ToString(),

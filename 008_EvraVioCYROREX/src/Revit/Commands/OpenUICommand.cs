@@ -53,7 +53,7 @@ namespace EvraVio.CYROREX.Revit.Commands
                     {
                         if (RevitState.UiApplication.ActiveUIDocument.Document.IsFamilyDocument || RevitState.UiApplication.ActiveUIDocument.Document.IsLinked)
                         {
-                            RevitBlazorRevitSide.OpenSnackBar("CYROREX cannot be used in a family document.", ReportType.warning);
+                            RevitBlazorRevitSide.OpenSnackBar("CYROREX cannot be used in a family document.", ReportType.Notification);
                         }
                     }
 
@@ -96,7 +96,7 @@ namespace EvraVio.CYROREX.Revit.Commands
         {
             try
             {
-                CYROREXState.Instance.LicenseStatus = LicenseCYROREXStatus.active;
+                CYROREXState.Instance.LicenseStatus = LicenseCYROREXStatus.Active;
                 CYROREXState.EnsureDirectoriesExist();
                 CYROREXState.Instance.TrialCYROREXAssistantUse = CYROREXState.SetCYROREXAssistantUsage();
 
@@ -211,9 +211,9 @@ namespace EvraVio.CYROREX.Revit.Commands
                 var licenseStatus = loginResult.LicenseStatus?.ToLower() ?? "active";
                 CYROREXState.Instance.LicenseStatus = licenseStatus switch
                 {
-                    "trialing" => LicenseCYROREXStatus.trialing,
-                    "active" => LicenseCYROREXStatus.active,
-                    _ => LicenseCYROREXStatus.canceled
+                    "trialing" => LicenseCYROREXStatus.Trialing,
+                    "active" => LicenseCYROREXStatus.Active,
+                    _ => LicenseCYROREXStatus.Expired
                 };
 
                 if (CYROREXState.Instance.AppAnalytics?.AnalyticsPoster != null)

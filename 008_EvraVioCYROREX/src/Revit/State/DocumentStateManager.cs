@@ -17,9 +17,9 @@ using EvraVio.CYROREX.Model.Settings.Dimension;
 using EvraVio.CYROREX.Model.Task;
 using EvraVio.CYROREX.Model.Settings.NamingScheme;
 using EvraVio.CYROREX.Model.Converters;
+using EvraVio.CYROREX.Analytics;
 using EvraVio.CYROREX.Revit.Convert.Units;
 using EvraVio.CYROREX.Revit.Convert.UI;
-using EvraVio.CYROREX.Revit.Views.Tasks.DesignSettings;
 using EvraVio.CYROREX.UI.ViewModel;
 using EvraVio.CYROREX.UI.ViewModel.Revit;
 using EvraVio.CYROREX.UI.ViewModel.Revit.Elements;
@@ -106,9 +106,9 @@ namespace EvraVio.CYROREX.Revit.State
                 // its own message prefix so the source can be told apart, and none of them
                 // rethrows.
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                    name: EventName.ErrorCYROREX.ToString(),
+                    eventName: EventName.ErrorCYROREX.ToString(),
                     AnalyticsEventStatus.Failed,
-                    parameters: new List<AnalyticsEventParam> { new AnalyticsEventParam(EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine($"46dc1:{ex.Message}{ex.StackTrace}")) },
+                    eventParams: new List<AnalyticsEventParam> { new AnalyticsEventParam(EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine($"46dc1:{ex.Message}{ex.StackTrace}")) },
                     isErrorEvent: true,
                     isRevitSide: false
                     );
@@ -117,9 +117,9 @@ namespace EvraVio.CYROREX.Revit.State
             catch (Exception ex)
             {
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                    name: EventName.ErrorException.ToString(),
+                    eventName: EventName.ErrorException.ToString(),
                     AnalyticsEventStatus.Failed,
-                    parameters: new List<AnalyticsEventParam> { new AnalyticsEventParam(EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine($"46dc2:{ex.Message}{ex.StackTrace}")) },
+                    eventParams: new List<AnalyticsEventParam> { new AnalyticsEventParam(EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine($"46dc2:{ex.Message}{ex.StackTrace}")) },
                     isErrorEvent: true,
                     isRevitSide: false
                     );
@@ -344,17 +344,17 @@ namespace EvraVio.CYROREX.Revit.State
                 // Default items are returned in place of the unreadable ones. The stored text
                 // stays unchanged until the next SaveItems writes over it.
                 RevitBlazorRevitSide.AddCYROREXLog(new AppLog() {
-                    Status = Status.Error,
-                    AppAction = AppAction.PostCYROREXData,
+                    Status = Status.Failed,
+                    AppAction = AppAction.LoadingItems,
                     Notes = $"Bundles / Tasks overwritten due to serialization failure.{ex.Message}",
                 });
 
                 // Null-conditional here because this can run during the first load, when
                 // AppAnalytics may not be set yet.
                 CYROREXState.Instance.AppAnalytics?.PostRevitAnalyticsEvent(
-                    name: EventName.ErrorCYROREX.ToString(),
+                    eventName: EventName.ErrorCYROREX.ToString(),
                     AnalyticsEventStatus.Failed,
-                    parameters: new List<AnalyticsEventParam> { new AnalyticsEventParam(EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine($"e5d0:{ex.Message}{ex.StackTrace}")) },
+                    eventParams: new List<AnalyticsEventParam> { new AnalyticsEventParam(EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine($"e5d0:{ex.Message}{ex.StackTrace}")) },
                     isErrorEvent: true,
                     isRevitSide: false
                     );
@@ -393,9 +393,9 @@ namespace EvraVio.CYROREX.Revit.State
 
                 catch (Exception ex) {
                     CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                        name: EventName.ErrorCYROREX.ToString(),
+                        eventName: EventName.ErrorCYROREX.ToString(),
                         AnalyticsEventStatus.Failed,
-                        parameters: new List<AnalyticsEventParam> { new AnalyticsEventParam(EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine($"f1f8:{ex.Message}{ex.StackTrace}")) },
+                        eventParams: new List<AnalyticsEventParam> { new AnalyticsEventParam(EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine($"f1f8:{ex.Message}{ex.StackTrace}")) },
                         isErrorEvent: true,
                         isRevitSide: false
                         );
@@ -438,9 +438,9 @@ namespace EvraVio.CYROREX.Revit.State
 
                     catch (Exception ex) {
                         CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                            name: EventName.ErrorCYROREX.ToString(),
+                            eventName: EventName.ErrorCYROREX.ToString(),
                             AnalyticsEventStatus.Failed,
-                            parameters: new List<AnalyticsEventParam> { new AnalyticsEventParam(EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine($"f873:{ex.Message}{ex.StackTrace}")) },
+                            eventParams: new List<AnalyticsEventParam> { new AnalyticsEventParam(EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine($"f873:{ex.Message}{ex.StackTrace}")) },
                             isErrorEvent: true,
                             isRevitSide: false
                             );
@@ -482,9 +482,9 @@ namespace EvraVio.CYROREX.Revit.State
 
                     catch (Exception ex) {
                         CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
-                            name: EventName.ErrorCYROREX.ToString(),
+                            eventName: EventName.ErrorCYROREX.ToString(),
                             AnalyticsEventStatus.Failed,
-                            parameters: new List<AnalyticsEventParam> { new AnalyticsEventParam(EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine($"f873:{ex.Message}{ex.StackTrace}")) },
+                            eventParams: new List<AnalyticsEventParam> { new AnalyticsEventParam(EventProperty.ErrorMessage.ToString(), AnalyticsHelper.TrimErrorAndGetLine($"f873:{ex.Message}{ex.StackTrace}")) },
                             isErrorEvent: true,
                             isRevitSide: false
                             );

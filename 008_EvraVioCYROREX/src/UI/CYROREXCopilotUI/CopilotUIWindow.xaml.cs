@@ -3,7 +3,6 @@ using EvraVio.CYROREX.Core.DependencyInjection;
 using EvraVio.CYROREX.Core.State;
 using EvraVio.CYROREX.Model;
 using EvraVio.CYROREX.UI.Web2.Pages;
-using MaterialDesignThemes.Wpf;
 using EvraVio.CYROREX.UI.Web2.Pages;
 using EvraVio.CYROREX.Revit;
 
@@ -14,7 +13,6 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Interop;
 using System.Windows.Media;
-using RevitRead_Test.UI.ViewModel;
 using EvraVio.CYROREX.Revit;
 using Point = System.Drawing.Point;
 
@@ -104,10 +102,7 @@ namespace EvraVio.CYROREX.UI.CYROREXCopilotUI {
 		}
 
 		private void closeDialog() {
-			try {
-				DialogHost.CloseDialogCommand.Execute( null, null );
-			}
-			catch ( Exception ) { }
+			// The window's XAML holds no dialog host, so there is no open dialog to close.
 		}
 	}
 }

@@ -3,7 +3,6 @@ using EvraVio.CYROREX.Core.DependencyInjection;
 using EvraVio.CYROREX.Core.State;
 using EvraVio.CYROREX.Model;
 using EvraVio.CYROREX.UI.ViewModel;
-using MaterialDesignThemes.Wpf;
 using EvraVio.CYROREX.UI.Web2.Pages;
 using EvraVio.CYROREX.Revit;
 
@@ -14,7 +13,6 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Interop;
 using System.Windows.Media;
-using RevitRead_Test.UI.ViewModel;
 using EvraVio.CYROREX.Revit;
 using Point = System.Drawing.Point;
 

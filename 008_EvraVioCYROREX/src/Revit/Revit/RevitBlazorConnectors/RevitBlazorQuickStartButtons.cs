@@ -95,7 +95,7 @@ public class RevitBlazorQuickStartButtons
             // Any exception from the handlers ends up here. No EndQuickStartButtonRun call is made
             // on this path.
             RevitBlazorRevitSide.OpenSnackBar("Something went wrong with the button click. Please try again.",
-                ReportType.ERROR);
+                ReportType.Fail);
         }
     }
 
@@ -138,7 +138,7 @@ public class RevitBlazorQuickStartButtons
                 CategoryId = (int)EnumToIntConverter.RoomCategoryEnum,
                 CategoryName = "Rooms",
                 AllowCategoryChange = false,
-                ElementSelectionOptionSelected = ElementSelectionOption.All,
+                ElementSelectionOptionSelected = ElementSelectionOption.ExistingElements,
                 SelectedFilteredElements = selectedRooms.Select(r => r.UniqueId).ToList()
             };
             task.ElementSelectionLists.Add(roomSelection);
@@ -148,7 +148,7 @@ public class RevitBlazorQuickStartButtons
             TaskBundleExecuteHelper.ExecuteTask(task);
             RevitBlazorRevitSide.OpenSnackBar(
                 $"{description} for {selectedRooms.Count} room(s).",
-                ReportType.INFORMATION);
+                ReportType.Notification);
             return;
         }
 
@@ -192,7 +192,7 @@ public class RevitBlazorQuickStartButtons
                 CategoryId = (int)BuiltInCategory.OST_Levels,
                 CategoryName = "Levels",
                 AllowCategoryChange = false,
-                ElementSelectionOptionSelected = ElementSelectionOption.All,
+                ElementSelectionOptionSelected = ElementSelectionOption.ExistingElements,
                 SelectedFilteredElements = scopeBoxLevels.Select(l => l.UniqueId).ToList()
             };
             scopeBoxTask.ElementSelectionLists.Add(scopeBoxLevelSelection);
@@ -202,7 +202,7 @@ public class RevitBlazorQuickStartButtons
                 CategoryId = (int)EnumToIntConverter.ScopeBoxCategoryEnum,
                 CategoryName = "Scope Boxes",
                 AllowCategoryChange = false,
-                ElementSelectionOptionSelected = ElementSelectionOption.All,
+                ElementSelectionOptionSelected = ElementSelectionOption.ExistingElements,
                 SelectedFilteredElements = selectedScopeBoxes.Select(sb => sb.UniqueId).ToList()
             };
             scopeBoxTask.ElementSelectionLists.Add(scopeBoxSelection);
@@ -212,7 +212,7 @@ public class RevitBlazorQuickStartButtons
             TaskBundleExecuteHelper.ExecuteTask(scopeBoxTask);
             RevitBlazorRevitSide.OpenSnackBar(
                 $"{description} for {selectedScopeBoxes.Count} scope box(es).",
-                ReportType.INFORMATION);
+                ReportType.Notification);
             return;
         }
 
@@ -243,7 +243,7 @@ public class RevitBlazorQuickStartButtons
                     CategoryId = (int)BuiltInCategory.OST_Assemblies,
                     CategoryName = "Assemblies",
                     AllowCategoryChange = false,
-                    ElementSelectionOptionSelected = ElementSelectionOption.All,
+                    ElementSelectionOptionSelected = ElementSelectionOption.ExistingElements,
                     SelectedFilteredElements = selectedAssemblies.Select(a => a.UniqueId).ToList()
                 };
                 assemblyTask.ElementSelectionLists.Add(assemblySelection);
@@ -261,7 +261,7 @@ public class RevitBlazorQuickStartButtons
 
             RevitBlazorRevitSide.OpenSnackBar(
                 "No rooms, scope boxes, levels or assemblies found in the model to create views from.",
-                ReportType.ERROR);
+                ReportType.Fail);
             TaskBundleExecuteHelper.EndQuickStartButtonRun(true);
             
             return;
@@ -277,7 +277,7 @@ public class RevitBlazorQuickStartButtons
             CategoryId = (int)BuiltInCategory.OST_Levels,
             CategoryName = "Levels",
             AllowCategoryChange = false,
-            ElementSelectionOptionSelected = ElementSelectionOption.All,
+            ElementSelectionOptionSelected = ElementSelectionOption.ExistingElements,
             SelectedFilteredElements = selectedLevels.Select(l => l.UniqueId).ToList()
         };
 
@@ -306,7 +306,7 @@ public class RevitBlazorQuickStartButtons
         if (activeView is null)
         {
             RevitBlazorRevitSide.OpenSnackBar("No active view found. Please open a view first.",
-                ReportType.ERROR);
+                ReportType.Fail);
             TaskBundleExecuteHelper.EndQuickStartButtonRun(isPreset: true);
             return;
         }
@@ -316,7 +316,7 @@ public class RevitBlazorQuickStartButtons
         {
             RevitBlazorRevitSide.OpenSnackBar(
                 "The active view cannot be tagged. Please open a different view to run this quick start task.",
-                ReportType.ERROR);
+                ReportType.Fail);
             TaskBundleExecuteHelper.EndQuickStartButtonRun(isPreset: true);
             return;
         }
@@ -411,7 +411,7 @@ public class RevitBlazorQuickStartButtons
             // for every view.
             executedSet.Clear();
             RevitBlazorRevitSide.OpenSnackBar("No new taggable elements found in the active view.",
-                ReportType.ERROR);
+                ReportType.Fail);
             TaskBundleExecuteHelper.EndQuickStartButtonRun(isPreset: true);
             return;
         }
@@ -420,7 +420,7 @@ public class RevitBlazorQuickStartButtons
         var categoryNames = string.Join(", ",
             selectedCategories.Select(c =>
                 RevitStateViewModel.Instance.TagCategories.FirstOrDefault(tc => tc.CategoryIdBeingTagged == c.CategoryId)
-                ?.Name ?? "Unknown"));
+                ?.CategoryName ?? "Unknown"));
         task.Name = $"Tag {categoryNames}";
 
         // Add the active view to the selection list
@@ -429,7 +429,7 @@ public class RevitBlazorQuickStartButtons
             CategoryId = (int)BuiltInCategory.OST_Views,
             CategoryName = "Views",
             AllowCategoryChange = false,
-            ElementSelectionOptionSelected = ElementSelectionOption.All,
+            ElementSelectionOptionSelected = ElementSelectionOption.ExistingElements,
             SelectedFilteredElements = new List<string> { activeView.UniqueId }
         };
         task.ElementSelectionLists.Add(viewSelectionList);
@@ -446,9 +446,9 @@ public class RevitBlazorQuickStartButtons
                 var elementSelectionList = new ElementSelectionList
                 {
                     CategoryId = categoryId.CategoryId,
-                    CategoryName = tagCategory!.Name,
+                    CategoryName = tagCategory!.CategoryName,
                     AllowCategoryChange = false,
-                    ElementSelectionOptionSelected = ElementSelectionOption.All,
+                    ElementSelectionOptionSelected = ElementSelectionOption.ExistingElements,
                     SelectedFilteredElements = new List<string>(categoryId.Elements.Select(_ => _.UniqueId).ToList())
                 };
                 task.ElementSelectionLists.Add(elementSelectionList);
@@ -485,7 +485,7 @@ public class RevitBlazorQuickStartButtons
         if (activeView is null)
         {
             RevitBlazorRevitSide.OpenSnackBar("No active view found. Please open a view first.",
-                ReportType.ERROR);
+                ReportType.Fail);
             TaskBundleExecuteHelper.EndQuickStartButtonRun(isPreset: true);
             return;
         }
@@ -494,7 +494,7 @@ public class RevitBlazorQuickStartButtons
         {
             RevitBlazorRevitSide.OpenSnackBar(
                 "The active view cannot be dimensioned. Please open a different view to run this quick start task.",
-                ReportType.ERROR);
+                ReportType.Fail);
             TaskBundleExecuteHelper.EndQuickStartButtonRun(isPreset: true);
             return;
         }
@@ -525,7 +525,7 @@ public class RevitBlazorQuickStartButtons
             // categories again.
             executedSet.Clear();
             RevitBlazorRevitSide.OpenSnackBar("No new elements were found for dimensioning in the active view.",
-                ReportType.ERROR);
+                ReportType.Fail);
             TaskBundleExecuteHelper.EndQuickStartButtonRun(isPreset: true);
             return;
         }
@@ -546,7 +546,7 @@ public class RevitBlazorQuickStartButtons
         var task = new DimensionViewsByCategoryTask();
         // The selection mode is set both on the task and on its settings. The two values are kept
         // the same.
-        task.DimensionSelectionMode = SelectionModeEnum.PerElement;
+        task.DimensionSelectionMode = SelectionModeEnum.ByView;
         task.Name = $"Dimension {string.Join(", ", selectedCategories.Select(c => c.Name))}";
 
         var viewSelectionList = new ElementSelectionList
@@ -554,14 +554,14 @@ public class RevitBlazorQuickStartButtons
             CategoryId = (int)BuiltInCategory.OST_Views,
             CategoryName = "Views",
             AllowCategoryChange = false,
-            ElementSelectionOptionSelected = ElementSelectionOption.All,
+            ElementSelectionOptionSelected = ElementSelectionOption.ExistingElements,
             SelectedFilteredElements = new List<string> { activeView.UniqueId }
         };
         task.ElementSelectionLists.Add(viewSelectionList);
 
         if (task.Settings is DimensionViewByCategorySettings settings)
         {
-            settings.SelectionMode = SelectionModeEnum.PerElement;
+            settings.SelectionMode = SelectionModeEnum.ByView;
             settings.DimensionCategoryOrGroupSettings = new List<BaseDimensionCategorySetting>();
 
             foreach (var candidate in selectedCategories)
@@ -578,7 +578,7 @@ public class RevitBlazorQuickStartButtons
                     CategoryId = candidate.CategoryId,
                     CategoryName = candidate.Name,
                     AllowCategoryChange = false,
-                    ElementSelectionOptionSelected = ElementSelectionOption.All,
+                    ElementSelectionOptionSelected = ElementSelectionOption.ExistingElements,
                     SelectedFilteredElements = new List<string>(elements.Select(x => x.UniqueId).ToList())
                 };
                 task.ElementSelectionLists.Add(elementSelectionList);
@@ -590,8 +590,8 @@ public class RevitBlazorQuickStartButtons
                     CategoryId = candidate.CategoryId,
                     ReuseExistingDimensions = false,
                     AutoRemoveZeroValues = true,
-                    DimStringTieConditionSelected = DimStringTieCondition.DimensionGeometryDimString,
-                    WallLocationReferenceSelected = WallLocationReference.NotSet
+                    DimStringTieConditionSelected = DimStringTieCondition.None,
+                    WallLocationReferenceSelected = WallLocationReference.PlanCenterline
                 };
 
                 var savedSettings = TaskDimViewCategorySettingsViewModel.SaveIndividualDimensionCategorySettings(new DimensionCategoryViewModel(
@@ -627,7 +627,7 @@ public class RevitBlazorQuickStartButtons
         var names = string.Join(", ", selectedCategories.Select(c => c.Name));
         RevitBlazorRevitSide.OpenSnackBar(
             $"Dimensioning {selectedCategories.Count} categor{(selectedCategories.Count == 1 ? "y" : "ies")} ({names}) in the active view.",
-            ReportType.INFORMATION);
+            ReportType.Notification);
     }
 
     /// <summary>
@@ -654,7 +654,7 @@ public class RevitBlazorQuickStartButtons
                     CategoryId = (int)EnumToIntConverter.ScopeBoxCategoryEnum,
                     CategoryName = "Scope Boxes",
                     AllowCategoryChange = false,
-                    ElementSelectionOptionSelected = ElementSelectionOption.All,
+                    ElementSelectionOptionSelected = ElementSelectionOption.ExistingElements,
                     SelectedFilteredElements = selectedScopeBoxes.Select(sb => sb.UniqueId).ToList()
                 };
                 sbTask.ElementSelectionLists.Add(scopeBoxSelection);
@@ -668,7 +668,7 @@ public class RevitBlazorQuickStartButtons
             TaskBundleExecuteHelper.ExecuteBundle(task);
             RevitBlazorRevitSide.OpenSnackBar(
                 $"Running Area Plans bundle for {selectedScopeBoxes.Count} scope box(es).",
-                ReportType.INFORMATION);
+                ReportType.Notification);
             return;
         }
 
@@ -689,7 +689,7 @@ public class RevitBlazorQuickStartButtons
                     CategoryId = (int)EnumToIntConverter.RoomCategoryEnum,
                     CategoryName = "Rooms",
                     AllowCategoryChange = false,
-                    ElementSelectionOptionSelected = ElementSelectionOption.All,
+                    ElementSelectionOptionSelected = ElementSelectionOption.ExistingElements,
                     SelectedFilteredElements = selectedRooms.Select(r => r.UniqueId).ToList()
                 };
                 roomTask.ElementSelectionLists.Add(roomSelection);
@@ -703,12 +703,12 @@ public class RevitBlazorQuickStartButtons
             TaskBundleExecuteHelper.ExecuteBundle(task);
             RevitBlazorRevitSide.OpenSnackBar(
                 $"Running Enlarged Plans bundle for {selectedRooms.Count} room(s).",
-                ReportType.INFORMATION);
+                ReportType.Notification);
             return;
         }
 
         RevitBlazorRevitSide.OpenSnackBar("No scope boxes or rooms found in the model to run a bundle.",
-            ReportType.ERROR);
+            ReportType.Fail);
         TaskBundleExecuteHelper.EndQuickStartButtonRun(isPreset: true);
     }
 
@@ -763,16 +763,16 @@ public class RevitBlazorQuickStartButtons
         {
             case 0: // FloorPlansElevationsAnd3D
                 SetViewTypes(viewSettings,
-                    new List<ViewType> { ViewType.FloorPlan, ViewType.Elevation, ViewType.Section_3D });
+                    new List<ViewType> { ViewType.Plan, ViewType.Elevation, ViewType.ThreeD });
                 break;
             case 1: // ElevationsOnly
                 SetViewTypes(viewSettings, new List<ViewType> { ViewType.Elevation });
                 break;
             case 2: // PlansOnly
-                SetViewTypes(viewSettings, new List<ViewType> { ViewType.FloorPlan });
+                SetViewTypes(viewSettings, new List<ViewType> { ViewType.Plan });
                 break;
             case 3: // Only3DViews
-                SetViewTypes(viewSettings, new List<ViewType> { ViewType.Section_3D });
+                SetViewTypes(viewSettings, new List<ViewType> { ViewType.ThreeD });
                 break;
         }
     }
@@ -811,10 +811,10 @@ public class RevitBlazorQuickStartButtons
         switch (subPriority)
         {
             case 0: // Plans
-                SetViewTypes(viewSettings, new List<ViewType> { ViewType.FloorPlan });
+                SetViewTypes(viewSettings, new List<ViewType> { ViewType.Plan });
                 break;
             case 1: // Ceilings
-                SetViewTypes(viewSettings, new List<ViewType> { ViewType.CeilingPlan });
+                SetViewTypes(viewSettings, new List<ViewType> { ViewType.ReflectedCeilingPlan });
                 break;
             case 2: // Areas
                 SetViewTypes(viewSettings, new List<ViewType> { ViewType.AreaPlan });
@@ -846,10 +846,10 @@ public class RevitBlazorQuickStartButtons
         switch (subPriority)
         {
             case 0: // FloorPlans
-                SetViewTypes(viewSettings, new List<ViewType> { ViewType.FloorPlan });
+                SetViewTypes(viewSettings, new List<ViewType> { ViewType.Plan });
                 break;
             case 1: // CeilingPlans
-                SetViewTypes(viewSettings, new List<ViewType> { ViewType.CeilingPlan });
+                SetViewTypes(viewSettings, new List<ViewType> { ViewType.ReflectedCeilingPlan });
                 break;
             case 2: // AreaPlans
                 SetViewTypes(viewSettings, new List<ViewType> { ViewType.AreaPlan });
@@ -869,16 +869,16 @@ public class RevitBlazorQuickStartButtons
             case 0: // Plans
                 // For assemblies, the family name is looked up as Section for everything except
                 // 3D. See SetViewTypes.
-                SetViewTypes(viewSettings, new List<ViewType> { ViewType.FloorPlan }, true);
+                SetViewTypes(viewSettings, new List<ViewType> { ViewType.Plan }, true);
                 break;
             case 1: // ElevationBack
-                SetViewTypes(viewSettings, new List<ViewType> { ViewType.AssemblyViewElevationDetailBack }, true);
+                SetViewTypes(viewSettings, new List<ViewType> { ViewType.ElevationBack }, true);
                 break;
             case 2: // ElevationFront
-                SetViewTypes(viewSettings, new List<ViewType> { ViewType.AssemblyViewElevationDetailFront }, true);
+                SetViewTypes(viewSettings, new List<ViewType> { ViewType.ElevationFront }, true);
                 break;
             case 3: // 3D
-                SetViewTypes(viewSettings, new List<ViewType> { ViewType.Section_3D }, true);
+                SetViewTypes(viewSettings, new List<ViewType> { ViewType.ThreeD }, true);
                 break;
         }
     }
@@ -916,8 +916,8 @@ public class RevitBlazorQuickStartButtons
                 {
                     // Assembly plans and elevations map to the Section family name, and only 3D
                     // uses its own family name.
-                    viewFamilyName = setting.ViewType == ViewType.Section_3D
-                        ? EnumExtensions.ViewTypeToRevitViewFamilyName(ViewType.Section_3D,
+                    viewFamilyName = setting.ViewType == ViewType.ThreeD
+                        ? EnumExtensions.ViewTypeToRevitViewFamilyName(ViewType.ThreeD,
                             CYROREXState.Instance.RevitLanguage)
                         : EnumExtensions.ViewTypeToRevitViewFamilyName(ViewType.Section,
                             CYROREXState.Instance.RevitLanguage);

@@ -79,10 +79,10 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                     // The views list takes one slot, so a count below 2 means no category was
                     // chosen; that is why the message says 1.
                     if (cyrorexTask.ElementSelectionLists.Count < 2)
-                        throw new CYROREXException(Status.Error, "Please select at least 1 category");
+                        throw new CYROREXException(Status.Failed, "Please select at least 1 category");
 
                     if (cyrorexTask.ElementSelectionLists.Count > 2)
-                        throw new CYROREXException(Status.Error, "By Line feature is only available when using 1 category");
+                        throw new CYROREXException(Status.Failed, "By Line feature is only available when using 1 category");
 
                     ElementSelectionList viewSelectionList = null;
                     // Already guaranteed by the two checks above; the condition only guards
@@ -94,7 +94,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                     if (viewSelectionList != null && (!viewSelectionList.CategoryId.Equals(-2000220)
                         && !viewSelectionList.CategoryId.Equals(-2000011)))
                     {
-                        throw new CYROREXException(Status.Error, "By Line feature is only available for the categories displayed above");
+                        throw new CYROREXException(Status.Failed, "By Line feature is only available for the categories displayed above");
                     }
 
                     // Auto collision is switched off for every category setting in By Line mode.
@@ -116,7 +116,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 {
                     // Any non-By Line dimension task is forced to ByApproach. This also resets a
                     // SelectionMode left over from an earlier By Line run of the same task object.
-                    dimensionViewBySettings.SelectionMode = SelectionModeEnum.ByApproach;
+                    dimensionViewBySettings.SelectionMode = SelectionModeEnum.ByView;
                 }
 
                 // user can activate active mode with the Settings toggle / this is valid for any settings
@@ -135,7 +135,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 {
                     RevitBlazorRevitSide.OpenSnackBar(
                         "Task failed, see report for more details.",
-                        ReportType.Error);
+                        ReportType.Fail);
                     return;
                 }
 
@@ -149,7 +149,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
 
                 if (cyrorexTask.Action == ItemAction.SpotElevation
                     || cyrorexTask.Action == ItemAction.SpotCoordinate
-                    || cyrorexTask.Action == ItemAction.Annotation)
+                    || cyrorexTask.Action == ItemAction.SmartAnnotate)
                 {
                     void updateProgress(int progress) => UpdateProgress(progress);
 
@@ -171,7 +171,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                                         Name = cyrorexTask.Name,
                                         TaskLogs = taskLogs,
                                         DateTime = CYROREXLogger.TaskLogs.LastOrDefault().Key.Item2,
-                                        Source = isQuickStartTaskGenerated ? LogSource.RevitQuickStart : LogSource.RevitTask
+                                        Source = isQuickStartTaskGenerated ? LogSource.QuickStart : LogSource.Standard
                                     });
                             }
                         }
@@ -191,13 +191,13 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                         CYROREXRegistry.Instance.IsUpdaterPaused = false;
                         if (ex is CYROREXException)
                         {
-                            RevitBlazorRevitSide.OpenSnackBar(ex.Message, ReportType.Error);
+                            RevitBlazorRevitSide.OpenSnackBar(ex.Message, ReportType.Fail);
                         }
                         else
                         {
                             RevitBlazorRevitSide.OpenSnackBar(
                                 "Task failed, see report for more details.",
-                                ReportType.Error);
+                                ReportType.Fail);
                         }
                     }
 
@@ -208,7 +208,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                         cyrorexTask.Action == ItemAction.SpotElevation
                             ? new SpotElevationCommand().ExecuteWithViewSwitching(
                                 cyrorexTask.Settings, cyroRexElementUnits, updateProgress, onSuccess, onException)
-                            : cyrorexTask.Action == ItemAction.Annotation
+                            : cyrorexTask.Action == ItemAction.SmartAnnotate
                                 ? new SmartAnnotateCommand().ExecuteWithViewSwitching(
                                     cyrorexTask.Settings, cyroRexElementUnits, updateProgress, onSuccess, onException)
                                 : new SpotCoordinateCommand().ExecuteWithViewSwitching(
@@ -238,7 +238,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                                         Name = cyrorexTask.Name,
                                         TaskLogs = taskLogs,
                                         DateTime = CYROREXLogger.TaskLogs.LastOrDefault().Key.Item2,
-                                        Source = isQuickStartTaskGenerated ? LogSource.RevitQuickStart : LogSource.RevitTask,
+                                        Source = isQuickStartTaskGenerated ? LogSource.QuickStart : LogSource.Standard,
                                         TaskOrBundleRunReportSummary = taskOrBundleRunReportSummary
                                     });
                             }
@@ -258,7 +258,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
 
                         if (ex is CYROREXException)
                         {
-                            RevitBlazorRevitSide.OpenSnackBar(ex.Message, ReportType.Error);
+                            RevitBlazorRevitSide.OpenSnackBar(ex.Message, ReportType.Fail);
 
                             // Only CYROREXException failures post TaskFailed here. Other exceptions
                             // are written to the report with Error status and no analytics event
@@ -290,13 +290,13 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                                             Name = cyrorexTask.Name,
                                             TaskLogs = taskLogs,
                                             DateTime = CYROREXLogger.TaskLogs.LastOrDefault().Key.Item2,
-                                            Status = Status.Error
+                                            Status = Status.Failed
                                         });
                                 }
                             }
                             RevitBlazorRevitSide.OpenSnackBar(
                                 "Task failed, see report for more details.",
-                                ReportType.Error);
+                                ReportType.Fail);
                         }
                     }
 
@@ -328,7 +328,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                                         Name = cyrorexTask.Name,
                                         TaskLogs = taskLogs,
                                         DateTime = CYROREXLogger.TaskLogs.LastOrDefault().Key.Item2,
-                                        Source = isQuickStartTaskGenerated ? LogSource.RevitQuickStart : LogSource.RevitTask,
+                                        Source = isQuickStartTaskGenerated ? LogSource.QuickStart : LogSource.Standard,
                                         TaskOrBundleRunReportSummary = taskOrBundleRunReportSummary
                                     });
                             }
@@ -347,7 +347,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                         CYROREXRegistry.Instance.IsUpdaterPaused = false;
                         if (ex is CYROREXException)
                         {
-                            RevitBlazorRevitSide.OpenSnackBar(ex.Message, ReportType.Error);
+                            RevitBlazorRevitSide.OpenSnackBar(ex.Message, ReportType.Fail);
 
                             CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
                                 nameof(EventName.ErrorCYROREX),
@@ -375,13 +375,13 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                                             Name = cyrorexTask.Name,
                                             TaskLogs = taskLogs,
                                             DateTime = CYROREXLogger.TaskLogs.LastOrDefault().Key.Item2,
-                                            Status = Status.Error
+                                            Status = Status.Failed
                                         });
                                 }
                             }
                             RevitBlazorRevitSide.OpenSnackBar(
                                 "Task failed, see report for more details.",
-                                ReportType.Error);
+                                ReportType.Fail);
                         }
                     }
 
@@ -417,7 +417,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                                             Name = cyrorexTask.Name,
                                             TaskLogs = taskLogs,
                                             DateTime = CYROREXLogger.TaskLogs.LastOrDefault().Key.Item2,
-                                            Source = isQuickStartTaskGenerated ? LogSource.RevitQuickStart : LogSource.RevitTask,
+                                            Source = isQuickStartTaskGenerated ? LogSource.QuickStart : LogSource.Standard,
                                             TaskOrBundleRunReportSummary = taskOrBundleRunReportSummary
                                         });
                                 }
@@ -442,7 +442,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                             UpdateProgress(100);
                             EndQuickStartButtonRun(isQuickStartTaskGenerated, cyrorexTask);
                             CYROREXRegistry.Instance.IsUpdaterPaused = false;
-                            RevitBlazorRevitSide.OpenSnackBar(ex.Message, ReportType.Error);
+                            RevitBlazorRevitSide.OpenSnackBar(ex.Message, ReportType.Fail);
 
                             CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
                                 nameof(EventName.ErrorCYROREX),
@@ -473,13 +473,13 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                                             Name = cyrorexTask.Name,
                                             TaskLogs = taskLogs,
                                             DateTime = CYROREXLogger.TaskLogs.LastOrDefault().Key.Item2,
-                                            Status = Status.Error
+                                            Status = Status.Failed
                                         });
                                 }
                             }
                             RevitBlazorRevitSide.OpenSnackBar(
                                 "Task failed, see report for more details.",
-                                ReportType.Error);
+                                ReportType.Fail);
                         }
                         }),
                         ThreadRouter.Main);
@@ -496,7 +496,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                     new TaskLog()
                     {
                         Name = cyrorexTask.Name,
-                        Status = Status.Error,
+                        Status = Status.Failed,
                         Notes = ex.Message,
                         TaskLogs = new List<TaskLog>()
                         {
@@ -504,14 +504,14 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                             {
                                 TaskName=cyrorexTask.Name,
                                 ElementName = cyrorexTask.Name,
-                                Status = Status.Error,
+                                Status = Status.Failed,
                                 Notes = ex.Message
                             }
                         }
                     });
                 // Validation messages such as the By Line checks arrive here and are shown as a
                 // warning, not an error.
-                RevitBlazorRevitSide.OpenSnackBar(ex.Message, ReportType.Warning);
+                RevitBlazorRevitSide.OpenSnackBar(ex.Message, ReportType.Notification);
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
                     nameof(EventName.ErrorCYROREX),
                     AnalyticsEventStatus.Failed,
@@ -532,7 +532,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                     new TaskLog()
                     {
                         Name = cyrorexTask.Name,
-                        Status = Status.Error,
+                        Status = Status.Failed,
                         Notes = ex.ToString(),
                         TaskLogs = new List<TaskLog>()
                         {
@@ -540,14 +540,14 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                             {
                                 TaskName=cyrorexTask.Name,
                                 ElementName = cyrorexTask.Name,
-                                Status = Status.Error,
+                                Status = Status.Failed,
                                 Notes = ex.Message
                             }
                         }
                     });
                 RevitBlazorRevitSide.OpenSnackBar(
                     "Task failed, see report for more details.",
-                    ReportType.Error);
+                    ReportType.Fail);
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
                     nameof(EventName.ErrorCYROREX),
                     AnalyticsEventStatus.Failed,
@@ -566,9 +566,9 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
         /// Re-enables the quick start button in the panel and sends the task back to it as JSON. It
         /// does nothing for regular runs. A null task sends an empty string.
         /// </summary>
-        public static void EndQuickStartButtonRun(bool isQuickStartTaskGenerated, CYROREXTask cyrorexTask)
+        public static void EndQuickStartButtonRun(bool isPreset, CYROREXTask cyrorexTask = null)
         {
-            if (!isQuickStartTaskGenerated)
+            if (!isPreset)
                 return;
 
             var cyrorexTaskString = "";
@@ -602,7 +602,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 (cyrorexTask.Action != ItemAction.Dimension) &&
                 (cyrorexTask.Action != ItemAction.SpotElevation) &&
                 (cyrorexTask.Action != ItemAction.SpotCoordinate) &&
-                (cyrorexTask.Action != ItemAction.Annotation)
+                (cyrorexTask.Action != ItemAction.SmartAnnotate)
                 )
                 return;
 
@@ -616,7 +616,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
             if (viewSelectionList == null)
                 viewSelectionList = cyrorexTask.ElementSelectionLists.FirstOrDefault(x => x.CategoryId.Equals(EnumToIntConverter.ViewCategoryEnum));
 
-            if (viewSelectionList == null && cyrorexTask.ActionObject == TaskObject.Sheets)
+            if (viewSelectionList == null && cyrorexTask.ActionObject == TaskObject.Sheet)
                 viewSelectionList = cyrorexTask.ElementSelectionLists.FirstOrDefault(x => x.CategoryId.Equals(EnumToIntConverter.SheetCategoryEnum));
 
             if (viewSelectionList == null)
@@ -658,7 +658,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
             }
 
             if ((cyrorexTask.Action == ItemAction.Create) &&
-                (cyrorexTask.ActionObject == TaskObject.Views))
+                (cyrorexTask.ActionObject == TaskObject.View))
             {
                 if (cyrorexTask.Settings is not ViewCreationSettings viewCreationSettings)
                 {
@@ -686,11 +686,11 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                         eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.details), (true).ToString()));
                     else if (view.ViewType == ViewType.Elevation)
                         eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.view_type_elevation), (true).ToString()));
-                    else if (view.ViewType == ViewType.Drafting)
+                    else if (view.ViewType == ViewType.DraftingViews)
                         eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.DraftingView), (true).ToString()));
                     else if (view.ViewType == ViewType.AreaPlan)
                         eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.view_type_areaplan), (true).ToString()));
-                    else if (view.ViewType == ViewType.AreaSchedule)
+                    else if (view.ViewType == ViewType.Schedule)
                         eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.view_type_schedule), (true).ToString()));
                 }
 
@@ -699,17 +699,17 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
 
                 // Levels is the default event; any project element not listed below also reports
                 // as by levels.
-                if (cyrorexTask.ProjectElement == TaskObject.ScopeBoxes)
+                if (cyrorexTask.ProjectElement == TaskObject.ScopeBox)
                 {
                     key = EventName.create_views_scopebox;
                     value = key.ToString();
                 }
-                else if (cyrorexTask.ProjectElement == TaskObject.Rooms)
+                else if (cyrorexTask.ProjectElement == TaskObject.Room)
                 {
                     key = EventName.create_views_room;
                     value = key.ToString();
                 }
-                else if (cyrorexTask.ProjectElement == TaskObject.Categories)
+                else if (cyrorexTask.ProjectElement == TaskObject.Category)
                 {
                     key = EventName.create_views_category;
                     value = key.ToString();
@@ -725,14 +725,14 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 _ = CYROREXState.Instance.AreAnalyticsAccepted;
                 _ = CYROREXState.Instance.AreAnalyticsValuesSet;
 
-                await CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Succeeded, eventParamList, notify: false);
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Succeeded, eventParamList, notify: false);
                 cyrorexTask = null;
                 cyrorexTaskData = null;
                 eventParamList = null;
             }
             else if ((cyrorexTask.Action == ItemAction.Create) &&
-                (cyrorexTask.ActionObject == TaskObject.Legends) &&
-                (cyrorexTask.ProjectElement == TaskObject.Categories))
+                (cyrorexTask.ActionObject == TaskObject.Legend) &&
+                (cyrorexTask.ProjectElement == TaskObject.Category))
             {
                 var eventParamList = new List<AnalyticsEventParam>();
                 eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.CreatedByUser), (cyrorexTask.ElementSelectionLists.Any(x => x.ElementsSelectedManually.Any())).ToString()));
@@ -740,13 +740,13 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
 
                 var value = nameof(EventName.create_legend_category);
 
-                await CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Succeeded, eventParamList, notify: false);
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Succeeded, eventParamList, notify: false);
                 cyrorexTask = null;
                 cyrorexTaskData = null;
                 eventParamList = null;
             }
             else if ((cyrorexTask.Action == ItemAction.Create) &&
-                (cyrorexTask.ActionObject == TaskObject.Sheets))
+                (cyrorexTask.ActionObject == TaskObject.Sheet))
             {
                 var eventParamList = new List<AnalyticsEventParam>();
                 eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.CreatedByUser), (cyrorexTask.ElementSelectionLists.Any(x => x.ElementsSelectedManually.Any())).ToString()));
@@ -755,17 +755,17 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 var key = EventName.create_sheets_level;
                 var value = key.ToString();
 
-                if (cyrorexTask.ProjectElement == TaskObject.ScopeBoxes)
+                if (cyrorexTask.ProjectElement == TaskObject.ScopeBox)
                 {
                     key = EventName.create_sheets_scopebox;
                     value = key.ToString();
                 }
-                else if (cyrorexTask.ProjectElement == TaskObject.Rooms)
+                else if (cyrorexTask.ProjectElement == TaskObject.Room)
                 {
                     key = EventName.create_sheets_room;
                     value = key.ToString();
                 }
-                else if (cyrorexTask.ProjectElement == TaskObject.Categories)
+                else if (cyrorexTask.ProjectElement == TaskObject.Category)
                 {
                     key = EventName.create_sheets_category;
                     value = key.ToString();
@@ -776,13 +776,13 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                     value = key.ToString();
                 }
 
-                await CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Succeeded, eventParamList, notify: false);
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Succeeded, eventParamList, notify: false);
                 cyrorexTask = null;
                 cyrorexTaskData = null;
                 eventParamList = null;
             }
             else if ((cyrorexTask.Action == ItemAction.Dimension) &&
-                (cyrorexTask.ProjectElement == TaskObject.Categories))
+                (cyrorexTask.ProjectElement == TaskObject.Category))
             {
                 if (cyrorexTask.Settings is not DimensionViewByCategorySettings dimensionViewByCategorySettings)
                 {
@@ -797,18 +797,18 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.SelectionMode), dimensionViewByCategorySettings.SelectionMode.ToString()));
 
                 var value = nameof(EventName.dimension_views_category);
-                if (cyrorexTask.ActionObject == TaskObject.Sheets)
+                if (cyrorexTask.ActionObject == TaskObject.Sheet)
                 {
                     value = nameof(EventName.dimension_sheets_category);
                 }
 
-                await CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Succeeded, eventParamList, notify: false);
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Succeeded, eventParamList, notify: false);
                 cyrorexTask = null;
                 cyrorexTaskData = null;
                 eventParamList = null;
             }
             else if ((cyrorexTask.Action == ItemAction.Tag) &&
-                (cyrorexTask.ProjectElement == TaskObject.Categories))
+                (cyrorexTask.ProjectElement == TaskObject.Category))
             {
                 if (cyrorexTask.Settings is not TagCreationSettings tagCreationSettings)
                 {
@@ -823,18 +823,18 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.collision_usage), tagCreationSettings.TagCategorySettings.Any(x => x.AutoCollisionSelected).ToString()));
 
                 var value = nameof(EventName.tag_views_category);
-                if (cyrorexTask.ActionObject == TaskObject.Sheets)
+                if (cyrorexTask.ActionObject == TaskObject.Sheet)
                 {
                     value = nameof(EventName.tag_sheets_category);
                 }
 
-                await CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Succeeded, eventParamList, notify: false);
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Succeeded, eventParamList, notify: false);
                 cyrorexTask = null;
                 cyrorexTaskData = null;
                 eventParamList = null;
             }
-            else if ((cyrorexTask.Action == ItemAction.Add) &&
-                (cyrorexTask.ActionObject == TaskObject.Views))
+            else if ((cyrorexTask.Action == ItemAction.Place) &&
+                (cyrorexTask.ActionObject == TaskObject.View))
             {
                 var eventParamList = new List<AnalyticsEventParam>();
                 eventParamList.Add(new AnalyticsEventParam(nameof(EventProperty.CreatedByUser), (cyrorexTask.ElementSelectionLists.Any(x => x.ElementsSelectedManually.Any())).ToString()));
@@ -842,7 +842,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
 
                 var value = nameof(EventName.place_views_sheet);
 
-                await CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Succeeded, eventParamList, notify: false);
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Succeeded, eventParamList, notify: false);
                 cyrorexTask = null;
                 cyrorexTaskData = null;
                 eventParamList = null;
@@ -855,7 +855,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
 
                 var value = nameof(EventName.Import_sheets_spreadsheet);
 
-                await CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Succeeded, eventParamList, notify: false);
+                CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(value, AnalyticsEventStatus.Succeeded, eventParamList, notify: false);
                 cyrorexTask = null;
                 cyrorexTaskData = null;
                 eventParamList = null;
@@ -984,7 +984,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                                     new TaskLog()
                                     {
                                         Name = cyrorexTask.Name,
-                                        Status = Status.Error,
+                                        Status = Status.Failed,
                                         Notes = ex.ToString(),
                                         TaskLogs = new List<TaskLog>()
                                         {
@@ -992,7 +992,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                                             {
                                                 TaskName=cyrorexTask.Name,
                                                 ElementName = cyrorexTask.Name,
-                                                Status = Status.Error,
+                                                Status = Status.Failed,
                                                 Notes = ex.Message
                                             }
                                         }
@@ -1020,7 +1020,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                                     new TaskLog()
                                     {
                                         Name = cyrorexTask.Name,
-                                        Status = Status.Error,
+                                        Status = Status.Failed,
                                         Notes = ex.ToString(),
                                         TaskLogs = new List<TaskLog>()
                                         {
@@ -1028,7 +1028,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                                             {
                                                 TaskName=cyrorexTask.Name,
                                                 ElementName = cyrorexTask.Name,
-                                                Status = Status.Error,
+                                                Status = Status.Failed,
                                                 Notes = ex.Message
                                             }
                                         }
@@ -1057,7 +1057,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                     new TaskLog()
                     {
                         Name = cyrorexTask.Name,
-                        Status = Status.Error,
+                        Status = Status.Failed,
                         Notes = ex.ToString(),
                         TaskLogs = new List<TaskLog>()
                         {
@@ -1065,13 +1065,13 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                             {
                                 TaskName=cyrorexTask.Name,
                                 ElementName = cyrorexTask.Name,
-                                Status = Status.Error,
+                                Status = Status.Failed,
                                 Notes = ex.Message
                             }
                         }
                     });
                 RevitBlazorCopilotSide.EndCopilotRun();
-                RevitBlazorRevitSide.OpenSnackBar(ex.Message, ReportType.Warning);
+                RevitBlazorRevitSide.OpenSnackBar(ex.Message, ReportType.Notification);
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
                             nameof(EventName.copilot_run),
                             AnalyticsEventStatus.Failed,
@@ -1091,7 +1091,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                     new TaskLog()
                     {
                         Name = cyrorexTask.Name,
-                        Status = Status.Error,
+                        Status = Status.Failed,
                         Notes = ex.ToString(),
                         TaskLogs = new List<TaskLog>()
                         {
@@ -1099,7 +1099,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                             {
                                 TaskName=cyrorexTask.Name,
                                 ElementName = cyrorexTask.Name,
-                                Status = Status.Error,
+                                Status = Status.Failed,
                                 Notes = ex.Message
                             }
                         }
@@ -1107,7 +1107,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 RevitBlazorCopilotSide.EndCopilotRun();
                 RevitBlazorRevitSide.OpenSnackBar(
                     "Task failed, see report for more details.",
-                    ReportType.Error);
+                    ReportType.Fail);
                 CYROREXState.Instance.AppAnalytics.PostRevitAnalyticsEvent(
                             nameof(EventName.copilot_run),
                             AnalyticsEventStatus.Failed,
@@ -1161,11 +1161,11 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
         /// </summary>
         private static string SetAssistantRespondBasedOnTaskOutput(List<CYROREXElementUnit> output, CYROREXTask cyrorexTask)
         {
-            if (cyrorexTask.Action == ItemAction.Create && cyrorexTask.ActionObject == TaskObject.Views)
+            if (cyrorexTask.Action == ItemAction.Create && cyrorexTask.ActionObject == TaskObject.View)
             {
                 return $"EvraVio AI created {output.SelectMany(x => x.OutputUniqueIds).Count()} view(s).";
             }
-            else if (cyrorexTask.Action == ItemAction.Create && cyrorexTask.ActionObject == TaskObject.Sheets)
+            else if (cyrorexTask.Action == ItemAction.Create && cyrorexTask.ActionObject == TaskObject.Sheet)
             {
                 return $"EvraVio AI created {output.SelectMany(x => x.OutputUniqueIds).Count()} sheet(s).";
             }
@@ -1190,16 +1190,16 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
         /// </summary>
         private static void SetUniqueSettingsBasedOnTaskSelectedAndSettings(CYROREXTask cyrorexTask)
         {
-            if (cyrorexTask.Action == ItemAction.Create && cyrorexTask.ActionObject == TaskObject.Views && cyrorexTask.ProjectElement == TaskObject.Rooms)
+            if (cyrorexTask.Action == ItemAction.Create && cyrorexTask.ActionObject == TaskObject.View && cyrorexTask.ProjectElement == TaskObject.Room)
             {
                 if (cyrorexTask.Settings is not ViewCreationSettings viewCreationSettings)
                 {
                     return;
                 }
 
-                if (viewCreationSettings.AllViewCreationSettings.Any(s => s.MakeView && s.CreationModeSelected == ViewCreationMode.ActiveView))
+                if (viewCreationSettings.AllViewCreationSettings.Any(s => s.MakeView && s.CreationModeSelected != ViewCreationMode.NewView))
                 {
-                    var activeViewSettings = viewCreationSettings.AllViewCreationSettings.Where(s => s.MakeView && s.CreationModeSelected == ViewCreationMode.ActiveView).ToList();
+                    var activeViewSettings = viewCreationSettings.AllViewCreationSettings.Where(s => s.MakeView && s.CreationModeSelected != ViewCreationMode.NewView).ToList();
 
                     // Only plan-type active views are accepted as parents. For other views the
                     // parent stays unset.
@@ -1216,7 +1216,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 }
             }
 
-            if (cyrorexTask.Action == ItemAction.Dimension && cyrorexTask.ProjectElement == TaskObject.Categories && cyrorexTask.ActionObject == TaskObject.Views)
+            if (cyrorexTask.Action == ItemAction.Dimension && cyrorexTask.ProjectElement == TaskObject.Category && cyrorexTask.ActionObject == TaskObject.View)
             {
                 if (cyrorexTask.Settings is not DimensionViewByCategorySettings dimensionViewByCategorySettings)
                 {
@@ -1237,8 +1237,8 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                     {
                         overHeadGridSetting.DimensionOptions = new List<DimensionOption>
                         {
-                            DimensionOption.BubbleNonAlignedStart,
-                            DimensionOption.BubbleNonAlignedEnd
+                            DimensionOption.GridOverall,
+                            DimensionOption.GridIndividual
                         };
                     }
                 }
@@ -1254,8 +1254,8 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                     {
                         levelGridSetting.DimensionOptions = new List<DimensionOption>
                         {
-                            DimensionOption.BubbleAlignedEnd,
-                            DimensionOption.BubbleAlignedStart
+                            DimensionOption.LevelOverall,
+                            DimensionOption.LevelIndividual
                         };
                     }
                 }
@@ -1296,7 +1296,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 TypeNameAssemblyFormatHandling = TypeNameAssemblyFormatHandling.Simple
             };
 
-            if (taskObject == TaskObject.Views)
+            if (taskObject == TaskObject.View)
             {
                 CYROREXPage.SendMessage(new PostMessage(RevitToBlazorFunctions.ReceiveAddedElements.ToString(), JsonConvert.SerializeObject(new ElementsTracker(EnumToIntConverter.ViewCategoryEnum, lastCreatedViews), settings)));
                 foreach (var item in lastCreatedViews)
@@ -1444,15 +1444,15 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                         bundleTaskLogs.Add(new BundleTaskLog()
                         {
                             TaskName = cyrorexTask.Name,
-                            Status = Status.Information,
+                            Status = Status.SuccessSeeNotes,
                             TaskLogs = new List<TaskLog>()
                             {
                                 new TaskLog()
                                 {
                                     TaskName=cyrorexTask.Name,
                                     ElementName = cyrorexBundle.Name,
-                                    Status = Status.Information,
-                                    ElementAction = ElementAction.Run,
+                                    Status = Status.SuccessSeeNotes,
+                                    ElementAction = ElementAction.Error,
                                     Notes = taskException.Message
                                 }
                             }
@@ -1538,21 +1538,21 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 SendBundleLog(cyrorexBundle.Name, bundleTaskLogs, logTimeNow, isQuickStartBundleGenerated);
                 if (runSuccesfully)
                 {
-                    RevitBlazorRevitSide.OpenSnackBar(LanguageConverter.RunSuccessString(cyrorexBundle.Name), ReportType.Information);
+                    RevitBlazorRevitSide.OpenSnackBar(LanguageConverter.RunSuccessString(cyrorexBundle.Name), ReportType.Notification);
                 }
                 else
                 {
                     // The partial message needs at least one Success or Information log and at
                     // least one Error log. When no logs exist at all, or only non-error failures
                     // exist, the run falls through to the failed message.
-                    if (bundleTaskLogs.Any(t => t.Status == Status.Success || t.Status == Status.Information)
-                    && bundleTaskLogs.Any(t => t.Status == Status.Error))
+                    if (bundleTaskLogs.Any(t => t.Status == Status.Success || t.Status == Status.SuccessSeeNotes)
+                    && bundleTaskLogs.Any(t => t.Status == Status.Failed))
                     {
-                        RevitBlazorRevitSide.OpenSnackBar(LanguageConverter.RunPartialString(cyrorexBundle.Name), ReportType.Warning);
+                        RevitBlazorRevitSide.OpenSnackBar(LanguageConverter.RunPartialString(cyrorexBundle.Name), ReportType.Notification);
                     }
                     else
                     {
-                        RevitBlazorRevitSide.OpenSnackBar(LanguageConverter.RunFailedString(cyrorexBundle.Name), ReportType.Error);
+                        RevitBlazorRevitSide.OpenSnackBar(LanguageConverter.RunFailedString(cyrorexBundle.Name), ReportType.Fail);
                     }
                 }
                 CYROREXRegistry.Instance.IsUpdaterPaused = false;
@@ -1587,7 +1587,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 foreach (var elementSelectionList in cyrorexTask.ElementSelectionLists)
                 {
                     // use the previous outputted things after ran previous task
-                    if (elementSelectionList.ElementSelectionOptionSelected == ElementSelectionOption.UsePrevious)
+                    if (elementSelectionList.ElementSelectionOptionSelected == ElementSelectionOption.ElementsPreviousTask)
                     {
                         // A 'Use Previous' list with no earlier output under its category name is
                         // a hard error for this task. Running it on its ordinary selection instead
@@ -1602,14 +1602,14 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                             bundleTaskLogs.Add(new BundleTaskLog()
                             {
                                 TaskName = cyrorexTask.Name,
-                                Status = Status.Error,
+                                Status = Status.Failed,
                                 TaskLogs = new List<TaskLog>()
                                 {
                                     new TaskLog()
                                     {
                                         TaskName=cyrorexTask.Name,
                                         ElementName = cyrorexTask.Name,
-                                        Status = Status.Error,
+                                        Status = Status.Failed,
                                         Notes = exceptionMessage
                                     }
                                 }
@@ -1764,15 +1764,15 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 bundleTaskLogs.Add(new BundleTaskLog()
                 {
                     TaskName = cyrorexTask.Name,
-                    Status = Status.Error,
+                    Status = Status.Failed,
                     TaskLogs = new List<TaskLog>()
                     {
                         new TaskLog()
                         {
                             TaskName=cyrorexTask.Name,
                             ElementName = cyrorexBundle.Name,
-                            Status = Status.Error,
-                            ElementAction = ElementAction.Run,
+                            Status = Status.Failed,
+                            ElementAction = ElementAction.Error,
                             Notes = ex.Message
                         }
                     }
@@ -1796,14 +1796,14 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 return;
 
             var status = Status.Success;
-            var hasSuccessOrInformation = bundleTaskLogs.Any(t => t.Status == Status.Success || t.Status == Status.Information);
-            var hasError = bundleTaskLogs.Any(t => t.Status == Status.Error);
+            var hasSuccessOrInformation = bundleTaskLogs.Any(t => t.Status == Status.Success || t.Status == Status.SuccessSeeNotes);
+            var hasError = bundleTaskLogs.Any(t => t.Status == Status.Failed);
             if (hasError && hasSuccessOrInformation)
                 status = Status.Warning;
             else if (hasError)
-                status = Status.Error;
-            else if (bundleTaskLogs.Any(t => t.Status == Status.Information))
-                status = Status.Information;
+                status = Status.Failed;
+            else if (bundleTaskLogs.Any(t => t.Status == Status.SuccessSeeNotes))
+                status = Status.SuccessSeeNotes;
 
             var bundleLogs = bundleTaskLogs.Where(t => t.TaskLogs != null).SelectMany(t => t.TaskLogs).ToList();
             var bundleSummary = new TaskOrBundleRunReportSummary();
@@ -1830,7 +1830,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                     IsBundle = true,
                     BundleTaskLogs = bundleTaskLogs,
                     TaskLogs = bundleLogs,
-                    Source = isQuickStart ? LogSource.RevitQuickStart : LogSource.RevitTask,
+                    Source = isQuickStart ? LogSource.QuickStart : LogSource.Standard,
                     TaskOrBundleRunReportSummary = bundleSummary
                 });
         }
@@ -1860,7 +1860,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
 
             if (createdCount == 0 && taskLogs != null)
             {
-                createdCount = taskLogs.Count(t => t != null && (t.Status == Status.Success || t.Status == Status.Information));
+                createdCount = taskLogs.Count(t => t != null && (t.Status == Status.Success || t.Status == Status.SuccessSeeNotes));
             }
 
             if (createdCount <= 0)
@@ -1869,13 +1869,13 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
             switch (cyrorexTask.Action)
             {
                 case ItemAction.Create:
-                case ItemAction.Add:
-                    if (cyrorexTask.ActionObject == TaskObject.Sheets)
+                case ItemAction.Place:
+                    if (cyrorexTask.ActionObject == TaskObject.Sheet)
                     {
                         summary.SheetCount = createdCount;
                         PopulateOutputNames(summary.SheetNames, output);
                     }
-                    else if (cyrorexTask.ActionObject == TaskObject.Views || cyrorexTask.ActionObject == TaskObject.Legends)
+                    else if (cyrorexTask.ActionObject == TaskObject.View || cyrorexTask.ActionObject == TaskObject.Legend)
                     {
                         summary.ViewCount = createdCount;
                         PopulateOutputNames(summary.ViewNames, output);
@@ -2125,7 +2125,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
         /// </summary>
         private static string ActionObjectToCategoryNameConverter(TaskObject actionObject)
         {
-            if (actionObject != TaskObject.Legends)
+            if (actionObject != TaskObject.Legend)
             {
                 // the Views key list was created without considering the language in Revit
                 // the use of this function is temporary and should be from a list of languages
@@ -2187,7 +2187,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                         }
 
                         if (task.Action == ItemAction.Create
-                            && task.ProjectElement == TaskObject.Categories
+                            && task.ProjectElement == TaskObject.Category
                             && elementSelectionList.UniqueElementSelectionSelected != UniqueElementSelection.None)
                         {
                             uniqueIdsFromSelection =
@@ -2203,8 +2203,8 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                             new TaskLog()
                             {
                                 Name = task.Name,
-                                Status = Status.Error,
-                                ElementAction = ElementAction.Filter,
+                                Status = Status.Failed,
+                                ElementAction = ElementAction.FilterEvaluator,
                                 Notes = ex.ToString(),
                                 TaskLogs = new List<TaskLog>()
                                 {
@@ -2212,7 +2212,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                                     {
                                         TaskName=task.Name,
                                         ElementName = task.Name,
-                                        Status = Status.Error,
+                                        Status = Status.Failed,
                                         Notes = ex.Message
                                     }
                                 }
@@ -2274,21 +2274,21 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
             var actionObject = cyrorexTask.ActionObject;
             var projectElement = cyrorexTask.ProjectElement;
 
-            if (actionType == ItemAction.Create && actionObject == TaskObject.Views)
+            if (actionType == ItemAction.Create && actionObject == TaskObject.View)
             {
                 switch (projectElement)
                 {
-                    case TaskObject.Rooms:
+                    case TaskObject.Room:
 
                         var createViewsByRoomCommand = new CreateViewsByRoomCommand();
                         return createViewsByRoomCommand.Execute(taskSettings, cyrorexElementUnits, updateProgressBar);
-                    case TaskObject.Levels:
+                    case TaskObject.Level:
                         var createViewsByLevelCommand = new CreateViewsByLevelCommand();
                         return createViewsByLevelCommand.Execute(taskSettings, cyrorexElementUnits, updateProgressBar);
-                    case TaskObject.ScopeBoxes:
+                    case TaskObject.ScopeBox:
                         var createViewsByScopeBoxCommand = new CreateViewsByScopeBoxCommand();
                         return createViewsByScopeBoxCommand.Execute(taskSettings, cyrorexElementUnits, updateProgressBar);
-                    case TaskObject.Categories:
+                    case TaskObject.Category:
                         var createViewsByCategory = new CreateViewsByCategoryCommand();
                         return createViewsByCategory.Execute(taskSettings, cyrorexElementUnits, updateProgressBar);
                     case TaskObject.Assembly:
@@ -2297,14 +2297,14 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 }
             }
 
-            if (actionType == ItemAction.Create && actionObject == TaskObject.Legends)
+            if (actionType == ItemAction.Create && actionObject == TaskObject.Legend)
             {
                 var createLegendsByCategory = new CreateLegendsByCategoryCommand();
                 return createLegendsByCategory.Execute(taskSettings, cyrorexElementUnits, updateProgressBar);
             }
-            else if (actionType == ItemAction.Create && actionObject == TaskObject.Sheets)
+            else if (actionType == ItemAction.Create && actionObject == TaskObject.Sheet)
             {
-                if (projectElement == TaskObject.Categories)
+                if (projectElement == TaskObject.Category)
                 {
                     var sheetCreationGenericCommand = new SheetCreationGenericCommand();
                     return sheetCreationGenericCommand.Execute(taskSettings, cyrorexElementUnits, updateProgressBar);
@@ -2321,7 +2321,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
 
             switch (actionType)
             {
-                case ItemAction.Add:
+                case ItemAction.Place:
                     var sheetPackCommand = new SheetPackCommand();
                     return sheetPackCommand.Execute(taskSettings, cyrorexElementUnits, updateProgressBar);
                 case ItemAction.Tag:
@@ -2337,7 +2337,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 case ItemAction.SpotCoordinate:
                     var spotCoordinateCommand = new SpotCoordinateCommand();
                     return spotCoordinateCommand.Execute(taskSettings, cyrorexElementUnits, updateProgressBar);
-                case ItemAction.Annotation:
+                case ItemAction.SmartAnnotate:
                     var smartAnnotateCommand = new SmartAnnotateCommand();
                     return smartAnnotateCommand.Execute(taskSettings, cyrorexElementUnits, updateProgressBar);
                 case ItemAction.Import:
@@ -2359,26 +2359,26 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
             var actionObject = cyrorexTask.ActionObject;
             var projectElement = cyrorexTask.ProjectElement;
 
-            if (actionType == ItemAction.Create && actionObject == TaskObject.Views)
+            if (actionType == ItemAction.Create && actionObject == TaskObject.View)
             {
                 switch (projectElement)
                 {
-                    case TaskObject.Rooms:
+                    case TaskObject.Room:
                         return new CreateViewsByRoomCommand();
-                    case TaskObject.Levels:
+                    case TaskObject.Level:
                         return new CreateViewsByLevelCommand();
-                    case TaskObject.ScopeBoxes:
+                    case TaskObject.ScopeBox:
                         return new CreateViewsByScopeBoxCommand();
-                    case TaskObject.Categories:
+                    case TaskObject.Category:
                         return new CreateViewsByCategoryCommand();
                     case TaskObject.Assembly:
                         return new CreateViewsByAssemblyCommand();
                 }
             }
 
-            if (actionType == ItemAction.Create && actionObject == TaskObject.Sheets)
+            if (actionType == ItemAction.Create && actionObject == TaskObject.Sheet)
             {
-                if (projectElement == TaskObject.Categories)
+                if (projectElement == TaskObject.Category)
                 {
                     return new SheetCreationGenericCommand();
                 }
@@ -2391,13 +2391,13 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
 
             switch (actionType)
             {
-                case ItemAction.Add:
+                case ItemAction.Place:
                     return new SheetPackCommand();
                 case ItemAction.Tag:
                     return new TagViewsByCategoryCommand();
                 case ItemAction.Dimension:
                     return new DimensionViewsByCategoryCommand();
-                case ItemAction.Annotation:
+                case ItemAction.SmartAnnotate:
                     return new SmartAnnotateCommand();
                 case ItemAction.Import:
                     return new SheetImportCommand();
@@ -2421,19 +2421,19 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
             switch (taskStatus)
             {
                 case Status.Success:
-                    RevitBlazorRevitSide.OpenSnackBar(LanguageConverter.RunSuccessString(CYROREXItemRunning.Name), ReportType.Information);
+                    RevitBlazorRevitSide.OpenSnackBar(LanguageConverter.RunSuccessString(CYROREXItemRunning.Name), ReportType.Notification);
                     break;
 
-                case Status.Information:
-                    RevitBlazorRevitSide.OpenSnackBar(LanguageConverter.RunSuccessSeeNotesString(CYROREXItemRunning.Name), ReportType.Information);
+                case Status.SuccessSeeNotes:
+                    RevitBlazorRevitSide.OpenSnackBar(LanguageConverter.RunSuccessSeeNotesString(CYROREXItemRunning.Name), ReportType.Notification);
                     break;
 
                 case Status.Warning:
-                    RevitBlazorRevitSide.OpenSnackBar(LanguageConverter.RunPartialString(CYROREXItemRunning.Name), ReportType.Warning);
+                    RevitBlazorRevitSide.OpenSnackBar(LanguageConverter.RunPartialString(CYROREXItemRunning.Name), ReportType.Notification);
                     break;
 
-                case Status.Error:
-                    RevitBlazorRevitSide.OpenSnackBar(LanguageConverter.RunFailedString(CYROREXItemRunning.Name), ReportType.Error);
+                case Status.Failed:
+                    RevitBlazorRevitSide.OpenSnackBar(LanguageConverter.RunFailedString(CYROREXItemRunning.Name), ReportType.Fail);
                     break;
 
                 default:
