@@ -43,7 +43,11 @@ namespace EvraVio.CYROREX.Tests.App
             // The host's idle step: runs what the add-in queued (the DataStorage it creates).
             uiapp.RunPendingExternalEvents();
 
-            return new AddInSessionState(uiapp, controlledApp, doc, startup, startButtonBeforeAnyView, taskButtonsBeforeAnyView);
+            return new AddInSessionState(uiapp, controlledApp, doc, startup, startButtonBeforeAnyView, taskButtonsBeforeAnyView)
+            {
+                // Command tests set the add-in's document to their own later on.
+                AddInDocumentAfterStart = EvraVio.CYROREX.Core.State.RevitState.Document
+            };
         }
 
         public static PushButton[] TaskButtons(UIControlledApplication controlledApp) =>
@@ -70,5 +74,6 @@ namespace EvraVio.CYROREX.Tests.App
         public Result Startup { get; }
         public PushButton StartButtonBeforeAnyView { get; }
         public int TaskButtonsBeforeAnyView { get; }
+        public Document AddInDocumentAfterStart { get; set; }
     }
 }

@@ -41,7 +41,7 @@ namespace EvraVio.CYROREX.Tests.App
             Assert.Equal(Enumerable.Range(0, 14).Select(i => "cmdTask" + i), taskButtons.Select(b => b.Name));
             Assert.All(taskButtons, b => Assert.False(b.Visible));
             Assert.Equal(14, RevitState.RibbonButtonsTaskWrappers.Count);
-            Assert.Same(session.Document, RevitState.Document);
+            Assert.Same(session.Document, session.AddInDocumentAfterStart);
         }
 
         [Fact]

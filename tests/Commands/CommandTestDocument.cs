@@ -56,6 +56,9 @@ namespace EvraVio.CYROREX.Tests.Commands
         }
 
         public static int ParameterId(this Element element, string name) => (int)element.LookupParameter(name).Id.Value;
+
+        /// <summary>A number as a model file writes it.</summary>
+        public static string Num(double value) => value.ToString(System.Globalization.CultureInfo.InvariantCulture);
     }
 }
 

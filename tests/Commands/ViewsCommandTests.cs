@@ -121,5 +121,61 @@ namespace EvraVio.CYROREX.Tests.Commands
             Assert.True(view.CropBox.Min.IsAlmostEqualTo(new XYZ(-1, -1, 0)));
             Assert.True(view.CropBox.Max.IsAlmostEqualTo(new XYZ(11, 11, 0)));
         }
+
+        private const string Walls = @"
+            { ""id"": 1000, ""class"": ""WallType"", ""name"": ""Generic 8in"", ""width"": 0.6667 },
+            { ""id"": 1001, ""class"": ""Wall"", ""category"": ""OST_Walls"", ""type"": 1000, ""level"": 311, ""parameters"": { ""Mark"": ""W1"", ""WALL_BASE_OFFSET"": 0 },
+              ""location"": { ""curve"": { ""line"": [[0,0,0],[20,0,0]] } }, ""boundingBox"": { ""min"": [0,-0.5,0], ""max"": [20,0.5,10] } },
+            { ""id"": 1002, ""class"": ""Wall"", ""category"": ""OST_Walls"", ""type"": 1000, ""level"": 312, ""parameters"": { ""Mark"": ""W2"", ""WALL_BASE_OFFSET"": 0 },
+              ""location"": { ""curve"": { ""line"": [[30,0,12],[30,15,12]] } }, ""boundingBox"": { ""min"": [29.5,0,12], ""max"": [30.5,15,22] } }";
+
+        [Fact]
+        public void ViewsByCategory_MakeAPlanPerElement_OnItsLevel_CroppedAroundIt()
+        {
+            var doc = CommandTestDocument.Open(Levels, Walls);
+            var wall1 = doc.Get<Wall>(1001);
+            var wall2 = doc.Get<Wall>(1002);
+            var settings = new ViewCreationSettings().AddSetting(Setting(ViewType.Plan, doc.Get<Element>(400), new object[] { wall1.ParameterId("Mark"), " Wall Plan" }));
+
+            var units = CommandTestDocument.Run(new CreateViewsByCategoryCommand(), settings, wall1, wall2);
+
+            Assert.Equal(new[] { wall1.UniqueId, wall2.UniqueId }, units.Select(u => Assert.Single(u.InputUniqueIds)));
+            var plans = units.Select(u => (ViewPlan)doc.GetElement(Assert.Single(u.OutputUniqueIds))).ToList();
+            Assert.Equal(new[] { "W1 Wall Plan", "W2 Wall Plan" }, plans.Select(p => p.Name));
+            Assert.Equal(new[] { wall1.LevelId, wall2.LevelId }, plans.Select(p => p.GenLevelId));
+            // The crop is the element's box grown by the crop offset on every side.
+            var crop = plans[1].GetCropRegionShapeManager().GetCropShape().Single().SelectMany(c => new[] { c.GetEndPoint(0), c.GetEndPoint(1) }).ToList();
+            Assert.Equal(28.5, crop.Min(p => p.X), 6);
+            Assert.Equal(31.5, crop.Max(p => p.X), 6);
+            Assert.Equal(-1, crop.Min(p => p.Y), 6);
+            Assert.Equal(16, crop.Max(p => p.Y), 6);
+        }
+
+        [Fact]
+        public void ViewsByAssembly_MakeItsDetailPlanAnd3DView_AndARerunReusesThem()
+        {
+            var doc = CommandTestDocument.Open(Levels, Walls,
+                @"{ ""id"": 600, ""class"": ""AssemblyInstance"", ""category"": ""OST_Assemblies"", ""name"": ""Wall Panel"", ""members"": [1001],
+                    ""parameters"": { ""Code"": ""P1"" }, ""boundingBox"": { ""min"": [0,-0.5,0], ""max"": [20,0.5,10] } }");
+            var assembly = doc.Get<AssemblyInstance>(600);
+            int code = assembly.ParameterId("Code");
+            var settings = new ViewCreationSettings()
+                .AddSetting(Setting(ViewType.Plan, null, new object[] { code, " Plan" }))
+                .AddSetting(Setting(ViewType.ThreeD, null, new object[] { code, " 3D" }));
+
+            var unit = Assert.Single(CommandTestDocument.Run(new CreateViewsByAssemblyCommand(), settings, assembly));
+
+            var views = unit.OutputUniqueIds.Select(id => (View)doc.GetElement(id)).ToList();
+            Assert.Equal(new[] { "P1 Plan", "P1 3D" }, views.Select(v => v.Name));
+            Assert.All(views, v => Assert.Equal(assembly.Id, v.AssociatedAssemblyInstanceId));
+            Assert.True(views[0].ViewDirection.IsAlmostEqualTo(XYZ.BasisZ));
+            Assert.IsType<View3D>(views[1]);
+
+            // Views of the same orientation already exist for the assembly: they are returned, none is added.
+            int viewCount = doc.All<View>().Count;
+            var again = Assert.Single(CommandTestDocument.Run(new CreateViewsByAssemblyCommand(), settings, assembly));
+            Assert.Equal(unit.OutputUniqueIds, again.OutputUniqueIds);
+            Assert.Equal(viewCount, doc.All<View>().Count);
+        }
     }
 }

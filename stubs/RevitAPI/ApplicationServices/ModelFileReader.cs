@@ -238,6 +238,13 @@ namespace Autodesk.Revit.ApplicationServices
                 case DatumPlane datum:
                     FillDatum(datum, e);
                     break;
+                case Family family:
+                    if (e["document"] is JObject familyDocument)
+                    {
+                        familyDocument["isFamilyDocument"] = true;
+                        family.FamilyDocument = Parse(application, familyDocument.ToString(), family.Name + ".rfa");
+                    }
+                    break;
                 case ViewSheet sheet:
                     FillView(sheet, e);
                     sheet.ViewType = ViewType.DrawingSheet;

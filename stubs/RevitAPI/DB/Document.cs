@@ -241,7 +241,7 @@ namespace Autodesk.Revit.DB
 
         public Document EditFamily(Family loadedFamily)
         {
-            var familyDoc = new Document(Application, loadedFamily.Name + ".rfa") { IsFamilyDocument = true };
+            var familyDoc = loadedFamily.FamilyDocument ?? new Document(Application, loadedFamily.Name + ".rfa") { IsFamilyDocument = true };
             return familyDoc;
         }
 

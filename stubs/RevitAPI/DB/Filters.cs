@@ -56,7 +56,8 @@ namespace Autodesk.Revit.DB
 
         public FilteredElementCollector OfClass(Type type)
         {
-            if (type == typeof(Element) || type == typeof(ElementType))
+            // ElementType is a class filter in Revit (viewport types are found with it); Element is not.
+            if (type == typeof(Element))
             {
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The type " + type.Name + " cannot be used as a class filter.");
             }

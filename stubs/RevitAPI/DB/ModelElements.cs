@@ -233,6 +233,9 @@ namespace Autodesk.Revit.DB
     {
         public Category FamilyCategory => Category;
 
+        /// <summary>Stand-in host hook: the family document EditFamily opens; given by the model file ("document") or a test.</summary>
+        public Document FamilyDocument { get; set; }
+
         public bool IsEditable { get; set; } = true;
 
         public bool IsInPlace { get; set; }

@@ -320,9 +320,29 @@ namespace Autodesk.Revit.DB
                 view.EnsureBuiltIn(BuiltInParameter.VIEWER_VOLUME_OF_INTEREST_CROP, "Scope Box", StorageType.ElementId, ElementId.InvalidElementId);
                 view.EnsureBuiltIn(BuiltInParameter.VIEWER_ANNOTATION_CROP_ACTIVE, "Annotation Crop", StorageType.Integer, 0);
                 view.EnsureBuiltIn(BuiltInParameter.VIEWER_BOUND_OFFSET_FAR, "Far Clip Offset", StorageType.Double, 30.0);
+                document.AddNew(new ViewCropBoxElement(view.Id));
             }
             return view;
         }
+    }
+
+    /// <summary>
+    /// The crop region element a graphical view owns: its ID_PARAM answers the view's id (which is how the
+    /// add-in finds it), and it goes when the view is deleted.
+    /// </summary>
+    internal class ViewCropBoxElement : Element
+    {
+        private readonly ElementId viewId;
+
+        internal ViewCropBoxElement(ElementId viewId)
+        {
+            this.viewId = viewId;
+        }
+
+        protected override Parameter ComputedParameter(BuiltInParameter parameterId) =>
+            parameterId == BuiltInParameter.ID_PARAM ? TransientParameter(parameterId, StorageType.ElementId, viewId) : base.ComputedParameter(parameterId);
+
+        protected internal override IEnumerable<ElementId> DependsOn() => base.DependsOn().Concat(new[] { viewId });
     }
 
     /// <summary>The crop shape of a view.</summary>
@@ -725,7 +745,8 @@ namespace Autodesk.Revit.DB
             sheet.Name = "Unnamed";
             if (titleBlockTypeId != null && titleBlockTypeId != ElementId.InvalidElementId)
             {
-                var titleBlock = new FamilyInstance { CategoryId = new ElementId(BuiltInCategory.OST_TitleBlocks), OwnerViewId = sheet.Id };
+                // The title block stands at the sheet's origin.
+                var titleBlock = new FamilyInstance { CategoryId = new ElementId(BuiltInCategory.OST_TitleBlocks), OwnerViewId = sheet.Id, Location = new LocationPoint(XYZ.Zero) };
                 titleBlock.SetTypeId(titleBlockTypeId);
                 titleBlock.Name = document.GetElement(titleBlockTypeId)?.Name ?? "Title Block";
                 document.AddNew(titleBlock);
