@@ -78,11 +78,6 @@ namespace EvraVio.CYROREX.Stubs
             "wall", "grid", "door", "window", "schedule", "viewport", "title block", "ceiling", "floor",
         };
 
-        private static readonly string[] QuestionWords =
-        {
-            "what", "how", "why", "which", "where", "when", "who", "does", "do", "is", "are", "can", "could", "explain", "tell",
-        };
-
         private const string StopWords = @"(?:and|or|for|the|in|on|of|by|with|to|a|an|all|each|every|per)\b";
 
         public CopilotService(int port)
@@ -106,9 +101,7 @@ namespace EvraVio.CYROREX.Stubs
                 string body;
                 try
                 {
-                    JObject request;
-                    using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-                        request = JObject.Parse(reader.ReadToEnd());
+                    var request = JObject.Parse(new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd());
                     string query = (string)request["Query"] ?? "";
                     var history = request["ConversationHistory"] as JArray ?? new JArray();
                     string path = context.Request.Url.AbsolutePath.TrimEnd('/');
@@ -311,9 +304,9 @@ namespace EvraVio.CYROREX.Stubs
 
         /// <summary>
         /// The item list as the add-in reads it ({"taskList":[...],"bundleList":[]}): one create-views
-        /// task per level or scope box with a plan setting for each plan type asked, each view named
-        /// after its element, and an empty selection list of the element category for the names the
-        /// add-in matches.
+        /// task per level or scope box with a plan setting for each plan type asked (its view family
+        /// type a placeholder), each view named after its element, and an empty selection list of the
+        /// element category for the names the add-in matches.
         /// </summary>
         private static JObject ItemList(TaskKind kind, string text)
         {
