@@ -7,6 +7,7 @@ namespace EvraVio.CYROREX.Model.Enums.Licensing
     {
         Trialing, 
         Active,
-        Expired
+        Expired,
+        Canceled
     }
 }

@@ -213,7 +213,7 @@ namespace EvraVio.CYROREX.Revit.Commands
                 {
                     "trialing" => LicenseCYROREXStatus.Trialing,
                     "active" => LicenseCYROREXStatus.Active,
-                    _ => LicenseCYROREXStatus.Expired
+                    _ => LicenseCYROREXStatus.Canceled
                 };
 
                 if (CYROREXState.Instance.AppAnalytics?.AnalyticsPoster != null)
