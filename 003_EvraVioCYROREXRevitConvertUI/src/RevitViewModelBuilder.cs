@@ -41,7 +41,11 @@ namespace EvraVio.CYROREX.Revit.Convert.UI
             -2000023
         };
 
-        private static readonly BuiltInCategory[] ViewDependentTaggableCategories;
+        private static readonly BuiltInCategory[] ViewDependentTaggableCategories =
+        {
+            (BuiltInCategory)(-2002000),
+            (BuiltInCategory)(-2006060)
+        };
 
         public static IEnumerable<T> BuildViewModelsFromCurrentDocument<T>() where T : ElementViewModel
         {

@@ -1,0 +1,49 @@
+using Autodesk.Revit.DB;
+
+using EvraVio.CYROREX.Model.Enums;
+using EvraVio.CYROREX.Model.Models;
+using EvraVio.CYROREX.Revit.Convert.UI;
+using EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors;
+using EvraVio.CYROREX.Tests.Commands;
+
+using Xunit;
+
+namespace EvraVio.CYROREX.Tests.App
+{
+    /// <summary>
+    /// The run's selection step for a task whose list is a model category, as
+    /// TaskBundleExecuteHelper.GetSelectedIdsForTaskExecution calls it: the category's elements,
+    /// then the list's filter set over them.
+    /// </summary>
+    [Collection(CommandTestDocument.Collection)]
+    public class ElementSelectionTests
+    {
+        private static string Door(long id, long type, string comments) =>
+            "{ \"id\": " + id + ", \"class\": \"FamilyInstance\", \"category\": \"OST_Doors\", \"type\": " + type + ", \"level\": 311," +
+            " \"location\": { \"point\": [" + id % 10 + ",0,0] }, \"parameters\": { \"Comments\": { \"value\": \"" + comments + "\" } } }";
+
+        [Fact]
+        public void TheDoorCategoryGivesTheDoors_AndAFilterOnADoorParameterKeepsTheMatchingOnes()
+        {
+            var doc = CommandTestDocument.Open(
+                AnnotationTestModel.Level,
+                "{ \"id\": 600, \"class\": \"FamilySymbol\", \"category\": \"OST_Doors\", \"name\": \"915 x 2134\", \"familyName\": \"Single Flush\" }",
+                "{ \"id\": 601, \"class\": \"FamilySymbol\", \"category\": \"OST_Doors\", \"name\": \"1830 x 2134\", \"familyName\": \"Double Glass\" }",
+                "{ \"id\": 650, \"class\": \"WallType\", \"category\": \"OST_Walls\", \"name\": \"Generic - 8\\\"\", \"familyName\": \"Basic Wall\", \"width\": 0.67 }",
+                "{ \"id\": 900, \"class\": \"Wall\", \"category\": \"OST_Walls\", \"type\": 650, \"level\": 311, \"location\": { \"curve\": { \"line\": [[0,0,0],[20,0,0]] } } }",
+                Door(2001, 600, "Exit"), Door(2002, 601, ""), Door(2003, 601, "Exit"));
+
+            var doors = RevitViewModelBuilder.BuildElementViewModelsFromCurrentDocument((int)BuiltInCategory.OST_Doors).ToList();
+            Assert.Equal(new[] { 2001, 2002, 2003 }, doors.Select(d => d.ElementId).OrderBy(x => x));
+
+            var filterSet = new CYROREXFilterSet
+            {
+                TrueForAll = true,
+                Category = (int)BuiltInCategory.OST_Doors,
+                Filters = { new CYROREXFilter { CategoryId = (int)BuiltInCategory.OST_Doors, ParameterName = "Comments", Evaluator = FilterEvaluator.Equals, Input = "Exit" } }
+            };
+            var kept = FilterElementsHelper.ReturnFilteredElements(doc, doors, filterSet).ToList();
+            Assert.Equal(new[] { 2001, 2003 }, kept.Select(d => d.ElementId).OrderBy(x => x));
+        }
+    }
+}
