@@ -4,9 +4,17 @@ using Autodesk.Revit.UI;
 
 using EvraVio.CYROREX.Analytics;
 using EvraVio.CYROREX.Core.CommandQueue;
+using EvraVio.CYROREX.Core.JSON;
 using EvraVio.CYROREX.Core.State;
 using EvraVio.CYROREX.Model;
+using EvraVio.CYROREX.Model.CommandSettings.Views;
+using EvraVio.CYROREX.Model.Enums;
+using EvraVio.CYROREX.Model.JSON;
+using EvraVio.CYROREX.Model.Settings.Dimension;
+using EvraVio.CYROREX.Model.Settings.NamingScheme;
+using EvraVio.CYROREX.Model.Task;
 using EvraVio.CYROREX.Revit;
+using EvraVio.CYROREX.Revit.CYROREXCopilot;
 using EvraVio.CYROREX.Revit.State;
 using EvraVio.CYROREX.Revit.UI.ViewModel.Copilot;
 using EvraVio.CYROREX.Stubs;
@@ -15,6 +23,7 @@ using EvraVio.CYROREX.UI.ViewModel.Copilot;
 
 using Microsoft.Win32;
 
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 using System.Diagnostics;
@@ -96,18 +105,30 @@ namespace EvraVio.CYROREX.Tests.App
             }
         }
 
-        [Fact(Skip = "The run's task step sends its progress through CYROREXPage, which needs PresentationFramework; Mono has none")]
-        public void ARunCreatesTheViewsItWasAskedFor_AndTellsTheUser()
+        /// <summary>
+        /// The service's task answer through the add-in's steps up to the task that is handed on to
+        /// run. CopilotTaskProcessor.GetGeneratedCYROREXItemList stops on a level task here: the
+        /// panel's state holds no Levels category (only the ribbon path adds it), so the task is read
+        /// from its JSON with the converters that step uses.
+        /// </summary>
+        [Fact]
+        public void ATaskAnswer_BecomesACreateViewsTask_ForTheLevelItNames()
         {
-            new RevitBlazorRevitSide().RunCopilotTask("Create floor plans for Level 2");
+            const string request = "Create floor plans for Level 2";
+            var intake = JsonConvert.DeserializeObject<CopilotIntakeResponse>(service.Intake(request, new JArray()).ToString());
+            var answer = JsonConvert.DeserializeObject<TaskGeneratorResponse>(
+                service.ExecuteDecision(intake.Route, intake.SanitizedQuery, new JArray()).ToString());
 
-            RunHostUntilTheRunEnds();
+            var taskJson = CopilotTaskProcessor.ApplySettingsModifications(answer.SettingsToModify, answer.TaskJson);
+            var task = Assert.Single(JsonConvert.DeserializeObject<CYROREXItemList>(taskJson, new CYROREXTaskSettingsJsonConverter(),
+                new NamingUnitJsonConverter(), new CYROREXTaskCommandJsonConverter(), new BaseDimensionCategorySettingJsonConverter()).Tasks);
+            Assert.True(CopilotElementMatcher.ApplyPreSelectedElementsToTask(task, intake.ElementsIfTaskGenerationRun));
 
-            var created = Assert.Single(Plans(), p => p.Id != new ElementId(500L));
-            Assert.Equal(new ElementId(312L), created.GenLevelId);
-            Assert.Equal(Autodesk.Revit.DB.ViewType.FloorPlan, created.ViewType);
-            Assert.Equal("Level 2 Floor Plan", created.Name);
-            Assert.StartsWith("Task ran successfully", LastAssistantMessage());
+            Assert.Equal((ItemAction.Create, TaskObject.View, TaskObject.Level), (task.Action, task.ActionObject, task.ProjectElement));
+            var plan = Assert.Single(((ViewCreationSettings)task.Settings).AllViewCreationSettings);
+            Assert.Equal(doc.GetElement(new ElementId(400L)).UniqueId, plan.ViewFamilyTypeId);
+            var levels = Assert.Single(task.ElementSelectionLists, l => l.CategoryId == (int)BuiltInCategory.OST_Levels);
+            Assert.Equal(new[] { doc.GetElement(new ElementId(312L)).UniqueId }, levels.SelectedFilteredElements);
         }
 
         [Fact]

@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
@@ -30,6 +32,18 @@ namespace EvraVio.CYROREX.Tests.App
             Assert.Equal(typeof(OpenUICommand).FullName, start.ClassName);
             // The task buttons wait for the first view.
             Assert.Equal(0, session.TaskButtonsBeforeAnyView);
+        }
+
+        /// <summary>What the host loads from the manifest: the add-in's start and the assistant's command, each a class of the add-in.</summary>
+        [Fact]
+        public void TheManifest_NamesTheStartAndTheAssistantCommand_AsTheHostLoadsThem()
+        {
+            var addIns = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EvraVio.CYROREX.addin")).Root.Elements("AddIn").ToList();
+            var types = addIns.Select(a => (kind: (string)a.Attribute("Type"), type: typeof(CYROREXExtApp).Assembly.GetType((string)a.Element("FullClassName")))).ToList();
+
+            Assert.Equal(new[] { ("Application", typeof(CYROREXExtApp)), ("Command", typeof(OpenCYROREXCopilotCommand)) }, types);
+            Assert.True(typeof(IExternalCommand).IsAssignableFrom(types[1].type));
+            Assert.Equal(2, addIns.Select(a => (string)a.Element("AddInId")).Distinct().Count());
         }
 
         [Fact]
