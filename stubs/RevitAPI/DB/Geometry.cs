@@ -628,7 +628,8 @@ namespace Autodesk.Revit.DB
                     edges.Add(new Edge(Line.CreateBound(c.GetEndPoint(0), c.GetEndPoint(0) + offset)));
                     if (c is Line line)
                     {
-                        faces.Add(new PlanarFace(line.GetEndPoint(0), line.Direction, extrusionDir));
+                        // The side face spans the line's length and the extrusion distance.
+                        faces.Add(new PlanarFace(line.GetEndPoint(0), line.Direction, extrusionDir) { ParameterBox = new BoundingBoxUV(0, 0, line.Length, extrusionDist) });
                     }
                 }
                 if (loop.HasPlane())

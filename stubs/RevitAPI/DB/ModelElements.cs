@@ -748,6 +748,10 @@ namespace Autodesk.Revit.DB
                 fi.FacingOrientation = t.OfVector(fi.FacingOrientation);
                 fi.HandOrientation = t.OfVector(fi.HandOrientation);
             }
+            if (e is ElevationMarker marker)
+            {
+                marker.TurnViews(t);
+            }
             document.MarkModified(e);
         }
 

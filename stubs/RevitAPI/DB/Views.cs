@@ -928,7 +928,10 @@ namespace Autodesk.Revit.DB
             return document.AddNew(marker);
         }
 
-        /// <summary>An elevation looking toward the marker from index 0 = east (+X) ... counter-clockwise.</summary>
+        /// <summary>
+        /// An elevation from the marker looking west (-X) at index 0, then clockwise: north (+Y), east (+X),
+        /// south (-Y), as the callers place their markers (index 0 outside an east face, 1 outside a south face).
+        /// </summary>
         public ViewSection CreateElevation(Document document, ElementId viewPlanId, int index)
         {
             if (index < 0 || index > 3 || views[index] != ElementId.InvalidElementId)
@@ -936,8 +939,8 @@ namespace Autodesk.Revit.DB
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The index is not free.");
             }
             XYZ center = (Location as LocationPoint)?.Point ?? Point;
-            double angle = index * Math.PI / 2;
-            // Index 0 looks east: the view direction points back toward the marker.
+            double angle = Math.PI - index * Math.PI / 2;
+            // Index 0 looks west: the view direction points back toward the viewer.
             var look = new XYZ(Math.Cos(angle), Math.Sin(angle), 0);
             var elevation = new ViewSection
             {
@@ -961,6 +964,25 @@ namespace Autodesk.Revit.DB
         public ElementId GetViewId(int index) => views[index];
 
         public bool HasElevations() => CurrentViewCount > 0;
+
+        /// <summary>Turning the marker turns the elevations it hosts: their directions, origin and crop.</summary>
+        internal void TurnViews(Transform t)
+        {
+            foreach (View view in views.Select(id => Document.GetElement(id)).OfType<View>())
+            {
+                view.Origin = t.OfPoint(view.Origin);
+                view.ViewDirection = t.OfVector(view.ViewDirection);
+                view.RightDirection = t.OfVector(view.RightDirection);
+                view.UpDirection = t.OfVector(view.UpDirection);
+                BoundingBoxXYZ crop = view.CropBox;
+                if (crop != null)
+                {
+                    crop.Transform = t.Multiply(crop.Transform);
+                    view.SetCropBoxQuietly(crop);
+                }
+                Document.MarkModified(view);
+            }
+        }
 
         internal override IEnumerable<object> OwnedState()
         {
