@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 
+using EvraVio.CYROREX.Model.CommandSettings.Sheets;
 using EvraVio.CYROREX.Model.CommandSettings.Views;
 using EvraVio.CYROREX.Model.Enums;
 using EvraVio.CYROREX.Revit.Commands.Views;
@@ -176,6 +177,36 @@ namespace EvraVio.CYROREX.Tests.Commands
             var again = Assert.Single(CommandTestDocument.Run(new CreateViewsByAssemblyCommand(), settings, assembly));
             Assert.Equal(unit.OutputUniqueIds, again.OutputUniqueIds);
             Assert.Equal(viewCount, doc.All<View>().Count);
+        }
+
+        private static string Door(long id, long symbol, double x) =>
+            @"{ ""id"": " + id + @", ""class"": ""FamilyInstance"", ""category"": ""OST_Doors"", ""type"": " + symbol + @", ""host"": 1001, ""level"": 311, ""location"": { ""point"": [" + CommandTestDocument.Num(x) + ",0,0] } }";
+
+        [Fact]
+        public void LegendsByCategory_MakeAnElevationOfOneInstancePerFamily_WithItsPlanAndDimensions()
+        {
+            var doc = CommandTestDocument.Open(Levels, Walls,
+                @"{ ""id"": 404, ""class"": ""ViewFamilyType"", ""name"": ""Elevation"", ""viewFamily"": ""Elevation"" },
+                  { ""id"": 800, ""class"": ""DimensionType"", ""name"": ""Linear"", ""styleType"": ""Linear"" },
+                  { ""id"": 600, ""class"": ""Family"", ""category"": ""OST_Doors"", ""name"": ""Single Flush"" },
+                  { ""id"": 601, ""class"": ""FamilySymbol"", ""category"": ""OST_Doors"", ""name"": ""36in"", ""family"": 600, ""boundingBox"": { ""min"": [-1.5,-0.25,0], ""max"": [1.5,0.25,7] } },
+                  { ""id"": 610, ""class"": ""Family"", ""category"": ""OST_Doors"", ""name"": ""Double Flush"" },
+                  { ""id"": 611, ""class"": ""FamilySymbol"", ""category"": ""OST_Doors"", ""name"": ""72in"", ""family"": 610, ""boundingBox"": { ""min"": [-3,-0.25,0], ""max"": [3,0.25,7] } }",
+                Door(2001, 601, 3), Door(2002, 601, 8), Door(2003, 611, 14));
+            var settings = new LegendCreationSettings { Offset = 2, CreateLegendDimensions = true, DimensionTypeUniqueId = doc.Get<Element>(800).UniqueId, DimensionOffset = 1 };
+
+            var unit = Assert.Single(CommandTestDocument.Run(new CreateLegendsByCategoryCommand(), settings, doc.Get<Element>(2001), doc.Get<Element>(2002), doc.Get<Element>(2003)));
+
+            var elevation = (View)doc.GetElement(Assert.Single(unit.OutputUniqueIds));
+            var instances = unit.InputUniqueIds.Select(id => (FamilyInstance)doc.GetElement(id)).ToList();
+            // One new instance of each family, placed in the wall the command made for the legend.
+            Assert.Equal(new[] { 600L, 610L }, instances.Select(i => i.Symbol.Family.Id.Value));
+            var legendWall = Assert.IsType<Wall>(Assert.Single(instances.Select(i => i.Host).Distinct()));
+            Assert.NotEqual(1001L, legendWall.Id.Value);
+            Assert.Equal("LEGEND - ELEVATION - DOORS", elevation.Name);
+            Assert.Contains(doc.All<ViewPlan>(), v => v.Name == "LEGEND - PLAN VIEW - DOORS" && v.GenLevelId == legendWall.LevelId);
+            // A width and a height dimension for each door.
+            Assert.Equal(4, doc.All<Dimension>().Count(d => d.OwnerViewId == elevation.Id));
         }
     }
 }

@@ -185,6 +185,7 @@ namespace Autodesk.Revit.Creation
             };
             instance.SetTypeId(symbol.Id);
             instance.Name = symbol.Name;
+            instance.AddPhaseParameters();
             return instance;
         }
     }

@@ -238,6 +238,13 @@ namespace Autodesk.Revit.DB
             return p;
         }
 
+        /// <summary>The phase parameters a newly created element gets; no phase is set until the caller sets one.</summary>
+        internal void AddPhaseParameters()
+        {
+            EnsureBuiltIn(BuiltInParameter.PHASE_CREATED, "Phase Created", StorageType.ElementId, ElementId.InvalidElementId);
+            EnsureBuiltIn(BuiltInParameter.PHASE_DEMOLISHED, "Phase Demolished", StorageType.ElementId, ElementId.InvalidElementId);
+        }
+
         internal static StorageType StorageTypeOf(object value)
         {
             switch (value)
@@ -321,16 +328,23 @@ namespace Autodesk.Revit.DB
 
         public GeometryElement get_Geometry(Options options)
         {
-            if (Geometry == null || Geometry.Count == 0)
+            List<GeometryObject> geometry = CurrentGeometry();
+            if (geometry == null || geometry.Count == 0)
             {
                 return null;
             }
-            return new GeometryElement(Geometry);
+            return new GeometryElement(geometry);
         }
+
+        /// <summary>The geometry given by the model file or a test; otherwise what the element computes (walls).</summary>
+        private List<GeometryObject> CurrentGeometry() => Geometry != null && Geometry.Count > 0 ? Geometry : ComputedGeometry();
+
+        /// <summary>Geometry derived from the element when none was given; null for most elements.</summary>
+        protected virtual List<GeometryObject> ComputedGeometry() => null;
 
         public GeometryObject GetGeometryObjectFromReference(Reference reference)
         {
-            foreach (GeometryObject o in AllGeometry(Geometry))
+            foreach (GeometryObject o in AllGeometry(CurrentGeometry()))
             {
                 switch (o)
                 {

@@ -128,6 +128,7 @@ namespace Autodesk.Revit.DB
             Document?.MarkModified(this);
         }
 
+        /// <summary>A wall of the document's first wall type, 10 high (the stand-in's default) on its level.</summary>
         public static Wall Create(Document document, Curve curve, ElementId levelId, bool structural)
         {
             var wall = new Wall { Location = new LocationCurve(curve), LevelId = levelId, StructuralUsage = structural };
@@ -137,6 +138,9 @@ namespace Autodesk.Revit.DB
             {
                 wall.SetTypeId(type.Id);
             }
+            wall.EnsureBuiltIn(BuiltInParameter.WALL_USER_HEIGHT_PARAM, "Unconnected Height", StorageType.Double, 10.0);
+            wall.EnsureBuiltIn(BuiltInParameter.WALL_BASE_OFFSET, "Base Offset", StorageType.Double, 0.0);
+            wall.AddPhaseParameters();
             return document.AddNew(wall);
         }
 
@@ -148,6 +152,138 @@ namespace Autodesk.Revit.DB
             wall.EnsureBuiltIn(BuiltInParameter.WALL_USER_HEIGHT_PARAM, "Unconnected Height", StorageType.Double, height);
             wall.EnsureBuiltIn(BuiltInParameter.WALL_BASE_OFFSET, "Base Offset", StorageType.Double, offset);
             return wall;
+        }
+
+        /// <summary>The solid a straight wall given no geometry gets (see ComputedSolid).</summary>
+        protected override List<GeometryObject> ComputedGeometry()
+        {
+            Solid solid = ComputedSolid();
+            return solid == null ? null : new List<GeometryObject> { solid };
+        }
+
+        protected override BoundingBoxXYZ ComputedBoundingBox() => ComputedSolid()?.GetBoundingBox() ?? base.ComputedBoundingBox();
+
+        /// <summary>
+        /// The plainest solid of a straight wall given no geometry: a box along its location line, as wide as the
+        /// wall and as high as its height parameter above its base offset, with a rectangular opening through it for
+        /// each door or window it hosts. An opening is centred on the instance's location and rises from it; it is as
+        /// wide as the symbol's plan diagonal and as high as the symbol's box (5 by 5 for a symbol without a box, the
+        /// width the legend command takes then). Faces and edges carry references (SURFACE:n, LINEAR:n).
+        /// </summary>
+        private Solid ComputedSolid()
+        {
+            double height = get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM)?.AsDouble() ?? 0;
+            if (Document == null || Geometry?.Count > 0 || !(Location is LocationCurve lc) || !(lc.Curve is Line line) || Width <= 0 || height <= 0)
+            {
+                return null;
+            }
+            XYZ start = line.GetEndPoint(0), along = line.Direction, across = new XYZ(-along.Y, along.X, 0).Normalize();
+            double length = line.Length, half = Width / 2;
+            double z0 = start.Z + (get_Parameter(BuiltInParameter.WALL_BASE_OFFSET)?.AsDouble() ?? 0), z1 = z0 + height;
+            // A point at distance u along the line, height z, on side s (-1 or 1) of the wall.
+            XYZ P(double u, double z, int s) => new XYZ(start.X + along.X * u + across.X * half * s, start.Y + along.Y * u + across.Y * half * s, z);
+
+            var openings = new List<(double a, double b, double c, double e)>();
+            foreach (FamilyInstance fi in FindInserts(false, false, false, false).Select(Document.GetElement).OfType<FamilyInstance>())
+            {
+                long category = fi.CategoryId.Value;
+                if ((category != (long)BuiltInCategory.OST_Doors && category != (long)BuiltInCategory.OST_Windows) || !(fi.Location is LocationPoint lp))
+                {
+                    continue;
+                }
+                BoundingBoxXYZ box = fi.Symbol?.get_BoundingBox(null);
+                double w = box == null ? 5 : new XYZ(box.Min.X, box.Min.Y, 0).DistanceTo(new XYZ(box.Max.X, box.Max.Y, 0));
+                double h = box == null ? 5 : box.Max.Z - box.Min.Z;
+                double u = (lp.Point - start).DotProduct(along);
+                var o = (a: Math.Max(0, u - w / 2), b: Math.Min(length, u + w / 2), c: Math.Max(z0, lp.Point.Z), e: Math.Min(z1, lp.Point.Z + h));
+                if (o.a < o.b && o.c < o.e)
+                {
+                    openings.Add(o);
+                }
+            }
+
+            var faces = new List<Face>();
+            var edges = new List<Edge>();
+            void AddFace(XYZ origin, XYZ x, XYZ y, double width, double depth, double? area = null) => faces.Add(new PlanarFace(origin, x, y)
+            {
+                ParameterBox = new BoundingBoxUV(0, 0, width, depth),
+                Area = area ?? width * depth,
+                Reference = Reference.CreateSubReference(this, ElementReferenceType.REFERENCE_TYPE_SURFACE, faces.Count + 1),
+            });
+            void AddEdge(XYZ p, XYZ q) => edges.Add(new Edge(Line.CreateBound(p, q))
+            {
+                Reference = Reference.CreateSubReference(this, ElementReferenceType.REFERENCE_TYPE_LINEAR, edges.Count + 1),
+            });
+            // The parts of the bottom (or top) edge that no opening touches.
+            IEnumerable<(double from, double to)> Uncut(double z)
+            {
+                double from = 0;
+                foreach (var o in openings.Where(o => o.c == z || o.e == z).OrderBy(o => o.a))
+                {
+                    if (o.a > from)
+                    {
+                        yield return (from, o.a);
+                    }
+                    from = Math.Max(from, o.b);
+                }
+                if (from < length)
+                {
+                    yield return (from, length);
+                }
+            }
+
+            double sideArea = length * height - openings.Sum(o => (o.b - o.a) * (o.e - o.c));
+            AddFace(P(0, z0, -1), along, XYZ.BasisZ, length, height, sideArea);
+            AddFace(P(length, z0, 1), along.Negate(), XYZ.BasisZ, length, height, sideArea);
+            AddFace(P(0, z1, -1), along, across, length, Width);
+            AddFace(P(0, z0, 1), along, across.Negate(), length, Width);
+            AddFace(P(0, z0, 1), across.Negate(), XYZ.BasisZ, Width, height);
+            AddFace(P(length, z0, -1), across, XYZ.BasisZ, Width, height);
+            var corners = new List<(double u, double z)> { (0, z0), (0, z1), (length, z0), (length, z1) };
+            foreach (var o in openings)
+            {
+                AddFace(P(o.a, o.c, -1), across, XYZ.BasisZ, Width, o.e - o.c);
+                AddFace(P(o.b, o.c, 1), across.Negate(), XYZ.BasisZ, Width, o.e - o.c);
+                if (o.e < z1)
+                {
+                    AddFace(P(o.a, o.e, 1), along, across.Negate(), o.b - o.a, Width);
+                }
+                if (o.c > z0)
+                {
+                    AddFace(P(o.a, o.c, -1), along, across, o.b - o.a, Width);
+                }
+                corners.AddRange(new[] { (o.a, o.c), (o.b, o.c), (o.a, o.e), (o.b, o.e) });
+            }
+            foreach (int s in new[] { -1, 1 })
+            {
+                foreach (double z in new[] { z0, z1 })
+                {
+                    foreach ((double from, double to) in Uncut(z))
+                    {
+                        AddEdge(P(from, z, s), P(to, z, s));
+                    }
+                }
+                AddEdge(P(0, z0, s), P(0, z1, s));
+                AddEdge(P(length, z0, s), P(length, z1, s));
+                foreach (var o in openings)
+                {
+                    AddEdge(P(o.a, o.c, s), P(o.a, o.e, s));
+                    AddEdge(P(o.b, o.c, s), P(o.b, o.e, s));
+                    if (o.e < z1)
+                    {
+                        AddEdge(P(o.a, o.e, s), P(o.b, o.e, s));
+                    }
+                    if (o.c > z0)
+                    {
+                        AddEdge(P(o.a, o.c, s), P(o.b, o.c, s));
+                    }
+                }
+            }
+            foreach ((double u, double z) in corners)
+            {
+                AddEdge(P(u, z, -1), P(u, z, 1));
+            }
+            return new Solid(faces, edges) { Volume = sideArea * Width };
         }
     }
 

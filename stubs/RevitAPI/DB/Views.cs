@@ -96,7 +96,12 @@ namespace Autodesk.Revit.DB
 
         public ElementId AssociatedAssemblyInstanceId { get; set; } = ElementId.InvalidElementId;
 
-        public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Medium;
+        /// <summary>Kept in VIEW_DETAIL_LEVEL, which the views the API creates hold writable.</summary>
+        public ViewDetailLevel DetailLevel
+        {
+            get => (ViewDetailLevel)get_Parameter(BuiltInParameter.VIEW_DETAIL_LEVEL).AsInteger();
+            set => EnsureBuiltIn(BuiltInParameter.VIEW_DETAIL_LEVEL, "Detail Level", StorageType.Integer, (int)value);
+        }
 
         public DisplayStyle DisplayStyle { get; set; } = DisplayStyle.HLR;
 
@@ -297,7 +302,7 @@ namespace Autodesk.Revit.DB
                 case BuiltInParameter.VIEW_TEMPLATE_FOR_SCHEDULE:
                     return TransientParameter(parameterId, StorageType.ElementId, ViewTemplateId);
                 case BuiltInParameter.VIEW_DETAIL_LEVEL:
-                    return TransientParameter(parameterId, StorageType.Integer, (int)DetailLevel);
+                    return TransientParameter(parameterId, StorageType.Integer, (int)ViewDetailLevel.Medium);
                 default:
                     return base.ComputedParameter(parameterId);
             }
@@ -320,6 +325,7 @@ namespace Autodesk.Revit.DB
                 view.EnsureBuiltIn(BuiltInParameter.VIEWER_VOLUME_OF_INTEREST_CROP, "Scope Box", StorageType.ElementId, ElementId.InvalidElementId);
                 view.EnsureBuiltIn(BuiltInParameter.VIEWER_ANNOTATION_CROP_ACTIVE, "Annotation Crop", StorageType.Integer, 0);
                 view.EnsureBuiltIn(BuiltInParameter.VIEWER_BOUND_OFFSET_FAR, "Far Clip Offset", StorageType.Double, 30.0);
+                view.EnsureBuiltIn(BuiltInParameter.VIEW_DETAIL_LEVEL, "Detail Level", StorageType.Integer, (int)ViewDetailLevel.Medium);
                 document.AddNew(new ViewCropBoxElement(view.Id));
             }
             return view;
