@@ -9,7 +9,7 @@ namespace EvraVio.CYROREX.Tests.Commands
 {
     /// <summary>
     /// Elements for the spot, tag and dimension tests: a level with a floor plan, and boxes whose solids carry
-    /// faces with references (the stand-in takes geometry from the model, it computes none).
+    /// faces with references (the stand-in takes their geometry from the model).
     /// </summary>
     internal static class AnnotationTestModel
     {
