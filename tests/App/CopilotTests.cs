@@ -4,14 +4,11 @@ using Autodesk.Revit.UI;
 
 using EvraVio.CYROREX.Analytics;
 using EvraVio.CYROREX.Core.CommandQueue;
-using EvraVio.CYROREX.Core.JSON;
 using EvraVio.CYROREX.Core.State;
 using EvraVio.CYROREX.Model;
 using EvraVio.CYROREX.Model.CommandSettings.Views;
 using EvraVio.CYROREX.Model.Enums;
 using EvraVio.CYROREX.Model.JSON;
-using EvraVio.CYROREX.Model.Settings.Dimension;
-using EvraVio.CYROREX.Model.Settings.NamingScheme;
 using EvraVio.CYROREX.Model.Task;
 using EvraVio.CYROREX.Revit;
 using EvraVio.CYROREX.Revit.CYROREXCopilot;
@@ -107,9 +104,7 @@ namespace EvraVio.CYROREX.Tests.App
 
         /// <summary>
         /// The service's task answer through the add-in's steps up to the task that is handed on to
-        /// run. CopilotTaskProcessor.GetGeneratedCYROREXItemList stops on a level task here: the
-        /// panel's state holds no Levels category (only the ribbon path adds it), so the task is read
-        /// from its JSON with the converters that step uses.
+        /// run.
         /// </summary>
         [Fact]
         public void ATaskAnswer_BecomesACreateViewsTask_ForTheLevelItNames()
@@ -120,12 +115,11 @@ namespace EvraVio.CYROREX.Tests.App
                 service.ExecuteDecision(intake.Route, intake.SanitizedQuery, new JArray()).ToString());
 
             var taskJson = CopilotTaskProcessor.ApplySettingsModifications(answer.SettingsToModify, answer.TaskJson);
-            var task = Assert.Single(JsonConvert.DeserializeObject<CYROREXItemList>(taskJson, new CYROREXTaskSettingsJsonConverter(),
-                new NamingUnitJsonConverter(), new CYROREXTaskCommandJsonConverter(), new BaseDimensionCategorySettingJsonConverter()).Tasks);
+            var task = Assert.Single(CopilotTaskProcessor.GetGeneratedCYROREXItemList(taskJson).Tasks);
             Assert.True(CopilotElementMatcher.ApplyPreSelectedElementsToTask(task, intake.ElementsIfTaskGenerationRun));
 
             Assert.Equal((ItemAction.Create, TaskObject.View, TaskObject.Level), (task.Action, task.ActionObject, task.ProjectElement));
-            var plan = Assert.Single(((ViewCreationSettings)task.Settings).AllViewCreationSettings);
+            var plan = Assert.Single(((ViewCreationSettings)task.Settings).AllViewCreationSettings, s => s.MakeView);
             Assert.Equal(doc.GetElement(new ElementId(400L)).UniqueId, plan.ViewFamilyTypeId);
             var levels = Assert.Single(task.ElementSelectionLists, l => l.CategoryId == (int)BuiltInCategory.OST_Levels);
             Assert.Equal(new[] { doc.GetElement(new ElementId(312L)).UniqueId }, levels.SelectedFilteredElements);

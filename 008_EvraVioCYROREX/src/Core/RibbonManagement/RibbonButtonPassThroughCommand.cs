@@ -389,7 +389,7 @@ namespace EvraVio.CYROREX.Core.RibbonManagement
         /// branch clears its list before rebuilding so repeated clicks don't pile up duplicates. A
         /// category is added only when no entry with that id exists yet.
         /// </summary>
-        private void CreateCategoryViewModelBasedOnCYROREXTaskForSelection(CYROREXTask cyrorexTask)
+        internal static void CreateCategoryViewModelBasedOnCYROREXTaskForSelection(CYROREXTask cyrorexTask)
         {
             var projectElement = cyrorexTask.ProjectElement;
 

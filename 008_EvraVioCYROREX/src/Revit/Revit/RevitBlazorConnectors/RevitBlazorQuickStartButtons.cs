@@ -145,7 +145,7 @@ public class RevitBlazorQuickStartButtons
 
             var description = GetRoomsSubPriorityDescription(subPriority);
             task.Name = $"{description} by Rooms";
-            TaskBundleExecuteHelper.ExecuteTask(task);
+            TaskBundleExecuteHelper.ExecuteTask(task, true);
             RevitBlazorRevitSide.OpenSnackBar(
                 $"{description} for {selectedRooms.Count} room(s).",
                 ReportType.Notification);
@@ -209,7 +209,7 @@ public class RevitBlazorQuickStartButtons
 
             var description = GetScopeBoxesSubPriorityDescription(subPriority);
             scopeBoxTask.Name = $"{description} by Scope Boxes";
-            TaskBundleExecuteHelper.ExecuteTask(scopeBoxTask);
+            TaskBundleExecuteHelper.ExecuteTask(scopeBoxTask, true);
             RevitBlazorRevitSide.OpenSnackBar(
                 $"{description} for {selectedScopeBoxes.Count} scope box(es).",
                 ReportType.Notification);
@@ -250,7 +250,7 @@ public class RevitBlazorQuickStartButtons
 
                 var description = GetAssembliesSubPriorityDescription(subPriority);
                 assemblyTask.Name = $"{description} by Assemblies";
-                TaskBundleExecuteHelper.ExecuteTask(assemblyTask);
+                TaskBundleExecuteHelper.ExecuteTask(assemblyTask, true);
                 // Unlike the other branches, this one shows no information snackbar.
                 return;
             }
@@ -293,7 +293,7 @@ public class RevitBlazorQuickStartButtons
 
         var levelDescription = GetLevelsSubPriorityDescription(levelSubPriority);
         level0Task.Name = $"{levelDescription} by Levels";
-        TaskBundleExecuteHelper.ExecuteTask(level0Task);
+        TaskBundleExecuteHelper.ExecuteTask(level0Task, true);
     }
 
     /// <summary>
@@ -472,7 +472,7 @@ public class RevitBlazorQuickStartButtons
             }
         }
 
-        TaskBundleExecuteHelper.ExecuteTask(task);
+        TaskBundleExecuteHelper.ExecuteTask(task, true);
     }
 
     /// <summary>
@@ -623,7 +623,7 @@ public class RevitBlazorQuickStartButtons
             }
         }
 
-        TaskBundleExecuteHelper.ExecuteTask(task);
+        TaskBundleExecuteHelper.ExecuteTask(task, true);
         var names = string.Join(", ", selectedCategories.Select(c => c.Name));
         RevitBlazorRevitSide.OpenSnackBar(
             $"Dimensioning {selectedCategories.Count} categor{(selectedCategories.Count == 1 ? "y" : "ies")} ({names}) in the active view.",
