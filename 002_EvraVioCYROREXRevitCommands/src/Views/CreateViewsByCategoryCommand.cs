@@ -913,7 +913,7 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 				}
 				else
 				{
-					elevation.get_Parameter(BuiltInParameter.VIEWER_BOUND_OFFSET_FAR).Set(2);
+					elevation.get_Parameter(BuiltInParameter.VIEWER_BOUND_OFFSET_FAR).Set(2.0);
 				}
 				
 				tx.Commit();

@@ -621,6 +621,8 @@ namespace Autodesk.Revit.DB
             var top = Transform.CreateTranslation(offset);
             foreach (CurveLoop loop in profileLoops)
             {
+                // A clockwise outline has its side faces run from each line's end, so they point out of the solid.
+                bool clockwise = !loop.IsCounterclockwise(extrusionDir);
                 foreach (Curve c in loop)
                 {
                     edges.Add(new Edge(c));
@@ -628,8 +630,16 @@ namespace Autodesk.Revit.DB
                     edges.Add(new Edge(Line.CreateBound(c.GetEndPoint(0), c.GetEndPoint(0) + offset)));
                     if (c is Line line)
                     {
-                        // The side face spans the line's length and the extrusion distance.
-                        faces.Add(new PlanarFace(line.GetEndPoint(0), line.Direction, extrusionDir) { ParameterBox = new BoundingBoxUV(0, 0, line.Length, extrusionDist) });
+                        XYZ a = line.GetEndPoint(clockwise ? 1 : 0), b = line.GetEndPoint(clockwise ? 0 : 1);
+                        // The side face spans the line's length and the extrusion distance; its loop starts up its far side.
+                        var face = new PlanarFace(a, b - a, extrusionDir) { ParameterBox = new BoundingBoxUV(0, 0, line.Length, extrusionDist) };
+                        var sides = new EdgeArray();
+                        sides.Append(new Edge(Line.CreateBound(b, b + offset)));
+                        sides.Append(new Edge(Line.CreateBound(b + offset, a + offset)));
+                        sides.Append(new Edge(Line.CreateBound(a + offset, a)));
+                        sides.Append(new Edge(Line.CreateBound(a, b)));
+                        face.EdgeLoops.Append(sides);
+                        faces.Add(face);
                     }
                 }
                 if (loop.HasPlane())

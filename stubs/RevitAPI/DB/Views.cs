@@ -308,6 +308,14 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>The viewer parameters of a graphical view: its scope box, annotation crop and far clip.</summary>
+        internal void AddViewerParameters()
+        {
+            EnsureBuiltIn(BuiltInParameter.VIEWER_VOLUME_OF_INTEREST_CROP, "Scope Box", StorageType.ElementId, ElementId.InvalidElementId);
+            EnsureBuiltIn(BuiltInParameter.VIEWER_ANNOTATION_CROP_ACTIVE, "Annotation Crop", StorageType.Integer, 0);
+            EnsureBuiltIn(BuiltInParameter.VIEWER_BOUND_OFFSET_FAR, "Far Clip Offset", StorageType.Double, 30.0);
+        }
+
         /// <summary>Sets up a view created by an API call in the given document.</summary>
         internal static T Setup<T>(Document document, T view, ElementId viewFamilyTypeId, ViewType viewType, string baseName) where T : View
         {
@@ -321,10 +329,7 @@ namespace Autodesk.Revit.DB
             view.EnsureBuiltIn(BuiltInParameter.VIEW_SCALE, "View Scale", StorageType.Integer, 100);
             if (viewType != ViewType.DrawingSheet && viewType != ViewType.Schedule)
             {
-                // The viewer parameters of a graphical view: its scope box, annotation crop and far clip.
-                view.EnsureBuiltIn(BuiltInParameter.VIEWER_VOLUME_OF_INTEREST_CROP, "Scope Box", StorageType.ElementId, ElementId.InvalidElementId);
-                view.EnsureBuiltIn(BuiltInParameter.VIEWER_ANNOTATION_CROP_ACTIVE, "Annotation Crop", StorageType.Integer, 0);
-                view.EnsureBuiltIn(BuiltInParameter.VIEWER_BOUND_OFFSET_FAR, "Far Clip Offset", StorageType.Double, 30.0);
+                view.AddViewerParameters();
                 view.EnsureBuiltIn(BuiltInParameter.VIEW_DETAIL_LEVEL, "Detail Level", StorageType.Integer, (int)ViewDetailLevel.Medium);
                 document.AddNew(new ViewCropBoxElement(view.Id));
             }
