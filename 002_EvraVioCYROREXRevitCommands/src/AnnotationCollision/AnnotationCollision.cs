@@ -226,9 +226,9 @@ public class AnnotationCollision
                     errorMessage = "Failed to initialize annotation collision detection " + exception.Message;
                 }
             }
-            // Reached only after an exception. The changes made so far are still assimilated, not
-            // rolled back, and null is returned.
-            transactionGroup.Assimilate();
+            // Reached only after an exception. The changes made so far are rolled back, and null
+            // is returned.
+            transactionGroup.RollBack();
         }
 
         return null;
@@ -275,9 +275,8 @@ public class AnnotationCollision
     }
 
     /// <summary>
-    /// Starts a transaction that the caller's transaction handle owns. The early null returns leave
-    /// it started, and the outer catch in ExportImageAnnotationCollision rolls back a started
-    /// transaction only on an exception.
+    /// Starts a transaction that the caller's transaction handle owns. The early null returns roll
+    /// it back before returning.
     /// </summary>
     private static CollisionGraphicsOverride ChangeViewGraphicsSettings(View view, Transaction t)
     {
@@ -286,6 +285,7 @@ public class AnnotationCollision
         t.Start("Change graphics");
         if (!view.AreGraphicsOverridesAllowed())
         {
+            t.RollBack();
             return null;
         }
 
@@ -317,6 +317,7 @@ public class AnnotationCollision
         // gives up with null.
         if (fillPattern is null)
         {
+            t.RollBack();
             return null;
         }
 
@@ -663,6 +664,7 @@ public class AnnotationCollision
 
         var textOrigin = sizes.SegmentTexts.FirstOrDefault()!.Origin;
         var possibleNewPoint = RevitPointToPixelPoint(view, textOrigin, bottomCurve, leftCurve, magnification);
+        var originPixelPoint = possibleNewPoint;
         var minimumWantedValue = 20.0;
         var lastUsedValue = 1000.0;
         var segmentTextsCount = sizes.SegmentTexts.Count;
@@ -674,8 +676,7 @@ public class AnnotationCollision
         }
 
         var lastMovementDirection = movementDirections.FirstOrDefault();
-        var xDirValue = Convert.ToInt32(lastMovementDirection!.X);
-        var yDirValue = Convert.ToInt32(lastMovementDirection.Y);
+        var (xDirValue, yDirValue) = DimensionDirectionToPixelStep(view, lastMovementDirection!);
         var segmentWithPixelValues = BuildDimensionSegmentAndPixelPoint(view, bottomCurve, leftCurve, magnification, sizes.SegmentTexts);
         var currentChoice = 0;
         var bestQuadrants = new List<QuadrantSquare>();
@@ -700,10 +701,10 @@ public class AnnotationCollision
                     break;
                 }
 
-                xDirValue = Convert.ToInt32(nextMovement.X);
-                yDirValue = Convert.ToInt32(nextMovement.Y);
+                (xDirValue, yDirValue) = DimensionDirectionToPixelStep(view, nextMovement);
                 lastMovementDirection = nextMovement;
                 movedDistanceFromOrigin = 0;
+                possibleNewPoint = originPixelPoint;
             }
 
             var sumResult = 0.0;
@@ -728,21 +729,31 @@ public class AnnotationCollision
             }
 
             allQuadrants.Add((lastUsedValue, possibleNewPoint, currentQuadrantSquares, lastMovementDirection));
-            // possibleNewPoint advances by the current step distance, and that distance itself
-            // grows each step. The offsets accumulate (0, 1, 2, …), unlike the segment boxes,
-            // which are offset from their originals.
-            possibleNewPoint = (possibleNewPoint.Item1 + (xDirValue * movedDistanceFromOrigin), possibleNewPoint.Item2 - (yDirValue * movedDistanceFromOrigin));
+            // possibleNewPoint is set to the offset tested next, measured from the original text
+            // pixel in the same way as the segment boxes.
+            possibleNewPoint = (originPixelPoint.Item1 + (xDirValue * (movedDistanceFromOrigin + 1)), originPixelPoint.Item2 - (yDirValue * (movedDistanceFromOrigin + 1)));
             movedDistanceFromOrigin++;
         }
 
         var lastPoint = PixelPointToRevitPoint(view, exportedImage.Width, exportedImage.Height, bottomCurve, leftCurve, possibleNewPoint);
-        var distanceMoved = textOrigin.DistanceTo(lastPoint);
+        var distanceMoved = PixelPointToRevitPoint(view, exportedImage.Width, exportedImage.Height, bottomCurve, leftCurve, originPixelPoint).DistanceTo(lastPoint);
         // movedDistanceFromOrigin is 0 only when the very first test passed, so no move is needed.
         var moveMovement = movedDistanceFromOrigin == 0 ? new XYZ(0, 0, 0) : lastMovementDirection;
         PaintQuadrantPixelsBlack(exportedImage, bestQuadrants);
         // Only the length of the pixel shift is converted back to model units; the direction comes
         // from the chosen movement vector.
         return moveMovement! * distanceMoved;
+    }
+
+    private static (int, int) DimensionDirectionToPixelStep(View view, XYZ direction)
+    {
+        // Plans map model X and Y straight to pixels; other views use their right and up directions.
+        if (!view.UpDirection.IsParallel(XYZ.BasisZ))
+        {
+            return (Convert.ToInt32(direction.X), Convert.ToInt32(direction.Y));
+        }
+
+        return (Convert.ToInt32(direction.DotProduct(view.RightDirection)), Convert.ToInt32(direction.DotProduct(view.UpDirection)));
     }
 
     private static void PaintQuadrantPixelsBlack(Bitmap image, List<QuadrantSquare> quadrantSquares)
@@ -969,10 +980,12 @@ public class AnnotationCollision
                     if (nextMovement is null)
                     {
                         // All directions are exhausted, so the test point with the lowest recorded
-                        // ratio is used. lastMaxPoint and lastMinPoint still hold the last tried
-                        // box, and that box is the one painted below.
+                        // ratio is used. lastMaxPoint and lastMinPoint are moved with it, so its
+                        // box is the one painted below.
                         var minPercentageValue = allPercentages.Select(p => p.Item2).Min();
                         lastTestPoint = allPercentages.FirstOrDefault(x => x.Item2.Equals(minPercentageValue)).Item1;
+                        lastMaxPoint = (maxPlacementPoint.Item1 + lastTestPoint.Item1 - testPointLocation.Item1, maxPlacementPoint.Item2 + lastTestPoint.Item2 - testPointLocation.Item2);
+                        lastMinPoint = (minPlacementPoint.Item1 + lastTestPoint.Item1 - testPointLocation.Item1, minPlacementPoint.Item2 + lastTestPoint.Item2 - testPointLocation.Item2);
                         break;
                     }
 
