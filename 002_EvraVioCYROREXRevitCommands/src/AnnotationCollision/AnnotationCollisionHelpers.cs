@@ -42,7 +42,7 @@ namespace EvraVio.CYROREX.Revit.Commands.AnnotationCollision
                     (XYZ.BasisX.AngleTo(facingDirection), XYZ.BasisX),
                     (new XYZ(1,-1,0).AngleTo(facingDirection), new XYZ(1,-1,0)),
                     (XYZ.BasisY.Negate().AngleTo(facingDirection), XYZ.BasisY.Negate()),
-                    (new XYZ(-1,-1,0).Negate().AngleTo(facingDirection), new XYZ(-1,-1,0).Negate()),
+                    (new XYZ(-1,-1,0).AngleTo(facingDirection), new XYZ(-1,-1,0)),
                     (XYZ.BasisX.Negate().AngleTo(facingDirection), XYZ.BasisX.Negate()),
                     (new XYZ(-1,1,0).AngleTo(facingDirection), new XYZ(-1,1,0)),
                 };
