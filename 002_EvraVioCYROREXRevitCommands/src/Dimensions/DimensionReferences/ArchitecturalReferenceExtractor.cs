@@ -401,11 +401,11 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
                 if (element.ModelElement.IsLinkedElement && references.Any())
                 {
                     // For a linked wall, the host document's reference cannot be used directly. A
-                    // single character is read from the linked stable representation: the
-                    // character after the UniqueId and one separator. The reference is then
+                    // face index is read from the linked stable representation: the text
+                    // after the UniqueId and one separator, up to the next. The reference is then
                     // rebuilt for the current document with that index.
                     var reference = references.FirstOrDefault()
-                        .ConvertToStableRepresentation(wall.Document).Remove(0, wall.UniqueId.Length).Substring(1, 1);
+                        .ConvertToStableRepresentation(wall.Document).Remove(0, wall.UniqueId.Length).Split(':')[1];
                     return Reference.ParseFromStableRepresentation(RevitState.Document,
                         ReferenceExtractorUtil.GetStableRepresentationString(element.ModelElement,
                             Convert.ToInt32(reference)));
@@ -429,7 +429,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
             if (element.ModelElement.IsLinkedElement)
             {
                 var reference = wallReference.ConvertToStableRepresentation(wall.Document)
-                    .Remove(0, wall.UniqueId.Length).Substring(1, 1);
+                    .Remove(0, wall.UniqueId.Length).Split(':')[1];
                 wallReference = Reference.ParseFromStableRepresentation(RevitState.Document,
                     ReferenceExtractorUtil.GetStableRepresentationString(element.ModelElement,
                         Convert.ToInt32(reference)));
@@ -467,7 +467,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
                 if (element.ModelElement.IsLinkedElement && references.Any())
                 {
                     var reference = references.FirstOrDefault()
-                        .ConvertToStableRepresentation(wall.Document).Remove(0, wall.UniqueId.Length).Substring(1, 1);
+                        .ConvertToStableRepresentation(wall.Document).Remove(0, wall.UniqueId.Length).Split(':')[1];
                     wallReference = Reference.ParseFromStableRepresentation(RevitState.Document,
                         ReferenceExtractorUtil.GetStableRepresentationString(element.ModelElement,
                             Convert.ToInt32(reference)));
@@ -487,7 +487,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
             if (element.ModelElement.IsLinkedElement)
             {
                 var reference = interiorReference.ConvertToStableRepresentation(wall.Document)
-                    .Remove(0, wall.UniqueId.Length).Substring(1, 1);
+                    .Remove(0, wall.UniqueId.Length).Split(':')[1];
                 interiorReference = Reference.ParseFromStableRepresentation(RevitState.Document,
                     ReferenceExtractorUtil.GetStableRepresentationString(element.ModelElement,
                         Convert.ToInt32(reference)));
@@ -727,8 +727,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
                         else 
                         {
                             // When no probe matched, a side face's index is taken from its stable
-                            // representation. The one character right after the "UniqueId:" prefix
-                            // is used, so this relies on that index being a single digit.
+                            // representation. The text right after the "UniqueId:" prefix, up to
+                            // the next separator, is used.
                             var directStr = directFaceReference.ConvertToStableRepresentation(wall.Document);
                             var sideFaces = HostObjectUtils.GetSideFaces(wall, ShellLayerType.Exterior).ToList();
                             // This indexes [0] without checking, so it throws when the wall
@@ -736,8 +736,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
                             var exteriorStr = sideFaces[0].ConvertToStableRepresentation(wall.Document);
                             var prefix = wall.UniqueId + ":";
                             
-                            var dirIndexStr = directStr.Remove(0, prefix.Length).Substring(0, 1);
-                            var extIndexStr = exteriorStr.Remove(0, prefix.Length).Substring(0, 1);
+                            var dirIndexStr = directStr.Remove(0, prefix.Length).Split(':')[0];
+                            var extIndexStr = exteriorStr.Remove(0, prefix.Length).Split(':')[0];
                             
                             var o = Math.Round(line.Direction.Y, 1);
                             var directionString = o.ToString();
@@ -900,8 +900,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
                              var exteriorStr = sideFaces[0].ConvertToStableRepresentation(wall.Document);
                              var prefix = wall.UniqueId + ":";
                              
-                             var dirIndexStr = directStr.Remove(0, prefix.Length).Substring(0, 1);
-                             var extIndexStr = exteriorStr.Remove(0, prefix.Length).Substring(0, 1);
+                             var dirIndexStr = directStr.Remove(0, prefix.Length).Split(':')[0];
+                             var extIndexStr = exteriorStr.Remove(0, prefix.Length).Split(':')[0];
                              
                              var o = Math.Round(line.Direction.Y, 1);
                              var directionString = o.ToString();
@@ -1375,7 +1375,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
             // ways along the wall line to find the jamb positions.
             var woWidth = topEdge != null
                 ? topEdge.Length
-                : fi.get_Parameter(BuiltInParameter.GENERIC_WIDTH).AsDouble();
+                : (fi.get_Parameter(BuiltInParameter.GENERIC_WIDTH)
+                   ?? fi.Symbol.get_Parameter(BuiltInParameter.GENERIC_WIDTH)).AsDouble();
 
             var midpoint = topEdge != null ? topEdge.Midpoint() : locationPoint.Point;
 
@@ -1409,8 +1410,9 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
             }
 
             // With fewer than two faces, the interior edges closest to each probe point are used.
-            // FirstOrDefault on an empty edge list would make .Reference throw.
+            // With no interior edges, the faces found so far are returned.
             if (refs.Count > 1) return refs;
+            if (!interiorEdges.Any()) return refs;
 
             var sortedInterior = interiorEdges.OrderBy(e => e.AsCurve().Distance(rightPoint)).ToList();
             var sortedInterior2 = interiorEdges.OrderBy(e => e.AsCurve().Distance(leftPoint)).ToList();
