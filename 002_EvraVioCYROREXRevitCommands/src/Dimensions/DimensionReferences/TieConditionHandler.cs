@@ -356,6 +356,10 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
                   && firstElementBeingDimensioned.ModelElement.Element.LevelId != ElementId.InvalidElementId)
                 {
                     levelIdOfWallOrMullion = firstElementBeingDimensioned.ModelElement.Element.LevelId;
+                    if ((firstElementBeingDimensioned.ModelElement.Element as FamilyInstance)?.Host is Wall levelHostWall)
+                    {
+                        doorOrWindowHostedWall = levelHostWall;
+                    }
                 }
                 else
                 {
@@ -385,7 +389,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
             if (levelElement is not null && doorOrWindowHostedWall is not null)
             {
                 //When base offset of the wall is **zero**, return the reference of the **level to which wall hosts to**
-                var baseOffset = categoryId == (int)BuiltInCategory.OST_Walls
+                var baseOffset = categoryId == (int)BuiltInCategory.OST_Walls || firstElementBeingDimensioned.ModelElement.Element is Mullion
                     ? doorOrWindowHostedWall.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET).AsDouble()
                     : firstElementBeingDimensioned.ModelElement.Element.get_Parameter(BuiltInParameter.INSTANCE_FREE_HOST_OFFSET_PARAM).AsDouble();
 
