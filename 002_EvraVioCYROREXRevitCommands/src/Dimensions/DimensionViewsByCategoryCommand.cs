@@ -676,7 +676,8 @@ public class DimensionViewsByCategoryCommand : CYROREXExternalCommand
                                     {
                                         Arc arc = Arc.Create(reviseReferencePoint, 1.5, 0, Math.PI * 2, XYZ.BasisX, XYZ.BasisY);
 
-                                        (((CurveElement)doc.Create.NewDetailCurve(view, arc)).LineStyle as GraphicsStyle).GraphicsStyleCategory.LineColor = new Color(255, 0, 0);
+                                        DetailCurve reviseCircle = doc.Create.NewDetailCurve(view, arc);
+                                        view.SetElementOverrides(reviseCircle.Id, new OverrideGraphicSettings().SetProjectionLineColor(new Color(255, 0, 0)));
                                     }
 
                                     transaction.Commit();
