@@ -113,8 +113,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.Helpers
             // orientation so distances along them are measured from the same end.
             var curveDir = moveCurve.Direction();
             //Special Case where Y is parallel to Hostdirection and X == 0
-            if (System.Math.Round(curveDir.X, 1) == 0 && curveDir.Y.ToString().Contains('-') ||
-                Math.Round(curveDir.Y, 1) == 0 && curveDir.Y.ToString().Contains('-'))
+            if (System.Math.Round(curveDir.X, 1) == 0 && curveDir.Y < 0 ||
+                Math.Round(curveDir.Y, 1) == 0 && curveDir.X < 0)
             {
                 moveCurve = moveCurve.CreateReversed();
             }
