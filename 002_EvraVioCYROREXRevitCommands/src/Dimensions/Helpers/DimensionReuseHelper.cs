@@ -853,8 +853,8 @@ public static class DimensionReuseHelper
     }
 
     /// <summary>
-    /// Uses the existing line's direction and spans the references' projections onto the horizontal
-    /// perpendicular, padded by 2.0 model units at each end. With fewer than two located
+    /// Uses the existing line's direction and position and spans the references' projections onto
+    /// that direction, padded by 2.0 model units at each end. With fewer than two located
     /// references, or on any error, the existing line is kept.
     /// </summary>
     private static Line CalculateOptimalDimensionLine(Line existingLine, Line newLine,
@@ -904,17 +904,17 @@ public static class DimensionReuseHelper
 
             foreach (var point in referencePoints)
             {
-                var projection = point.DotProduct(perpendicularDir);
+                var projection = point.DotProduct(dimensionDirection);
                 minProjection = Math.Min(minProjection, projection);
                 maxProjection = Math.Max(maxProjection, projection);
             }
 
             var offset = 2.0;
 
-            var startPoint = perpendicularDir * (minProjection - offset) +
-                             existingLine.GetEndPoint(0).DotProduct(dimensionDirection) * dimensionDirection;
-            var endPoint = perpendicularDir * (maxProjection + offset) +
-                           existingLine.GetEndPoint(0).DotProduct(dimensionDirection) * dimensionDirection;
+            var basePoint = existingLine.GetEndPoint(0) -
+                            existingLine.GetEndPoint(0).DotProduct(dimensionDirection) * dimensionDirection;
+            var startPoint = basePoint + dimensionDirection * (minProjection - offset);
+            var endPoint = basePoint + dimensionDirection * (maxProjection + offset);
 
 
             return Line.CreateBound(startPoint, endPoint);
