@@ -162,6 +162,11 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.Plan
             var geometry = wall.get_Geometry(options);
             if (geometry == null) return;
 
+            // Linked geometry is read in the link's own coordinates, so it is matched against the
+            // wall's untransformed location arc.
+            if (modelElement.IsLinkedElement && wall.Location is LocationCurve localCurve && localCurve.Curve is Arc localArc)
+                arc = localArc;
+
             Reference archLengthReference = null;
             Reference firstEndReference = null;
             Reference secondEndReference = null;
@@ -269,10 +274,12 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.Plan
                 archLengthReference = archLengthReference?.CreateLinkReference(modelElement.RevitLinkInstance);
                 firstEndReference = firstEndReference?.CreateLinkReference(modelElement.RevitLinkInstance);
                 secondEndReference = secondEndReference?.CreateLinkReference(modelElement.RevitLinkInstance);
+                if (wallOffsetSideReference != null && wallOffsetSideReference.LinkedElementId == ElementId.InvalidElementId)
+                    wallOffsetSideReference = wallOffsetSideReference.CreateLinkReference(modelElement.RevitLinkInstance);
             }
 
-            // The radial reference is the side face and is not wrapped for links, unlike the three
-            // references above.
+            // The radial reference is the side face, wrapped for links like the three references
+            // above unless it already refers into the link.
             arcRefinery.ArcReferenceForRadial = wallOffsetSideReference;
             arcRefinery.ArcReferenceForArchLength = archLengthReference;
             arcRefinery.FirstEndReference = firstEndReference;
