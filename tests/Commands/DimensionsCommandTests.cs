@@ -52,5 +52,39 @@ namespace EvraVio.CYROREX.Tests.Commands
             Assert.Equal(-8, strings["901,902,903"], 6);
             Assert.Equal(-6, strings["901,903"], 6);
         }
+
+        [Fact]
+        public void DiagonalParallelWalls_GetAnInteriorDimensionAcrossThem()
+        {
+            const string wallType = "{ \"id\": 1000, \"class\": \"WallType\", \"name\": \"Generic 8in\", \"width\": 0.6667 }";
+            string wall(long id, double x0, double y0, double x1, double y1) =>
+                "{ \"id\": " + id + ", \"class\": \"Wall\", \"type\": 1000, \"level\": 311, \"location\": { \"curve\": { \"line\": [[" + x0 + "," + y0 + ",0],[" + x1 + "," + y1 + ",0]] } } }";
+            var doc = CommandTestDocument.Open(AnnotationTestModel.Level, AnnotationTestModel.PlanType, AnnotationTestModel.Plan, wallType,
+                "{ \"id\": 800, \"class\": \"DimensionType\", \"name\": \"Linear\", \"styleType\": \"Linear\" }",
+                wall(1001, 0, 0, 20, 20), wall(1002, 10, 0, 30, 20));
+            var view = doc.Get<View>(500);
+            var settings = new DimensionViewByCategorySettings
+            {
+                SelectionMode = SelectionModeEnum.ByView,
+                DimensionCategoryOrGroupSettings = new List<BaseDimensionCategorySetting>
+                {
+                    new DimensionCategorySetting
+                    {
+                        CategoryId = (int)BuiltInCategory.OST_Walls,
+                        ReferencesSelectedIndexes = new List<int> { 0 },
+                        DimensionOptions = new List<DimensionOption> { DimensionOption.InteriorDimensions },
+                        DimensionOffset = 0,
+                        DimStyleTypeId = doc.Get<Element>(800).UniqueId,
+                    }
+                }
+            };
+            var unit = Assert.Single(new DimensionViewsByCategoryCommand().Execute(settings, CommandTestDocument.Units(view, doc.Get<Element>(1001), doc.Get<Element>(1002)),
+                new CYROREXGroupElementUnits(), _ => { }));
+            var line = (Line)Assert.Single(doc.All<Dimension>()).Curve;
+            Assert.Equal(unit.OutputUniqueIds, doc.All<Dimension>().Select(d => d.UniqueId));
+            // The walls run along (1,1): the dimension line runs across them and starts on one of them.
+            Assert.Equal(0, line.Direction.DotProduct(new XYZ(1, 1, 0)), 6);
+            Assert.Contains(Math.Round(line.Origin.Y - line.Origin.X, 6), new[] { 0.0, -10.0 });
+        }
     }
 }

@@ -164,7 +164,10 @@ public class DimensionRefineryPlanArchitectural : DimensionRefinery
 
                     if (wall is not null)
                     {
-                        var offsetpoint = XYZUtil.MovePointByVectorAndDistance(point, wall.Orientation, 0.5);
+                        var roomPoint = element.IsLinkedElement
+                            ? element.RevitLinkInstance.GetTotalTransform().Inverse.OfPoint(point)
+                            : point;
+                        var offsetpoint = XYZUtil.MovePointByVectorAndDistance(roomPoint, wall.Orientation, 0.5);
                         if (room.IsPointInRoom(offsetpoint))
                         {
                             ((WallDimElement)curve).StoredReference = WallLocationReference.PlanFinishFaceInterior;
@@ -224,8 +227,8 @@ public class DimensionRefineryPlanArchitectural : DimensionRefinery
             }
 
             var groupOfPoints = PolyLine.Create(intersectingPoints);
-            var start = groupOfPoints.GetOutline().MaximumPoint;
-            var end = groupOfPoints.GetOutline().MinimumPoint;
+            var start = intersectingPoints.OrderBy(p => p.DotProduct(dimLine.Direction)).Last();
+            var end = intersectingPoints.OrderBy(p => p.DotProduct(dimLine.Direction)).First();
 
             if (start.DistanceTo(end) > doc.Application.ShortCurveTolerance)
                 refinery.Line = Line.CreateBound(end, start);
