@@ -347,7 +347,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.Plan
                                         // lies on the wall face.
                                         if (wallDataGroup.Line.Length < overallWallCurve.Length - 2)
                                         {
-                                            var line = wallDataGroup.Line;
+                                            var line = overallWallCurve as Line ?? wallDataGroup.Line;
                                             // Lines pointing toward negative X or Y are reversed
                                             // before the offset, so that OffsetLineIn2D moves
                                             // every line to the same side relative to the positive
@@ -451,7 +451,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.Plan
                                         var overallWallsDimensionLine = wallDataGroup.Line;
                                         if (wallDataGroup.Line.Length < overallWallCurve.Length - 2)
                                         {
-                                            var line = wallDataGroup.Line;
+                                            var line = overallWallCurve as Line ?? wallDataGroup.Line;
                                             overallWallsDimensionLine = (line.Direction.IsParallel(XYZ.BasisX) && Math.Round(line.Direction.X, 1) < 0 && Math.Round(wallDataGroup.Line.Direction.X, 1) >= 0) ||
                                                  (line.Direction.IsParallel(XYZ.BasisY) && Math.Round(line.Direction.Y, 1) < 0 && Math.Round(wallDataGroup.Line.Direction.Y, 1) >= 0) ?
                                                 DimensionRefineryHelper.OffsetLineIn2D(line.CreateReversed() as Line, wall.Width / 2, true) : DimensionRefineryHelper.OffsetLineIn2D(line, wall.Width / 2, true);
@@ -598,8 +598,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.Plan
                 // A negative-pointing line is reversed first.
                 if (wallAndRoomBoundaryLine.Line.Length < overallWallCurve.Length - 2)
                 {
-                    // The cast assumes a straight wall. A curved location curve makes this null.
-                    var lineDirectionBasedOnOverallWallsDimension = overallWallCurve as Line;
+                    // The cast assumes a straight wall. A curved location curve falls back to the exterior line.
+                    var lineDirectionBasedOnOverallWallsDimension = overallWallCurve as Line ?? wallAndRoomBoundaryLine.Line;
                     overallWallsDimensionLine = (lineDirectionBasedOnOverallWallsDimension.Direction.IsParallel(XYZ.BasisX) && Math.Round(lineDirectionBasedOnOverallWallsDimension.Direction.X, 1) < 0 && Math.Round(wallAndRoomBoundaryLine.Line.Direction.X, 1) >= 0) ||
                          (lineDirectionBasedOnOverallWallsDimension.Direction.IsParallel(XYZ.BasisY) && Math.Round(lineDirectionBasedOnOverallWallsDimension.Direction.Y, 1) < 0 && Math.Round(wallAndRoomBoundaryLine.Line.Direction.Y, 1) >= 0) ?
                         DimensionRefineryHelper.OffsetLineIn2D(lineDirectionBasedOnOverallWallsDimension.CreateReversed() as Line, wall.Width / 2, true) : DimensionRefineryHelper.OffsetLineIn2D(lineDirectionBasedOnOverallWallsDimension, wall.Width / 2, true);
@@ -671,7 +671,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.Plan
             var wallsForFinalDimension = exteriorWallsInView.Where(x => x.Line != null).ToList();
             // The last wall supplies the minimum-coordinate corner edge and the first wall
             // supplies the maximum one. The axis is Y for runs along Y and X otherwise.
-            var edgesFirstElement = DimensionRefineryPlanUtilities.GetWallCornerEdgesWithinExteriorLine(lastWallAndLine.Item1, lastWallAndLine.Item2, wallsAndRoomBoundaryLines);
+            var edgesFirstElement = DimensionRefineryPlanUtilities.GetWallCornerEdgesWithinExteriorLine(lastWallAndLine.Item1, lastWallAndLine.Item2, wallsForFinalDimension);
             if (edgesFirstElement.Any())
             {
                 // Each edge's start point is compared, and the first edge at the exact minimum
@@ -784,7 +784,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.Plan
                                             var overallWallsDimensionLine = wallDataGroup.Line;
                                             if (wallDataGroup.Line.Length < overallWallCurve.Length - 2)
                                             {
-                                                var line = wallDataGroup.Line;
+                                                var line = overallWallCurve as Line ?? wallDataGroup.Line;
                                                 overallWallsDimensionLine = (line.Direction.IsParallel(XYZ.BasisX) && Math.Round(line.Direction.X, 1) < 0 && Math.Round(wallDataGroup.Line.Direction.X, 1) >= 0) ||
                                                      (line.Direction.IsParallel(XYZ.BasisY) && Math.Round(line.Direction.Y, 1) < 0 && Math.Round(wallDataGroup.Line.Direction.Y, 1) >= 0) ?
                                                     DimensionRefineryHelper.OffsetLineIn2D(line.CreateReversed() as Line, wall.Width / 2, true) : DimensionRefineryHelper.OffsetLineIn2D(line, wall.Width / 2, true);
@@ -845,15 +845,15 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.Plan
             DimElement firstElement = overallWallDimensionelements.FirstOrDefault();
             if (firstElement != null)
             {
-                // Only the element is carried over, not the edge or face that was chosen for the
-                // overall dimension. This differs from the single-wall path, which converts the
-                // full reference.
-                dimElements.Add(new WallDimElement(firstElement.ModelElement));
+                // The element is carried over together with the edge or face that was chosen for
+                // the overall dimension, as in the single-wall path, which converts the full
+                // reference.
+                dimElements.Add(ConvertToDimElementToWallDimElement(firstElement));
             }
             DimElement lastElement = overallWallDimensionelements.LastOrDefault();
             if (lastElement != null)
             {
-                dimElements.Add(new WallDimElement(lastElement.ModelElement));
+                dimElements.Add(ConvertToDimElementToWallDimElement(lastElement));
             }
 
             foreach (WallDataGroup wallAndLine in wallGroup)
