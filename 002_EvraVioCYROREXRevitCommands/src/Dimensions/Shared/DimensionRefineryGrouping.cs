@@ -173,7 +173,13 @@ public class DimensionRefineryGrouping : DimensionRefinery
                     }
                     var distinctColumns = representativePoints.Values.ToList();
                     var directionGroups = GroupByDirectionWithCustomReferences(view, distinctColumns, references, groupedDirectionToleranceDistance, customReferences);
-                    finalCombinedGroups.AddRange(directionGroups);
+                    var groupKeys = group.Select(d => (d.ModelElement.Element.UniqueId, d.FamilyInstanceReferenceType, d.CustomReferencePlaneName)).ToList();
+                    foreach (var directionGroup in directionGroups)
+                    {
+                        var kept = directionGroup.Where(d => groupKeys.Contains((d.ModelElement.Element.UniqueId, d.FamilyInstanceReferenceType, d.CustomReferencePlaneName))).ToList();
+                        if (kept.Any())
+                            finalCombinedGroups.Add(kept);
+                    }
                 }
                 return finalCombinedGroups;
 
@@ -1267,7 +1273,7 @@ public class DimensionRefineryGrouping : DimensionRefinery
                 // No grouping - each line is its own group
                 foreach (var element in elementsToProcess)
                 {
-                    var direction = GetLineDirectionInPlane(element);
+                    var direction = element.ElementCurve != null ? GetLineDirectionInPlane(element) : (XYZ?)null;
                     groups.Add((direction, new List<DimElement> { element }));
                 }
                 break;
@@ -1524,6 +1530,13 @@ public class DimensionRefineryGrouping : DimensionRefinery
                 // Get element's midpoint
                 var elementMidPoint = GetDimElementMidPoint(element);
                 if (elementMidPoint == null) continue;
+
+                // Point-only elements have no direction to align along, so each stays on its own
+                if (direction.IsZeroLength())
+                {
+                    directionGroupsList.Add(elementGroup);
+                    continue;
+                }
 
                 // Create a line in the direction of grouping
                 var directionLine = Line.CreateUnbound(elementMidPoint,
