@@ -81,6 +81,7 @@ namespace EvraVio.CYROREX.Revit.Commands.DirectContext3D.Dimensions
         {
 
             var elementCurvesDc3d = new List<ElementCurveDC3D>();
+            if (ViewPlane == null) return elementCurvesDc3d;
             foreach (var previousElementCurveDc3d in previousElementCurvesDc3d)
             {
                 // Arcs are dropped because only the two endpoints are projected and joined by a
@@ -179,6 +180,7 @@ namespace EvraVio.CYROREX.Revit.Commands.DirectContext3D.Dimensions
                     // Only the first view-specific curve of a grid is used; it may be null when
                     // the grid has none in this view.
                     var curve = grid.GetCurvesInView(DatumExtentType.ViewSpecific, view).FirstOrDefault();
+                    if (curve == null) continue;
                     elementCurvesDc3d.Add(new ElementCurveDC3D(element, curve));
                 }
             }
