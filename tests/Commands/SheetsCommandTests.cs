@@ -112,7 +112,7 @@ namespace EvraVio.CYROREX.Tests.Commands
                 "{ \"id\": " + id + ", \"class\": \"ViewPlan\", \"name\": \"" + name + "\", \"level\": 311, \"type\": 400, \"scale\": 48, \"cropBox\": { \"min\": [0,0,0], \"max\": [57.6,57.6,0] } }";
             var doc = CommandTestDocument.Open(ViewsCommandTests.Levels, family,
                 "{ \"id\": 900, \"class\": \"FamilySymbol\", \"category\": \"OST_TitleBlocks\", \"name\": \"A1\", \"family\": 910, \"familyName\": \"Title Block\" }",
-                "{ \"id\": 920, \"class\": \"ElementType\", \"name\": \"Title w Line\", \"familyName\": \"Viewport\", \"parameters\": { \"VIEWPORT_ATTR_SHOW_LABEL\": 1, \"VIEWPORT_ATTR_LABEL_LINE_LENGTH\": { \"value\": 921, \"storage\": \"ElementId\" } } }",
+                "{ \"id\": 920, \"class\": \"ElementType\", \"name\": \"Title w Line\", \"familyName\": \"Viewport\", \"parameters\": { \"VIEWPORT_ATTR_SHOW_LABEL\": 1, \"VIEWPORT_ATTR_LABEL_TAG\": { \"value\": 921, \"storage\": \"ElementId\" } } }",
                 "{ \"id\": 950, \"class\": \"ViewSheet\", \"name\": \"Plans\", \"sheetNumber\": \"A101\" }",
                 "{ \"id\": 951, \"class\": \"FamilyInstance\", \"category\": \"OST_TitleBlocks\", \"type\": 900, \"ownerView\": 950, \"location\": { \"point\": [0,0,0] }, \"boundingBox\": { \"min\": [0,0,0], \"max\": [3,2,0] } }",
                 Plan(601, "Plan A"), Plan(602, "Plan B"), Plan(603, "Plan C"));

@@ -75,7 +75,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets.Helpers
 						if (viewportTypeId != null &&
 						    doc.GetElement(viewportTypeId) is ElementType type && type != null &&
 						    type.get_Parameter(BuiltInParameter.VIEWPORT_ATTR_SHOW_LABEL).AsInteger().Equals(1) &&
-						    !type.get_Parameter(BuiltInParameter.VIEWPORT_ATTR_LABEL_LINE_LENGTH).AsElementId().Equals(ElementId.InvalidElementId))
+						    !type.get_Parameter(BuiltInParameter.VIEWPORT_ATTR_LABEL_TAG).AsElementId().Equals(ElementId.InvalidElementId))
 						{
 							timeTrans.Start("Change Viewport Type");
 							viewport.ChangeTypeId(viewportTypeId);
@@ -83,12 +83,12 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets.Helpers
 						}
 						else if (viewport != null &&
 						         doc.GetElement(viewport.GetTypeId()) is ElementType otherViewportType &&
-						         otherViewportType.get_Parameter(BuiltInParameter.VIEWPORT_ATTR_LABEL_LINE_LENGTH).AsElementId().Equals(ElementId.InvalidElementId))
+						         otherViewportType.get_Parameter(BuiltInParameter.VIEWPORT_ATTR_LABEL_TAG).AsElementId().Equals(ElementId.InvalidElementId))
 						{
 							var validVpType = new FilteredElementCollector(doc).OfClass(typeof(ElementType)).OfType<ElementType>()
 								.Where(q => q.FamilyName == LanguageConverter.ViewportString()).ToList()
 								.FirstOrDefault(x => x.get_Parameter(BuiltInParameter.VIEWPORT_ATTR_SHOW_LABEL).AsInteger().Equals(1) &&
-								                     !x.get_Parameter(BuiltInParameter.VIEWPORT_ATTR_LABEL_LINE_LENGTH).AsElementId().Equals(ElementId.InvalidElementId));
+								                     !x.get_Parameter(BuiltInParameter.VIEWPORT_ATTR_LABEL_TAG).AsElementId().Equals(ElementId.InvalidElementId));
 							if (validVpType == null)
 							{
 								// Layout cannot measure titles without such a type, so the error
@@ -105,7 +105,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets.Helpers
 							var validVpType = new FilteredElementCollector(doc).OfClass(typeof(ElementType)).OfType<ElementType>()
 								.Where(q => q.FamilyName == LanguageConverter.ViewportString()).ToList()
 								.FirstOrDefault(x => x.get_Parameter(BuiltInParameter.VIEWPORT_ATTR_SHOW_LABEL).AsInteger().Equals(1) &&
-								                     !x.get_Parameter(BuiltInParameter.VIEWPORT_ATTR_LABEL_LINE_LENGTH).AsElementId().Equals(ElementId.InvalidElementId));
+								                     !x.get_Parameter(BuiltInParameter.VIEWPORT_ATTR_LABEL_TAG).AsElementId().Equals(ElementId.InvalidElementId));
 							if (validVpType == null)
 							{
 								throw new CYROREXException(Status.Failed, "Please have at least one viewport type that has the title turned on and a title type selected");
