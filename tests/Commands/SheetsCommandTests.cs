@@ -134,5 +134,32 @@ namespace EvraVio.CYROREX.Tests.Commands
             Assert.Equal("Plans", overflow.Name);
             Assert.Single(doc.All<FamilyInstance>(), t => t.OwnerViewId == overflow.Id && t.GetTypeId() == new ElementId(900));
         }
+
+        [Fact]
+        public void SheetPack_AViewTallerThanTheZone_DoesNotJoinTheRowBesideTheFirst()
+        {
+            // The same 3 x 2 ft title block, inner border 0.1 ft in: a drawing area 2.8 x 1.8 ft.
+            string Line(long id, double x0, double y0, double x1, double y1) =>
+                "{ \"id\": " + id + ", \"class\": \"DetailLine\", \"category\": \"OST_Lines\", \"curveElementType\": \"DetailCurve\", \"location\": { \"curve\": { \"line\": [[" + CommandTestDocument.Num(x0) + "," + CommandTestDocument.Num(y0) + ",0],[" + CommandTestDocument.Num(x1) + "," + CommandTestDocument.Num(y1) + ",0]] } } }";
+            string family = "{ \"id\": 910, \"class\": \"Family\", \"category\": \"OST_TitleBlocks\", \"name\": \"Title Block\", \"document\": { \"elements\": [" +
+                "{ \"id\": 1, \"class\": \"ViewSheet\", \"name\": \"Sheet\" }," +
+                string.Join(",", Line(2, 0, 0, 3, 0), Line(3, 3, 0, 3, 2), Line(4, 3, 2, 0, 2), Line(5, 0, 2, 0, 0),
+                    Line(6, 0.1, 0.1, 2.9, 0.1), Line(7, 2.9, 0.1, 2.9, 1.9), Line(8, 2.9, 1.9, 0.1, 1.9), Line(9, 0.1, 1.9, 0.1, 0.1)) + "] } }";
+            // At 1:48, a plan 1.2 ft square on paper, and one 0.6 ft wide but 2.4 ft high: narrow enough for the row, too high for the area.
+            string Plan(long id, string name, double width, double height) =>
+                "{ \"id\": " + id + ", \"class\": \"ViewPlan\", \"name\": \"" + name + "\", \"level\": 311, \"type\": 400, \"scale\": 48, \"cropBox\": { \"min\": [0,0,0], \"max\": [" + CommandTestDocument.Num(width) + "," + CommandTestDocument.Num(height) + ",0] } }";
+            var doc = CommandTestDocument.Open(ViewsCommandTests.Levels, family,
+                "{ \"id\": 900, \"class\": \"FamilySymbol\", \"category\": \"OST_TitleBlocks\", \"name\": \"A1\", \"family\": 910, \"familyName\": \"Title Block\" }",
+                "{ \"id\": 920, \"class\": \"ElementType\", \"name\": \"Title w Line\", \"familyName\": \"Viewport\", \"parameters\": { \"VIEWPORT_ATTR_SHOW_LABEL\": 1, \"VIEWPORT_ATTR_LABEL_TAG\": { \"value\": 921, \"storage\": \"ElementId\" } } }",
+                "{ \"id\": 950, \"class\": \"ViewSheet\", \"name\": \"Plans\", \"sheetNumber\": \"A101\" }",
+                "{ \"id\": 951, \"class\": \"FamilyInstance\", \"category\": \"OST_TitleBlocks\", \"type\": 900, \"ownerView\": 950, \"location\": { \"point\": [0,0,0] }, \"boundingBox\": { \"min\": [0,0,0], \"max\": [3,2,0] } }",
+                Plan(601, "Plan A", 57.6, 57.6), Plan(602, "Plan B", 28.8, 115.2));
+
+            CommandTestDocument.Run(new SheetPackCommand(), SheetPackSettings.CreateDefaultSheetPackSettings(), doc.Get<Element>(950), doc.Get<Element>(601), doc.Get<Element>(602));
+
+            var placed = doc.All<Viewport>().ToDictionary(v => v.ViewId.Value);
+            Assert.Equal(new ElementId(950), placed[601].SheetId);
+            Assert.NotEqual(new ElementId(950), placed[602].SheetId);
+        }
     }
 }

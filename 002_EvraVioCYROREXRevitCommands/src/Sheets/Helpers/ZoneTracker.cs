@@ -470,7 +470,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets.Helpers
                 return CalcInitialViewportOverallCenterpoint(viewToPlace);
             }
 
-            if (DoesViewFitInPrimaryDirection(viewToPlace))
+            if (DoesViewFitInPrimaryDirection(viewToPlace) && DoesViewFitAcrossCurrentLine(viewToPlace))
             {
                 // Calclate the placement location of the next view in the same row.
                 fitsInSameViewLine = true;
@@ -613,6 +613,23 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets.Helpers
                 remainingLength = Width - occupiedLength;
                 viewLength = viewToPlace.Width;
             }
+
+            return viewLength <= remainingLength;
+        }
+
+        private bool DoesViewFitAcrossCurrentLine(ViewTracker viewToPlace)
+        {
+            double occupiedLength = 0;
+
+            // Only the lines before the current one are occupied across the current line
+            for (int i = 0; i < PlacedViewArrays.Count - 1; i++)
+            {
+                occupiedLength += PlacedViewArrays[i].PerpendicularDirectionLength + SecondaryViewSpacingDistance;
+            }
+
+            bool isVertical = SecondaryViewArrayDirection.IsVertical();
+            double remainingLength = (isVertical ? Height : Width) - occupiedLength;
+            double viewLength = isVertical ? viewToPlace.Height : viewToPlace.Width;
 
             return viewLength <= remainingLength;
         }
