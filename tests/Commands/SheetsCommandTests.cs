@@ -43,6 +43,28 @@ namespace EvraVio.CYROREX.Tests.Commands
         }
 
         [Fact]
+        public void SheetsByAssembly_InsideTwoAssembliesOfOneType_NumberTheSecondOnFromTheFirst()
+        {
+            // Two instances of one assembly type share its name, from which the sheet number starts.
+            string Assembly(long id) =>
+                "{ \"id\": " + id + ", \"class\": \"AssemblyInstance\", \"category\": \"OST_Assemblies\", \"name\": \"WP1\", \"parameters\": { \"Code\": \"P" + id + "\" } }";
+            var doc = CommandTestDocument.Open(ViewsCommandTests.Levels, TitleBlock, Assembly(601), Assembly(602));
+            var first = doc.Get<AssemblyInstance>(601);
+            var settings = new SheetCreationSettings
+            {
+                TitleBlockTypeUniqueId = doc.Get<Element>(900).UniqueId,
+                SheetNaming = CommandTestDocument.Naming(first.ParameterId("Code"), " Sheet"),
+                CreateSheetInsideAssembly = true,
+            };
+
+            var units = CommandTestDocument.Run(new SheetCreationAssemblyCommand(), settings, first, doc.Get<AssemblyInstance>(602));
+
+            var sheets = units.Select(u => (ViewSheet)doc.GetElement(Assert.Single(u.OutputUniqueIds))).ToList();
+            Assert.Equal(new[] { "WP1", "WP2" }, sheets.Select(s => s.SheetNumber));
+            Assert.Equal(new[] { first.Id, new ElementId(602) }, sheets.Select(s => s.AssociatedAssemblyInstanceId));
+        }
+
+        [Fact]
         public void AlphaNumericComparer_OrdersNumbersByValue_AndTextBeforeNumbers()
         {
             var comparer = new AlphaNumericComparer();

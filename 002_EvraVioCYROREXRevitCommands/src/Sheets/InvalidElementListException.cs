@@ -254,10 +254,16 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                             {
                                 // Create sheet for assembly.
                                 viewSheet = AssemblyViewUtils.CreateSheet(doc, assemblyInstance.Id, titleBlockElementId);
-                                // Name and number come straight from the settings, without the
-                                // uniqueness loop used for standalone sheets.
+                                // The name comes straight from the settings; the number is
+                                // incremented until free, as for standalone sheets.
                                 viewSheet.Name = setting.SheetName;
-                                viewSheet.SheetNumber = setting.SheetNumber;
+                                string assemblySheetNumber = setting.SheetNumber;
+                                while (currentSheetNumbers.Contains(assemblySheetNumber))
+                                {
+                                    assemblySheetNumber = StringUtil.IncrementAlphanumString(assemblySheetNumber);
+                                }
+                                viewSheet.SheetNumber = assemblySheetNumber;
+                                currentSheetNumbers.Add(assemblySheetNumber);
                             }
                             else
                             {
