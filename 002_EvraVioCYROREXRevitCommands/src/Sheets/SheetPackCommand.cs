@@ -755,7 +755,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                     }
                     else
                     {
-                        var sheetPackGrouping = areSheets ? new SheetPackGrouping(validGroupingElementIds.ToList(), views.Select(s => s as ViewSheet).FirstOrDefault())
+                        var sheetPackGrouping = areSheets ? new SheetPackGrouping(validGroupingElementIds.ToList(), views.Select(s => s as ViewSheet).FirstOrDefault()) { Sheets = views.Select(s => s as ViewSheet).ToList() }
                                 : new SheetPackGrouping(validGroupingElementIds.ToList(), views);
 
                         result.SheetPackGroupings.Add(sheetPackGrouping);
