@@ -55,5 +55,31 @@ namespace EvraVio.CYROREX.Tests.Commands
                 foreach (var b in tags.Where(b => b != a))
                     Assert.True(System.Math.Abs(a.TagHeadPosition.Y - b.TagHeadPosition.Y) >= tagHeight, a.TagHeadPosition + " " + b.TagHeadPosition);
         }
+
+        [Fact]
+        public void APipeOnAHydronicSystem_IsTaggedByThePipingHydronicRule()
+        {
+            var doc = CommandTestDocument.Open(AnnotationTestModel.Level, AnnotationTestModel.PlanType, AnnotationTestModel.Plan,
+                "{ \"id\": 700, \"class\": \"FamilySymbol\", \"category\": \"OST_PipeTags\", \"name\": \"Pipe Size Tag\" }",
+                "{ \"id\": 3001, \"class\": \"Pipe\", \"category\": \"OST_PipeCurves\", \"level\": 311, \"parameters\": { \"RBS_PIPE_DIAMETER_PARAM\": 0.5 }," +
+                " \"location\": { \"curve\": { \"line\": [[0,0,8],[20,0,8]] } }, \"boundingBox\": { \"min\": [0,-0.25,7.75], \"max\": [20,0.25,8.25] } }");
+            var view = doc.Get<View>(500);
+            var pipe = doc.Get<Pipe>(3001);
+            pipe.MEPSystem = new PipingSystem { SystemType = PipeSystemType.SupplyHydronic };
+            var settings = new SmartAnnotationSettings();
+            var discipline = new SmartAnnotationDisciplineSettings(MEPDiscipline.PipingHydronic)
+            {
+                ElevationEnabled = false,
+                RiseDropTagsEnabled = false,
+                SlopeTagsEnabled = false,
+            };
+            discipline.CategoryRules.Add(new SmartAnnotationCategoryRule((int)BuiltInCategory.OST_PipeCurves, "Pipes") { TagTypeUniqueId = doc.Get<Element>(700).UniqueId });
+            settings.Disciplines.Add(discipline);
+
+            CommandTestDocument.Run(new SmartAnnotateCommand(), settings, view, pipe);
+
+            var tag = Assert.Single(doc.All<IndependentTag>(), t => t.OwnerViewId == view.Id);
+            Assert.Equal(3001L, tag.GetTaggedLocalElementIds().Single().Value);
+        }
     }
 }

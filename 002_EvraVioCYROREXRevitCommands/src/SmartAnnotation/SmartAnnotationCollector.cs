@@ -172,7 +172,7 @@ internal static class SmartAnnotationCollector
 
     /// <summary>
     /// Matching is by the system type's enum name. Any name not recognised as plumbing or fire
-    /// protection maps to Electrical.
+    /// protection maps to Piping / Hydronic.
     /// </summary>
     private static MEPDiscipline FromPipeSystem(string systemType)
     {
@@ -181,7 +181,7 @@ internal static class SmartAnnotationCollector
             return MEPDiscipline.PlumbingDrainage;
         if (systemType.StartsWith("FireProtect", StringComparison.Ordinal))
             return MEPDiscipline.FireProtection;
-        return MEPDiscipline.Electrical;
+        return MEPDiscipline.PipingHydronic;
     }
 
     private static void CollectLinear(
