@@ -369,7 +369,8 @@ public class Arrange
         }
         else
             foreach (var ob in taggedEl.get_Geometry(new Options()))
-                taggedElCenter = (ob as Solid).ComputeCentroid();
+                if (ob is Solid solid)
+                    taggedElCenter = solid.ComputeCentroid();
 
         var ottaggedElReference = new Reference(taggedEl);
 
