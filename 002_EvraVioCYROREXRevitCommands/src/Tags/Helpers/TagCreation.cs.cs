@@ -141,7 +141,7 @@ public static class TagCreation
                     : view.RightDirection;
 
                 newTagPoint = XYZUtil.MovePointByVectorAndDistance(tagPoint, dir.Negate(),
-                    elbowOffset + (rightMiddlePoint.X - leftMiddlePoint.X) / 2);
+                    elbowOffset + Math.Abs((maxPoint - minPoint).DotProduct(view.RightDirection)) / 2);
 
                 var newElbowPoint = tagPoint;
                 newElbowPointWasSet = true;
@@ -167,10 +167,9 @@ public static class TagCreation
                 // of the middle points is used instead.
                 if (view.UpDirection.IsParallel(XYZ.BasisZ))
                 {
-                    // Here dir is used as is, while the plan branch below uses dir.Negate(). The
-                    // two branches therefore move the head in opposite directions for the same
-                    // closeness test.
-                    newTagPoint = XYZUtil.MovePointByVectorAndDistance(tagPoint, dir,
+                    // Like the plan branch below, dir.Negate() is used, so both branches move the
+                    // head in the same direction for the same closeness test.
+                    newTagPoint = XYZUtil.MovePointByVectorAndDistance(tagPoint, dir.Negate(),
                         elbowOffset + (tagFamilySize.BoundingBoxMax.Z - tagFamilySize.BoundingBoxMin.Z) / 2);
                 }
                 else
