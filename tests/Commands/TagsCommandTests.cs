@@ -38,6 +38,20 @@ namespace EvraVio.CYROREX.Tests.Commands
         }
 
         [Fact]
+        public void AWallInAnElevationCroppedFrom2To8_IsTaggedHalfwayUpTheCrop()
+        {
+            var wall = "{ \"id\": 1001, \"class\": \"Wall\", \"category\": \"OST_Walls\", \"level\": 311, \"location\": { \"curve\": { \"line\": [[0,5,0],[20,5,0]] } }," +
+                       " \"parameters\": { \"WALL_USER_HEIGHT_PARAM\": 10.0 } }";
+            var elevation = "{ \"id\": 600, \"class\": \"ViewSection\", \"name\": \"South\", \"viewType\": \"Elevation\", \"rightDirection\": [1,0,0], \"upDirection\": [0,0,1], \"viewDirection\": [0,-1,0], \"parameters\": { \"VIEWER_BOUND_ACTIVE_FAR\": 0 }," +
+                            " \"cropBoxActive\": true, \"cropBox\": { \"min\": [0,2,0], \"max\": [20,8,1], \"transform\": { \"basisX\": [1,0,0], \"basisY\": [0,0,1], \"basisZ\": [0,-1,0] } } }";
+            var doc = CommandTestDocument.Open(AnnotationTestModel.Level, wall, elevation);
+
+            var center = EvraVio.CYROREX.Revit.Commands.Tags.Helpers.TagElement.FindElementCenter(doc.Get<Element>(1001), doc.Get<View>(600), false, "");
+
+            Assert.Equal(5, center.Z, 6);
+        }
+
+        [Fact]
         public void RoomInTheViewGetsARoomTag()
         {
             var room = "{ \"id\": 3001, \"class\": \"Room\", \"category\": \"OST_Rooms\", \"name\": \"Office\", \"number\": \"101\", \"level\": 311," +

@@ -459,9 +459,9 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.Helpers
 			XYZ hostCurveSpot = null;
 			if (el is Wall elWall && isThisViewParallelToXYZ && el.Location is LocationCurve locationCurve1 && (hostCurveSpot = locationCurve1.Curve.Midpoint()) is not null)
 			{
-				// Wall top is taken as the base plus the user height. The tag height is the base
-				// plus half the span, clipped to the crop box. For example, base 0 with height 10
-				// and crop 2–8 gives 0 + (8-2)/2 = 3.
+				// Wall top is taken as the base plus the user height. The tag height is the middle
+				// of the span, clipped to the crop box. For example, base 0 with height 10
+				// and crop 2–8 gives 2 + (8-2)/2 = 5.
 				double wallTop = hostCurveSpot.Z + elWall.get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM).AsDouble();
 				double wallBottom = hostCurveSpot.Z;
 
@@ -480,7 +480,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.Helpers
 								wallTop = cropbox.Max.Z;
 							if (wallBottom < cropbox.Min.Z)//the bottom of the wall is at a lower elevation that the crop box
 								wallBottom = cropbox.Min.Z;
-							hostCurveSpot = XYZUtil.MovePointByVectorAndDistance(hostCurveSpot, XYZ.BasisZ, (wallTop - wallBottom) / 2);
+							hostCurveSpot = new XYZ(hostCurveSpot.X, hostCurveSpot.Y, wallBottom + (wallTop - wallBottom) / 2);
 						}
 					}
 				}
@@ -536,7 +536,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.Helpers
 						else if (el is Floor floor)//floor point return was unexpected, also returned some point that were not actually from the floor
 						{
 							Level floorLevel = floor.Document.GetElement(floor.LevelId) as Level;
-							double zCord = floor.get_Parameter(BuiltInParameter.CEILING_HEIGHTABOVELEVEL_PARAM).AsDouble() + floorLevel.ProjectElevation;
+							double zCord = floor.get_Parameter(BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM).AsDouble() + floorLevel.ProjectElevation;
 							centroid = new(centroid.X, centroid.Y, zCord);
 						}
 						return centroid;
