@@ -507,6 +507,8 @@ namespace Autodesk.Revit.DB
 
         public double RotationAngle { get; set; }
 
+        public string TagText { get; set; } = string.Empty;
+
         public View View => Document?.GetElement(OwnerViewId) as View;
 
         internal override void MoveOwnGeometry(Transform t)

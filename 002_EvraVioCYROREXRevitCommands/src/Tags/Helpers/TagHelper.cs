@@ -126,7 +126,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.Helpers
                     Element tagElement;
                     // Room tags use the room tag creator. A linked room also needs the link
                     // instance found by model name.
-                    if (FamilyElementUtil.GetElementIdInteger(testElementToTag.ElementBeingTagged.Category.Id) == (int)BuiltInCategory.OST_RoomTags)
+                    if (FamilyElementUtil.GetElementIdInteger(testElementToTag.ElementBeingTagged.Category.Id) == (int)BuiltInCategory.OST_Rooms)
                     {
                         tagElement = TagCreation.RoomTagCreate(view, actualTagTypeId, testElementToTag.ElementBeingTagged,
                             intersect, false, TagOrientation.Horizontal, false,
@@ -153,8 +153,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.Helpers
                         }
                     }
 
-                    // Only an IndependentTag result gives text. Any other result gives an empty
-                    // key, so grouping falls back to parameters.
+                    // Only an IndependentTag or RoomTag result gives text. Any other result gives
+                    // an empty key, so grouping falls back to parameters.
                     if (tagElement is IndependentTag independentTag)
                     {
                         var tagText = independentTag.TagText;
@@ -162,6 +162,12 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.Helpers
                         // The text is read before the rollback, because the tag no longer exists
                         // after it.
                         return tagText?.Trim() ?? string.Empty;
+                    }
+                    else if (tagElement is RoomTag roomTag)
+                    {
+                        var roomTagText = roomTag.TagText;
+                        transaction.RollBack();
+                        return roomTagText?.Trim() ?? string.Empty;
                     }
                     else
                     {
