@@ -82,7 +82,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.Helpers
                     Element myTag;
                     // Room tags take a different creation call from other tags, and for a linked
                     // room the link instance id is passed instead of a link reference.
-                    if (FamilyElementUtil.GetElementIdInteger(testElementToTag.ElementBeingTagged.Category.Id) == (int)BuiltInCategory.OST_RoomTags)
+                    if (FamilyElementUtil.GetElementIdInteger(testElementToTag.ElementBeingTagged.Category.Id) == (int)BuiltInCategory.OST_Rooms)
                     {
                         if (!testElementToTag.IsLinkedElement)
                         {
