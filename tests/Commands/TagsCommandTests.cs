@@ -38,6 +38,26 @@ namespace EvraVio.CYROREX.Tests.Commands
         }
 
         [Fact]
+        public void AViewChosenAlsoThroughItsSheet_IsTaggedOnce()
+        {
+            var sheet = "{ \"id\": 950, \"class\": \"ViewSheet\", \"name\": \"Plans\", \"sheetNumber\": \"A101\" }";
+            var viewport = "{ \"id\": 951, \"class\": \"Viewport\", \"view\": 500, \"sheet\": 950 }";
+            var doc = CommandTestDocument.Open(AnnotationTestModel.Level, AnnotationTestModel.PlanType, AnnotationTestModel.Plan, DoorTagType, Door(2001, 0), sheet, viewport);
+            var view = doc.Get<View>(500);
+            var settings = new TagCreationSettings
+            {
+                TagCategorySettings = new List<TagCreationSetting>
+                {
+                    new TagCreationSetting { CategoryId = (int)BuiltInCategory.OST_Doors, TagSymbolSelected = doc.Get<Element>(700).UniqueId }
+                }
+            };
+
+            CommandTestDocument.Run(new TagViewsByCategoryCommand(), settings, view, doc.Get<Element>(950), doc.Get<Element>(2001));
+
+            Assert.Single(doc.All<IndependentTag>(), t => t.OwnerViewId == view.Id);
+        }
+
+        [Fact]
         public void AWallInAnElevationCroppedFrom2To8_IsTaggedHalfwayUpTheCrop()
         {
             var wall = "{ \"id\": 1001, \"class\": \"Wall\", \"category\": \"OST_Walls\", \"level\": 311, \"location\": { \"curve\": { \"line\": [[0,5,0],[20,5,0]] } }," +

@@ -155,7 +155,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.SettingsProcessor
                     }
                     else
                     {
-                        viewsSelected.AddRange(viewsOnSheet);
+                        viewsSelected.AddRange(viewsOnSheet.Where(v => !viewsSelected.Any(x => x.UniqueId == v.UniqueId)).ToList());
                     }
                 }
                 else if(element is View)
