@@ -269,7 +269,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags
                         //check elements exist 
                         if (tagElements.Any())
                         {
-                            var annotationResult = ProcessTagsForCategory(doc, view, tagData, annotationCollision);
+                            var annotationResult = ProcessTagsForCategory(doc, view, tagData, tagData.Settings.AutoCollisionSelected ? annotationCollision : null);
                             allCreatedAnnotationsInOneCategory.AddRange(annotationResult);
                             CYROREXLogger.Log(new TaskLog
                             {
