@@ -314,5 +314,25 @@ namespace EvraVio.CYROREX.Tests.Commands
             // A width and a height dimension for each door.
             Assert.Equal(4, doc.All<Dimension>().Count(d => d.OwnerViewId == elevation.Id));
         }
+
+        [Fact]
+        public void LegendsByCategory_AFamilyPlacedPastTheLengthLimit_GetsAnElevationOfItsOwn()
+        {
+            // Deep symbols (a 30 ft plan diagonal) make the legend wall long enough for openings far apart.
+            var doc = CommandTestDocument.Open(Levels, Walls,
+                @"{ ""id"": 404, ""class"": ""ViewFamilyType"", ""name"": ""Elevation"", ""viewFamily"": ""Elevation"" },
+                  { ""id"": 600, ""class"": ""Family"", ""category"": ""OST_Doors"", ""name"": ""Single Flush"" },
+                  { ""id"": 601, ""class"": ""FamilySymbol"", ""category"": ""OST_Doors"", ""name"": ""36in"", ""family"": 600, ""boundingBox"": { ""min"": [-1.5,-15,0], ""max"": [1.5,15,7] } },
+                  { ""id"": 610, ""class"": ""Family"", ""category"": ""OST_Doors"", ""name"": ""Single Glazed"" },
+                  { ""id"": 611, ""class"": ""FamilySymbol"", ""category"": ""OST_Doors"", ""name"": ""36in Glazed"", ""family"": 610, ""boundingBox"": { ""min"": [-1.5,-15,0], ""max"": [1.5,15,7] } }",
+                Door(2001, 601, 3), Door(2002, 611, 8));
+            // The second opening starts more than the 40 ft an elevation spans past the first.
+            var settings = new LegendCreationSettings { Offset = 38 };
+
+            var units = CommandTestDocument.Run(new CreateLegendsByCategoryCommand(), settings, doc.Get<Element>(2001), doc.Get<Element>(2002));
+
+            var families = units.Select(u => ((FamilyInstance)doc.GetElement(Assert.Single(u.InputUniqueIds))).Symbol.Family.Id.Value);
+            Assert.Equal(new[] { 600L, 610L }, families);
+        }
     }
 }

@@ -1443,7 +1443,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                 }
                 catch (CYROREXException e)
                 {
-                    if (transaction.HasStarted())
+                    if (transaction.HasStarted() && !transaction.HasEnded())
                     {
                         transaction.RollBack();
                     }
@@ -1597,7 +1597,10 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                 {
                     // The bottom reference is appended to the caller's left-edge list itself, so
                     // running this twice on the same data would add it twice.
-                    verticalLeftEdges.Add(horizontalBottomEdge);
+                    if (horizontalBottomEdge != null)
+                    {
+                        verticalLeftEdges.Add(horizontalBottomEdge);
+                    }
 
                     var minX = verticalRightEdges.Select(x => x.AsCurve().GetEndPoint(0).X).Min();
                     // The vertical dimension line starts dimensionOffset to the left of the
@@ -1611,6 +1614,11 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                     );
 
                     dimElements.Add(prepareDim);
+
+                    if (!verticalLeftEdges.Any())
+                    {
+                        continue;
+                    }
 
                     // The horizontal dimension line is placed dimensionOffset above the highest
                     // reference and runs 2 units along X.
@@ -1925,6 +1933,14 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                     initialFamilyListOfInstances.Add(element);
                     minlineXValue = localMinX;
                     count++;
+
+                    // The new group is flushed when it starts with the last instance.
+                    if (count == familyInstancesAndTheirEdges.Count)
+                    {
+                        splitUpFamilyInstancesAndProperties.Add(
+                            (initialFamilyListOfInstances.Count, initialFamilyListOfInstances)
+                        );
+                    }
                 }
                 else
                 {
