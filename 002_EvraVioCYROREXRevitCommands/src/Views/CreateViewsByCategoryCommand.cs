@@ -764,7 +764,7 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 			{
 				// Rollback reverts only the open step. Steps already committed stay until the
 				// outer group decides.
-				if (tx.HasStarted())
+				if (tx.HasStarted() && !tx.HasEnded())
 					tx.RollBack();
 				throw exception;
 			}
@@ -981,7 +981,7 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 			}
 			catch (CYROREXException exception)
 			{
-				if (tx.HasStarted())
+				if (tx.HasStarted() && !tx.HasEnded())
 					tx.RollBack();
 				throw exception;
 			}
@@ -1415,11 +1415,11 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 		{
 			view.CropBoxVisible = true;
 			view.CropBoxActive = true;
-			// Without a marker the view itself is rotated, which is the plan case. With a marker,
+			// Without a marker the view's crop box is rotated, which is the plan case. With a marker,
 			// the marker is rotated, which carries its elevation view with it.
 			if (elevationMarker == null)
 			{
-				RotateView(doc, view, theta, line);
+				RotateView(doc, cropBoxElement, theta, line);
 				// The extra orientation pass and the custom crop loop apply only to walls, and
 				// only when orientation is enabled.
 				if (!isOrientationEnabled || elementRefined.Element is not Wall)
