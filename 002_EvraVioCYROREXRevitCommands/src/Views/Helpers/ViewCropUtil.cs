@@ -437,17 +437,23 @@ namespace EvraVio.CYROREX.Revit.Commands.Views.Helpers {
         double bOffset = viewCropOffset.cOBottom;
         double lOffset = viewCropOffset.cOLeft;
         double rOffset = viewCropOffset.cORight;
+        // When the bottom edge runs against RightDirection its first end is the right one.
+        XYZ rightDirection = elevation.RightDirection;
+        if ((rightBottomOut - leftBottomOut).DotProduct(rightDirection) < 0) {
+          rightDirection = rightDirection.Negate();
+          (lOffset, rOffset) = (rOffset, lOffset);
+        }
 
-        leftBottomOut -= elevation.RightDirection.Negate() * bOffset;
-        leftBottomOut -= elevation.UpDirection * lOffset;
+        leftBottomOut -= rightDirection * lOffset;
+        leftBottomOut -= elevation.UpDirection * bOffset;
 
-        rightBottomOut -= elevation.RightDirection * rOffset;
-        rightBottomOut -= elevation.UpDirection * lOffset;
+        rightBottomOut += rightDirection * rOffset;
+        rightBottomOut -= elevation.UpDirection * bOffset;
 
-        rightTopInOut += elevation.RightDirection.Negate() * rOffset;
+        rightTopInOut += rightDirection * rOffset;
         rightTopInOut += elevation.UpDirection * tOffset;
 
-        leftTopOut += elevation.RightDirection * bOffset;
+        leftTopOut -= rightDirection * lOffset;
         leftTopOut += elevation.UpDirection * tOffset;
       }
 
