@@ -67,7 +67,8 @@ namespace EvraVio.CYROREX.Revit.Convert.UI
             {
                 if (isFamilyInstances)
                 {
-                    var id = (RevitState.Document.GetElement(element.GetTypeId()) as FamilySymbol).Family.UniqueId;
+                    var type = RevitState.Document.GetElement(element.GetTypeId());
+                    var id = (type as FamilySymbol)?.Family.UniqueId ?? type?.UniqueId ?? element.UniqueId;
                     if (!uniqueElementsIds.Contains(id))
                     {
                         uniqueElementsIds.Add(id);
@@ -76,7 +77,7 @@ namespace EvraVio.CYROREX.Revit.Convert.UI
                 }
                 else
                 {
-                    var id = (RevitState.Document.GetElement(element.GetTypeId()) as ElementType).UniqueId;
+                    var id = (RevitState.Document.GetElement(element.GetTypeId()) as ElementType)?.UniqueId ?? element.UniqueId;
                     if (!uniqueElementsIds.Contains(id))
                     {
                         uniqueElementsIds.Add(id);
@@ -108,7 +109,7 @@ namespace EvraVio.CYROREX.Revit.Convert.UI
             {
                 if (isFamilyInstances)
                 {
-                    var id = (RevitState.Document.GetElement(element.GetTypeId()) as FamilySymbol).UniqueId;
+                    var id = (RevitState.Document.GetElement(element.GetTypeId()) as ElementType)?.UniqueId ?? element.UniqueId;
                     if (!uniqueElementsIds.Contains(id))
                     {
                         uniqueElementsIds.Add(id);
@@ -117,7 +118,7 @@ namespace EvraVio.CYROREX.Revit.Convert.UI
                 }
                 else
                 {
-                    var id = (RevitState.Document.GetElement(element.GetTypeId()) as ElementType).UniqueId;
+                    var id = (RevitState.Document.GetElement(element.GetTypeId()) as ElementType)?.UniqueId ?? element.UniqueId;
                     if (!uniqueElementsIds.Contains(id))
                     {
                         uniqueElementsIds.Add(id);
