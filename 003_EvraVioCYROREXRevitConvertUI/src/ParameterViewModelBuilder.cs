@@ -134,9 +134,9 @@ public static class ParameterViewModelBuilder
         if (!values.Any())
             return new List<string>();
 
-        // Parameters are grouped by parameter id, and one parameter per id is kept. The string
+        // Parameters are grouped by element and parameter id, and one parameter per pair is kept. The string
         // values are then de-duplicated, so each value appears once in first-seen order.
-        var uniqueParams = values.GroupBy(p => p.Id.GetElementIdInteger()).Select(g => g.First()).ToList();
+        var uniqueParams = values.GroupBy(p => new { ElementId = p.Element.Id.GetElementIdInteger(), ParamId = p.Id.GetElementIdInteger() }).Select(g => g.First()).ToList();
         var includedKeys = uniqueParams.Select(p => GetParameterValueAsString(p)).Distinct().ToList();
 
         return includedKeys;
@@ -383,10 +383,11 @@ public static class ParameterViewModelBuilder
         }
 
         var list = element.GetOrderedParameters().ToList();
-        // Type comments are appended to the instance list even though get_Parameter may give null
-        // when the element lacks this parameter.
+        // Type comments are appended to the instance list when the element has this parameter,
+        // since get_Parameter gives null when the element lacks it.
         var param = element.get_Parameter(BuiltInParameter.ALL_MODEL_TYPE_COMMENTS);
-        list.Add(param);
+        if (param != null)
+            list.Add(param);
 
         foreach (var parameter in list)
         {
