@@ -361,8 +361,12 @@ namespace EvraVio.CYROREX.UI.ViewModel
                 // add categoryIds from elementViewModelSelectionList
                 foreach (ElementViewModelSelectionList elementViewModelSelectionList in task.SelectableElementsLists.OfType<ElementViewModelSelectionList>().ToList())
                 {
-                    // Unlike RefreshEnableBundleExecution, this does not check Category for null,
-                    // so a list without a category throws here.
+                    // Like RefreshEnableBundleExecution, lists without a category are skipped.
+                    if (elementViewModelSelectionList.Category == null)
+                    {
+                        continue;
+                    }
+
                     int currentCategoryId = elementViewModelSelectionList.Category.ElementId;
                     if (elementViewModelSelectionList.ElementSelectionOptionSelected == ElementSelectionOption.ElementsPreviousTask)
                     {
@@ -416,6 +420,11 @@ namespace EvraVio.CYROREX.UI.ViewModel
                 // add categoryIds from elementViewModelSelectionList
                 foreach (ElementViewModelSelectionList elementViewModelSelectionList in task.SelectableElementsLists.OfType<ElementViewModelSelectionList>().ToList())
                 {
+                    if (elementViewModelSelectionList.Category == null)
+                    {
+                        continue;
+                    }
+
                     int currentCategoryId = elementViewModelSelectionList.Category.ElementId;
 
                     // Fix invalid state: if the category wasn't produced earlier (e.g., newly inserted task after a category has been used)
@@ -424,13 +433,12 @@ namespace EvraVio.CYROREX.UI.ViewModel
                         !availableCategorySelection.ContainsKey(currentCategoryId))
                     {
                         elementViewModelSelectionList.ElementSelectionOptionSelected = ElementSelectionOption.ActiveView;
-                        // Registering the category right after the reset makes the ActiveView
-                        // check below treat this list as the first provider, so it stays
+                        // Registering the category right after the reset makes this list the
+                        // first provider, and the ActiveView check below is skipped, so it stays
                         // ActiveView.
                         availableCategorySelection.Add(currentCategoryId, new List<string>());
                     }
-
-                    if (elementViewModelSelectionList.ElementSelectionOptionSelected == ElementSelectionOption.ActiveView)
+                    else if (elementViewModelSelectionList.ElementSelectionOptionSelected == ElementSelectionOption.ActiveView)
                     {
                         if (availableCategorySelection.ContainsKey(currentCategoryId))
                         {
