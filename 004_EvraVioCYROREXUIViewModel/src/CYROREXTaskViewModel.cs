@@ -268,12 +268,18 @@ namespace EvraVio.CYROREX.UI.ViewModel
                 var listCategories = RevitStateViewModel.Instance.Categories.Where(c => RevitStateViewModel.Instance.SupportedCategories.Any(s => s.Equals(c))).ToList();
                 // Groups are named by the number of groups that already exist: the first is "New
                 // Dimension Group", and the next ones are "New Dimension Group 1", "New Dimension
-                // Group 2", and so on. Dimension settings locate a group by this name, as
+                // Group 2", and so on; when that name is already in use, the number is raised until
+                // the name is free. Dimension settings locate a group by this name, as
                 // DeleteDimensionCategoryGroup shows.
-                var groupElementViewModelSelectionList = new GroupElementViewModelSelectionList(
-                    SelectableElementsLists == null || SelectableElementsLists.OfType<GroupElementViewModelSelectionList>().Count() < 1
-                        ? "New Dimension Group"
-                        : $"New Dimension Group {SelectableElementsLists.OfType<GroupElementViewModelSelectionList>().Count()}");
+                var existingGroupNames = SelectableElementsLists.OfType<GroupElementViewModelSelectionList>().Select(g => g.GroupName).ToList();
+                var groupNumber = existingGroupNames.Count;
+                var groupName = groupNumber < 1 ? "New Dimension Group" : $"New Dimension Group {groupNumber}";
+                while (existingGroupNames.Contains(groupName))
+                {
+                    groupNumber++;
+                    groupName = $"New Dimension Group {groupNumber}";
+                }
+                var groupElementViewModelSelectionList = new GroupElementViewModelSelectionList(groupName);
                 // The group gets its first category before it is added to the collection, so the
                 // collection-changed handler subscribes that inner list. If no supported category
                 // exists, the group is added empty.
