@@ -1,4 +1,6 @@
 using EvraVio.CYROREX.Model.CommandSettings.Sheets;
+using EvraVio.CYROREX.UI.ViewModel.Revit.Elements;
+using EvraVio.CYROREX.UI.ViewModel.SheetSchema.SheetGrouping;
 using EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.Sheets;
 
 using NPOI.XSSF.UserModel;
@@ -43,6 +45,18 @@ namespace EvraVio.CYROREX.Tests.ViewModel
             {
                 File.Delete(path);
             }
+        }
+
+        [Fact]
+        public void SheetGrouping_PlacesTheSelectedViewsOnTheSheetsInOrder()
+        {
+            var sheets = new List<ElementViewModel> { new("Model", 1, "s1", "A101"), new("Model", 2, "s2", "A102"), new("Model", 3, "s3", "A103") };
+            var views = new List<ElementViewModel> { new("Model", 11, "v1", "Level 1"), new("Model", 12, "v2", "Level 2") };
+
+            var grouping = new SheetGroupSetCollectionViewModel(sheets, views, null);
+
+            Assert.Equal(new[] { "v1", "v2", null }, grouping.SheetGroupViewModelSets.Select(s => s.ViewGroupsViewModels.FirstOrDefault()?.ViewSelected.UniqueId).ToArray());
+            Assert.Empty(grouping.UnassignedAllsViewsSelectedTracker);
         }
     }
 }

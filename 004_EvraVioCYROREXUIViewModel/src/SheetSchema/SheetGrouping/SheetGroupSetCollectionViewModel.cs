@@ -120,9 +120,9 @@ public class SheetGroupSetCollectionViewModel : BaseViewModel
         }
         else
         {
-            // Starting at 1 skips viewsSelected[0], which stays in the tracker; with 3 sheets and
-            // 2 views only view 1 is placed, and sheets 2 and 3 stay empty.
-            int count = 1;
+            // Each sheet takes the next view in order while views remain; with 3 sheets and
+            // 2 views, views 0 and 1 are placed and sheet 3 stays empty.
+            int count = 0;
             foreach (var sheetVm in sheetsSelected)
             {
                 SheetGroupViewModel sheetGroupViewModel = new(sheetVm);
