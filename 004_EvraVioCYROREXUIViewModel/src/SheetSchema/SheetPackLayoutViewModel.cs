@@ -429,11 +429,11 @@ namespace EvraVio.CYROREX.UI.ViewModel.SheetSchema
                                             : SheetPackLayout.SheetPackEditorWidth * zone.Right / 588,
 
                                     Top = SheetPackLayout.SheetPackEditorHeight * zone.Top /
-                                          SheetPackLayout.SheetPackEditorHeight,
-                                    Bottom = zone.Bottom == SheetPackLayout.SheetPackEditorHeight
+                                          420,
+                                    Bottom = zone.Bottom == 420
                                         ? SheetPackLayout.SheetPackEditorHeight
                                         : SheetPackLayout.SheetPackEditorHeight * zone.Bottom /
-                                          SheetPackLayout.SheetPackEditorHeight,
+                                          420,
                                 }
                             };
 
@@ -449,9 +449,9 @@ namespace EvraVio.CYROREX.UI.ViewModel.SheetSchema
 
 
 
-                           // Each inner zone gets its own view model, but every one of them wraps
-                           // the shared container panel rather than its own inner panel.
-                           var zoneVm = new ZoneViewModel(zonePanelStandAlone, 1)
+                           // Each inner zone gets its own view model, which wraps its own inner
+                           // panel.
+                           var zoneVm = new ZoneViewModel(zonePanel, 1)
                             {
                                 ArrangeOrientation = zoneSetting.ArrangeOrientation,
                                 HorizontalSpacing = zoneSetting.HorizontalSpacing,
@@ -578,6 +578,7 @@ namespace EvraVio.CYROREX.UI.ViewModel.SheetSchema
 
                 var zoneVm = new ZoneViewModel(zonePanelfound, 1)
                 {
+                    ViewSortingOptionsSelected = zoneSettings.ViewSortingOptionsSelected,
                     ArrangeOrientation = zoneSettings.ArrangeOrientation,
                     HorizontalSpacing = zoneSettings.HorizontalSpacing,
                     VerticalSpacing = zoneSettings.VerticalSpacing,
