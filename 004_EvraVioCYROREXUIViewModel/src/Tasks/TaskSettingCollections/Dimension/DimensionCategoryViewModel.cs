@@ -734,9 +734,9 @@ namespace EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.Dimension
                 return;
             }
 
-            // When the saved count is equal to or greater than the number offered, nothing is
+            // When the saved count is greater than the number offered, nothing is
             // added here.
-            if (referenceSelected.Count >= references.Count) return;
+            if (referenceSelected.Count > references.Count) return;
 
             foreach (var indexOfEnum in referenceSelected)
             {
@@ -871,6 +871,7 @@ namespace EvraVio.CYROREX.UI.ViewModel.Tasks.TaskSettingCollections.Dimension
 
             if (!referenceViewModels.Any())
             {
+                _selectedReferences = referenceViewModels;
                 var defaultReferences = SelectDefaultReferences();
                 if (defaultReferences != null && defaultReferences.Any())
                 {
