@@ -63,8 +63,8 @@ public class TaskCreateLegendCategorySettingsViewModel : BaseCommandSettingViewM
 
     protected override ISDWTaskSettings GetCommandSettings()
     {
-        // A null dimension type or source view is saved as an empty string, whereas the view
-        // template and phases are read directly and must be set.
+        // A null dimension type, view template or source view is saved as an empty string, whereas
+        // the phases are read directly and must be set.
         return new LegendCreationSettings()
         {
             Offset = UnitUtil.GetCorrectUnitsBasedOnProjectUnits(Model.CYROREXState.Instance.RevitCYROREXUnit, OffsetBetweenFamilyTypes),
@@ -72,7 +72,7 @@ public class TaskCreateLegendCategorySettingsViewModel : BaseCommandSettingViewM
             DimensionTypeUniqueId = DimensionTypeSelected == null ? "" : DimensionTypeSelected.UniqueId,
             OverrideDimension = OverrideDimension,
             OverrideDimensionText = OverrideDimensionText,
-            ViewTemplate = ViewTemplateSelected.UniqueId,
+            ViewTemplate = ViewTemplateSelected == null ? "" : ViewTemplateSelected.UniqueId,
             SourceViewUniqueId = SourceViewSelected == null ? "" : SourceViewSelected.UniqueId,
             DimensionOffset = UnitUtil.GetCorrectUnitsBasedOnProjectUnits(Model.CYROREXState.Instance.RevitCYROREXUnit, OffsetDimensions),
             PhaseCreatedUniqueId = PhaseCreatedSelected.UniqueId,
