@@ -64,7 +64,10 @@ namespace EvraVio.CYROREX.UI.ViewModel.Tour
         {
             if (!IsLastStep)
             {
-                _ = CurrentStep?.ActionOnExit;
+                if (CurrentStep?.ActionOnExit is TourAction exitAction && exitAction != TourAction.None)
+                {
+                    RequestAction(exitAction);
+                }
                 
                 CurrentStepIndex++;
                 NotifyStateChanged();
