@@ -439,9 +439,10 @@ namespace EvraVio.CYROREX.UI.ViewModel.ViewModels.Settings.NamingSettings
             RefreshParameterViewModels();
             // Changing the category drops the current units and loads the default scheme built by
             // NamingScheme.MakeDefaultNaming.
-            DisplayNamingUnits = UpdateDisplayNamingUnits(NamingScheme.MakeDefaultNaming(TaskObject.IfcEntity, "Sheet")
-                .GetNamingSchemeUnits());
+            UpdateNamingScheme(UpdateDisplayNamingUnits(NamingScheme.MakeDefaultNaming(TaskObject.IfcEntity, "Sheet")
+                .GetNamingSchemeUnits()));
             UpdateNamingSchemeIndices();
+            UpdateExampleText();
         }
     }
 }
