@@ -18,7 +18,7 @@ namespace EvraVio.CYROREX.Model.ImportSheetsViewModels.Extensions
             if (caseSens)
                 return source.Replace(find, replace);
 
-            return System.Text.RegularExpressions.Regex.Replace(source, find, replace, 
+            return System.Text.RegularExpressions.Regex.Replace(source, System.Text.RegularExpressions.Regex.Escape(find), replace.Replace("$", "$$"),
                 System.Text.RegularExpressions.RegexOptions.IgnoreCase);
         }
         
