@@ -37,7 +37,7 @@ namespace EvraVio.CYROREX.Model.ImportSheetsViewModels.IO
         {
             // The stream is closed when the method returns, after the workbook has been built from
             // it.
-            using var stream = new FileStream(filepath, FileMode.Open);
+            using var stream = new FileStream(filepath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 
             return new XSSFWorkbook(stream);
         }
