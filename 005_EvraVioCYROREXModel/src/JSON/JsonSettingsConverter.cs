@@ -47,6 +47,8 @@ namespace EvraVio.CYROREX.Model.JSON
             return target;
         }
 
+        public override bool CanWrite => false;
+
         /// <summary>
         /// Writing is left to the default serializer; this converter only reads.
         /// </summary>
