@@ -287,7 +287,7 @@ namespace EvraVio.CYROREX.Model.LanguageConverter
                 case LanguageType.English_GB:
                     return "Curtain Wall";
                 case LanguageType.Polish:
-                    return "Ściany";
+                    return "Ściana osłonowa";
                 default:
                     return "Curtain Walls";
             }
