@@ -169,6 +169,16 @@ namespace EvraVio.CYROREX.Model.SmartAnnotation
             return Math.Abs(ax * bx + ay * by) >= minCosAngle;
         }
 
+        private static RunSegmentInput Reversed(RunSegmentInput s)
+        {
+            return new RunSegmentInput
+            {
+                ElementKey = s.ElementKey, Start = s.End, End = s.Start,
+                ElevationKey = s.ElevationKey, StartZ = s.EndZ, EndZ = s.StartZ,
+                SizeKey = s.SizeKey, SystemKey = s.SystemKey
+            };
+        }
+
         private static List<RunSegmentInput> Chain(List<RunSegmentInput> group)
         {
             // A group of 0 or 1 segments is returned without a copy.
@@ -189,9 +199,9 @@ namespace EvraVio.CYROREX.Model.SmartAnnotation
                 {
                     var s = remaining[i];
                     if (s.Start.DistanceTo(head) <= tol) { ordered.Add(s); }
-                    else if (s.End.DistanceTo(head) <= tol) { var t = s.Start; s.Start = s.End; s.End = t; ordered.Add(s); }
+                    else if (s.End.DistanceTo(head) <= tol) { ordered.Add(Reversed(s)); }
                     else if (s.End.DistanceTo(tail) <= tol) { ordered.Insert(0, s); }
-                    else if (s.Start.DistanceTo(tail) <= tol) { var t = s.Start; s.Start = s.End; s.End = t; ordered.Insert(0, s); }
+                    else if (s.Start.DistanceTo(tail) <= tol) { ordered.Insert(0, Reversed(s)); }
                     else continue;
                     // The scan restarts after every attachment because head and tail have moved.
                     remaining.RemoveAt(i); grown = true; break;
