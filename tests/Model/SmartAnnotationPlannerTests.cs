@@ -30,6 +30,24 @@ namespace EvraVio.CYROREX.Tests.Model
         }
 
         [Fact]
+        public void Stack_SwappedRowsGetTagsOfTheirOwnSize()
+        {
+            var a = Request("a", 30, 32);
+            a.WidthMm = 15;
+            a.HeightMm = 7;
+            var b = Request("b", 32, 20);
+            b.WidthMm = 5;
+            b.HeightMm = 4;
+
+            var stack = StackLayoutPlanner.PlaceStack(new List<AnnotationRequest> { a, b }, new OccupancyGrid(5), new LayoutOptions { PreferredSide = 1 });
+
+            Assert.NotNull(stack);
+            Assert.All(stack, p => Assert.Equal(p.Request.WidthMm, p.TagRect.Width, 6));
+            Assert.All(stack, p => Assert.Equal(p.Request.HeightMm, p.TagRect.Height, 6));
+            Assert.False(stack[0].TagRect.Intersects(stack[1].TagRect));
+        }
+
+        [Fact]
         public void Slope_ComesFromTheRunsEndElevations()
         {
             double slope = SlopeMath.FromPoints(100, 80, 1000);

@@ -124,6 +124,7 @@ namespace EvraVio.CYROREX.Model.SmartAnnotation
             {
                 var seg = new Segment2D(p.Request.Anchor, p.LeaderLanding);
                 if (grid.CountLeaderCrossings(seg) != 0 || grid.SegmentHitsAnnotation(seg)) return null;
+                if (plans.Any(q => !ReferenceEquals(q, p) && SegmentEntersRect(seg, q.TagRect))) return null;
             }
 
             // The grid is written only after every check has passed, so a refused column leaves it
@@ -132,6 +133,16 @@ namespace EvraVio.CYROREX.Model.SmartAnnotation
             grid.Insert(column, ObstacleKind.PlacedTag);
             foreach (var p in plans) grid.InsertLeader(new Segment2D(p.Request.Anchor, p.LeaderLanding));
             return plans;
+        }
+
+        private static bool SegmentEntersRect(Segment2D s, Rect2D r)
+        {
+            var a = new Point2D(r.MinX, r.MinY);
+            var b = new Point2D(r.MaxX, r.MinY);
+            var c = new Point2D(r.MaxX, r.MaxY);
+            var d = new Point2D(r.MinX, r.MaxY);
+            return s.Crosses(new Segment2D(a, b)) || s.Crosses(new Segment2D(b, c))
+                || s.Crosses(new Segment2D(c, d)) || s.Crosses(new Segment2D(d, a));
         }
 
         private static bool LeadersCross(PlannedAnnotation a, PlannedAnnotation b)
@@ -146,12 +157,16 @@ namespace EvraVio.CYROREX.Model.SmartAnnotation
             // Swap which anchor each row points at instead of geometry: the
             // column stays put, both leaders are re-landed.
             var ra = plans[i].Request;
-            // Only the requests move. Each TagRect stays with its row and keeps its size.
+            // Only the requests move. Each TagRect is resized to its new request within the two rows' span.
             plans[i].Request = plans[i + 1].Request;
             plans[i + 1].Request = ra;
+            double top = plans[i].TagRect.MaxY;
+            double left = plans[i].TagRect.MinX;
             foreach (int k in new[] { i, i + 1 })
             {
                 var p = plans[k];
+                p.TagRect = new Rect2D(left, top - p.Request.HeightMm, left + p.Request.WidthMm, top);
+                top -= p.Request.HeightMm + options.StackSpacingMm;
                 double landingX = p.Request.Anchor.X <= p.TagRect.Center.X ? p.TagRect.MinX : p.TagRect.MaxX;
                 p.LeaderLanding = new Point2D(landingX, p.TagRect.Center.Y);
                 p.LeaderElbow = p.LeaderLanding;
