@@ -103,7 +103,7 @@ namespace EvraVio.CYROREX.Core.Application
             var uiapp = sender as UIApplication;
             // On the first activation PreviousActiveView is null, so the comparison always differs
             // and the document fields are filled. Switching views within one file keeps them.
-            if (e.CurrentActiveView.Document.PathName != e.PreviousActiveView?.Document.PathName)
+            if (!e.CurrentActiveView.Document.Equals(e.PreviousActiveView?.Document))
             {
                 CurrentUIDocument = uiapp.ActiveUIDocument;
                 CurrentDocument = CurrentUIDocument.Document;
@@ -115,7 +115,7 @@ namespace EvraVio.CYROREX.Core.Application
         protected virtual void DocumentClosing(UIApplication app, DocumentClosingEventArgs args) { }
         private void OnDocumentClosing(object sender, DocumentClosingEventArgs args)
         {
-            var uiapp = sender as UIApplication;
+            var uiapp = UiApplication;
             // Closing any other document leaves the cached state alone.
             if (CurrentDocument != null && CurrentDocument.Equals(args.Document))
             {
