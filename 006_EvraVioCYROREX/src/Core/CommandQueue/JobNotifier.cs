@@ -79,7 +79,7 @@ namespace EvraVio.CYROREX.Core.CommandQueue
 
                 sm.WaitOne();
 
-                retVal = BlockWaits[id].Single(x => x.Item1 == sm);
+                lock (BlockWaits) retVal = BlockWaits[id].Single(x => x.Item1 == sm);
 
                 // Removes the whole id, so every other waiter on the same id then fails to find
                 // its entry.
