@@ -35,5 +35,36 @@ namespace EvraVio.CYROREX.Tests.Core
             Assert.Equal(new[] { "first", "second", "third" }, ran);
             Assert.False(RevitExecutionQueue.ExternalEvent.IsPending);
         }
+
+        [Fact]
+        public void JobListWait_HandsAJobsExceptionToTheWaiter()
+        {
+            var uiapp = new UIApplication(new Application("2024"));
+            var ran = new List<string>();
+            Exception caught = null;
+            int waiters;
+            lock (JobNotifier.BlockWaits) waiters = JobNotifier.BlockWaits.Count;
+
+            var ui = new Thread(() =>
+            {
+                try
+                {
+                    RevitExecutionQueue.EnqueueWait(new Action[] { () => ran.Add("first"), () => throw new InvalidOperationException("job failed") });
+                }
+                catch (Exception ex)
+                {
+                    caught = ex;
+                }
+            });
+            ui.Start();
+            // The host runs the event once the waiter is registered.
+            Assert.True(SpinWait.SpinUntil(() => { lock (JobNotifier.BlockWaits) return JobNotifier.BlockWaits.Count > waiters; }, 5000));
+
+            uiapp.RunPendingExternalEvents();
+
+            Assert.True(ui.Join(5000));
+            Assert.Equal(new[] { "first" }, ran);
+            Assert.IsType<InvalidOperationException>(caught);
+        }
     }
 }

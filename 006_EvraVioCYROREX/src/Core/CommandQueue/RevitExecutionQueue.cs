@@ -71,6 +71,13 @@ namespace EvraVio.CYROREX.Core.CommandQueue
             var jbs = jobs.ToArray();
             if (jbs.Length == 0)
                 return;
+            if (RevitThreadId == Thread.CurrentThread.ManagedThreadId)
+            {
+                foreach (var j in jbs)
+                    j();
+                return;
+            }
+            Exception error = null;
 
             var done = new bool[jbs.Length];
             for (int idx = 0; idx < jbs.Length; idx++)
@@ -86,13 +93,23 @@ namespace EvraVio.CYROREX.Core.CommandQueue
                     {
                         jbs[tmpIdx]();
                     }
+                    catch (Exception ex)
+                    {
+                        lock (done)
+                            error = error ?? ex;
+                    }
                     finally
                     {
                         lock (done)
                         {
                             done[tmpIdx] = true;
                             if (done.All(d => d))
-                                JobNotifier.NotifyReturn(id);
+                            {
+                                if (error != null)
+                                    JobNotifier.NotifyException(id, error);
+                                else
+                                    JobNotifier.NotifyReturn(id);
+                            }
                         }
                     }
                 }, onThread);
@@ -231,7 +248,7 @@ namespace EvraVio.CYROREX.Core.CommandQueue
                     // back control of the main thread between steps.
                     case ThreadRouter.MainRelease:
                         if (!jobState.MoveNext())
-                            return;
+                            continue;
                         ExecutionQueue.Enqueue(jobState);
                         ThreadPool.QueueUserWorkItem(_ => Process());
                         return;
