@@ -54,7 +54,7 @@ namespace EvraVio.CYROREX.Core.Elements
 
         public static List<RoomTag> CollectAllRoomTagsInView(View view)
         {
-            return new FilteredElementCollector(view.Document, view.Id).OfClass(typeof(SpatialElementTag)).Cast<RoomTag>().ToList();
+            return new FilteredElementCollector(view.Document, view.Id).OfClass(typeof(SpatialElementTag)).OfType<RoomTag>().ToList();
         }
 
         /// <summary>
