@@ -173,8 +173,8 @@ namespace EvraVio.CYROREX.Core.Elements
                 using (var t = new Transaction(currentDoc).SetErrorHandling())
                 {
                     // A transaction is started only when the document is not already modifiable;
-                    // otherwise the changes join the caller's open transaction, and the HasStarted
-                    // checks keep Commit away from a transaction that was never started.
+                    // otherwise the changes join the caller's open transaction, and the checks
+                    // before Commit keep it away from a transaction that was never started.
                     if(!currentDoc.IsModifiable)
                         t.Start("Set Wall Top Constraint and Offset");
 
@@ -224,7 +224,7 @@ namespace EvraVio.CYROREX.Core.Elements
                         }
                     }
 
-                    if(t.HasStarted())
+                    if(t.GetStatus() == TransactionStatus.Started)
                         t.Commit();
                 }
             }
