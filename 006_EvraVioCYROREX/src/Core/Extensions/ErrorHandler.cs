@@ -43,13 +43,14 @@ namespace EvraVio.CYROREX.Core.Extensions
                     else
                     {
 
-                        // An error without resolutions is left as it is, yet the method still
-                        // returns ProceedWithCommit.
+                        // An error that is not resolved rolls the transaction back.
+                        bool resolved = false;
                         if (failureMessageAccessor.HasResolutions())
                         {
                             if (failuresAccessor.IsFailureResolutionPermitted(failureMessageAccessor, FailureResolutionType.MoveElements))
                             {
                                 failuresAccessor.ResolveFailure(failureMessageAccessor);
+                                resolved = true;
                             }
                             else
                             {
@@ -64,11 +65,12 @@ namespace EvraVio.CYROREX.Core.Extensions
 
                                 foreach (var resolutionType in resolutionTypes)
                                 {
-                                    failureMessageAccessor.SetCurrentResolutionType(resolutionType);
                                     try
                                     {
+                                        failureMessageAccessor.SetCurrentResolutionType(resolutionType);
                                         failuresAccessor.ResolveFailure(failureMessageAccessor);
                                         success = true;
+                                        resolved = true;
                                     }
                                     catch
                                     {
@@ -85,7 +87,7 @@ namespace EvraVio.CYROREX.Core.Extensions
 
                         // Returning here ends processing at the first error, so later messages are
                         // not visited.
-                        return FailureProcessingResult.ProceedWithCommit;
+                        return resolved ? FailureProcessingResult.ProceedWithCommit : FailureProcessingResult.ProceedWithRollBack;
                     }
                 }
                 catch
