@@ -137,7 +137,7 @@ namespace EvraVio.CYROREX.Core.Extensions
                     value = oldParameter.AsDouble();
                     break;
                 case StorageType.String:
-                    value = oldParameter.AsString();
+                    value = oldParameter.AsString() ?? string.Empty;
                     break;
                 case StorageType.ElementId:
                     value = oldParameter.AsElementId();
