@@ -43,14 +43,14 @@ namespace EvraVio.CYROREX.Core.Filters
                 // sides first.
                 if (parameterName == LanguageConverter.TypeString())
                 {
-                    string elementParameter = e.LookupParameter(parameterName).AsValueString();
+                    string elementParameter = e.LookupParameter(parameterName)?.AsValueString();
                     if (e is Wall wall)
                     {
                         if(wall.WallType!=null)
                         {
                             // Walls get a family name prefix so the value matches the "Family:
                             // Type" strings that GetAllParameterValues lists for wall types.
-                            elementParameter =  wall.WallType.FamilyName + ": " + e.LookupParameter(parameterName).AsValueString();
+                            elementParameter =  wall.WallType.FamilyName + ": " + e.LookupParameter(parameterName)?.AsValueString();
                         }                       
                     }
 
@@ -270,7 +270,7 @@ namespace EvraVio.CYROREX.Core.Filters
                 case StorageType.String:
                     return parameter.AsValueString() ?? parameter.AsString().ToString();
                 case StorageType.ElementId:
-                    return parameter.AsValueString() ?? parameter.AsString().ToString();
+                    return parameter.AsValueString() ?? parameter.AsElementId().ToString();
             }
 
             return string.Empty; //StorageType.None and unspecified fall here
