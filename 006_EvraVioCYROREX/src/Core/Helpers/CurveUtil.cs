@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
@@ -39,6 +40,7 @@ namespace EvraVio.CYROREX.Core.Helpers
             Queue<Curve> q = new Queue<Curve>(crvs);
             IList<Curve> loop = new List<Curve>();
             loop.Add(q.Dequeue());
+            int misses = 0;
 
             while (q.Any())
             {
@@ -48,6 +50,7 @@ namespace EvraVio.CYROREX.Core.Helpers
                 if (nextCurve.GetEndPoint(0).IsAlmostEqualTo(previousCurveLastPoint))
                 {
                     loop.Add(nextCurve);
+                    misses = 0;
                 }
                 //Check if the next Curve End Point matches the previous Curve's End Point.
                 // If so, create a new reversed curve which is ok to add to the curve loop
@@ -57,12 +60,15 @@ namespace EvraVio.CYROREX.Core.Helpers
                     // CurveLoop.Create requires.
                     Curve reversedCurve = nextCurve.CreateReversed();
                     loop.Add(reversedCurve);
+                    misses = 0;
                 }
                 //The next Curve does not match the last point of the previous Curve. Most likely it is out of order.
                 else
                 {
                     // Requeued to retry once the chain has grown; the result order follows when
                     // each curve fits.
+                    if (++misses > q.Count)
+                        throw new InvalidOperationException("The curves do not form a continuous chain.");
                     q.Enqueue(nextCurve);
                 }
             }
