@@ -12,7 +12,7 @@ namespace EvraVio.CYROREX.Core.Helpers
           this FamilyInstance f)
         {
             Parameter p = f.get_Parameter(
-              BuiltInParameter.STRUCTURAL_SECTION_COMMON_NAME);
+              BuiltInParameter.COLUMN_LOCATION_MARK);
 
             // Returns an empty string instead of null when the instance has no such parameter.
             return (null == p)
