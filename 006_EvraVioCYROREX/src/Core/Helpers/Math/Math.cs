@@ -45,7 +45,7 @@ namespace EvraVio.CYROREX.Core.Helpers.Math
         public static IEnumerable<double> Range(double min, double max, double step)
         {
             var i = min;
-            for (; i <= max; i += step)
+            for (; i <= max && !IsAlmostEqual(i, max); i += step)
                 yield return i;
 
             // for floating point round off errors, see: https://stackoverflow.com/q/18502666/3837223
