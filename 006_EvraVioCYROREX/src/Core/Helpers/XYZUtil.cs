@@ -31,7 +31,7 @@ namespace EvraVio.CYROREX.Core.Helpers
             // through the formula, where the cross term is near zero.
             if (System.Math.Abs(dot) == 1) // do no rotate if unitVector is the same direction/reverse as the axis 
             {
-                return dot < 0 ? unitVector.Negate() : unitVector;
+                return unitVector;
             }
 
             var cos = System.Math.Cos(angle);
