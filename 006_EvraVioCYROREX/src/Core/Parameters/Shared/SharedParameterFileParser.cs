@@ -20,7 +20,7 @@ namespace EvraVio.CYROREX.Core.Parameters.Shared
         /// </summary>
         public IList<string> ReadSharedParametersFromFile()
         {
-            var fs = new FileStream(FilePath, FileMode.Open, FileAccess.ReadWrite);
+            var fs = new FileStream(FilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 
             IList<string> output = new List<string>();
             using (var streamReader = new StreamReader(fs))
