@@ -52,7 +52,7 @@ namespace EvraVio.CYROREX.Core.State
         {
             Field field = CYROREXExtensibleStorageSchema.GetField(fieldName);
             Entity entity = element.GetEntity(CYROREXExtensibleStorageSchema);
-            return entity.Get<String>(field);
+            return entity != null && entity.IsValid() ? entity.Get<String>(field) : null;
         }
 
         public static Element SetSchemaEntity(this Element element, string fieldname, string fieldValue)
