@@ -273,6 +273,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Helpers
             bottomBorder = intersectionPointNegative.Y - min.V;
 
             titleBlockFamilyOutline = b;
+            familyDoc.Close(false);
             // True only if all four borders and both corners came from real lines; the output
             // values are filled in even when it returns false.
             return returnValue;
