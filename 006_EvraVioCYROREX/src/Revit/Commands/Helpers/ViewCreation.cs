@@ -126,9 +126,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Helpers
 
                 XYZ min = bbox.Min - new XYZ(cropOffset, cropOffset, cropOffset);
                 // With no level above, the top is the level box plus 10 feet. The offset is
-                // subtracted from the top as well, so the box shrinks at the top rather than
-                // growing.
-                XYZ max = (upperLevel == null ? bbox.Max + 10 * XYZ.BasisZ : upperLevel.get_BoundingBox(view).Max) - new XYZ(cropOffset, cropOffset, cropOffset);
+                // added to the top, so the box grows at the top as well as at the bottom.
+                XYZ max = (upperLevel == null ? bbox.Max + 10 * XYZ.BasisZ : upperLevel.get_BoundingBox(view).Max) + new XYZ(cropOffset, cropOffset, cropOffset);
                 BoundingBoxXYZ newbbox = new BoundingBoxXYZ
                 {
                     Enabled = true,
