@@ -180,6 +180,29 @@ namespace EvraVio.CYROREX.Tests.Commands
             Assert.Single(doc.All<ElevationMarker>());
         }
 
+        [Theory]
+        [InlineData(RoomElevationHeight.RoomHeight)]
+        [InlineData(RoomElevationHeight.BottomOfFloorOrRoof)]
+        public void ViewsByRoom_ElevationCrop_GrowsByEachSideOffset(RoomElevationHeight height)
+        {
+            var doc = CommandTestDocument.Open(Levels, Room);
+            var room = doc.Get<Room>(700);
+            var elevation = Setting(ViewType.Elevation, doc.Get<Element>(402), new object[] { room.ParameterId("Number"), " Elevation" });
+            elevation.RoomElevationHeight = height;
+            elevation.ViewCropOffset = -1;
+            (elevation.ViewCropOffsetNorth, elevation.ViewCropOffsetEast, elevation.ViewCropOffsetSouth, elevation.ViewCropOffsetWest) = (2, 3, 1, 0.5);
+
+            var unit = Assert.Single(CommandTestDocument.Run(new CreateViewsByRoomCommand(), new ViewCreationSettings().AddSetting(elevation), room));
+
+            // The north elevation looks along +Y: west (-X) is on its left, east on its right; no floor above, so the room height.
+            var north = (ViewSection)doc.GetElement(unit.OutputUniqueIds.First());
+            var shape = north.GetCropRegionShapeManager().GetCropShape().Single().SelectMany(c => new[] { c.GetEndPoint(0), c.GetEndPoint(1) }).ToList();
+            Assert.Equal(-0.5, shape.Min(p => p.X), 6);
+            Assert.Equal(13, shape.Max(p => p.X), 6);
+            Assert.Equal(-1, shape.Min(p => p.Z), 6);
+            Assert.Equal(11, shape.Max(p => p.Z), 6);
+        }
+
         [Fact]
         public void ViewsByRoom_AsCallouts_AreCalloutsOfTheLevelPlan()
         {

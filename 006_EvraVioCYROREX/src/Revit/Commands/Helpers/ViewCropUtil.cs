@@ -201,8 +201,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Helpers
         public static ViewSection AdjustElevationCropBoundaryToFloorRoofAbove(ViewSection elevation, XYZ originPt, (double top, double right, double bottom, double left) viewCropOffset = default)
         {
             Document doc = elevation.Document;
-            // Stays at 1 when no floor or roof is hit above the point.
-            double topElevation = 1;
+            // Stays 1 ft above the point when no floor or roof is hit above it.
+            double topElevation = originPt.Z + 1;
 
             View3D v = View3D.CreatePerspective(doc, ViewUtil.GetViewTypeIdByName(doc, "3D View"));
             if (v is null)
@@ -262,14 +262,20 @@ namespace EvraVio.CYROREX.Revit.Commands.Helpers
                 double right = viewCropOffset.right;
                 double bottom = viewCropOffset.bottom;
                 double top = viewCropOffset.top;
+                XYZ rightDirection = elevation.RightDirection;
+                if ((pt2 - pt1).DotProduct(rightDirection) > 0)
+                {
+                    rightDirection = rightDirection.Negate();
+                    (left, right) = (right, left);
+                }
 
                 // Each corner is pushed outward along RightDirection and UpDirection. For example,
                 // bottom = 1 lowers pt1 and pt2 by 1 ft. Which horizontal offset moves a corner
                 // depends on whether that edge runs with or against RightDirection.
-                pt1 = pt1 - elevation.RightDirection.Negate() * right - elevation.UpDirection * bottom;
-                pt2 = pt2 - elevation.RightDirection * left - elevation.UpDirection * bottom;
-                pt3 = pt3 + elevation.RightDirection.Negate() * left + elevation.UpDirection * top;
-                pt4 = pt4 + elevation.RightDirection * right + elevation.UpDirection * top;
+                pt1 = pt1 - rightDirection.Negate() * right - elevation.UpDirection * bottom;
+                pt2 = pt2 - rightDirection * left - elevation.UpDirection * bottom;
+                pt3 = pt3 + rightDirection.Negate() * left + elevation.UpDirection * top;
+                pt4 = pt4 + rightDirection * right + elevation.UpDirection * top;
             }
 
             var newShape = CurveLoop.Create(new List<Curve>() { Line.CreateBound(pt1, pt2), Line.CreateBound(pt2, pt3), Line.CreateBound(pt3, pt4), Line.CreateBound(pt4, pt1) });
