@@ -185,8 +185,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Helpers
             var cropBoxId = ViewCropUtil.GetCropBoxForView(viewToRotate);
             var cropBox = doc.GetElement(cropBoxId);
             var cropBoundingBox = viewToRotate.CropBox;
-            // The midpoint of the crop box corners, in the view's crop coordinates.
-            var cropCenter = 0.5 * (cropBoundingBox.Max + cropBoundingBox.Min);
+            // The midpoint of the crop box corners, taken into model coordinates.
+            var cropCenter = cropBoundingBox.Transform.OfPoint(0.5 * (cropBoundingBox.Max + cropBoundingBox.Min));
             var axis = Line.CreateBound(cropCenter, cropCenter + XYZ.BasisZ);
             ElementTransformUtils.RotateElement(doc, cropBox.Id, axis, angle);
             return viewToRotate;
