@@ -162,22 +162,31 @@ namespace EvraVio.CYROREX.UI.Web2.Pages
 
         private void HideScrollbars()
         {
-            // The scrollbar-hiding script is attached through InitializationCompleted, and it is
-            // reapplied on every DOMContentLoaded after that.
+            // The scrollbar-hiding script is attached once the core exists, either right away or
+            // through InitializationCompleted, and it is reapplied on every DOMContentLoaded after that.
+            EventHandler<CoreWebView2DOMContentLoadedEventArgs> hide = (s, a) =>
+            {
+                webView.ExecuteScriptAsync(
+                    "document.querySelector('body').style.overflow='scroll';" +
+                    "var style=document.createElement('style');" +
+                    "style.type='text/css';" +
+                    "style.innerHTML='::-webkit-scrollbar{display:none}';" +
+                    "document.getElementsByTagName('body')[0].appendChild(style)");
+            };
+
+            if (webView.CoreWebView2 != null)
+            {
+                webView.CoreWebView2.DOMContentLoaded += hide;
+                hide(null, null);
+                return;
+            }
+
             webView.CoreWebView2InitializationCompleted += (sender, args) =>
             {
                 if (!args.IsSuccess || webView.CoreWebView2 == null)
                     return;
 
-                webView.CoreWebView2.DOMContentLoaded += (s, a) =>
-                {
-                    webView.ExecuteScriptAsync(
-                        "document.querySelector('body').style.overflow='scroll';" +
-                        "var style=document.createElement('style');" +
-                        "style.type='text/css';" +
-                        "style.innerHTML='::-webkit-scrollbar{display:none}';" +
-                        "document.getElementsByTagName('body')[0].appendChild(style)");
-                };
+                webView.CoreWebView2.DOMContentLoaded += hide;
             };
         }
 
