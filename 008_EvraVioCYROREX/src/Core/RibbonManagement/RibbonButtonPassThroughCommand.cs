@@ -263,7 +263,8 @@ namespace EvraVio.CYROREX.Core.RibbonManagement
                         if (cyrorexTaskViewModel.SelectionModeSelected == SelectionModeEnum.ByLine)
                         {
                             var dimensionCategorySetting = dimensionViewByCategorySettings.DimensionCategoryOrGroupSettings.OfType<DimensionCategorySetting>().FirstOrDefault();
-                            dimensionCategorySetting.AutoCollisionSelected = false;
+                            if (dimensionCategorySetting != null)
+                                dimensionCategorySetting.AutoCollisionSelected = false;
                         }
                     }
                     
