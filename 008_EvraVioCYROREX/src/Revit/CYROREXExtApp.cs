@@ -161,10 +161,17 @@ namespace EvraVio.CYROREX.Revit
                     return;
                 }
 
+                // A family document opened for editing holds no tasks, so its closing leaves the
+                // project's task buttons as they are.
+                if (args != null && args.Document.IsFamilyDocument)
+                {
+                    return;
+                }
+
                 foreach (var rbutton in RevitState.RibbonButtonsTaskWrappers)
                 {
-                    // Every task button is hidden when a document closes, since the tasks it shows
-                    // belong to that document.
+                    // Every task button is hidden when a project document closes, since the tasks
+                    // it shows belong to that document.
                     RibbonButtonTaskWrapper.HideRibbonTaskWrapper(rbutton);
                 }
 
@@ -253,7 +260,7 @@ namespace EvraVio.CYROREX.Revit
                 // Check if the document is the same to prevent making a new document all the time.
                 // This event handler is triggered when its activated but also when its deactivated.
                 // So the previous View might have been the same document.
-                if (previousView.Document.PathName.Equals(currentView.Document.PathName))
+                if (previousView.Document.Equals(currentView.Document))
                 {
                     return;
                 }
@@ -267,6 +274,9 @@ namespace EvraVio.CYROREX.Revit
                 // The previous document is kept before the current one replaces it.
                 RevitState.PreviousDocument = previousView.Document;
                 RevitState.Document = currentView.Document;
+
+                // Load the items of the now active document and assign its task buttons.
+                CreateOrLoadCYROREXItemsQueueNotWait(RevitState.Document);
 
                 // Handling units.
                 CYROREXState.Instance.RevitCYROREXUnit = RevitDisplayUnitConverter.ConvertRevitUnitsToCYROREXRevitUnits(RevitState.Document.DisplayUnitSystem);
@@ -633,7 +643,7 @@ namespace EvraVio.CYROREX.Revit
             foreach (Document doc in RevitState.UiApplication.Application.Documents)
             {
                 // Avoid current project (it is closing). We need to know if there are open projects besides it.
-                if (doc.Equals(RevitState.Document)) continue;
+                if (doc.Equals(args.Document)) continue;
 
                 // Avoid family only documents.
                 if (doc.IsFamilyDocument) continue;
