@@ -204,16 +204,16 @@ public class OpenCYROREXCopilotCommand : EvraVioRevitCommand
             if (sender is not Autodesk.Revit.ApplicationServices.Application app)
                 return;
         
-            // A document other than the tracked one that is neither a family nor a linked model
+            // A document other than the closing one that is neither a family nor a linked model
             // means a project stays open, so the UI is kept.
             foreach (Autodesk.Revit.DB.Document d in app.Documents)
             {
-                if (!d.Equals(RevitState.Document) && !d.IsFamilyDocument && !d.IsLinked)
+                if (!d.Equals(args.Document) && !d.IsFamilyDocument && !d.IsLinked)
                 {
                     return;
                 }
             }
-            // Reached only when every open document is the tracked one, a family or a link, which
+            // Reached only when every open document is the closing one, a family or a link, which
             // is taken as the last project closing.
             OpenUICommand.CloseVisibleUI(); // user is done with everything, no need to leave UI open
         }
