@@ -206,13 +206,20 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                     if (je is LinkedElementViewModel)
                     {
                         // Linked entries carry "uniqueId@docTitle"; only the part before '@' is
-                        // looked up in the linked document. Entries that are not
-                        // LinkedElementViewModel are skipped here, so a linked document only
-                        // filters linked entries.
+                        // looked up in the linked document. Other entries, such as those an
+                        // earlier filter returned, are looked up by their plain UniqueId.
                         var p = je.UniqueId.Split('@');
 
                         var element =
                             doc.GetElement(p.FirstOrDefault());
+                        if (element != null)
+                        {
+                            ottElements.Add(element);
+                        }
+                    }
+                    else
+                    {
+                        var element = doc.GetElement(je.UniqueId);
                         if (element != null)
                         {
                             ottElements.Add(element);
