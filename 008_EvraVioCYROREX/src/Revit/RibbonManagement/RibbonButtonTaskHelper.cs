@@ -55,7 +55,7 @@ namespace EvraVio.CYROREX.Revit.RibbonManagement
 
             var model = new CYROREXFilterSet()
             {
-                TrueForAll = filterSetViewModel.TrueForAll,
+                TrueForAll = filterSetSettings.TrueForAll,
                 Filters = filterSetViewModel.FilterOrFilterSets.OfType<FilterViewModel>().Select(f => new CYROREXFilter
                 {
                     CategoryId = f.Category,
