@@ -51,6 +51,8 @@ namespace EvraVio.CYROREX.Revit.State
 
                 // check if new document
                 if (RevitState.Document == null ||
+                    !RevitState.Document.IsValidObject ||
+                    !RevitState.Document.Equals(doc) ||
                     RevitState.CYROREXItemList == null ||
                     (!RevitState.CYROREXItemList.Tasks.Any() && !RevitState.CYROREXItemList.Bundles.Any())) {
                     RevitState.Document = doc;
