@@ -25,6 +25,8 @@ namespace EvraVio.CYROREX.UI.CYROREXCopilotUI {
 		public static bool IsOpen => instance != null && instance.Visibility == Visibility.Visible;
 
 		private static CopilotUIWindow instance;
+		private Action closedCallback;
+		private bool closing;
 		private CopilotUIWindow() {
 			InitializeComponent();
 		}
@@ -38,6 +40,7 @@ namespace EvraVio.CYROREX.UI.CYROREXCopilotUI {
 				return;
 
 			instance = new CopilotUIWindow();
+			instance.closedCallback = onUIClosed;
 			var wih = new WindowInteropHelper(instance);
 			wih.Owner = revitWindowHandle;
 
@@ -55,13 +58,20 @@ namespace EvraVio.CYROREX.UI.CYROREXCopilotUI {
 
 			// Clearing the reference lets the next OpenUI build a new window. Nothing happens
 			// while the window is hidden.
+			var window = instance;
 			instance = null;
+			if (!window.closing)
+				window.Close();
 		}
 
 		private void Window_Closing( object sender, System.ComponentModel.CancelEventArgs e ) {
 			// The window is still visible while Closing runs, so CloseUI passes its visibility
 			// check.
+			closing = true;
 			CloseUI();
+			var callback = closedCallback;
+			closedCallback = null;
+			callback?.Invoke();
 		}
 
 		private void OverallGrid_OnLoaded( object sender, RoutedEventArgs e ) {
