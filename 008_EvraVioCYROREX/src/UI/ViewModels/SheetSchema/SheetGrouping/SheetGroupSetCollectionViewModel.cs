@@ -152,11 +152,11 @@ namespace EvraVio.CYROREX.UI.ViewModels.SheetSchema.SheetGrouping
 				UnassignedAllsViewsSelectedTracker.Clear();
 				return sheetGroups;
 			}
-			// Here the walk starts at index 1, so the view at position 0 is never proposed and
-			// stays in the tracker. For example, with 3 sheets and 5 views, the sheets get views
-			// 1, 2 and 3, and views 0 and 4 stay unassigned. With fewer views than sheets, the
+			// Here the walk starts at index 0, so each sheet in turn is proposed the next view.
+			// For example, with 3 sheets and 5 views, the sheets get views
+			// 0, 1 and 2, and views 3 and 4 stay unassigned. With fewer views than sheets, the
 			// later sheets get no view.
-			index = 1;
+			index = 0;
 			using (List<ElementViewModel>.Enumerator enumerator = sheetsSelected.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
