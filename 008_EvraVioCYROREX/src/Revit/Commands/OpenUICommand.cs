@@ -299,7 +299,7 @@ namespace EvraVio.CYROREX.Revit.Commands
                 // Loop through documents that are open
                 foreach (Document doc in sourceApp.Documents)
                 {
-                    if (!doc.Equals(RevitState.Document))
+                    if (!doc.Equals(args.Document))
                     {
                         if (!doc.IsFamilyDocument && !doc.IsLinked)
                         {
