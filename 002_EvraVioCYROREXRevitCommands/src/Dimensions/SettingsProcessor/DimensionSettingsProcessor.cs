@@ -163,7 +163,7 @@ public class DimensionSettingsProcessor
             continue;
           }
           if (!viewsSelected.Any(x => x.UniqueId.Contains(sheet.UniqueId)))
-            viewsSelected.AddRange(sheetsViews);
+            viewsSelected.AddRange(sheetsViews.Where(v => !viewsSelected.Any(x => x.UniqueId == v.UniqueId)).ToList());
           break;
         }
         case View view:
