@@ -1605,7 +1605,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
         var notHorizontalElementsCount = 0;
         foreach (var (ductCurveDirection, dimElements) in groupedElementToBeDimensioned)
         {
-            if (dimElements.Any() is false)
+            if (dimElements.Any() is false || dimElements.FirstOrDefault().ElementCurve is null)
                 continue;
 
             var thatPointForCalcMidPointInCaseOneDimElementInGroup = dimElements.FirstOrDefault().ElementCurve.Midpoint();
