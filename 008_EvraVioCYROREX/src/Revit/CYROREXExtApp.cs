@@ -636,10 +636,10 @@ namespace EvraVio.CYROREX.Revit
             // One of these documents is an open project.
             // This allows us to decide differently on closing of the application (in the application.)
 
-            var noOpenProjectDocumentsFound = false;
+            var otherOpenProjectFound = false;
 
             // Scans the open documents for any other project that is neither linked nor a family;
-            // the flag named "not found" is set true when such a project is found.
+            // the flag is set true when such a project is found.
             foreach (Document doc in RevitState.UiApplication.Application.Documents)
             {
                 // Avoid current project (it is closing). We need to know if there are open projects besides it.
@@ -651,7 +651,7 @@ namespace EvraVio.CYROREX.Revit
                 // Avoid linked documents.
                 if (doc.IsLinked) continue;
 
-                noOpenProjectDocumentsFound = true;
+                otherOpenProjectFound = true;
 
                 // Revit does not exit as long as any documents only families or results of linking are open
 
@@ -659,7 +659,7 @@ namespace EvraVio.CYROREX.Revit
             }
 
             // there are other documents than the current one. Return.
-            if (noOpenProjectDocumentsFound)
+            if (otherOpenProjectFound)
             {
                 // Another project is still open, so the host keeps running and the UI stays.
                 return;
