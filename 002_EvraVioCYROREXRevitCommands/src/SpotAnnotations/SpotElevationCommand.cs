@@ -182,8 +182,8 @@ namespace EvraVio.CYROREX.Revit.Commands.SpotAnnotations
                         plan.Notes.Add($"Skipped {plan.Skipped} spot elevation(s) already present at the same point.");
                     }
                     // A plan that fails to place anything must not log as Success.
-                    bool ran = created < plan.Placements.Count;
-                    CYROREXLogger.Log(new TaskLog { ElementAction = ElementAction.SpotElevationsCreated, Status = ran ? Status.Failed : (created > 0 && !plan.Notes.Any() ? Status.Success : Status.Failed), ElementName = plan.ElementName, ElementId = plan.ElementId, Notes = string.Join(" ", plan.Notes.Distinct()) });
+                    bool anyFailed = created < plan.Placements.Count;
+                    CYROREXLogger.Log(new TaskLog { ElementAction = ElementAction.SpotElevationsCreated, Status = anyFailed ? Status.Failed : (created > 0 && !plan.Notes.Any() ? Status.Success : Status.Failed), ElementName = plan.ElementName, ElementId = plan.ElementId, Notes = string.Join(" ", plan.Notes.Distinct()) });
                     done++;
                     updateProgressBar?.Invoke(50 + done * 50 / total);
                 }
