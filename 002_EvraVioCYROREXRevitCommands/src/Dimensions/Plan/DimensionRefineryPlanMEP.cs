@@ -300,7 +300,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
             .CollectGridElementsInTheView(view,
                 (int)BuiltInCategory.OST_PipeCurves, annotationCollision, useCustomDatumGrids, datumGridStringLabelsSelected);
 
-        var notHorizontalElementsCount = 0;
+        var elementsWithoutParallelGridCount = 0;
         foreach (var modelElement in modelElements)
         {
             Curve pipeModelElementCurve = null;
@@ -421,7 +421,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
             }
         }
 
-        if (notHorizontalElementsCount > 0)
+        if (elementsWithoutParallelGridCount > 0)
         {
             CYROREXLogger.Log(new TaskLog()
             {
@@ -429,7 +429,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
                 ElementName = view.Title + " - Ducts",
                 ElementAction = ElementAction.ElementsBeingDimensioned,
                 Status = Status.Warning,
-                Notes = $"{notHorizontalElementsCount} pipes were not dimensioned because there is no grid in the view that is parallel to the direction of the pipes. Please add a grid to the view or modify the custom datum grid added."
+                Notes = $"{elementsWithoutParallelGridCount} pipes were not dimensioned because there is no grid in the view that is parallel to the direction of the pipes. Please add a grid to the view or modify the custom datum grid added."
             });
         }
 
@@ -596,7 +596,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
                     return new DimElement(x, duct.Curve);
                 }).ToList(), out notWorkingListOfDimElements, 5);
 
-        var notHorizontalElementsCount = 0;
+        var elementsWithoutParallelGridCount = 0;
         foreach (var dimElement in newDimElements)
         {
             Curve ductCurve = null;
@@ -616,7 +616,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
                     // if no reference lines are found...
                     if (refGridElements.Any() is false)
                     {
-                        notHorizontalElementsCount++;
+                        elementsWithoutParallelGridCount++;
                         continue;
                     }
 
@@ -680,15 +680,15 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
         }
 
         // create CYROREX Log
-        if (notHorizontalElementsCount > 0) CYROREXLogger.Log(new TaskLog()
+        if (elementsWithoutParallelGridCount > 0) CYROREXLogger.Log(new TaskLog()
         {
             ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_DuctCurves}",
             ElementName = view.Title + " - Ducts",
             ElementAction = ElementAction.ElementsBeingDimensioned,
             Status = Status.Warning,
-            Notes = notHorizontalElementsCount == 1
-                ? $"{notHorizontalElementsCount} duct was not dimensioned because there is no grid in the view that is parallel to the direction of the duct. Please add a grid to the view or modify the custom datum grid added."
-                : $"{notHorizontalElementsCount} ducts were not dimensioned because there is no grid in the view that is parallel to the direction of the ducts. Please add a grid to the view or modify the custom datum grid added."
+            Notes = elementsWithoutParallelGridCount == 1
+                ? $"{elementsWithoutParallelGridCount} duct was not dimensioned because there is no grid in the view that is parallel to the direction of the duct. Please add a grid to the view or modify the custom datum grid added."
+                : $"{elementsWithoutParallelGridCount} ducts were not dimensioned because there is no grid in the view that is parallel to the direction of the ducts. Please add a grid to the view or modify the custom datum grid added."
         });
 
         return dimensionRefineries;
@@ -1089,7 +1089,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
                 verticalFabricationElements, dimensionGroupOption, groupProximityDistance, groupedDirectionToleranceDistance
                 );
 
-        var notHorizontalElementsCount = 0;
+        var elementsWithoutParallelGridCount = 0;
         foreach (var (ductCurveDirection, dimElements) in groupedElementToBeDimensioned)
         {
             if (dimElements.Any() is false)
@@ -1266,13 +1266,13 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
         }
 
         // create CYROREX Log
-        if (notHorizontalElementsCount > 0) CYROREXLogger.Log(new TaskLog()
+        if (elementsWithoutParallelGridCount > 0) CYROREXLogger.Log(new TaskLog()
         {
             ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_FabricationPipework}",
             ElementName = view.Title + " - Fabrication Pipework",
             ElementAction = ElementAction.ElementsBeingDimensioned,
             Status = Status.Warning,
-            Notes = $"{notHorizontalElementsCount} fabrication pipework elements were not dimensioned because there is no grid in the view that is parallel to the direction of the pipework. Please add a grid to the view or modify the custom datum grid added."
+            Notes = $"{elementsWithoutParallelGridCount} fabrication pipework elements were not dimensioned because there is no grid in the view that is parallel to the direction of the pipework. Please add a grid to the view or modify the custom datum grid added."
         });
 
         return dimensionRefineries;
@@ -1333,7 +1333,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
             DimensionRefineryGrouping.GroupLinesBasedOnDimensionGroupOptionAndContinuity(
                 horizontalFabricationElements, dimensionGroupOption, groupProximityDistance, groupedDirectionToleranceDistance);
 
-        var notHorizontalElementsCount = 0;
+        var elementsWithoutParallelGridCount = 0;
         foreach (var (ductCurveDirection, dimElements) in groupedElementToBeDimensioned)
         {
             if (dimElements.Any() is false)
@@ -1503,13 +1503,13 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
         }
 
         // create CYROREX Log
-        if (notHorizontalElementsCount > 0) CYROREXLogger.Log(new TaskLog()
+        if (elementsWithoutParallelGridCount > 0) CYROREXLogger.Log(new TaskLog()
         {
             ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_FabricationPipework}",
             ElementName = view.Title + " - Fabrication Pipework",
             ElementAction = ElementAction.ElementsBeingDimensioned,
             Status = Status.Warning,
-            Notes = $"{notHorizontalElementsCount} fabrication pipework elements were not dimensioned because there is no grid in the view that is parallel to the direction of the pipework. Please add a grid to the view or modify the custom datum grid added."
+            Notes = $"{elementsWithoutParallelGridCount} fabrication pipework elements were not dimensioned because there is no grid in the view that is parallel to the direction of the pipework. Please add a grid to the view or modify the custom datum grid added."
         });
 
         return dimensionRefineries;
@@ -1602,7 +1602,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
             DimensionRefineryGrouping.GroupLinesBasedOnDimensionGroupOptionAndContinuity(
                 verticalFabricationElements, groupOption, groupProximityDistance, groupedDirectionToleranceDistance, false);
 
-        var notHorizontalElementsCount = 0;
+        var elementsWithoutParallelGridCount = 0;
         foreach (var (ductCurveDirection, dimElements) in groupedElementToBeDimensioned)
         {
             if (dimElements.Any() is false || dimElements.FirstOrDefault().ElementCurve is null)
@@ -1810,13 +1810,13 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
         }
 
         // create CYROREX Log
-        if (notHorizontalElementsCount > 0) CYROREXLogger.Log(new TaskLog()
+        if (elementsWithoutParallelGridCount > 0) CYROREXLogger.Log(new TaskLog()
         {
             ElementId = $"{view.Id} - {(int)BuiltInCategory.OST_FabricationHangers}",
             ElementName = view.Title + " - Fabrication Hangers",
             ElementAction = ElementAction.ElementsBeingDimensioned,
             Status = Status.Warning,
-            Notes = $"{notHorizontalElementsCount} fabrication hangers were not dimensioned because there is no grid in the view that is parallel to the direction of the hangers. Please add a grid to the view or modify the custom datum grid added."
+            Notes = $"{elementsWithoutParallelGridCount} fabrication hangers were not dimensioned because there is no grid in the view that is parallel to the direction of the hangers. Please add a grid to the view or modify the custom datum grid added."
         });
 
         return dimensionRefineries;
