@@ -957,8 +957,8 @@ public class DimensionRefineryGrouping : DimensionRefinery
     public static List<(XYZ, List<FamilyInstanceReferenceType>)> GroupFamilyReferencesSelectedByDirection(View view, ModelElement modelElement, FamilyInstance familyInstance, List<FamilyInstanceReferenceType> referencesSelected)
     {
         var tupleList = new List<(XYZ, List<FamilyInstanceReferenceType>)>();
-        var householdRefVectors = GetReferenceVectors(view, modelElement, familyInstance, referencesSelected);
-        if (!householdRefVectors.Any() || !householdRefVectors.Count.Equals(referencesSelected.Count))
+        var familyRefVectors = GetReferenceVectors(view, modelElement, familyInstance, referencesSelected);
+        if (!familyRefVectors.Any() || !familyRefVectors.Count.Equals(referencesSelected.Count))
             return null;
         var groupedReferences = new List<int>();
         var index1 = 0;
@@ -975,9 +975,9 @@ public class DimensionRefineryGrouping : DimensionRefinery
                 var references = new List<FamilyInstanceReferenceType>();
                 references.Add(faRef);
                 groupedReferences.Add((int)referencesSelected[index1]);
-                var sampleVector = householdRefVectors[index1];
+                var sampleVector = familyRefVectors[index1];
                 int index2 = 0;
-                foreach (var householdRefVector in householdRefVectors)
+                foreach (var familyRefVector in familyRefVectors)
                 {
                     if (index1 == index2)
                     {
@@ -985,7 +985,7 @@ public class DimensionRefineryGrouping : DimensionRefinery
                     }
                     else
                     {
-                        if (!AreVectorsParallelForView(householdRefVector, sampleVector, view))
+                        if (!AreVectorsParallelForView(familyRefVector, sampleVector, view))
                         {
                             ++index2;
                         }
