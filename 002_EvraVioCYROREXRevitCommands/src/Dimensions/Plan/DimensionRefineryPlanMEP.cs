@@ -1122,9 +1122,9 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
 
                             // Dedupe direction is the one towards this grid, so parts lined up
                             // along the grid collapse to the longest one.
-                            var foo = RemoveElementsWithSamePerpendicularDistanceKeepingLongest(
+                            var dimElementsWithGrid = RemoveElementsWithSamePerpendicularDistanceKeepingLongest(
                                 dimElementsMissingClosestValue, dirToMeshLineTrunk, crossesGridLine, 0.01).ToList();
-                            foo.Add(gridElement);
+                            dimElementsWithGrid.Add(gridElement);
 
                             var dirToMeshLineBranch =
                                 XYZUtil.RotateUnitVector2D(dirToMeshLineTrunk, -Math.PI / 2);
@@ -1143,7 +1143,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
                             {
                                 dimensionRefineries.Add(new DimensionRefinery(
                                     Line.CreateBound(crossesGridLine, endPoint),
-                                    foo)
+                                    dimElementsWithGrid)
                                 { Settings = { AddGridLevelReference = false } });
                             }
                         }
@@ -1375,8 +1375,8 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
                 {
                     foreach (var gridElement in referenceLines)
                     {
-                        var foo = middleStroke.ToList();
-                        foo.Add(gridElement);
+                        var dimElementsWithGrid = middleStroke.ToList();
+                        dimElementsWithGrid.Add(gridElement);
 
                         var dirToMeshLineBranch =
                             XYZUtil.RotateUnitVector2D(ductCurveDirection, -Math.PI / 2);
@@ -1399,7 +1399,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
                             {
                                 dimensionRefineries.Add(new DimensionRefinery(
                                     Line.CreateBound(crossesGridLine, endPoint),
-                                    foo)
+                                    dimElementsWithGrid)
                                 { Settings = { AddGridLevelReference = false } });
                             }
                         }
@@ -1652,8 +1652,8 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
                 {
                     foreach (var gridElement in referenceLines)
                     {
-                        var foo = middleStroke.ToList();
-                        foo.Add(gridElement);
+                        var dimElementsWithGrid = middleStroke.ToList();
+                        dimElementsWithGrid.Add(gridElement);
                         var directionFromRoutedSystemToReferenceLine =
                             XYZUtil.GetDirectionBetweenPointAndLine(pointOnRoutedFabSystem, Line.CreateBound(gridElement.ElementCurve.GetEndPoint(0), gridElement.ElementCurve.GetEndPoint(1)));
                         if (directionFromRoutedSystemToReferenceLine is not null)
@@ -1679,7 +1679,7 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
                                 dimensionRefineries.Add(new DimensionRefinery(
                                     Line.CreateBound(new XYZ(startPoint.X, startPoint.Y, 0),
                                         new XYZ(endPoint.X, endPoint.Y, 0)),
-                                    foo)
+                                    dimElementsWithGrid)
                                 { Settings = { AddGridLevelReference = false } });
                             }
                         }
