@@ -50,10 +50,10 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                     // The filter set's category is overwritten with the selection's category here,
                     // and only on the host-document branch.
                     elementSelectionList.FilterSet.Category = elementSelectionList.CategoryId;
-                    var zpieces = RevitViewModelBuilder.BuildElementViewModelsFromCurrentDocument(
+                    var hostPieces = RevitViewModelBuilder.BuildElementViewModelsFromCurrentDocument(
                         elementSelectionList.CategoryId).ToList();
 
-                    returnSet.Add((RevitState.Document, zpieces));
+                    returnSet.Add((RevitState.Document, hostPieces));
                     continue;
                 }
 
