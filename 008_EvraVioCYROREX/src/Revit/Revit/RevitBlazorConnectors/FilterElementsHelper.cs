@@ -200,7 +200,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
             // hold a suffixed id that GetElement would not find as is.
             if (doc.IsLinked)
             {
-                var ottElements = new List<Element>();
+                var resolvedElements = new List<Element>();
                 foreach (var je in elements)
                 {
                     if (je is LinkedElementViewModel)
@@ -214,7 +214,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                             doc.GetElement(p.FirstOrDefault());
                         if (element != null)
                         {
-                            ottElements.Add(element);
+                            resolvedElements.Add(element);
                         }
                     }
                     else
@@ -222,12 +222,12 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                         var element = doc.GetElement(je.UniqueId);
                         if (element != null)
                         {
-                            ottElements.Add(element);
+                            resolvedElements.Add(element);
                         }
                     }
                 }
 
-                var filteredLinkedElements = ottElements.Where(e => e != null).ToList();
+                var filteredLinkedElements = resolvedElements.Where(e => e != null).ToList();
                 results = Filter.FilterElements(filteredLinkedElements, cyrorexFilter.ParameterName, cyrorexFilter.Input,
                     cyrorexFilter.Evaluator, possibleTypeParameters, possibleParameters).ToList();
             }
