@@ -200,20 +200,20 @@ public class AnnotationCollision
                         return null;
                     }
 
-                    Bitmap phot = null!;
+                    Bitmap exportedImage = null!;
                     try
                     {
-                        phot = new Bitmap(exportedImagePath);
+                        exportedImage = new Bitmap(exportedImagePath);
                         var (bottomCurve, leftCurve) = AnnotationCollisionHelpers.GetViewBottomAndLeftCropBoxCurve(view);
-                        SetBlackPixels(view, phot, bottomCurve, leftCurve, maginification);
+                        SetBlackPixels(view, exportedImage, bottomCurve, leftCurve, maginification);
                         // Assimilate merges the crop and graphics changes into one undo step; the
                         // caller is expected to reverse them using CollisionOverrideGraphics.
                         transactionGroup.Assimilate();
-                        return new AnnotationCollision(phot, maginification, viewGraphicSettings, bottomCurve, leftCurve);
+                        return new AnnotationCollision(exportedImage, maginification, viewGraphicSettings, bottomCurve, leftCurve);
                     }
                     catch (Exception exception)
                     {
-                        phot?.Dispose();
+                        exportedImage?.Dispose();
                         errorMessage = "Failed to initialize annotation collision detection " + exception.Message;
                         // Rethrown so the outer catch rolls back any open transaction. The outer
                         // catch then overwrites errorMessage with the same text.
