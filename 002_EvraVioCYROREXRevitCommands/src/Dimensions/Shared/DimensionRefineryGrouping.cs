@@ -692,7 +692,7 @@ public class DimensionRefineryGrouping : DimensionRefinery
         var room_element_list = new List<(Room, List<DimElement>)>();
         foreach (Room room1 in roomsInView)
         {
-            var item4s = new List<DimElement>();
+            var elementsInRoom = new List<DimElement>();
             foreach (var modelelement in elements)
             {
                 LocationPoint modelElementLocationPoint = null;
@@ -710,11 +710,11 @@ public class DimensionRefineryGrouping : DimensionRefinery
                         var orientationPlusTest =
                             XYZUtil.MovePointByVectorAndDistance(modelElementLocationPoint.Point, familyInstance1.FacingOrientation, 2.0);
                         if (room1.IsPointInRoom(moveTest) || room1.IsPointInRoom(modelElementLocationPoint.Point) || room1.IsPointInRoom(orientationMinusTest) || room1.IsPointInRoom(orientationPlusTest))
-                            item4s.Add(new DimElement(modelelement, new XYZ(modelElementLocationPoint.Point.X, modelElementLocationPoint.Point.Y, 0)));
+                            elementsInRoom.Add(new DimElement(modelelement, new XYZ(modelElementLocationPoint.Point.X, modelElementLocationPoint.Point.Y, 0)));
                     }
                 }
             }
-            room_element_list.Add((room1, item4s));
+            room_element_list.Add((room1, elementsInRoom));
         }
         return room_element_list;
     }
