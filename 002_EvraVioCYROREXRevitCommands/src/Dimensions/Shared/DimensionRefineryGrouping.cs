@@ -638,10 +638,10 @@ public class DimensionRefineryGrouping : DimensionRefinery
         }
 
         var linesAndCwPoint = new List<(XYZ, (Line noDoubleRef, ModelElement mel, FamilyInstanceReferenceType hostLoc))>();
-        foreach (var item1x in pointAndRefs)
+        foreach (var pointAndRef in pointAndRefs)
         {
-            var (point, modelElement) = item1x.Item1;
-            var item2 = item1x.Item2;
+            var (point, modelElement) = pointAndRef.Item1;
+            var item2 = pointAndRef.Item2;
             foreach (var (familyInstanceReferenceType, noDoubleRef) in item2)
             {
                 if (noDoubleRef == null)
