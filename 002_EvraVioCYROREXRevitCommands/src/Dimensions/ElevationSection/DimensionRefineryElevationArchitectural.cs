@@ -438,14 +438,14 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.ElevationSection
                 XYZ endPt = XYZUtil.MovePointByVectorAndDistance(wallDimLinePt, view.RightDirection, 1.5);
                 Line dim_overall = Line.CreateBound(endPt, XYZUtil.MovePointByVectorAndDistance(endPt, XYZ.BasisZ, 1));
 
-                var dmi = new List<DimElement>();
+                var overallDimElements = new List<DimElement>();
                 var maxDim = wallDimElements.FirstOrDefault(x => x.ElementPoint.Z.Equals(wallDimElements.Select(y => y.ElementPoint.Z).Max()));
                 var minDim = wallDimElements.FirstOrDefault(x => x.ElementPoint.Z.Equals(wallDimElements.Select(y => y.ElementPoint.Z).Min()));
 
-                dmi.Add(maxDim);
-                dmi.Add(minDim);
+                overallDimElements.Add(maxDim);
+                overallDimElements.Add(minDim);
 
-                DimensionRefinery overallRefinery = new DimensionRefinery(dim_overall, dmi)
+                DimensionRefinery overallRefinery = new DimensionRefinery(dim_overall, overallDimElements)
                 {
                     Settings = { DimensionOption = DimensionOption.SectionWallOpenings }
                 };
