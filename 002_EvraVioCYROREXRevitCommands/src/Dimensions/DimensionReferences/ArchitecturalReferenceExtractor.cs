@@ -1175,9 +1175,9 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
                     var rList = GetRoughOpeningsDoorOrWindowReference(view, dimElement);
 
                     if (rList.Count == 2)
-                        foreach (var refva in rList)
+                        foreach (var roughOpeningReference in rList)
                         {
-                            referenceArray.Append(refva);
+                            referenceArray.Append(roughOpeningReference);
                         }
                 }
             }
@@ -1206,10 +1206,10 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
             // horizontal edges nearest the bounding box top and bottom are the last resort.
             if (dimensionLine.Direction.IsParallel(XYZ.BasisZ))
             {
-                var elz = fi.get_Geometry(new Options
+                var geometryElement = fi.get_Geometry(new Options
                     { ComputeReferences = true, IncludeNonVisibleObjects = true, View = view });
 
-                foreach (var obj in elz)
+                foreach (var obj in geometryElement)
                     if (obj is GeometryInstance gi)
                     {
                         var geometryLines = gi.GetSymbolGeometry()!
@@ -1228,7 +1228,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
                         }
                     }
 
-                foreach (var obj in elz)
+                foreach (var obj in geometryElement)
                     if (obj is GeometryInstance instance)
                     {
                         var geometryLines = instance.GetInstanceGeometry()
