@@ -427,16 +427,16 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.Helpers
 				if (fi.Location is not LocationPoint loc)
 					return GetFamilyInstanceCenterPoint(fi, view);
 
-				XYZ loc00z = loc.Point;
+				XYZ locationPoint = loc.Point;
 
 				// Z values just below zero (for example -0.005) are snapped to 0, so near-zero
 				// noise does not place points below level zero.
-				if (loc00z.Z < 0 && loc00z.Z > -0.01)
+				if (locationPoint.Z < 0 && locationPoint.Z > -0.01)
 				{
-					loc00z = new(loc00z.X, loc00z.Y, 0);
+					locationPoint = new(locationPoint.X, locationPoint.Y, 0);
 				}
 
-				return loc00z;
+				return locationPoint;
 			}
 
 			bool isThisViewParallelToXYZ;
