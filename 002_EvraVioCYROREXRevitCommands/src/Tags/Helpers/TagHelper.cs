@@ -260,10 +260,10 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.Helpers
         public static List<ModelElement> CollectLinkedElementsNotTaggedInView(View view, BuiltInCategory eCategory,
             List<ModelElement> elementsInViewAndLinkedName)
         {
-            // filteredRoom holds inputs already tagged in the view. notFoundRoom receives the
+            // alreadyTagged holds inputs already tagged in the view. untagged receives the
             // rest, for any category.
-            var filteredRoom = new List<ModelElement>();
-            var notFoundRoom = new List<ModelElement>();
+            var alreadyTagged = new List<ModelElement>();
+            var untagged = new List<ModelElement>();
 
             // Room tags reach their room through TaggedRoomId, a link element id, not through a
             // tagged reference, so they are matched in a separate pass.
@@ -283,20 +283,20 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.Helpers
                         FamilyElementUtil.GetElementIdInteger(x.RevitLinkInstance.Id).Equals(revitLinkInstanceID));
 
                     if (elementArea != null)
-                        filteredRoom.Add(elementArea);
+                        alreadyTagged.Add(elementArea);
                 }
 
                 // Returns unmatched inputs in input order. Inputs that are not linked can never
                 // match, so they are always returned.
                 foreach (var el in elementsInViewAndLinkedName)
                 {
-                    if (!filteredRoom.Contains(el))
+                    if (!alreadyTagged.Contains(el))
                     {
-                        notFoundRoom.Add(el);
+                        untagged.Add(el);
                     }
                 }
 
-                return notFoundRoom;
+                return untagged;
             }
 
             // Only the first tagged reference of each tag is checked. Tags whose reference does
@@ -317,7 +317,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.Helpers
 
                         if (elementArea != null)
                         {
-                            filteredRoom.Add(elementArea);
+                            alreadyTagged.Add(elementArea);
                         }
                     }
                 }
@@ -325,13 +325,13 @@ namespace EvraVio.CYROREX.Revit.Commands.Tags.Helpers
 
             foreach (var el in elementsInViewAndLinkedName)
             {
-                if (!filteredRoom.Contains(el))
+                if (!alreadyTagged.Contains(el))
                 {
-                    notFoundRoom.Add(el);
+                    untagged.Add(el);
                 }
             }
 
-            return notFoundRoom;
+            return untagged;
         }
 
         /// <summary>
