@@ -11,12 +11,12 @@ namespace EvraVio.CYROREX.Core.Helpers
             var document = view.Document;
             // Opens its own transaction only when none is open; otherwise the dimension is created
             // in the caller's transaction.
-            bool planned = !document.IsModifiable;
+            bool ownsTransaction = !document.IsModifiable;
             using (Transaction tx = new Transaction(document, "Adding Dimensions"))
             {
-                if (planned) tx.Start();
+                if (ownsTransaction) tx.Start();
                 document.Create.NewDimension(view, dimLine, references);
-                if (planned) tx.Commit();
+                if (ownsTransaction) tx.Commit();
             }
         }
         
