@@ -27,7 +27,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
 
 public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 {
-	private (List<ElementRefined>, (ViewCreationSetting? PlanViewSettings, ViewFamilyType? PlanViewFamilyType, View? ViewTemplate), (ViewCreationSetting? RCPeilViewSettings, ViewFamilyType? RCPeilViewFamilyType, View? RCPeilViewTemplate), (ViewCreationSetting? ElevationViewSettings, ViewFamilyType? ElevationViewFamilyType, View? ElevationViewTemplate), (ViewCreationSetting? ThreeDViewSettings, ViewFamilyType? ThreeDViewFamilyType, View? ThreeDViewTemplate)) SettingsPreprocessor(Document doc, ISDWTaskSettings taskSettings, List<CYROREXElementUnit> cyrorexElementUnits)
+	private (List<ElementRefined>, (ViewCreationSetting? PlanViewSettings, ViewFamilyType? PlanViewFamilyType, View? ViewTemplate), (ViewCreationSetting? RCPViewSettings, ViewFamilyType? RCPViewFamilyType, View? RCPViewTemplate), (ViewCreationSetting? ElevationViewSettings, ViewFamilyType? ElevationViewFamilyType, View? ElevationViewTemplate), (ViewCreationSetting? ThreeDViewSettings, ViewFamilyType? ThreeDViewFamilyType, View? ThreeDViewTemplate)) SettingsPreprocessor(Document doc, ISDWTaskSettings taskSettings, List<CYROREXElementUnit> cyrorexElementUnits)
 	{
 		// Fails early with a warning before any settings lookup or document access.
 		if (cyrorexElementUnits == null || !cyrorexElementUnits.Any())
@@ -68,7 +68,7 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 			throw new CYROREXException(Status.Warning, "No view type settings were chosen.");
 		}
 
-		((ViewCreationSetting? PlanViewSettings, ViewFamilyType? PlanViewFamilyType, View? ViewTemplate) planViewSettings, (ViewCreationSetting? RCPeilViewSettings, ViewFamilyType? RCPeilViewFamilyType, View? RCPeilViewTemplate) rcpViewSettings, (ViewCreationSetting? ElevationViewSettings, ViewFamilyType? ElevationViewFamilyType, View? ElevationViewTemplate) elevationViewSettings, (ViewCreationSetting? ThreeDViewSettings, ViewFamilyType? ThreeDViewFamilyType, View? ThreeDViewTemplate) threeDViewSettings) = (default, default, default, default);
+		((ViewCreationSetting? PlanViewSettings, ViewFamilyType? PlanViewFamilyType, View? ViewTemplate) planViewSettings, (ViewCreationSetting? RCPViewSettings, ViewFamilyType? RCPViewFamilyType, View? RCPViewTemplate) rcpViewSettings, (ViewCreationSetting? ElevationViewSettings, ViewFamilyType? ElevationViewFamilyType, View? ElevationViewTemplate) elevationViewSettings, (ViewCreationSetting? ThreeDViewSettings, ViewFamilyType? ThreeDViewFamilyType, View? ThreeDViewTemplate) threeDViewSettings) = (default, default, default, default);
 
 		// Only the first enabled setting of each view type is used; duplicates are ignored.
 		var planSettings = factorySetting.AllViewCreationSettings.FirstOrDefault(x => x.MakeView && x.ViewType == EvraVio.CYROREX.Model.Enums.ViewType.Plan);
@@ -265,7 +265,7 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
         }
     }
 
-	private List<(Element Element, List<View> Views)> MakeCategoryViewList(Document doc, List<ElementRefined> elementsToCreateViews, (ViewCreationSetting? PlanViewSettings, ViewFamilyType? PlanViewFamilyType, View? ViewTemplate) planViewSettings, (ViewCreationSetting? RCPeilViewSettings, ViewFamilyType? RCPeilViewFamilyType, View? RCPeilViewTemplate) rcpViewSettings, (ViewCreationSetting? ElevationViewSettings, ViewFamilyType? ElevationViewFamilyType, View? ElevationViewTemplate) elevationViewSettings, (ViewCreationSetting? ThreeDViewSettings, ViewFamilyType? ThreeDViewFamilyType, View? ThreeDViewTemplate) threeDViewSettings, Action<int> updateProgressBar)
+	private List<(Element Element, List<View> Views)> MakeCategoryViewList(Document doc, List<ElementRefined> elementsToCreateViews, (ViewCreationSetting? PlanViewSettings, ViewFamilyType? PlanViewFamilyType, View? ViewTemplate) planViewSettings, (ViewCreationSetting? RCPViewSettings, ViewFamilyType? RCPViewFamilyType, View? RCPViewTemplate) rcpViewSettings, (ViewCreationSetting? ElevationViewSettings, ViewFamilyType? ElevationViewFamilyType, View? ElevationViewTemplate) elevationViewSettings, (ViewCreationSetting? ThreeDViewSettings, ViewFamilyType? ThreeDViewFamilyType, View? ThreeDViewTemplate) threeDViewSettings, Action<int> updateProgressBar)
 	{
 		// Names are collected once and appended as each view is named. This keeps names unique
 		// across all views created in this run as well as the existing ones.
@@ -357,11 +357,11 @@ public class CreateViewsByCategoryCommand : CYROREXExternalCommand
 					}
 				}
 				
-				if (rcpViewSettings.RCPeilViewSettings != null || rcpViewSettings.RCPeilViewFamilyType != null || rcpViewSettings.RCPeilViewTemplate != null)
+				if (rcpViewSettings.RCPViewSettings != null || rcpViewSettings.RCPViewFamilyType != null || rcpViewSettings.RCPViewTemplate != null)
 				{
-					var levelViewSettings = rcpViewSettings.RCPeilViewSettings;
-					var viewFamilyType = rcpViewSettings.RCPeilViewFamilyType;
-					var viewTemplate = rcpViewSettings.RCPeilViewTemplate;
+					var levelViewSettings = rcpViewSettings.RCPViewSettings;
+					var viewFamilyType = rcpViewSettings.RCPViewFamilyType;
+					var viewTemplate = rcpViewSettings.RCPViewTemplate;
 				
 					var uniqueViewName = levelViewSettings.ViewNaming.GetSettingString(elementRefined.Element);
 					var uniqueViewNameHadIllegalChars = ViewUtil.GetUniqueViewName(uniqueViewName, existingViewNames, out var hadIllegalCharacters);
