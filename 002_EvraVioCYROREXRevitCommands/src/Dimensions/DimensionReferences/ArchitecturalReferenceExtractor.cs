@@ -382,12 +382,12 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
             else
                 return null;
 
-            var wallLine = ((Wall)wall!).Location as LocationCurve;
+            var wallLine = wall.Location as LocationCurve;
 
             var line = wallLine.Curve as Line;
             // For curtain walls, finish faces are replaced by the reference built with surface
             // index 0, the same one used for both core cases.
-            if (((Wall)wall!).WallType.Kind == WallKind.Curtain)
+            if (wall.WallType.Kind == WallKind.Curtain)
                 return Reference.ParseFromStableRepresentation(RevitState.Document,
                     ReferenceExtractorUtil.GetStableRepresentationString(element.ModelElement, 0));
 
@@ -456,7 +456,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Dimensions.DimensionReferences
                 return Reference.ParseFromStableRepresentation(RevitState.Document,
                     ReferenceExtractorUtil.GetStableRepresentationString(element.ModelElement, 0));
 
-            var wallLine = ((Wall)wall!).Location as LocationCurve;
+            var wallLine = wall.Location as LocationCurve;
 
             var line = wallLine.Curve as Line;
 
