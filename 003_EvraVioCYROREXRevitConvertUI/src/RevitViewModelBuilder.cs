@@ -534,7 +534,7 @@ namespace EvraVio.CYROREX.Revit.Convert.UI
         {
             var areaFilter = new ElementParameterFilter((new FilterDoubleRule(
                 new ParameterValueProvider(new ElementId(BuiltInParameter.ROOM_AREA)),
-                new FilterNumericGreater(), 0.0, (double)0.001)));
+                new FilterNumericGreater(), 0.0, 0.001)));
 
             var roomCategoryFilter = new RoomFilter();
 
