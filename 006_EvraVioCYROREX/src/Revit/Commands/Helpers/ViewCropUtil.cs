@@ -228,8 +228,7 @@ namespace EvraVio.CYROREX.Revit.Commands.Helpers
             // Matches elements whose ID parameter equals the view's id. Excluding the view itself
             // leaves its crop box element, or an invalid/default id if none matches.
             ElementParameterFilter pf = new ElementParameterFilter(new FilterElementIdRule(new ParameterValueProvider(new ElementId(BuiltInParameter.ID_PARAM)), new FilterNumericEquals(), view.Id));
-            var ida = new FilteredElementCollector(view.Document).WherePasses(pf).ToElementIds().FirstOrDefault(a => a.GetElementIdInteger() != view.Id.GetElementIdInteger());
-            return ida;
+            return new FilteredElementCollector(view.Document).WherePasses(pf).ToElementIds().FirstOrDefault(a => a.GetElementIdInteger() != view.Id.GetElementIdInteger());
         }
 
         public static ViewSection AdjustElevationCropBoundaryToElevations(ViewSection elevation, double bottomElevation, double topElevation, (double top, double right, double bottom, double left) viewCropOffset = default)
