@@ -26,8 +26,7 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
             var finalElementList = new List<ElementViewModel>();
             foreach (var (doc, allElementsOfCategory) in data)
             {
-                var fin = ReturnFilteredElements(doc, allElementsOfCategory, elementSelectionList.FilterSet);
-                finalElementList.AddRange(fin);
+                finalElementList.AddRange(ReturnFilteredElements(doc, allElementsOfCategory, elementSelectionList.FilterSet));
             }
 
             return finalElementList;
