@@ -63,7 +63,7 @@ namespace EvraVio.CYROREX.Model.Enums
             {
                 TaskObject.Room => EnumToIntConverter.RoomCategoryEnum,
                 TaskObject.Level => -2000240,
-                TaskObject.View => -2000279,
+                TaskObject.View => EnumToIntConverter.ViewCategoryEnum,
                 TaskObject.Sheet => EnumToIntConverter.SheetCategoryEnum,
                 TaskObject.ScopeBox => EnumToIntConverter.ScopeBoxCategoryEnum,
                 TaskObject.Category => -2000011,
