@@ -191,7 +191,7 @@ namespace EvraVio.CYROREX.Revit.CYROREXCopilot
             ElementSelectionList viewList = null;
             if (cyrorexTask.ActionObject == TaskObject.Selection)
             {
-                viewList = cyrorexTask.ElementSelectionLists.FirstOrDefault(x => x.CategoryId == -2000279);
+                viewList = cyrorexTask.ElementSelectionLists.FirstOrDefault(x => x.CategoryId == EnumToIntConverter.ViewCategoryEnum);
 
             }
             else if (cyrorexTask.ActionObject == TaskObject.Element)
@@ -271,7 +271,7 @@ namespace EvraVio.CYROREX.Revit.CYROREXCopilot
                     categoryName = "SCOPE BOX";
                     categoryNamePlural = "SCOPEBOX";
                 }
-                else if (categoryId == -2000279)
+                else if (categoryId == EnumToIntConverter.ViewCategoryEnum)
                 {
                     categoryName = "VIEW";
                     categoryNamePlural = "VIEWS";
@@ -482,7 +482,7 @@ namespace EvraVio.CYROREX.Revit.CYROREXCopilot
                 {
                     availableElements.AddRange(revitStateViewModel.Rooms);
                 }
-                else if (categoryId == -2000279)
+                else if (categoryId == EnumToIntConverter.ViewCategoryEnum)
                 {
                     availableElements.AddRange(revitStateViewModel.Views);
                 }
