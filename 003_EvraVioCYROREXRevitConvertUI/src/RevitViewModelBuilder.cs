@@ -29,14 +29,14 @@ namespace EvraVio.CYROREX.Revit.Convert.UI
     {
         private static readonly int[] categoriesToCatch =
         {
-            -2000510,
-            -2000510,
+            EnumToIntConverter.ViewportTypeEnum,
+            EnumToIntConverter.ViewportTypeEnum,
             -2000560,
             -2005103,
             -2001140,
             -2001120,
             -2001320,
-            -2000510,
+            EnumToIntConverter.ViewportTypeEnum,
             -2005011,
             -2000023
         };
@@ -252,7 +252,7 @@ namespace EvraVio.CYROREX.Revit.Convert.UI
                     {
                         cateogryId = FamilyElementUtil.GetElementIdInteger(cat.Id);
                     }
-                    else if (FamilyElementUtil.GetElementIdInteger(cat.Id).Equals(-2000280))
+                    else if (FamilyElementUtil.GetElementIdInteger(cat.Id).Equals(EnumToIntConverter.TitleBlockCategoryEnum))
                     {
                         cateogryId = FamilyElementUtil.GetElementIdInteger(cat.Id);
                     }
@@ -284,7 +284,7 @@ namespace EvraVio.CYROREX.Revit.Convert.UI
                 -2000014,
                 -2000023,
                 EnumToIntConverter.CaseworkCategoryEnum, //Casework
-                -2000279, //Revit Views
+                EnumToIntConverter.ViewCategoryEnum, //Revit Views
                 -2000267 //Assembly Views
             };
 
