@@ -564,7 +564,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
                 // them is dropped here; a request for the category the list already holds is
                 // dropped too, which leaves the settings untouched when the same item is picked
                 // again.
-                if (selectionList.Category.ElementId == -2000279 || categoryToUpdateTo.ElementId == selectionList.Category.ElementId)
+                if (selectionList.Category.ElementId == EnumToIntConverter.ViewCategoryEnum || categoryToUpdateTo.ElementId == selectionList.Category.ElementId)
                 {
                     DebugLogger.Log($"UpdateElementsForSelection {selectionList.Category.ElementId}");
                     DebugLogger.Log($"UpdateElementsForSelection categoryToUpdateTo {categoryToUpdateTo.ElementId}");
@@ -850,7 +850,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
                             "0",
                             false,
                             true,
-                            RevitStateViewModel.Instance.Categories.FirstOrDefault(c => c.ElementId.Equals(-2000279)),
+                            RevitStateViewModel.Instance.Categories.FirstOrDefault(c => c.ElementId.Equals(EnumToIntConverter.ViewCategoryEnum)),
                             UpdateElementsForSelection,
                             DeleteElementViewModelSelectionList,
                             ElementSelectionListSelectionChange,
@@ -872,7 +872,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
                         "1",
                         false,
                         true,
-                        RevitStateViewModel.Instance.Categories.FirstOrDefault(c => c.ElementId.Equals(-2000279)),
+                        RevitStateViewModel.Instance.Categories.FirstOrDefault(c => c.ElementId.Equals(EnumToIntConverter.ViewCategoryEnum)),
                         UpdateElementsForSelection,
                         DeleteElementViewModelSelectionList,
                         ElementSelectionListSelectionChange,
@@ -1036,7 +1036,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
                                 "0",
                                 false,
                                 true,
-                                RevitStateViewModel.Instance.Categories.FirstOrDefault(c => c.ElementId.Equals(-2000279)),
+                                RevitStateViewModel.Instance.Categories.FirstOrDefault(c => c.ElementId.Equals(EnumToIntConverter.ViewCategoryEnum)),
                                 UpdateElementsForSelection,
                                 DeleteElementViewModelSelectionList,
                                 ElementSelectionListSelectionChange,
@@ -1080,7 +1080,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
                             false,
                             true,
                             RevitStateViewModel.Instance.Categories.FirstOrDefault(c =>
-                                c.ElementId.Equals(-2000279)),
+                                c.ElementId.Equals(EnumToIntConverter.ViewCategoryEnum)),
                                 UpdateElementsForSelection,
                                 DeleteElementViewModelSelectionList,
                                 ElementSelectionListSelectionChange,
@@ -1113,7 +1113,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
                             false,
                             true,
                             RevitStateViewModel.Instance.Categories.FirstOrDefault(c =>
-                                c.ElementId.Equals(-2000279)),
+                                c.ElementId.Equals(EnumToIntConverter.ViewCategoryEnum)),
                                 UpdateElementsForSelection,
                                 DeleteElementViewModelSelectionList,
                                 ElementSelectionListSelectionChange,
@@ -1123,7 +1123,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
                     // Elevation-marker updates and spot elevations start from different
                     // categories. Both fall back to -2000011 when their own category is not
                     // available.
-                    var spotDefaultCategoryId = itemAction == ItemAction.SpotElevation ? -2000032 : -2001330;
+                    var spotDefaultCategoryId = itemAction == ItemAction.SpotElevation ? EnumToIntConverter.FloorsCategoryEnum : -2001330;
                     var firstOrDefault =
                         RevitStateViewModel.Instance.Categories.FirstOrDefault(c => c.ElementId.Equals(spotDefaultCategoryId)) ??
                         RevitStateViewModel.Instance.Categories.FirstOrDefault(c => c.ElementId.Equals(-2000011));
@@ -1204,7 +1204,7 @@ namespace EvraVio.CYROREX.UI.ViewModel
                             "0",
                             false,
                             true,
-                            RevitStateViewModel.Instance.Categories.FirstOrDefault(c => c.ElementId.Equals(-2000279)),
+                            RevitStateViewModel.Instance.Categories.FirstOrDefault(c => c.ElementId.Equals(EnumToIntConverter.ViewCategoryEnum)),
                             UpdateElementsForSelection,
                             DeleteElementViewModelSelectionList,
                             ElementSelectionListSelectionChange,
