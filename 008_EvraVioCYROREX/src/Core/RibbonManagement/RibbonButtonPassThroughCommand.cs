@@ -447,8 +447,8 @@ namespace EvraVio.CYROREX.Core.RibbonManagement
                 // sheets.
                 if (cyrorexTask.ActionObject == TaskObject.View)
                 {
-                    if (!RevitStateViewModel.Instance.Categories.Any(x => x.ElementId.Equals(-2000279)))
-                        RevitStateViewModel.Instance.Categories.Add(new CategoryViewModel("Views", -2000279));
+                    if (!RevitStateViewModel.Instance.Categories.Any(x => x.ElementId.Equals(EnumToIntConverter.ViewCategoryEnum)))
+                        RevitStateViewModel.Instance.Categories.Add(new CategoryViewModel("Views", EnumToIntConverter.ViewCategoryEnum));
 
                     RevitStateViewModel.Instance.Views.Clear();
                     var viewElements = RevitViewModelBuilder.BuildViewModelsFromCurrentDocument<ViewElements.RevitViewViewModel>();
@@ -475,8 +475,8 @@ namespace EvraVio.CYROREX.Core.RibbonManagement
             }
             else if (cyrorexTask.Action == ItemAction.Place)
             {
-                if (!RevitStateViewModel.Instance.Categories.Any(x => x.ElementId.Equals(-2000279)))
-                    RevitStateViewModel.Instance.Categories.Add(new CategoryViewModel("Views", -2000279));
+                if (!RevitStateViewModel.Instance.Categories.Any(x => x.ElementId.Equals(EnumToIntConverter.ViewCategoryEnum)))
+                    RevitStateViewModel.Instance.Categories.Add(new CategoryViewModel("Views", EnumToIntConverter.ViewCategoryEnum));
 
                 RevitStateViewModel.Instance.Views.Clear();
                 var viewElements = RevitViewModelBuilder.BuildViewModelsFromCurrentDocument<ViewElements.RevitViewViewModel>();
