@@ -60,7 +60,7 @@ namespace EvraVio.CYROREX.Model.PremadeItems
                         {
                             new CYROREXFilter
                             {
-                                CategoryId = -2000279, // OST_VolumeOfInterest
+                                CategoryId = -2000279, // OST_Views
                                 ParameterName = "Annotation Crop", // PARAM_ANNOTATION_CROP_ACTIVE
                                 Input = "No"
                             }
