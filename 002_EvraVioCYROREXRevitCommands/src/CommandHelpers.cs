@@ -120,14 +120,13 @@ namespace EvraVio.CYROREX.Revit.Commands
                 parts.Add(part);
 
                 // Without separators a space follows every part, and the last one is removed after
-                // the loop. If the scheme has no units, or every unit is a parameter that gets
-                // skipped, the list is empty and RemoveAt throws.
+                // the loop.
                 if (!ns.UseSeparators)
                 {
                     parts.Add(" ");
                 }
             }
-            if (!ns.UseSeparators)
+            if (!ns.UseSeparators && parts.Any())
             {
                 parts.RemoveAt(parts.Count - 1);
             }
@@ -193,12 +192,12 @@ namespace EvraVio.CYROREX.Revit.Commands
             if (!isLinkedElement)
                 return bb;
 
-            // Min and Max are transformed separately. Under a rotated link they may no longer be
-            // the lower and upper corners.
+            // Min and Max are transformed separately; under a rotated link each axis takes the
+            // lower and the upper of the two.
             var transformedMinPoint = TransformPointToCurrentDocumentCoordinates(bb.Min, view.Document, linkedNameAndId);
             var transformedMaxPoint = TransformPointToCurrentDocumentCoordinates(bb.Max, view.Document, linkedNameAndId);
-            bb.Min = transformedMinPoint;
-            bb.Max = transformedMaxPoint;
+            bb.Min = new XYZ(Math.Min(transformedMinPoint.X, transformedMaxPoint.X), Math.Min(transformedMinPoint.Y, transformedMaxPoint.Y), Math.Min(transformedMinPoint.Z, transformedMaxPoint.Z));
+            bb.Max = new XYZ(Math.Max(transformedMinPoint.X, transformedMaxPoint.X), Math.Max(transformedMinPoint.Y, transformedMaxPoint.Y), Math.Max(transformedMinPoint.Z, transformedMaxPoint.Z));
             return bb;
         }
 
@@ -218,9 +217,8 @@ namespace EvraVio.CYROREX.Revit.Commands
                 .OfType<Level>()
                 .ToList();
 
-            // Levels are matched by name first, and any host level whose name contains the linked
-            // level's name counts as a match. Elevation is only the fallback.
-            var levelByName = levels.FirstOrDefault(l => l.Name.Contains(room.Level.Name));
+            // Levels are matched by name first; elevation is only the fallback.
+            var levelByName = levels.FirstOrDefault(l => l.Name.Equals(room.Level.Name));
 
             if (levelByName != null)
             {

@@ -69,17 +69,16 @@ public class FailureHandler : IFailuresPreprocessor
 
                         foreach (var failureResolutionType in failureResolutionTypeArray)
                         {
-                            item.SetCurrentResolutionType(failureResolutionType);
-
                             try
                             {
+                                item.SetCurrentResolutionType(failureResolutionType);
                                 failuresAccessor.ResolveFailure(item);
                                 flag = true;
                             }
                             catch
                             {
-                                // If resolving with this type throws, the next candidate type is
-                                // tried.
+                                // If setting or resolving with this type throws, the next
+                                // candidate type is tried.
                                 continue;
                             }
 

@@ -255,11 +255,9 @@ namespace EvraVio.CYROREX.Revit.Commands.Sheets
                                     string message = "";
                                     var set = Set(vsParam, cell.Value, out message);
 
-                                    // A message is logged only when the set succeeded and still
-                                    // produced a message. Failures with a message, such as
-                                    // read-only parameters or unknown collections, are committed
-                                    // without a log entry.
-                                    if (!string.IsNullOrEmpty(message) && set)
+                                    // A failure with a message, such as a read-only parameter or
+                                    // an unknown collection, is logged as a warning.
+                                    if (!string.IsNullOrEmpty(message) && !set)
                                     {
                                         var guidTaskLog = new TaskLog()
                                         {

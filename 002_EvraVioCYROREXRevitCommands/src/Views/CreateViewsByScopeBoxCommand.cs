@@ -1769,15 +1769,13 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                 throw new CYROREXException("Section creation failed.");
             }
 
-            // This walks the first edge loop of face1. Vertical edges set the height, and the
-            // first non-vertical edge sets the depth and ends the walk. If that edge comes first,
-            // the height stays at 1.0.
+            // This walks the first edge loop of face1. Vertical edges set the height, and
+            // non-vertical edges set the depth, whichever comes first.
             foreach (var curve in face1Curve)
             {
                 if (!curve.Direction().IsParallel(XYZ.BasisZ))
                 {
                     face1Depth = curve.Length;
-                    break;
                 }
                 else
                 {

@@ -295,8 +295,7 @@ namespace EvraVio.CYROREX.UI.ViewModel.Selection
                 var temp = new ObservableCollection<ElementViewModel>();
 
                 // The active document reads from the shared state, while linked models read their
-                // own collections. Views, sheets and title blocks are not covered here, so they
-                // produce an empty list.
+                // own collections.
                 if (model.IsActiveDocument)
                 {
                     if (Category.ElementId == (int)CYROREXBuiltInCategory.OST_Levels)
@@ -305,6 +304,12 @@ namespace EvraVio.CYROREX.UI.ViewModel.Selection
                         temp = RevitStateViewModel.Instance.ScopeBoxes;
                     else if (Category.ElementId == EnumToIntConverter.RoomCategoryEnum)
                         temp = RevitStateViewModel.Instance.Rooms;
+                    else if (Category.ElementId == (int)CYROREXBuiltInCategory.OST_Views)
+                        temp = RevitStateViewModel.Instance.Views;
+                    else if (Category.ElementId == EnumToIntConverter.SheetCategoryEnum)
+                        temp = RevitStateViewModel.Instance.Sheets;
+                    else if (Category.ElementId == EnumToIntConverter.TitleBlockCategoryEnum)
+                        temp = RevitStateViewModel.Instance.TitleBlocks;
                     else if (Category.ElementId == (int)CYROREXBuiltInCategory.OST_Assemblies)
                         temp = RevitStateViewModel.Instance.Assemblies;
 

@@ -64,9 +64,8 @@ namespace EvraVio.CYROREX.UI.ViewModel.StatusReport
         public ObservableCollection<CYROREXLogViewModel> CreateAppLogsViewModels(List<(DateTime, AppLog)> appLogs)
         {
             ObservableCollection<CYROREXLogViewModel> logsVMs = new ObservableCollection<CYROREXLogViewModel>();
-            // List.Reverse reorders the passed list in place, so the shared CYROREXLogger.AppLogs list
-            // is flipped each time this runs.
-            appLogs.Reverse();
+            // A reversed copy is taken, so the shared CYROREXLogger.AppLogs list keeps its order.
+            appLogs = Enumerable.Reverse(appLogs).ToList();
             // After reversing, the first thirty entries are the newest, assuming the list was
             // appended in time order.
             foreach ((DateTime, AppLog) appLog in appLogs.Take(30))

@@ -199,9 +199,9 @@ public class DimensionSettingsProcessor
     CYROREXGroupElementUnits groupElementUnits)
   {
     var viewsDimensionData = new List<ViewDimensionData>();
-    // This list is shared across all views and categories, so each family type's references are
-    // checked and logged only once per run instead of once per view.
-    var uniqueFamiliesIds = new List<int>();
+    // This map is shared across all views and categories, so each family type's references are
+    // checked and logged only once per run instead of once per view; it keeps whether the type was valid.
+    var uniqueFamiliesIds = new Dictionary<int, bool>();
     foreach (var view in viewsSelected)
     {
       var newViewDimensionData = new ViewDimensionData(view);
@@ -384,8 +384,7 @@ public class DimensionSettingsProcessor
     if (elementsForCategory == null ||
         !elementsForCategory.Any(x => x.Document.Title != RevitState.Document.Title)) return;
     if (dimensionCategorySetting.CategoryId.Equals(-2000011) &&
-        dimensionCategorySetting.DimensionOptions.Count == 1 &&
-        !dimensionCategorySetting.DimensionOptions.FirstOrDefault().Equals(DimensionOption.InteriorDimensions))
+        dimensionCategorySetting.DimensionOptions.All(o => o is >= DimensionOption.ExteriorRoughOpeningsDimensions and <= DimensionOption.OverallBuildingDimension))
     {
       CYROREXLogger.Log(new TaskLog { Status = Status.Warning, Notes = "Exterior wall dimensions are not supported for linked walls at this time" });
       throw new CYROREXException(Status.Warning,
@@ -414,7 +413,7 @@ public class DimensionSettingsProcessor
   /// </summary>
   private static List<ModelElement> ProcessIndividualCategory(Document doc, View view,
     Dictionary<int, List<Element>> elementsByCategory, DimensionCategorySetting dimensionCategorySetting,
-    List<int> uniqueFamiliesIds)
+    Dictionary<int, bool> uniqueFamiliesIds)
   {
     // A configured category with no collected elements yields an empty list without logging.
     if (!elementsByCategory.ContainsKey(dimensionCategorySetting.CategoryId))
@@ -450,7 +449,7 @@ public class DimensionSettingsProcessor
         var familyTypeId = familyInstance.GetTypeId().GetElementIdInteger();
         // A type seen in an earlier call is not checked again; a type seen earlier in this call is
         // not checked twice.
-        if (!uniqueFamiliesIds.Contains(familyTypeId) && !uniqueFamilyTypes.ContainsKey(familyTypeId))
+        if (!uniqueFamiliesIds.ContainsKey(familyTypeId) && !uniqueFamilyTypes.ContainsKey(familyTypeId))
         {
           var familyTypeName = view.Document.GetElement(modelElement.Element.GetTypeId()) is FamilySymbol
             ? $"\"{modelElement.Element.get_Parameter(BuiltInParameter.SYMBOL_NAME_PARAM)?.AsValueString() ?? modelElement.Element.Id.ToString()}\" (ID: {modelElement.Element.Id})"
@@ -523,10 +522,13 @@ public class DimensionSettingsProcessor
                 $"Family type {familyTypeName} of category \"{categoryName}\" has no valid references (0 out of {dimensionCategorySetting.ReferencesSelectedIndexes.Count + (hasCustomReferencePlaneNames ? dimensionCategorySetting.CustomReferencePlaneNames.Count(n => !string.IsNullOrWhiteSpace(n)) : 0)} checked). Elements of this type will be skipped."
             });
           uniqueFamilyTypes[familyTypeId] = isValid;
-          uniqueFamiliesIds.Add(familyTypeId);
+          uniqueFamiliesIds[familyTypeId] = isValid;
           if (!isValid)
             invalidFamilyTypeIds.Add(familyTypeId);
         }
+        // A type found invalid in an earlier call stays invalid here.
+        else if (!uniqueFamiliesIds[familyTypeId])
+          invalidFamilyTypeIds.Add(familyTypeId);
       }
     var filteredModelElements = elementsWithHostForCategory
       .Where(modelElement => !(modelElement.Element is FamilyInstance fi &&
@@ -561,7 +563,7 @@ public class DimensionSettingsProcessor
   private static List<(List<ModelElement> ModelElements, DimensionCategorySetting DimensionSetting)>
     ProcessGroupedCategories(Document doc, View view,
     Dictionary<int, List<Element>> elementsByCategory, GroupDimensionCategorySetting groupSetting,
-    List<int> uniqueFamiliesIds, CYROREXGroupElementUnits groupElementUnits)
+    Dictionary<int, bool> uniqueFamiliesIds, CYROREXGroupElementUnits groupElementUnits)
   {
     var groupedModelElements = new List<(List<ModelElement> ModelElements, DimensionCategorySetting DimensionSetting)>();
     if (groupElementUnits?.GroupName != groupSetting.GroupName)

@@ -434,10 +434,11 @@ public class Arrange
         var cropBoxMinWorld = transform.OfPoint(cropBox.Min);
         var cropBoxMaxWorld = transform.OfPoint(cropBox.Max);
         
-        // Slots are spaced along Z by crop depth divided by tag count, starting at the crop corner
-        // with Z set to 0. A depth of 10 with 4 tags gives offsets 0, 2.5, 5 and 7.5.
-        var offSetZ = (cropBoxMaxWorld.Z - cropBoxMinWorld.Z) / tagLeaders.Count;
-        var gridCountY = Math.Round((cropBoxMaxWorld.Y - cropBoxMinWorld.Y) / offSetZ);
+        // Slots are spaced along Y by crop height divided by tag count, up from the bottom corner
+        // on the left and down from the top corner on the right, with Z set to 0. A height of 10
+        // with 4 tags gives offsets 0, 2.5, 5 and 7.5.
+        var offSetY = (cropBoxMaxWorld.Y - cropBoxMinWorld.Y) / tagLeaders.Count;
+        var gridCountY = Math.Round((cropBoxMaxWorld.Y - cropBoxMinWorld.Y) / offSetY);
         
         XYZ startTop = new XYZ(cropBoxMaxWorld.X, cropBoxMaxWorld.Y, 0);
         XYZ startBottom = new XYZ(cropBoxMinWorld.X, cropBoxMinWorld.Y, 0);
@@ -445,9 +446,9 @@ public class Arrange
         //create possible Tag positions in view area
         for (var i = 0; i < tagLeaders.Count; i++)
             if (side == ViewSides.Left)
-                nearestTagPosition.Add(startBottom + new XYZ(0, 0, offSetZ * i));
+                nearestTagPosition.Add(startBottom + new XYZ(0, offSetY * i, 0));
             else
-                nearestTagPosition.Add(startTop + new XYZ(0, 0, offSetZ * i));
+                nearestTagPosition.Add(startTop - new XYZ(0, offSetY * i, 0));
 
         return nearestTagPosition;
     }

@@ -19,10 +19,13 @@ namespace EvraVio.CYROREX.Core.CommandQueue
             List<Tuple<Semaphore, object, Exception>> sms;
             lock (BlockWaits)
             {
-                // With no registered waiter the notification is dropped, so a job that finishes
-                // before WaitOnReturn registers leaves its waiter blocked.
+                // With no registered waiter the result is kept under a null semaphore, so a job that
+                // finishes before WaitOnReturn registers still reaches its waiter.
                 if (!BlockWaits.TryGetValue(id, out sms))
+                {
+                    BlockWaits[id] = new List<Tuple<Semaphore, object, Exception>> { new Tuple<Semaphore, object, Exception>(null, retVal, null) };
                     return;
+                }
 
                 // Tuples are immutable, so new ones are built that carry the result. They must be
                 // stored back before Release so that a woken waiter reads the updated entry.
@@ -42,7 +45,10 @@ namespace EvraVio.CYROREX.Core.CommandQueue
             lock (BlockWaits)
             {
                 if (!BlockWaits.TryGetValue(id, out sms))
+                {
+                    BlockWaits[id] = new List<Tuple<Semaphore, object, Exception>> { new Tuple<Semaphore, object, Exception>(null, null, excep) };
                     return;
+                }
 
                 sms = sms
                     .Select(x => new Tuple<Semaphore, object, Exception>(x.Item1, null, excep))
@@ -70,6 +76,15 @@ namespace EvraVio.CYROREX.Core.CommandQueue
                 {
                     if (BlockWaits.TryGetValue(id, out var sms))
                     {
+                        // A job that finished before this waiter came left its result under a null
+                        // semaphore; the waiter takes it over and does not block.
+                        var done = sms.FirstOrDefault(x => x.Item1 == null);
+                        if (done != null)
+                        {
+                            sms.Remove(done);
+                            retVal = new Tuple<Semaphore, object, Exception>(sm, done.Item2, done.Item3);
+                            sm.Release();
+                        }
                         sms.Add(retVal);
                         BlockWaits[id] = sms;
                     }

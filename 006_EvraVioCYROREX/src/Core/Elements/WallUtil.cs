@@ -238,9 +238,18 @@ namespace EvraVio.CYROREX.Core.Elements
                 {
                     var reference = nearestLevel.GetReference();
 
-                    // No transaction is opened in this branch, so the document must already be
-                    // modifiable when no floor or roof lies above the wall.
-                    w.get_Parameter(BuiltInParameter.WALL_HEIGHT_TYPE).Set(reference.ElementId);
+                    // As in the other branch, a transaction is started only when the document is
+                    // not already modifiable.
+                    using (var t = new Transaction(currentDoc).SetErrorHandling())
+                    {
+                        if (!currentDoc.IsModifiable)
+                            t.Start("Set Wall Top Constraint");
+
+                        w.get_Parameter(BuiltInParameter.WALL_HEIGHT_TYPE).Set(reference.ElementId);
+
+                        if (t.GetStatus() == TransactionStatus.Started)
+                            t.Commit();
+                    }
                 }
             }
         }

@@ -80,13 +80,18 @@ namespace EvraVio.CYROREX.Revit.State
                 };
 
                 // Deleted elements can no longer be read from the model, so only their ids and the
-                // document title are sent, with category -1 standing for no category.
+                // document title are sent, with category -1 standing for no category; each is then
+                // taken out of its local list and the registry.
                 if (deletedElementIds.Any())
                 {
                     List<ElementViewModel> testDelDataList = (deletedElementIds.Select(x => new ElementViewModel(RevitState.Document?.Title, x, "", "", false))).ToList();
                     var data = new ElementsTracker(-1, testDelDataList);
                     PostMessage postMsg = new PostMessage(RevitToBlazorFunctions.ReceiveDeleteElements.ToString(), JsonConvert.SerializeObject(data, settings));
                     CYROREXPage.SendMessage(postMsg);
+                    foreach (var deletedElementId in deletedElementIds)
+                    {
+                        DeleteElementFromRegistry(deletedElementId);
+                    }
                 }
 
                 // Changes arrive grouped by category; each group is routed to the one list it
@@ -120,8 +125,9 @@ namespace EvraVio.CYROREX.Revit.State
                             PostMessage postMsg = new PostMessage(RevitToBlazorFunctions.ReceiveAddedElements.ToString(), JsonConvert.SerializeObject(data, settings));
                             CYROREXPage.SendMessage(postMsg);
                         }
-                        // Skips the shared modified and added handling so view messages are not
-                        // sent twice.
+                        // The local view lists are refreshed here; the shared modified and added
+                        // handling is skipped so view messages are not sent twice.
+                        SortRevitViewViewModels(categoryChangesChanges);
                         continue;
                     }
                     else if (categoryChangesChanges.CategoryId == EnumToIntConverter.SchedulesCategoryEnum)

@@ -31,16 +31,15 @@ public class TaskCreateViewSettingsViewModel : BaseCommandSettingViewModel
     /// </summary>
     public TaskCreateViewSettingsViewModel(TaskObject taskObject, ViewCreationSettings settings)
     {
+        // This runs before the rows are built, so any settings it adds get a row during this load.
+        settings.EnsureAllViewCreationSettingsArePresent(settings, taskObject);
+
         // Rows are built in the order of the saved settings, so the list order matches the stored
         // order.
         foreach (var x in settings.AllViewCreationSettings)
         {
             ViewCreationSettings.Add(new CreateViewUserSettingViewModel(taskObject, x));
         }
-
-        // This runs after the rows have been built, so any settings it adds here get no row during
-        // this load.
-        settings.EnsureAllViewCreationSettingsArePresent(settings, taskObject);
     }
 
     /// <summary>

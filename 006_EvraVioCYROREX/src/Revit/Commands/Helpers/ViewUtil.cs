@@ -146,9 +146,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Helpers
                 case ViewType.Section:
                     typeName = "Section";
                     break;
-                // Detail views are looked up under the "Floor Plan" type name as well.
                 case ViewType.Detail:
-                    typeName = "Floor Plan";
+                    typeName = "Detail View";
                     break;
                 default:
                     return null;

@@ -92,8 +92,9 @@ public class RevitBlazorQuickStartButtons
         }
         catch (Exception)
         {
-            // Any exception from the handlers ends up here. No EndQuickStartButtonRun call is made
-            // on this path.
+            // Any exception from the handlers ends up here, and the run is ended as on every other
+            // error path.
+            TaskBundleExecuteHelper.EndQuickStartButtonRun(isPreset: true);
             RevitBlazorRevitSide.OpenSnackBar("Something went wrong with the button click. Please try again.",
                 ReportType.Fail);
         }

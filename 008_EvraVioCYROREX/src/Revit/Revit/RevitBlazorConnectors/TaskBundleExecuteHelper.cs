@@ -129,10 +129,12 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 Dictionary<string, List<string>> taskInputs = GetSelectedIdsForTaskExecution(
                     cyrorexTask, cyrorexTask.ElementSelectionLists.ToList(), out bool filterFailed);
                 // Filter errors were already logged and reported to analytics inside
-                // GetSelectedIdsForTaskExecution. This return leaves IsUpdaterPaused set to true,
-                // and for quick start runs it does not call EndQuickStartButtonRun.
+                // GetSelectedIdsForTaskExecution. The updater is resumed and a quick start run
+                // ended before returning.
                 if (filterFailed)
                 {
+                    CYROREXRegistry.Instance.IsUpdaterPaused = false;
+                    EndQuickStartButtonRun(isQuickStartTaskGenerated, cyrorexTask);
                     RevitBlazorRevitSide.OpenSnackBar(
                         "Task failed, see report for more details.",
                         ReportType.Fail);
@@ -928,8 +930,9 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
                 // verify when there is a filter error
                 if (filterFailed)
                 {
-                    // A filter failure stops the run without ending the assistant run and without
-                    // resuming the updater. The error was logged during selection.
+                    // A filter failure stops the run; the error was logged during selection.
+                    CYROREXRegistry.Instance.IsUpdaterPaused = false;
+                    RevitBlazorCopilotSide.EndCopilotRun();
                     return;
                 }
 
@@ -1436,22 +1439,19 @@ namespace EvraVio.CYROREX.Revit.Revit.RevitBlazorConnectors
 
                     if (taskException != null)
                     {
-                        // A command exception is logged with Information status, not Error. That
-                        // matters for the bundle summary: SendBundleLog and the snackbar check
-                        // count Information as a successful outcome. As a result, a bundle whose
-                        // only failures are command exceptions is reported as partial or
-                        // successful rather than failed.
+                        // A command exception is logged as failed, so the bundle summary counts
+                        // the task as a failure.
                         bundleTaskLogs.Add(new BundleTaskLog()
                         {
                             TaskName = cyrorexTask.Name,
-                            Status = Status.SuccessSeeNotes,
+                            Status = Status.Failed,
                             TaskLogs = new List<TaskLog>()
                             {
                                 new TaskLog()
                                 {
                                     TaskName=cyrorexTask.Name,
                                     ElementName = cyrorexBundle.Name,
-                                    Status = Status.SuccessSeeNotes,
+                                    Status = Status.Failed,
                                     ElementAction = ElementAction.Error,
                                     Notes = taskException.Message
                                 }
