@@ -4,6 +4,7 @@ using Autodesk.Revit.DB.Architecture;
 using EvraVio.CYROREX.Model.CommandSettings.Sheets;
 using EvraVio.CYROREX.Model.CommandSettings.Views;
 using EvraVio.CYROREX.Model.Enums;
+using EvraVio.CYROREX.Revit.Commands;
 using EvraVio.CYROREX.Revit.Commands.Views;
 
 using Xunit;
@@ -50,6 +51,18 @@ namespace EvraVio.CYROREX.Tests.Commands
             Assert.Equal(new[] { "L1 - Floor Plan", "L2 - Floor Plan" }, plans.Select(p => p.Name));
             Assert.Equal(new[] { level1.Id, level2.Id }, plans.Select(p => p.GenLevelId));
             Assert.All(plans, p => Assert.Equal(RevitViewType.FloorPlan, p.ViewType));
+        }
+
+        [Fact]
+        public void ANamingSchemeWithoutSeparatorsWhoseParametersAreAllEmpty_GivesAnEmptyName()
+        {
+            var doc = CommandTestDocument.Open(@"{ ""id"": 311, ""class"": ""Level"", ""name"": ""Level 1"", ""elevation"": 0,
+                ""parameters"": { ""Code"": { ""value"": null, ""storage"": ""String"" } } }");
+            var level = doc.Get<Level>(311);
+            var naming = CommandTestDocument.Naming(level.ParameterId("Code"));
+            naming.UseSeparators = false;
+
+            Assert.Equal("", CommandHelpers.GetSettingString(naming, level));
         }
 
         [Fact]

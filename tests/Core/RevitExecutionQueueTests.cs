@@ -66,5 +66,19 @@ namespace EvraVio.CYROREX.Tests.Core
             Assert.Equal(new[] { "first" }, ran);
             Assert.IsType<InvalidOperationException>(caught);
         }
+
+        [Fact]
+        public void AJobThatFinishesBeforeItsWaiterComes_StillHandsItsResultToTheWaiter()
+        {
+            var id = Guid.NewGuid();
+            JobNotifier.NotifyReturn(id, 42);
+
+            object result = null;
+            var waiter = new Thread(() => result = JobNotifier.WaitOnReturn(id)) { IsBackground = true };
+            waiter.Start();
+
+            Assert.True(waiter.Join(5000));
+            Assert.Equal(42, result);
+        }
     }
 }
