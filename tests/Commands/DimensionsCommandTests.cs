@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 
 using EvraVio.CYROREX.Model.CommandSettings.Dimensions;
 using EvraVio.CYROREX.Model.Enums;
+using EvraVio.CYROREX.Model.Exceptions;
 using EvraVio.CYROREX.Model.Models;
 using EvraVio.CYROREX.Revit.Commands.Dimensions;
 
@@ -54,6 +55,39 @@ namespace EvraVio.CYROREX.Tests.Commands
         }
 
         [Fact]
+        public void AFamilyTypeWithoutTheReferencesInTwoViews_IsDimensionedInNeither()
+        {
+            var doc = CommandTestDocument.Open(AnnotationTestModel.Level, AnnotationTestModel.PlanType, AnnotationTestModel.Plan,
+                "{ \"id\": 501, \"class\": \"ViewPlan\", \"name\": \"Level 1 Copy\", \"level\": 311, \"type\": 400, \"scale\": 96 }",
+                "{ \"id\": 800, \"class\": \"DimensionType\", \"name\": \"Linear\", \"styleType\": \"Linear\" }",
+                "{ \"id\": 700, \"class\": \"FamilySymbol\", \"category\": \"OST_Furniture\", \"name\": \"Desk\" }",
+                AnnotationTestModel.Box(701, "FamilyInstance", "OST_Furniture", 0, 0, 0, 4, 3, 2, ", \"type\": 700, \"location\": { \"point\": [2,1.5,0] }"),
+                AnnotationTestModel.Box(702, "FamilyInstance", "OST_Furniture", 10, 0, 0, 14, 3, 2, ", \"type\": 700, \"location\": { \"point\": [12,1.5,0] }"));
+            var settings = new DimensionViewByCategorySettings
+            {
+                SelectionMode = SelectionModeEnum.ByView,
+                DimensionCategoryOrGroupSettings = new List<BaseDimensionCategorySetting>
+                {
+                    new DimensionCategorySetting
+                    {
+                        CategoryId = (int)BuiltInCategory.OST_Furniture,
+                        // Left and Right: the desk family has neither reference plane.
+                        ReferencesSelectedIndexes = new List<int> { 0, 2 },
+                        DimensionOffset = 2,
+                        DimStyleTypeId = doc.Get<Element>(800).UniqueId,
+                    }
+                }
+            };
+
+            var error = Assert.Throws<CYROREXException>(() => new DimensionViewsByCategoryCommand().Execute(settings,
+                CommandTestDocument.Units(doc.Get<View>(500), doc.Get<View>(501), doc.Get<Element>(701), doc.Get<Element>(702)), new CYROREXGroupElementUnits(), _ => { }));
+
+            // The type is checked once, in the first view, and its desks stay skipped in the second view too.
+            Assert.Equal("No elements available for dimensioning.", error.Message);
+            Assert.Empty(doc.All<Dimension>());
+        }
+
+        [Fact]
         public void DiagonalParallelWalls_GetAnInteriorDimensionAcrossThem()
         {
             const string wallType = "{ \"id\": 1000, \"class\": \"WallType\", \"name\": \"Generic 8in\", \"width\": 0.6667 }";
@@ -85,6 +119,46 @@ namespace EvraVio.CYROREX.Tests.Commands
             // The walls run along (1,1): the dimension line runs across them and starts on one of them.
             Assert.Equal(0, line.Direction.DotProduct(new XYZ(1, 1, 0)), 6);
             Assert.Contains(Math.Round(line.Origin.Y - line.Origin.X, 6), new[] { 0.0, -10.0 });
+        }
+
+        [Fact]
+        public void LinkedWalls_AreRejectedAsExteriorOnlyWhenEveryOptionIsExterior()
+        {
+            string linkFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
+            File.WriteAllText(linkFile, "{ \"title\": \"Linked\", \"elements\": [" + AnnotationTestModel.Level + "," +
+                "{ \"id\": 1000, \"class\": \"WallType\", \"name\": \"Generic 8in\", \"width\": 0.6667 }," +
+                "{ \"id\": 1001, \"uniqueId\": \"linked-wall\", \"class\": \"Wall\", \"type\": 1000, \"level\": 311, \"location\": { \"curve\": { \"line\": [[10,0,0],[10,20,0]] } } } ] }");
+            var doc = CommandTestDocument.Open(AnnotationTestModel.Level, AnnotationTestModel.PlanType, AnnotationTestModel.Plan,
+                "{ \"id\": 800, \"class\": \"DimensionType\", \"name\": \"Linear\", \"styleType\": \"Linear\" }",
+                "{ \"id\": 600, \"class\": \"RevitLinkInstance\", \"name\": \"Linked.rvt\", \"linkFile\": \"" + linkFile.Replace("\\", "/") + "\" }");
+            File.Delete(linkFile);
+            List<CYROREXElementUnit> run(params DimensionOption[] options) => new DimensionViewsByCategoryCommand().Execute(
+                new DimensionViewByCategorySettings
+                {
+                    SelectionMode = SelectionModeEnum.ByView,
+                    DimensionCategoryOrGroupSettings = new List<BaseDimensionCategorySetting>
+                    {
+                        new DimensionCategorySetting
+                        {
+                            CategoryId = (int)BuiltInCategory.OST_Walls,
+                            ReferencesSelectedIndexes = new List<int> { 0 },
+                            DimensionOptions = options.ToList(),
+                            DimStyleTypeId = doc.Get<Element>(800).UniqueId,
+                        }
+                    }
+                },
+                new List<CYROREXElementUnit>
+                {
+                    CommandTestDocument.Units(doc.Get<View>(500)).Single(),
+                    new CYROREXElementUnit { InputUniqueIds = new List<string> { "linked-wall@Linked.rvt" } },
+                },
+                new CYROREXGroupElementUnits(), _ => { });
+
+            // Wall to datum grid alone is no exterior option: the run goes on to the view.
+            Assert.Single(run(DimensionOption.WallToDatumGrid));
+            // Two exterior options and nothing else are rejected.
+            var error = Assert.Throws<CYROREXException>(() => run(DimensionOption.ExteriorRoughOpeningsDimensions, DimensionOption.OverallBuildingDimension));
+            Assert.Equal("Exterior wall dimensions are not supported for linked walls at this time", error.Message);
         }
     }
 }
