@@ -444,9 +444,8 @@ namespace EvraVio.CYROREX.Revit.Commands.Views
                 {
                     areaPlanViewSettings = (areaPlanSetting, areaPlanViewFamilyType, null, doc.GetElement(areaPlanSetting.ViewTemplate) as View);
                 }
-                // Area plans accept only Duplicate here. DuplicateAsDependent leaves the tuple at
-                // default, so no area plans are made.
-                if (areaPlanSetting.CreationModeSelected == ViewCreationMode.DuplicateView)
+                if (areaPlanSetting.CreationModeSelected == ViewCreationMode.DuplicateView ||
+                    areaPlanSetting.CreationModeSelected == ViewCreationMode.Dependent)
                 {
                     var parentView = doc.GetElement(areaPlanSetting.ParentViewIdSelected) as View;
                     if (parentView == null || !parentView.CanViewBeDuplicated(ViewDuplicateOption.AsDependent))

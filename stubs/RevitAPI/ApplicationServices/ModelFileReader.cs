@@ -184,6 +184,8 @@ namespace Autodesk.Revit.ApplicationServices
             if (e["geometry"] is JArray geometry)
             {
                 element.Geometry = geometry.OfType<JObject>().Select(g => Geometry(element, g)).Where(g => g != null).ToList();
+                // What an element's own geometry holds at its top comes straight from the element.
+                element.Geometry.ForEach(g => g.IsElementGeometry = true);
             }
             if (e["pinned"] != null)
             {

@@ -165,9 +165,9 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
         }
 
         // Each clause checks the flag first, so null labels are reported only when custom grids
-        // are on; the second clause runs only after the first has ruled null out.
+        // are on; the second clause passes over a null list, which the first reports.
         if (useCustomDatumGrids && datumGridStringLabelsSelected is null && dimensionOptions.Contains(DimensionOption.DuctsToDatumGrid) ||
-            useCustomDatumGrids && datumGridStringLabelsSelected.Any() is false && dimensionOptions.Contains(DimensionOption.DuctsToDatumGrid))
+            useCustomDatumGrids && datumGridStringLabelsSelected?.Any() is false && dimensionOptions.Contains(DimensionOption.DuctsToDatumGrid))
         {
             CYROREXLogger.Log(new TaskLog()
             {
@@ -235,9 +235,8 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
             return dimensionRefineries;
         }
 
-        // The & evaluates Any before the custom-grid flag, so a null label list throws whether or
-        // not custom grids are used.
-        if (datumGridStringLabelsSelected.Any() is false & useCustomDatumGrids && dimensionOptions.Contains(DimensionOption.PipesToDatumGrid))
+        // A null label list counts as no labels.
+        if (datumGridStringLabelsSelected?.Any() is not true & useCustomDatumGrids && dimensionOptions.Contains(DimensionOption.PipesToDatumGrid))
         {
             CYROREXLogger.Log(new TaskLog()
             {
@@ -468,12 +467,12 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
                 (pipeModelElementCurve = pipeLocationCurve.Curve) is not null)
             {
                 var direction = pipeModelElementCurve.Direction();
-                // Get the diameter parameter
-                var pipeDiameterParameter = pipeModelElement.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM);
-                var pipeDiameterValue = pipeDiameterParameter.AsDouble();
+                // Get the slope parameter
+                var pipeSlopeParameter = pipeModelElement.get_Parameter(BuiltInParameter.RBS_PIPE_SLOPE);
+                var pipeSlopeValue = pipeSlopeParameter.AsDouble();
 
-                // skip pipes that have diameter greater than zero, but less than or equal to 10 feet in fine views
-                if (pipeDiameterParameter.HasValue && (pipeDiameterValue <= 10 && pipeDiameterValue > 0) &&
+                // skip pipes that have a slope greater than zero, but less than or equal to 10, in fine views
+                if (pipeSlopeParameter.HasValue && (pipeSlopeValue <= 10 && pipeSlopeValue > 0) &&
                     view.DetailLevel == ViewDetailLevel.Fine)
                 {
                     count++;
@@ -714,17 +713,15 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
                 (ductCurve = ductLocationCurve.Curve) is not null)
             {
                 var direction = ductCurve.Direction();
-                // Get the lining thickness parameter
-                var metalThicknessParameter = duct.get_Parameter(BuiltInParameter.RBS_REFERENCE_LINING_THICKNESS);
+                // Get the slope parameter
+                var ductSlopeParameter = duct.get_Parameter(BuiltInParameter.RBS_DUCT_SLOPE);
 
-                // A duct with no lining-thickness value is skipped silently and not counted in the
-                // warning.
-                if (metalThicknessParameter.HasValue)
+                if (ductSlopeParameter.HasValue)
                 {
-                    var metalThicknessValue = metalThicknessParameter.AsDouble();
+                    var ductSlopeValue = ductSlopeParameter.AsDouble();
 
-                    // skip ducts that have a thickness greater than zero, but less than or equal to 10 feet
-                    if (metalThicknessParameter.HasValue && (metalThicknessValue <= 10 && metalThicknessValue > 0) &&
+                    // skip ducts that have a slope greater than zero, but less than or equal to 10
+                    if (ductSlopeParameter.HasValue && (ductSlopeValue <= 10 && ductSlopeValue > 0) &&
                         view.DetailLevel != ViewDetailLevel.Fine)
                     {
                         count++;
@@ -981,10 +978,9 @@ public class DimensionRefineryPlanMEP : DimensionRefinery
             return dimensionRefineries;
         }
 
-        // The non-short-circuit & still calls Any on the labels list, so a null list throws here
-        // even when custom grids are off.
-        if (datumGridStringLabelsSelected.Any() is false & useCustomDatumGrids && dimensionOptions.Contains(DimensionOption.MEPFabricationPipeworkVerticalToDatumGrid) ||
-            datumGridStringLabelsSelected.Any() is false & useCustomDatumGrids && dimensionOptions.Contains(DimensionOption.MEPFabricationPipeworkHorizontalToDatumGrid))
+        // A null label list counts as no labels.
+        if (datumGridStringLabelsSelected?.Any() is not true & useCustomDatumGrids && dimensionOptions.Contains(DimensionOption.MEPFabricationPipeworkVerticalToDatumGrid) ||
+            datumGridStringLabelsSelected?.Any() is not true & useCustomDatumGrids && dimensionOptions.Contains(DimensionOption.MEPFabricationPipeworkHorizontalToDatumGrid))
         {
             CYROREXLogger.Log(new TaskLog()
             {
