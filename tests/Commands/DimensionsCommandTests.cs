@@ -160,5 +160,69 @@ namespace EvraVio.CYROREX.Tests.Commands
             var error = Assert.Throws<CYROREXException>(() => run(DimensionOption.ExteriorRoughOpeningsDimensions, DimensionOption.OverallBuildingDimension));
             Assert.Equal("Exterior wall dimensions are not supported for linked walls at this time", error.Message);
         }
+
+        /// <summary>A straight pipe or duct along X at height z0 to z1 whose solid holds its two end faces.</summary>
+        private static string MepCurve(long id, string cls, string category, double y, double z0, double z1, string parameters)
+        {
+            string P(double x, double yy, double z) => "[" + CommandTestDocument.Num(x) + "," + CommandTestDocument.Num(yy) + "," + CommandTestDocument.Num(z) + "]";
+            return "{ \"id\": " + id + ", \"class\": \"" + cls + "\", \"category\": \"" + category + "\", \"level\": 311, \"parameters\": { " + parameters + " }," +
+                   " \"location\": { \"curve\": { \"line\": [" + P(0, y, z0) + "," + P(10, y, z1) + "] } }," +
+                   " \"boundingBox\": { \"min\": " + P(0, y - 0.25, z1 - 0.25) + ", \"max\": " + P(10, y + 0.25, z0 + 0.25) + " }," +
+                   " \"geometry\": [ { \"solid\": { \"faces\": [" +
+                   " { \"origin\": " + P(0, y + 0.25, z0 - 0.25) + ", \"x\": [0,-1,0], \"y\": [0,0,1], \"box\": [0,0,0.5,0.5], \"area\": 0.25, \"reference\": \"SURFACE:1\" }," +
+                   " { \"origin\": " + P(10, y - 0.25, z1 - 0.25) + ", \"x\": [0,1,0], \"y\": [0,0,1], \"box\": [0,0,0.5,0.5], \"area\": 0.25, \"reference\": \"SURFACE:2\" }" +
+                   " ] } } ] }";
+        }
+
+        private static List<Dimension> DimensionLengths(Document doc, BuiltInCategory category, DimensionOption option, bool useCustomDatumGrids, params long[] ids)
+        {
+            var settings = new DimensionViewByCategorySettings
+            {
+                SelectionMode = SelectionModeEnum.ByView,
+                DimensionCategoryOrGroupSettings = new List<BaseDimensionCategorySetting>
+                {
+                    new DimensionCategorySetting
+                    {
+                        CategoryId = (int)category,
+                        ReferencesSelectedIndexes = new List<int> { 0 },
+                        DimensionOptions = new List<DimensionOption> { option },
+                        UseCustomDatumGrids = useCustomDatumGrids,
+                        DatumGridStringLabelsSelected = null,
+                        DimensionOffset = 2,
+                        DimStyleTypeId = doc.Get<Element>(800).UniqueId,
+                    }
+                }
+            };
+            new DimensionViewsByCategoryCommand().Execute(settings, CommandTestDocument.Units(new[] { doc.Get<Element>(500) }.Concat(ids.Select(id => doc.Get<Element>(id))).ToArray()),
+                new CYROREXGroupElementUnits(), _ => { });
+            return doc.All<Dimension>();
+        }
+
+        [Fact]
+        public void PipeLengths_InAFineView_ALevelPipeIsDimensionedEndToEnd_ASlopedOneIsSkipped_WithNoLabelList()
+        {
+            var doc = CommandTestDocument.Open(AnnotationTestModel.Level, AnnotationTestModel.PlanType,
+                "{ \"id\": 500, \"class\": \"ViewPlan\", \"name\": \"Level 1\", \"level\": 311, \"type\": 400, \"scale\": 96, \"detailLevel\": \"Fine\" }",
+                "{ \"id\": 800, \"class\": \"DimensionType\", \"name\": \"Linear\", \"styleType\": \"Linear\" }",
+                MepCurve(3001, "Pipe", "OST_PipeCurves", 0, 8, 8, "\"RBS_PIPE_DIAMETER_PARAM\": 0.5, \"RBS_PIPE_SLOPE\": 0"),
+                MepCurve(3002, "Pipe", "OST_PipeCurves", 5, 8, 7.8, "\"RBS_PIPE_DIAMETER_PARAM\": 0.5, \"RBS_PIPE_SLOPE\": 0.02"));
+
+            var dimension = Assert.Single(DimensionLengths(doc, BuiltInCategory.OST_PipeCurves, DimensionOption.PipesLength, false, 3001, 3002));
+
+            Assert.Equal(new[] { 3001L, 3001L }, dimension.References.Cast<Reference>().Select(r => r.ElementId.Value));
+        }
+
+        [Fact]
+        public void DuctLengths_WithCustomGridsOnButNoLabelList_ALevelLinedDuctIsDimensioned_ASlopedOneIsSkipped()
+        {
+            var doc = CommandTestDocument.Open(AnnotationTestModel.Level, AnnotationTestModel.PlanType, AnnotationTestModel.Plan,
+                "{ \"id\": 800, \"class\": \"DimensionType\", \"name\": \"Linear\", \"styleType\": \"Linear\" }",
+                MepCurve(3101, "Duct", "OST_DuctCurves", 0, 8, 8, "\"RBS_REFERENCE_LINING_THICKNESS\": 0.0833, \"RBS_DUCT_SLOPE\": 0"),
+                MepCurve(3102, "Duct", "OST_DuctCurves", 5, 8, 7.8, "\"RBS_REFERENCE_LINING_THICKNESS\": 0, \"RBS_DUCT_SLOPE\": 0.02"));
+
+            var dimension = Assert.Single(DimensionLengths(doc, BuiltInCategory.OST_DuctCurves, DimensionOption.DuctsLength, true, 3101, 3102));
+
+            Assert.Equal(new[] { 3101L, 3101L }, dimension.References.Cast<Reference>().Select(r => r.ElementId.Value));
+        }
     }
 }

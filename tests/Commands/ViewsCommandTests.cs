@@ -140,6 +140,25 @@ namespace EvraVio.CYROREX.Tests.Commands
         }
 
         [Fact]
+        public void ViewsByScopeBox_AreaPlansDependentOnAnAreaPlanOfTheModel_AreMadeAsForTheOtherPlanKinds()
+        {
+            var doc = CommandTestDocument.Open(Levels, ScopeBox(800, "ZA", 0, 0, 30, 20),
+                @"{ ""id"": 404, ""class"": ""ViewFamilyType"", ""name"": ""Gross Building"", ""familyName"": ""Area Plan"", ""viewFamily"": ""AreaPlan"" }",
+                @"{ ""id"": 501, ""class"": ""ViewPlan"", ""name"": ""Area Plan Level 1"", ""level"": 311, ""type"": 404, ""viewType"": ""AreaPlan"", ""scale"": 48 }");
+            var parent = doc.Get<ViewPlan>(501);
+            var areaPlan = Setting(ViewType.AreaPlan, doc.Get<Element>(404), new object[] { doc.Get<Element>(800).ParameterId("Code"), " Area Plan" });
+            areaPlan.CreationModeSelected = ViewCreationMode.Dependent;
+            areaPlan.ParentViewIdSelected = parent.UniqueId;
+
+            var unit = Assert.Single(CommandTestDocument.Run(new CreateViewsByScopeBoxCommand(), new ViewCreationSettings().AddSetting(areaPlan), doc.Get<Level>(311), doc.Get<Element>(800)));
+
+            var view = (ViewPlan)doc.GetElement(Assert.Single(unit.OutputUniqueIds));
+            Assert.Equal("ZA Area Plan", view.Name);
+            Assert.Equal(parent.Id, view.GetPrimaryViewId());
+            Assert.Equal(RevitViewType.AreaPlan, view.ViewType);
+        }
+
+        [Fact]
         public void ViewsByScopeBox_TwoSectionsThroughTheBoxCentre_AsWideAsTheSideTheyLookAtAndAsHighAsTheBox()
         {
             var doc = CommandTestDocument.Open(Levels, ScopeBox(800, "ZA", 0, 0, 30, 20),
